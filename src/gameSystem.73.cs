@@ -1,0 +1,6 @@
+using System.Reflection.Emit;
+using miniJSON;
+using UnityEngine; 
+using UnityEngine.SceneManagement;
+public partial class gameSystem { 
+}
