@@ -14,6 +14,15 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int	cobweb_ctrl_cnt;
+	private COBWEB_TCB	cobweb_mag_lock;
+	private short[]	cobweb_yure_tbl						= {};
+	private COBWEB_CTRL[]	cobweb_ctrl_work						= null; // size ?;
+	private GCHR_PTN_CTRL[]	gchr_ptn_ctrl_work					= null; // size ?;
+	private long[][]	spc_key_buff							= new long[8][];
+	private int	spc_key_ed;
+	private int	spc_key_st;
+	private long[][]	vect_spd_tbl							= {};
     private int	bos_war_item_parts_make( GameLib app , int x , int y , int item )
     {
         int	ret;
@@ -71,7 +80,7 @@ public partial class gameSystem
                 // failure.
                 if( ( ( app.gchr_flg[j] & 1 ) != 0 ) && ( app.ply_act_num != j ) )
                 {
-                    talk = talk_chk( app, j,  (int)app.gchr_x[j], (int)app.gchr_y[j], (int)app.gchr_move_muki[j], 0 );
+                    talk = talk_chk( app, j,  app.gchr_x[j], app.gchr_y[j], app.gchr_move_muki[j], 0 );
                 } 
                 else 
                 {
@@ -1195,7 +1204,7 @@ public partial class gameSystem
         if( p_pd.cnt >= 0 )
         {
             p_pc.ptn_idx = (short)ptn_idx;
-            p_pc.ptn_cnt = (int)p_pd.cnt;
+            p_pc.ptn_cnt = p_pd.cnt;
             ret = 0;
         }
         else

@@ -3,6 +3,14 @@ using System;
 using Random = UnityEngine.Random;
 
 public partial class gameSystem{
+	public const long	_KEY_DIR_NUM = 0xC3FFFC000L;	// the menu slot keys, the mask tested just before its one use
+	private int[][]	item_heal_hmp_add_tbl				= {};
+	private Delegate	menu_memo_init;
+	private int	menu_ret_req_flg;
+	private int	menu_ret_snd_cancel_flg;
+	private sbyte	menu_stat_img_set_flg;
+	private int	touch_mode;
+	private int	twitter_button_flg;
 	
 	private void menu_ctrl( GameLib app ){
 		int i ;

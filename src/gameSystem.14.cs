@@ -12,6 +12,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private short[][][]	eve_field_map_tbl					= null; // size ?;
     /// <summary>
     /// flg picks the mode: 1 and 4 add, 0 removes, 2 and 3 only query. Modes 2 and 3 skip the name
     /// and code export below. Stackable items (below 100, or 354 and up) are counted in scr_flg

@@ -1,5 +1,10 @@
 public partial class gameSystem
 {
+	private int[]	item_type_tbl						= {};
+	private int[]	soubi_type_tbl						= {};
+	private int[]	stat_darw_icon_tbl					= {};
+	private int[]	stat_darw_list						= {};
+	private int[]	world_map_img_tbl					= {};
     private void ply_stat_one_draw(gameSystem.GameLib app, int x, int y, int party_idx, int mode, int act_flg)
     {
         int num = 0, i, j, k, l, m, up, hp_num, sp_num, hp_knd, sp_knd,stat_knd,str_len2, uv;

@@ -3,17 +3,31 @@ using UnityEngine.UI;
 
 using UnityEngine.SceneManagement;
 #if UNITY_EDITOR || UNITY_IOS || UNITY_ANDROID || UNITY_WSA
-using Prime31;
 #endif
 #if UNITY_WEBGL
-using easy_gif2;
 #else
-using easy_gif;
 #endif
 
 //ゲームのメイン処理クラス
 public partial class gameSystem
 {
+	private const int	SYSTEM_FONT_DEF = KEY_DIR_10;	// the size paint_sub sets each frame
+	private const int	SYSTEM_FONT_SIZE = KEY_DIR_10;	// the code fixes no other size for its list
+	private enum eWorldPointTbl { eWORLD_IDX = 2, eCOLOR, eDISP }	// world_point_tbl columns after the point's x and y
+	private int	keyitem_dat_max;
+	private int[][]	map_floor_tbl						= {};
+	private int[][]	map_jump_pos_tbl						= {};
+	private int[][]	map_mon_png_tbl						= {};
+	private short[][]	map_monster_group_tbl				= {};
+	private int[][]	map_pos_tbl							= {};
+	private string[]	map_str								= {};
+	private string[]	mini_map_str							= {};
+	private int[]	point_col_tb							= {};
+	private string[]	seisoku_point_name					= {};
+	private int[,]	seisoku_point_tbl					= new int[0,0];
+	private int[,]	world_point_str_pos_tbl				= new int[0,0];
+	private int[][]	world_point_tbl						= {};
+	private int[,]	world_ptn_enc_tbl					= new int[0,0];
     private void world_map_show(GameLib app)
 	{
 		int loop1, loop2, loop3;
@@ -45,7 +59,7 @@ public partial class gameSystem
 
 		menu_cnt_back = 100;
 		////メニュー開
-		if ((app.mnuFlg & (ulong)GameLib.MnuFlag.WorldMap) != 0 || app.zukan_jump_flg!=0)
+		if ((app.mnuFlg & (long)GameLib.MnuFlag.WorldMap) != 0 || app.zukan_jump_flg!=0)
 		{
 			draw_menu_back(app);
 		}
@@ -60,7 +74,7 @@ public partial class gameSystem
 		fKeisuX = 0.0496f;
 		fKeisuZ = 0.0496f;
 
-		if ((app.mnuFlg & (ulong)GameLib.MnuFlag.WorldMap) == 0)
+		if ((app.mnuFlg & (long)GameLib.MnuFlag.WorldMap) == 0)
 		{
 			SprReqSub(shared_data.all_img[1], view_x - 1, view_y, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0, menu_cnt_back, 100);
 		}
@@ -72,7 +86,7 @@ public partial class gameSystem
 		}
 
 		//ウインドウ表示
-		if ((app.mnuFlg & (ulong)GameLib.MnuFlag.WorldMap) == 0)
+		if ((app.mnuFlg & (long)GameLib.MnuFlag.WorldMap) == 0)
 		{
 			window_draw(app, 6, 8, 948, 102, 4, 1, 100);
 
@@ -100,7 +114,7 @@ public partial class gameSystem
 		////ワールドマップ表示
 		///
 		int size_world = world_point_tbl.Length;
-		if ((app.mnuFlg & (ulong)GameLib.MnuFlag.WorldMap) == 0)
+		if ((app.mnuFlg & (long)GameLib.MnuFlag.WorldMap) == 0)
 		{
 
 			for (loop1 = 0; loop1 < size_world; loop1++)
@@ -197,7 +211,7 @@ public partial class gameSystem
 		}
 		////ルーラの場所取得
 		////
-		if ((app.mnuFlg & (ulong)GameLib.MnuFlag.WorldMap) == 0)
+		if ((app.mnuFlg & (long)GameLib.MnuFlag.WorldMap) == 0)
 		{
 			if (app.zukan_jump_flg == 0 && world_flg_ride_map_get(app, 1) != 0)
 			{
@@ -259,7 +273,7 @@ public partial class gameSystem
 		}
 		else
 		//場所移動
-		if ((app.mnuFlg &  (ulong)GameLib.MnuFlag.WorldMap) != 0)
+		if ((app.mnuFlg &  (long)GameLib.MnuFlag.WorldMap) != 0)
 		{
 			if (app.genFlg != 0)
 			{
@@ -277,7 +291,7 @@ public partial class gameSystem
 
 
 			shared_data.alpha_mode = 0;
-			drawCircleHalf(app, (int)app.genFlg, (int)app.genFlg, 0 + draw_xx, 0 + draw_yy, 0
+			drawCircleHalf((int)app.genFlg, (int)app.genFlg, 0 + draw_xx, 0 + draw_yy, 0
 				, 0xffffff, 0, 360);
 			i3d_flush(app);
 			app.genFlg += 2;

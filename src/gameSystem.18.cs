@@ -13,6 +13,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int[][]	KyukaTbl								= {};
+	private int[][]	chr_soubi_wep_tbl					= {};
 	// 氷床移動チェック
 	void ice_yuka_mov_chk_sub(GameLib app,int cidx,int midx)  {
 		

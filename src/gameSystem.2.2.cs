@@ -1,11 +1,14 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Research;
 
 [System.Serializable]
 public partial class gameSystem
 {
+	private SetumeiWinTbl[]	JpnSetumeiWinTbl						= {};
+	private SetumeiWinTbl	battle_get_item;
+	private SetumeiWinTbl	result_battle_get_item;
+	private SetumeiWinCtrl[]	workSetumeiWinCtrl					= new SetumeiWinCtrl[2];
 	//----------------------------------------------------
 	// 説明
 	//----------------------------------------------------
@@ -162,7 +165,7 @@ public partial class gameSystem
 		if(wTbl!=null)
 		{
 			int i,col,wx,wy,ww,wh,old_f_siz,tofy,tady,iofy,iady;
-			string[] item_nam_tbl = this.item_nam_tbl;
+			string[] item_nam_tbl = gameSystem.item_nam_tbl;
 			old_f_siz = font_size;
 			
 			wx = wCtrl.x;

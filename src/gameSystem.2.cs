@@ -11,6 +11,10 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	private string[]	chr_name_tbl							= {};
+	private short[][]	ini_ply_data							= {};
+	private short[][]	ini_zoku_data						= {};
+	private string[]	quest_name_tbl						= {};
 
 	/// <summary>
 	/// Prepares a game whose data is already in scr_flg/scr_hensu; qflg true skips recording the

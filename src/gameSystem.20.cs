@@ -2,6 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
+	private static int[]	item_coin_price_tbl					= {};
+	private short[]	item_guild_shop_tbl					= {};
+	private static int[]	item_price_tbl						= {};
+	private int[]	item_shop_tbl						= {};
+	private int	msg_skip_wait;
 
 	void shop_menu_make(GameLib app, int num, int shop_no) {
 		short a, b, c, e;

@@ -12,6 +12,12 @@ using System.Text;
 
 public partial class gameSystem
 {
+	private int	code_analytics_value;
+	private int	code_trophy_num;
+	private int[][]	rnd_sel_tbl							= {};
+	private int[]	tbl_make_base						= {};
+	private int[]	tbl_make_makFlg						= {};
+	private string[]	tougijyou_emy_grp_name				= {};
 	/// <summary>
 	/// mode 1 parses the whole message in one call, whatever the typing speed, and skips input
 	/// handling. Returns 1 after the message path and 0 after the opcode path, because i is only

@@ -18,6 +18,8 @@ using Debug = UnityEngine.Debug;
 
 public partial class gameSystem
 {
+	private int[]	col_tbl								= {};
+	private int[]	flg_eve_sys_set_cancel_tbl			= {};
 	// 値のランダムセット
 	private void flg_hen_rnd_set(GameLib app, int typ, int ridx, int rmax, int rnot)
 	{

@@ -39,7 +39,7 @@ public partial class gameSystem
 					// action" rather than a row tap.
 					if (app.shop_sell_type == 0 && (app.joyTrg & 50331648L) != 0L)
 					{
-						int grpIdx = gameSystem.get_sc_key_idx(app.joyTrg & 50331648L) - 10;
+						int grpIdx = get_sc_key_idx(app.joyTrg & 50331648L) - 10;
 						if (app.selGrp != grpIdx)
 						{
 							app.selGrp = (short)grpIdx;
@@ -59,12 +59,12 @@ public partial class gameSystem
 				// `touchSel` 1 confirms it as if SELECT were pressed.
 				if ((app.joyTrg & 49152L) != 0L)
 				{
-					int selIdx = gameSystem.get_sc_key_idx(app.joyTrg & 49152L);
+					int selIdx = get_sc_key_idx(app.joyTrg & 49152L);
 					if ((int)app.selMnu != selIdx)
 					{
 						app.selMnu = (short)selIdx;
 						this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
-						if (gameSystem.touch_mode == 0)
+						if (touch_mode == 0)
 						{
 							this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
 						}
@@ -81,7 +81,7 @@ public partial class gameSystem
 			}
 			else if ((int)app.shop_sel_flg < gameSystem.KEY_DIR_7 && (app.joyTrg & 49152L) != 0L)
 			{
-				app.selAsk = (short)gameSystem.get_sc_key_idx(app.joyTrg & 49152L);
+				app.selAsk = (short)get_sc_key_idx(app.joyTrg & 49152L);
 				touchSel = 1;
 			}
 		}
@@ -423,7 +423,7 @@ public partial class gameSystem
 										// entries with a negative price are left out.
 										for (idx = 0; idx < 573; idx++)
 										{
-											if (app.scr_flg[720 + idx] != 0 && (gameSystem.item_dat_tbl[idx][0] & 1) == 0)
+											if (app.scr_flg[720 + idx] != 0 && (item_dat_tbl[idx][0] & 1) == 0)
 											{
 												if (gameSystem.item_price_tbl[idx] >= 0)
 												{
@@ -576,7 +576,7 @@ public partial class gameSystem
 									{
 										for (idx = 0; idx < 573; idx++)
 										{
-											if (app.scr_flg[720 + idx] != 0 && (gameSystem.item_dat_tbl[idx][0] & 1) == 0)
+											if (app.scr_flg[720 + idx] != 0 && (item_dat_tbl[idx][0] & 1) == 0)
 											{
 												// Item exchange uses `item_coin_price_tbl` as the
 												// price itself, not halved as in a sale.
@@ -726,7 +726,7 @@ public partial class gameSystem
 					// A tapped slot on the page is converted to a list row by adding the page
 					// start. A first tap moves the cursor; a tap on the row already under the
 					// cursor selects it.
-					idx = gameSystem.get_sc_key_idx(app.joyTrg & 4177920L) + (int)app.menu_idx_start;
+					idx = get_sc_key_idx(app.joyTrg & 4177920L) + (int)app.menu_idx_start;
 					if ((int)app.menu_csr != idx)
 					{
 						this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
@@ -788,7 +788,7 @@ public partial class gameSystem
 								this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
 							}
 						}
-						else if (((int)app.shop_mode == 0 && this.sint_cmp(app, app.scr_hensu, 308, (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)gameSystem.item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) < 99) || (((int)gameSystem.item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) < this.get_now_wep_have_max(app)))) || (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && (int)app.shop_price_list[(int)app.menu_csr] >= 0))
+						else if (((int)app.shop_mode == 0 && this.sint_cmp(app, app.scr_hensu, 308, (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) < 99) || (((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) < this.get_now_wep_have_max(app)))) || (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && (int)app.shop_price_list[(int)app.menu_csr] >= 0))
 						{
 							if (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0)
 							{
@@ -837,7 +837,7 @@ public partial class gameSystem
 									// price 100, gold 350 and 97 already held: quantity 2 still
 									// fits (200 of gold, 99 held), and 3 fails both tests, so the
 									// maximum is 2.
-									while (this.sint_cmp(app, app.scr_hensu, 308, work + (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)gameSystem.item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) + idx < 99) || (((int)gameSystem.item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
+									while (this.sint_cmp(app, app.scr_hensu, 308, work + (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) + idx < 99) || (((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
 									{
 										idx++;
 										work += (int)app.shop_price_list[(int)app.menu_csr];
@@ -891,7 +891,7 @@ public partial class gameSystem
 							app.shop_all_price = (int)app.shop_price_list[(int)app.menu_csr];
 							work = app.shop_all_price;
 							idx = (int)app.shop_buy_num_list[(int)app.menu_csr];
-							while (this.sint_cmp2(app, app.scr_hensu, 255, 1233, work + (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)gameSystem.item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) + idx < 99) || (((int)gameSystem.item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
+							while (this.sint_cmp2(app, app.scr_hensu, 255, 1233, work + (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) + idx < 99) || (((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
 							{
 								idx++;
 								work += (int)app.shop_price_list[(int)app.menu_csr];

@@ -12,6 +12,14 @@ using UnityEngine;
 using System.Security.Cryptography ;
 
 public partial class gameSystem {
+	private int[]	image_file_size						= {};
+	private int[]	monster_image_size					= {};
+	private long[]	sc_key_tbl							= {};
+	private short[]	st_bup00_ptn							= {};
+	private short[]	st_bup01_ptn							= {};
+	private short[]	st_bup02_ptn							= {};
+	private short[]	st_bup03_ptn							= {};
+	private short[]	st_bup04_ptn							= {};
 	
 	/// <summary>
 	/// Draws the menu item chosen by menu_item and, when key_req is nonzero, registers its touch

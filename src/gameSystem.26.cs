@@ -1,4 +1,12 @@
 public partial class gameSystem {
+	private int	flick_end_flg;
+	private bool	japan;
+	private int[]	last_touch_pos_x						= new int[3];
+	private int[]	last_touch_pos_y						= new int[3];
+	private float[]	layer_zoom							= new float[7];
+	private short[][][]	name_input_btn_tbl					= {};
+	private int[]	touch_pos_x							= new int[3];
+	private int[]	touch_pos_y							= new int[3];
 
     /// <summary>
     /// Turns the first touch point into a 60-pixel target tile and sorts out what is on it: a

@@ -10,6 +10,11 @@
 using System;
 
 public partial class gameSystem {
+	private string[][]	name_input_btn_str_tbl				= {};
+	private string[]	name_input_str2_tbl					= {};
+	private string[]	name_input_str3_tbl					= {};
+	private string[]	name_input_str_tbl					= {};
+	private string	name_str_tbl = "";
 
     private void name_input_draw(gameSystem.GameLib app, int input_mode)
     {
@@ -83,7 +88,7 @@ public partial class gameSystem {
                                     }
                                 }
                             }
-                            else if (i < this.name_input_str2_tbl.Length && (gameSystem.japan || i == 3))
+                            else if (i < this.name_input_str2_tbl.Length && (japan || i == 3))
                             {
                                 this.window_draw(app, num3 + 745, 94 + i * 110, 167, 86, num5, gra, 100);
                                 if (app.selGrp == 1)

@@ -13,6 +13,13 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	public const long	_KEY_DIR_SC_DN						= 1L << KEY_DIR_SC_DN;
+	public const long	_KEY_DIR_SC_UP						= 1L << KEY_DIR_SC_UP;
+	private int[]	gatya_10_price_tbl					= {};
+	private int[,]	gatya_category_tbl					= new int[0,0];
+	private short[][][][]	gatya_item_tbl						= {};
+	private int[]	gatya_price_tbl						= {};
+	private short[][][][]	gatya_seed_item_tbl					= {};
     /// <summary>
     /// Called once per frame while the shop is shown. Every call ORs bit 67108864 into cptDrw, and
     /// only the end of an event draw below clears that bit again. A common pattern runs through

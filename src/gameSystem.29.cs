@@ -4,6 +4,16 @@ using UnityEngine.UI;
 using System.Security.Cryptography;
 
 public partial class gameSystem {
+	public const int	KEY_DIR_ASTER = 47;
+	private string[]	ask_str								= {};
+	private bool	clip_enable_flg;
+	private string[]	gatya_ace_help						= {};
+	private short[][]	gatya_atk_tbl						= {};
+	private string[]	gatya_free_help						= {};
+	private string[]	gatya_help							= {};
+	private short[][]	gatya_op_lv_tbl						= {};
+	private int[][]	gatya_op_num_tbl						= {};
+	private string[]	gatya_rare_str_tbl					= {};
     private void kakin_menu_draw(gameSystem.GameLib app, int flg) 
     {
 		int n;

@@ -1,11 +1,11 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Research;
 
-[System.Serializable]
 public partial class gameSystem
 {
+	private int[]	charBusupPosion						= null; // size ?;
+	private int	updateBustupPosion;
 	//----------------------------------------------
 	//----------------------------------------------
 	// バストアップの画像番号の初期化

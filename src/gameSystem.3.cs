@@ -1,4 +1,6 @@
 public partial class gameSystem {
+	private int[][]	map_sea_ofs_tbl						= {};
+	private int[][]	shake_pos_tbl						= {};
 	/// <summary>
 	/// Moves the main camera and the minimap camera so the point (xpos, ypos) stays near the middle
 	/// of each view. A camera moves only when the point drifts more than half a cell from its

@@ -4,6 +4,15 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	private short[][][]	gatya_op_tbl							= {};
+	private int[][][]	gatya_rare_tbl						= {};
+	private int[]	kumo2_col_tbl						= {};
+	private int[,,]	kumo2_ctrl_tbl						= new int[0,0,0];
+	private int	pack_name;
+	private int[][]	top_obj_make_area_tbl				= {};
+	private int[,]	top_obj_make_tbl						= new int[0,0];
+	private int[,]	world_snow_area_tbl					= new int[0,0];
+	private int	zoom_normal_flg;
 
 /// <summary>
 /// Opens the store page with Application.OpenURL on a market URL built from pack_name, then clears

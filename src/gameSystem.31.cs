@@ -1,5 +1,18 @@
 public partial class gameSystem
 {
+	private int[][]	face_pos_tbl							= {};
+	private int[]	face_ptn_ofs_tbl						= {};
+	private bool	kakin_point_henkou;
+	private string[][]	map_ptn_file_tbl						= {};
+	private int[][]	map_zoom_limit_tbl					= {};
+	private int[]	title_bg_spd_tbl						= {};
+	private int[]	title_bg_y_tbl						= {};
+	private int[][]	top_half_area_tbl					= {};
+	private int	twitter_req_mode;
+	private int	twitter_req_time;
+	private int	twitter_sel_idx;
+	private int[,]	world_ride_map_flg_idx_tbl			= new int[0,0];
+	private int[,]	world_ride_pos_idx_tbl				= new int[0,0];
 	void top_half_draw(GameLib app)
 	{
 		int i, j;

@@ -3,6 +3,16 @@ using System;
 
 public partial class gameSystem
 {
+	private short[][][]	btl_guild_tbl						= {};
+	private string[]	eng_icade_opt_btn_str				= {};
+	private string[]	eng_icade_opt_str					= {};
+	private string[]	icade_opt_btn_str					= {};
+	private sbyte[]	icade_opt_idx_cnt					= {};
+	private string[]	icade_opt_str						= {};
+	private sbyte[]	icade_opt_syssave_idx				= {};
+	private sbyte[]	icade_opt_typ_tbl					= {};
+	private int[]	tougijyou_btl_cnt_tbl				= {};
+	private double[,]	ueki_syuukaku_time					= new double[0,0];
 	private void icade_config_ctrl(GameLib app)
 	{
 		shared_data.key_spr_not_draw = 0;

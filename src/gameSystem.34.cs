@@ -12,6 +12,15 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int[][]	kakusi_yuka_tbl						= {};
+	private int	kumo_stop;
+	private int[][][][]	map_ani_ofs_tbl						= {};
+	private string[][]	map_atr_file_table					= {};
+	private int[][]	map_file_chg_tbl						= {};
+	private int[]	map_kabuse_start_tbl					= {};
+	private int[]	map_null_parts_idx_tbl				= {};
+	private short[][]	map_over_ptn_tbl						= {};
+	private int[]	worp_data_get_tbl					= {};
     /// <summary>
     /// Reads the scroll-limit rectangles (data kind 3) for a map and place into app.scr_stop. Each
     /// stored value is multiplied by 60, the cell size in dots that gctrl_map_write steps by.

@@ -12,6 +12,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	private int[]	mark_alpha_tbl						= {};
+	private int	mini_map_posi;
+	private int	mini_map_posi_w;
 	//*******************************************************************************
 	//	マップ描画
 	//*******************************************************************************

@@ -11,6 +11,9 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	private int	move_time_cnter;
+	private int	move_time_cnter_w;
+	private sbyte[][]	saikoro_ptn_chg_tbl					= {};
 
     /// <summary>
     /// 霧表示 XYのみ

@@ -13,6 +13,10 @@ using UnityEngine;
 
 public partial class gameSystem 
 {	
+	private int[][]	move_point_tbl2						= {};
+	private short[][][]	nuru_chk_tbl							= null; // size ?;
+	private int	player_old_mov;
+	private int[]	ply_act_kyori_tbl					= {};
 
     //***************************************************
     //*キャラクター移動処理

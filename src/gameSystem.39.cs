@@ -12,6 +12,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int[][]	ply_act_ach_tbl						= {};
 	/// <summary>
 	/// Advances character num's current action by one step. It returns 1 when num is skipped and 2
 	/// when the landing spot starts a script event; otherwise it returns 0. When a throw or hop
@@ -135,7 +136,7 @@ public partial class gameSystem
 			if (app.throw_ofs < 0) {
 				app.throw_ofs = 0;
 			}
-			app.gchr_y [num] = app.gchr_object_y [num] += app.gchr_spd_y [num];
+			app.gchr_y [num] = app.gchr_object_y [num] += (short)app.gchr_spd_y [num];
 			// A nonzero value in ply_act_mov_sub[posIdx+1] is a rise target that is handled before
 			// the landing. After the rise, the value is zeroed so later calls take the landing
 			// branch below.
@@ -402,7 +403,7 @@ public partial class gameSystem
 							worp_pos_para_set (app, (int)app.plyIdx);
 							app.worpPosX = (int)app.scr_hensu [3732 + app.plyIdx];
 							app.worpPosY = (int)app.scr_hensu [3734 + app.plyIdx];
-							app.worpMuki = (int)app.gchr_muki [app.plyIdx];
+							app.worpMuki = (sbyte)app.gchr_muki [app.plyIdx];
 							app.worpMap = (int)app.scr_hensu [3730 + app.plyIdx];
 							app.scr_hensu [6] = 6;
 							app.local_map_jmp = -1;
@@ -477,7 +478,7 @@ public partial class gameSystem
 				// lif_thw_flg is set only for the length of this talk_chk call. A walkable
 				// attribute from 0 to atrWlk[3] in front of a character that is not type 1 starts
 				// action 11.
-				talkAtr = (int)this.talk_chk (app, num, (int)app.gchr_x [num], (int)app.gchr_y [num], (int)app.gchr_muki [mukiIdx], 3);
+				talkAtr = (int)this.talk_chk (app, num, app.gchr_x [num], app.gchr_y [num], app.gchr_muki [mukiIdx], 3);
 				app.lif_thw_flg = 0;
 				if (talkAtr >= 0 && talkAtr <= (int)app.atrWlk [3] && app.gchr_char_type [num] != 1) {
 					ply_act_init (app, num, 11);

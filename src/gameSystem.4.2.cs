@@ -1,11 +1,12 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Research;
 
-[System.Serializable]
 public partial class gameSystem
 {
+	private int	cntTimeHideScrWindow;
+	private bool	isSetTimeHideScrWindow;
+	private int	maxTimeHideScrWindow;
 	//----------------------------------------------
 	// 画画を開いているかを確認
 	//----------------------------------------------

@@ -11,6 +11,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int[][]	chr_ver_chk_tbl						= {};
+	private int[][]	jmp_chk_hosei_tbl					= {};
+	private int[][]	move_point_tbl						= {};
+	private int	warp_chk_flg;
 
 void gchr_hig_get(GameLib app, int num, short x, short y)
 {

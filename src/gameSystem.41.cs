@@ -10,6 +10,8 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	private int[][]	flo_thk_tbl							= {};
+	private int[][]	map_flo_max_tbl						= {};
 
 	//================================================================
 	//	投げモードでのヒットチェック

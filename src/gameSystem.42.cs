@@ -11,6 +11,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private sbyte[][]	mst_think_tbl						= {};
+	private short[]	sikake_pos							= {};
+	private int[]	sikake_wit							= {};
   #region 変数定義
 
   /// <summary>

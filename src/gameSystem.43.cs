@@ -1,5 +1,25 @@
 public partial class gameSystem
 {
+	public const long	_KEY_DIR_14							= 1L << KEY_DIR_14;
+	public const long	_KEY_DIR_15							= 1L << KEY_DIR_15;
+	public const long	_KEY_DIR_17							= 1L << KEY_DIR_17;
+	public const long	_KEY_DIR_20							= 1L << KEY_DIR_20;
+	public const long	_KEY_DIR_21							= 1L << KEY_DIR_21;
+	public const long	_KEY_DIR_3							= 1L << KEY_DIR_3;
+	public const long	_KEY_DIR_4							= 1L << KEY_DIR_4;
+	public const long	_KEY_DIR_5							= 1L << KEY_DIR_5;
+	public const long	_KEY_DIR_8							= 1L << KEY_DIR_8;
+	public const long	_KEY_DIR_9							= 1L << KEY_DIR_9;
+	public const long	_KEY_DIR_MENU						= 1L << KEY_DIR_MENU;
+	private int	event_key_wait_cnt;
+	private int	game_synch_timer;
+	private int	game_synch_timer_old;
+	private int	mag_trg_cnt;
+	private int	mag_trg_flg;
+	private int[,]	map_dmg_ptn_tbl						= new int[0,0];
+	private short[][][]	nuru_chk_tbl_base					= {};
+	private int	old_select_out_flg;
+	private int	pinch_flg;
    // プレイヤー自走
     private int gctrl_player_main(GameLib app){
     // w is the character index that a button action aims at. It starts at -1 and is filled from

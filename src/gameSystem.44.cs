@@ -12,6 +12,10 @@ using UnityEngine;
 using System;
 
 public partial class gameSystem {
+	private string[]	bos_war_item_name_tbl				= {};
+	private short[][]	bos_war_item_stat_tbl				= {};
+	private int[][]	fall_area_tbl						= {};
+	private int[][]	fall_worp_tbl						= {};
 
 /* Speed Max Check
 

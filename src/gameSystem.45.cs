@@ -12,6 +12,24 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
+	private int	cock_draw_alpha;
+	private int	delegate_idx;
+	private string[]	eng_map_str							= {};
+	private int[][]	home_map_pos_tbl						= {};
+	private int[][][]	map_floor_num_sp_data				= {};
+	private int[][]	map_floor_num_sp_tbl					= {};
+	private int[][]	map_floor_num_tbl					= {};
+	private int	map_name_pos_y;
+	private string[][]	map_png_name_tbl						= {};
+	private int	menu_ret_cancel_flg;
+	private int[][]	mini_map_png_data_tbl				= {};
+	private short[]	mini_map_png_size_tbl				= {};
+	private sbyte[]	file_cash_buff						= null; // size ?;
+	private int[]	file_cash_buff_size					= null; // size ?;
+	private Delegate[][]	menu_func_tbl						= null; // size ?;
+	private int[]	stat_bup_start_tbl					= {};
+	private int[,]	stat_hyoujyou_ofs_tbl				= new int[0,0];
+	private int[]	stat_hyoujyou_start_tbl				= {};
     /// <summary>
     /// Converts a tile position on map mapNum into a pixel offset on the mini-map image and stores
     /// it as the object marker. For example, if map_size_x is 100, msx is 6000; with mx 50 and an

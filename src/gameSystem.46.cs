@@ -3,6 +3,11 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int[]	col_idx_tbl							= {};
+	private int[][]	para_icon_tbl						= {};
+	private string[]	wepSlotStr							= {};
+	private short[][]	wep_fast_kouka_tbl					= {};
+	private int[]	wep_str_tbl							= {};
     private void wep_work_clr(GameLib app, int param_idx)
     {
         int ofs = (param_idx - 1) * 8;

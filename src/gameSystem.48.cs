@@ -11,6 +11,12 @@ using System.Xml.Serialization;
 
 public partial class gameSystem
 {
+	private int	disp_size_ofs;
+	private static int[]	help_head							= new int[10];
+	private string[]	help_head_setumei					= {};
+	private short[]	help_ptn								= {};
+	private int[][]	help_ptn_tbl							= {};
+	private static char[][][]	help									= null; // size ?;
 	private void menu_setting_ctrl(gameSystem.GameLib app)
 	{
 		// num becomes 1 when a touch shortcut should act as a confirm press this frame; num3 and

@@ -3,6 +3,10 @@ using System;
 using UnityEngine.UI;
 
 public partial class gameSystem {
+	private int[][]	item_dat_tbl							= {};
+	private int[]	item_grp_tbl							= {};
+	private short[][]	map_bit_tbl							= {};
+	private int[][]	mini_map_town_point					= {};
 	
 	private void menu_item_ctrl(gameSystem.GameLib app){
 		int sel;

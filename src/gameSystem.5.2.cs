@@ -1,11 +1,11 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Research;
 
-[System.Serializable]
 public partial class gameSystem
 {
+	private int[]	itemNumTbxTbl						= new int[64];
+	private int	itemNumTbxTblMax;
 	//----------------------------------------------
 	// テキストボックスの初期化
 	//----------------------------------------------

@@ -1,5 +1,9 @@
 public partial class gameSystem 
 {
+	private int[][]	air_ship_jump_pos_tbl				= {};
+	private int	keyStaMenuGrpSel;
+	private int[][]	rikka_jump_pos_tbl					= {};
+	private int[][]	ship_jump_pos_tbl					= {};
 
 	private void menu_item_warp_ctrl (GameLib app)
 	{

@@ -5,6 +5,18 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	private bool	actSelBaseButtom;
+	private int	keyCntCustomEquip;
+	private int	keyCntMenuChrSel;
+	private int	keyCntMenuGrpSel;
+	private int	keyStaCustomEquip;
+	private int	keyStaMenuChrSel;
+	private int	memoItemIdx;
+	private int	memoItemSta;
+	private CustomEquip	nextIdxCustomEquip;
+	private int	selDestItemNum;
+	private int	selIdxCustomEquip;
+	private int[]	wep_para_use_tbl						= {};
     //--------------------
 
     void menu_custom_ctrl(GameLib app)

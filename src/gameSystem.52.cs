@@ -1,4 +1,5 @@
 public partial class gameSystem {
+	public const int	KEY_DIR_29							= 43;
 	private void menu_custom_draw(GameLib app) {
 		int ix;
 		int cnt;

@@ -1,6 +1,12 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	private byte[][]	ace_use_skill_type_tbl				= {};
+	private string[,]	personal_data						= new string[0,0];
+	private string[]	personal_data_idx					= {};
+	private int[]	skill_type_tbl						= {};
+	private int[]	skl_max_tbl							= {};
+	private int[]	skl_start_tbl						= {};
 
     void menu_custom_ret(gameSystem.GameLib app) {
         if(app.selSys==0) {

@@ -1,6 +1,13 @@
 using System;
 public partial class gameSystem
 {
+	private int[]	amr_def_tbl							= {};
+	private int	menu_soubi_sub_ctrl;
+	private int	menu_soubi_sub_draw;
+	private int	menu_soubi_sub_ret;
+	private int	selSourceAtkLvAdd;
+	private int[]	soubi_idx_tbl						= {};
+	private int[]	zoku_icon_tbl						= {};
 	private void menu_soubi_draw(GameLib app)
 	{
 		int num = app.scr_hensu[269 + app.show_chr];

@@ -3,6 +3,10 @@ using System;
 
 public partial class gameSystem
 {
+	private int[][]	map_item_max_tbl						= {};
+	private string[][]	quest_setumei_tbl					= {};
+	private string[]	rireki_str_tbl						= {};
+	private int[]	takara_sousuu_minus_chk				= {};
 	//menu_quest_draw=================
 	private void menu_quest_draw(GameLib app)
 	{

@@ -5,6 +5,19 @@ using Object = UnityEngine.Object;
 
 public partial class gameSystem
 {
+	private long[]	key_def_tbl							= {};
+	private int[]	drag_btn_height						= null; // size ?;
+	private int[]	drag_key_area_ofy					= null; // size ?;
+	private int[]	dram_roll_height						= null; // size ?;
+	private short[][]	dram_roll_icon_list					= null; // size ?;
+	private short[][]	dram_roll_list						= null; // size ?;
+	private int[]	dram_roll_move_flg					= null; // size ?;
+	private string[][]	dram_roll_str_list					= null; // size ?;
+	private int[]	dram_roll_width						= null; // size ?;
+	private short[]	sys03_ptn							= {};
+	private short[]	sys04_ptn							= {};
+	private string[]	title_str_tbl						= {};
+	private string[]	zukan_kasira_str						= {};
     // ////////////////////            以下システム画面系の関数          //////////////////////
 
     void menu_sys_init(GameLib app)

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
+	private int[]	menu_bup_start_tbl					= {};
 
 	/* 道具メニューアイテム一覧 */
 	private void item_list_draw2(GameLib app, int sx, int sy, int wh, int ht, int xwh, int yht, short[] list, string[] draw_str_tbl, int draw_idx_sta, int draw_dip_max, int list_max, int x_line, int now_sel, int stop_sel, int draw_type, int option, int sys_key_st) {
@@ -266,7 +267,7 @@ public partial class gameSystem {
 							//ショップアイテム
 							icon_idx = get_item_icon(data_no);
 							if (icon_idx >= 0) {
-								draw_ptn_sub2(app, icon_idx,draw_x + 13, draw_y + 31, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+								draw_ptn_sub2(app, icon_idx,draw_x + 13, draw_y + 31, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 							}
 							//名前
 							wep_name_draw(app, app.shop_item_list[jump_comp], draw_x + 60, draw_y + 10, 0, 8);
@@ -299,7 +300,7 @@ public partial class gameSystem {
 	
 								icon_idx = get_item_icon(data_no);
 								if (icon_idx >= 0) {
-									draw_ptn_sub2(app, icon_idx, draw_x + 13, draw_y + 17, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+									draw_ptn_sub2(app, icon_idx, draw_x + 13, draw_y + 17, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 								}
 								
 								if (data_no < 573) {
@@ -350,14 +351,14 @@ public partial class gameSystem {
 
 					} else if (draw_type == 11 || draw_type == 10) {
 						//ステータスメニュー・アリーナ機能メニュー
-						draw_ptn_sub2(app, (menu_bup_start_tbl[(data_no - 173) / 3 + 1] + 15), draw_x + 618, draw_y + 6, 100, 100, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+						draw_ptn_sub2(app, (menu_bup_start_tbl[(data_no - 173) / 3 + 1] + 15), draw_x + 618, draw_y + 6, 100, 100, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 						setFont(0, 32);
 						drawString_sub(app, draw_str_tbl[data_no], draw_x + wh / 2, draw_y + 10, 9);
 						setFont(0, 24);
 					} else if (draw_type == KEY_DIR_SC_UP || draw_type == KEY_DIR_SC_DN) {
 						i = (short)((data_no & 0xfff) - 1);
 						icon_idx = get_skill_icon(i);
-						draw_ptn_sub2(app, icon_idx,draw_x + 13, draw_y + 17, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+						draw_ptn_sub2(app, icon_idx,draw_x + 13, draw_y + 17, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 						if (draw_type == KEY_DIR_SC_DN) {
 							//バフ矢印
 							menu_bup_draw_sub(app, draw_x + 209, draw_y + 8, (short)((data_no >> 12) & 15), 6, 0, (window_type == 100) ? 0 : 1, 0, (short)(-1));
@@ -405,10 +406,10 @@ public partial class gameSystem {
 						}
 						icon_idx = get_item_icon(data_no);
 						if (icon_idx >= 0) {
-							draw_ptn_sub2(app, icon_idx,draw_x + 12, draw_y + 16, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+							draw_ptn_sub2(app, icon_idx,draw_x + 12, draw_y + 16, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 						}
 						if (memory_work1 != -1) {
-							draw_ptn_sub2(app, slot_effect[memory_work1],draw_x + 62, draw_y + 36, 100, 100, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+							draw_ptn_sub2(app, slot_effect[memory_work1],draw_x + 62, draw_y + 36, 100, 100, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 						}
 						//名前
 
@@ -480,7 +481,7 @@ public partial class gameSystem {
 						//ショップ一覧
 						icon_idx = get_item_icon(data_no);
 						if (icon_idx >= 0) {
-							draw_ptn_sub2(app, icon_idx,draw_x + 13, draw_y + 31, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+							draw_ptn_sub2(app, icon_idx,draw_x + 13, draw_y + 31, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 						}
 						if (app.shop_mode == 1 || app.shop_mode == 7) {
 							if (app.shop_sell_type == 0) {
@@ -612,7 +613,7 @@ public partial class gameSystem {
 						}
 					} else if (draw_type == 18) {
 						//SSリスト
-						draw_ptn_sub2(app, get_skill_icon(data_no), draw_x + 13, draw_y + 17, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0.0f, 0.0f);
+						draw_ptn_sub2(app, get_skill_icon(data_no), draw_x + 13, draw_y + 17, 60, 60, 0, 100, window_type, 0, 0, 0, 0, 0, 0);
 
 						drawString_sub(app, draw_str_tbl[data_no], draw_x + 48 + 5, draw_y + 11, 8);
 					}

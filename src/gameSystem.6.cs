@@ -13,6 +13,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private short[][]	chr_ptn_idx_tbl						= {};
+	private int[,]	hukidasi_ptn_tbl						= new int[0,0];
     void gchr_disp(GameLib app, int num)
     {
         int up, x, y, ptn, alpha, alpha2, ani, i, pat_num, px, py, pz;

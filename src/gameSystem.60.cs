@@ -4,12 +4,18 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
 using Random = UnityEngine.Random;
-using GamePlayingPlatforms  ;
 
 
 
 public partial class gameSystem
     {
+	private int[]	first_touch_pos_x					= new int[3];
+	private int[]	first_touch_pos_y					= new int[3];
+	private int[]	mag_iryoku_tbl						= {};
+	private int	page_window_touch_id;
+	private int	page_window_touch_idx;
+	private int[]	skl_iryoku_tbl						= {};
+	private short[]	sys02_ptn							= {};
         void skill_data_draw(GameLib app, int xw, int yw, int show_chr, int skill_no, int rgb_col)
         {
             int tmp2;

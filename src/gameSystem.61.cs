@@ -374,7 +374,7 @@ public partial class gameSystem {
     public float field_of_view;
     public int req_efe_idx;
     int screen_width, screen_height;
-    int screen_ofx, screen_ofy;
+    int screen_ofx;
     float [,] btl_cam_dat;
     short [,] sel_btn_pos_tbl;
 
@@ -693,8 +693,6 @@ public partial class gameSystem {
     public const int KEY_DIR_7 = 21;
     public const int KEY_DIR_8 = 22;
     public const int KEY_DIR_9 = 23;
-    public const int KEY_DIR_14 = 28;
-    public const int KEY_DIR_16 = 30;
     public const int KEY_DIR_17 = 31;
     public const int KEY_DIR_18 = 32;
     public const int KEY_DIR_20 = 34;
@@ -709,7 +707,6 @@ public partial class gameSystem {
     public const int KEY_DIR_ANA_ALL3 = 52;
     public const int KEY_DIR_ANA_ALL4 = 53;
     public const int KEY_SENSOR_INIT = 54;
-    public const int KEY_ALL_WORK_IDX = 120;
 
     static string[] item_nam_tbl, item_setumei_tbl;
     string[][] menu_sel_str_tbl, menu_sel_ans_str_tbl;

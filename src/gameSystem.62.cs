@@ -12,6 +12,31 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private string[]	anime_name_tbl						= {};
+	private short[]	btbg00_ptn							= {};
+	private short[]	btbg01_ptn							= {};
+	private short[]	btbg02_ptn							= {};
+	private short[]	btbg03_ptn							= {};
+	private short[]	btbg04_ptn							= {};
+	private short[]	btbg05_ptn							= {};
+	private short[]	btbg06_ptn							= {};
+	private short[]	btbg07_ptn							= {};
+	private short[]	btbg08_ptn							= {};
+	private short[]	btbg09_ptn							= {};
+	private short[]	btbg10_ptn							= {};
+	private short[]	btbg11_ptn							= {};
+	private short[]	btbg12_ptn							= {};
+	private short[]	btbg13_ptn							= {};
+	private short[]	btbg14_ptn							= {};
+	private short[]	btbg15_ptn							= {};
+	private short[]	btbg16_ptn							= {};
+	private short[]	btbg17_ptn							= {};
+	private short[]	btbg18_ptn							= {};
+	private int[][]	btl_btbg_chg_tbl						= {};
+	private int[]	btl_btbg_tbl							= {};
+	private int[]	chk_ani_name_tbl_idx_list			= {};
+	private float[][]	monster_pos_hosei					= {};
+	private int[]	cobj_ani_type						= null; // size ?;
 	/// <summary>
 	/// Queues an eased turn of a character toward the Euler angles vec over time frames, starting
 	/// after wait frames. It uses the first slot whose index is -1; when all KEY_DIR_16 slots are

@@ -10,6 +10,12 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 
 public partial class gameSystem {
+	private GSys	GSYS;
+	private int[]	ace_tex_chg_tbl						= {};
+	private int[]	amr_tex_chg_tbl						= {};
+	private int[]	anime_layer_tbl						= {};
+	private int[][]	chart_chk_tbl						= {};
+	private int[]	wep_tex_chg_tbl						= {};
 	//---------------------------------------
 	// 戦闘のグラフィック定義
 	//---------------------------------------

@@ -9,6 +9,14 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	private float[,]	btl_atk_snd_req_tbl					= new float[0,0];
+	private string[]	c_ani_name							= {};
+	private int[]	heel_item_tbl						= {};
+	private int[]	heel_skill_tbl						= {};
+	private int[]	ijyou_tbl							= {};
+	private int[]	jidou_non_use_skill_kouka_list		= {};
+	private int[]	sup_skill_tbl						= {};
+	private int[]	zen_heel_skill_tbl					= {};
 
 /// <summary>
 /// Reads enemy model into slot 9+no and builds its texture into slot 108+no. With img_no below

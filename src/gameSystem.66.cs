@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int[,]	sub_quest_mon_cnt					= new int[0,0];
     private void ref_ere_del(gameSystem.GameLib app,int idx)
     {
         app.btl_chr_flg[idx] &= ~(16384 | 8192);

@@ -517,7 +517,7 @@ public partial class gameSystem
     private int renkei_set(gameSystem.GameLib app, int tag)
     {
         int i, count = 0, renkei_cnt = 0;
-        short flg = app.other_flg;
+        int flg = app.other_flg;
         sbyte wait = app.atk_btl_wait;
         // Each joiner's animations start 6 ticks after the previous one: 6, 12, 18 and so on.
         int ani_time = 6;
@@ -900,7 +900,7 @@ public partial class gameSystem
         else if (mode == 2)
         {
             app.btl_moji_flg |= 8;
-            app.btl_act_que_tbl[0] = (int)app.btl_ply_max;
+            app.btl_act_que_tbl[0] = (short)app.btl_ply_max;
             this.que_tbl_fset(app, 0, (int)app.btl_ply_max, (int)app.btl_emy_max);
             app.btl_act_que_tbl[(int)app.btl_emy_max] = 0;
             this.que_tbl_fset(app, (int)app.btl_emy_max, 0, (int)app.btl_ply_max);

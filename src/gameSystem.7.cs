@@ -1,5 +1,6 @@
 public partial class gameSystem
 {
+	private int[][]	pyon_spd_tbl							= {};
 	private int gchr_think(GameLib app, int num, int flg)
 	{
 		// Locals are reused across unrelated phases: step and hold serve as the turn direction and

@@ -12,6 +12,11 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	private int[]	btl_mon_atk_efe_dat					= {};
+	private int[]	buki_effect_no_tbl					= {};
+	private int[]	dam_move2							= {};
+	private int[,]	num_size_tbl2						= new int[0,0];
+	private int[]	ptn_col_tbl							= {};
     //生存,死亡チェック
     int living_chr_get(GameLib app, int mode)
     {

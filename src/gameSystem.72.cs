@@ -14,19 +14,9 @@ public partial class gameSystem {
 	/// Bit 9, set on btl_moji_flg and other_flg below; the KEY_DIR values are used in this class
 	/// only as plain numbers for offsets and indices.
 	/// </summary>
-	public const int SYS_KEY_BUTTON_OFF = 1 << 9;
-	public const int KEY_DIR_9 = 23;
-	public const int KEY_DIR_SC_DN = 13;
-	public const int KEY_DIR_2 = 16;
 	public const int KEY_DIR_3 = 17;
-	public const int KEY_DIR_6 = 20;
-	public const int KEY_DIR_4 = 18;
-	public const int KEY_DIR_7 = 21;
-	public const int KEY_DIR_8 = 22;
 	public const int KEY_DIR_13 = 27;
-	public const int KEY_DIR_16 = 30;
 	public const int KEY_DIR_26 = 40;
-	public const int KEY_DIR_ANA_ALL4 = 53;
 	
 	/// <summary>
 	/// Rows are indexed by enemy image number: columns 0 and 1 shift the anchor, column 2 adds
@@ -36,9 +26,7 @@ public partial class gameSystem {
 	
 	private short[][] skill_data_tbl;
 	
-	private int screen_ofx;
 	
-	private int screen_ofy;
 	
 	private SHARED_DATA shared_data;
 	

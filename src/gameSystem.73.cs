@@ -1,5 +1,4 @@
 using System.Reflection.Emit;
-using miniJSON;
 using UnityEngine; 
 using UnityEngine.SceneManagement;
 public partial class gameSystem { 

@@ -12,6 +12,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
+	private int[]	b_chk_area							= {};
+	private int[][]	b_key_tbl							= {};
+	private string[]	esc_ask_str							= {};
 
     /// <summary>
     /// Queues effect efe_no at (x, y) in the first free slot of app.draw_2d_req_efe_tbl, where each

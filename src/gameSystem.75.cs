@@ -1,5 +1,9 @@
 public partial class gameSystem
 {
+	private int[]	boss_tex_chg_monster					= {};
+	private short[][]	btl_chr_cen_pos_tbl					= {};
+	private int[]	btl_mon_model_size					= {};
+	private int[]	kachin_tex_chg_monster				= {};
 	private void btl_init(GameLib app)
 	{
 		for (int i = 0; i < 12; i++)

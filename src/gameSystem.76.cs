@@ -3,6 +3,10 @@ using UnityEngine;
 
 public partial class gameSystem : MonoBehaviour
 {
+	private int[]	emy_anime_layer_tbl					= {};
+	private int[]	emy_anime_layer_tbl2					= {};
+	private string[]	emy_anime_name_tbl					= {};
+	private int[]	mon_icon_tbl							= {};
 	private void btl_emy_model_set(GameLib app, int idx, int area, int flg)
 	{
 		if((app.btl_chr_flg2[idx] & (1<<27)) != 0)

@@ -21,6 +21,16 @@ using UnityEngine;
 /// ゲームシステム基本クラス
 /// </summary>
 public partial class gameSystem {
+	private float[]	fuyuu_pos_ofs						= {};
+	private string[]	hako_name_tbl						= {};
+	private short[][]	monster_dat_tbl2						= {};
+	private short[][]	monster_group_tbl					= {};
+	private string[]	monster_name_tbl						= {};
+	private short[][]	monster_skill_tbl					= {};
+	private short[][]	monster_stat_tbl						= {};
+	private int[][]	ran_dam_draw_wait					= {};
+	private int[][]	ran_efe_draw_tbl						= {};
+	private int[][]	ran_end_efe_draw_tbl					= {};
 
     /// <summary>
     /// 技演出のリクエスト

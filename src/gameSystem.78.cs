@@ -17,28 +17,12 @@ partial class gameSystem
 	/// per-character array loop, KEY_DIR_8 (22) indexes sys_save, and the others appear as motion
 	/// codes, status ids, stat codes and waits.
 	/// </summary>
-	public const int KEY_DIR_SC_UP = 12;
-    public const int KEY_DIR_SC_DN = 13;
-    public const int KEY_DIR_1 = 15;
-    public const int KEY_DIR_2 = 16;
-    public const int KEY_DIR_3 = 17;
-    public const int KEY_DIR_4 = 18;
-    public const int KEY_DIR_6 = 20;
-    public const int KEY_DIR_7 = 21;
-    public const int KEY_DIR_8 = 22;
     public const int KEY_DIR_10 = 24;
     public const int KEY_DIR_11 = 25;
-    public const int KEY_DIR_13 = 27;
-    public const int KEY_DIR_14 = 28;
     public const int KEY_DIR_15 = 29;
-    public const int KEY_DIR_16 = 30;
-    public const int KEY_DIR_18 = 32;
     public const int KEY_DIR_19 = 33;
     public const int KEY_DIR_21 = 35;
-    public const int KEY_DIR_22 = 36;
     public const int KEY_DIR_23 = 37;
-    public const int KEY_DIR_24 = 38;
-    public const int USER_KEY_BUTTON_MAX = 64;
 	/// <summary>
 	/// Per-action scene references, positions and motion names; btl_data_ini sets all of them back
 	/// to null, empty or zero.
@@ -50,15 +34,16 @@ partial class gameSystem
 	public UnityEngine.Vector3 now_tag_pos;
 	public string now_ply_motion_name;
 	public UnityEngine.Vector3 now_act_ply_scale;
+	public UnityEngine.GameObject gcam_kp;
+	public UnityEngine.Vector3 def_cam_pos;
+	public UnityEngine.Quaternion def_cam_rot;
 	/// <summary>
 	/// Holds effect counters, a wait offset and the one_draw_efe_idx slots, all reset by
 	/// btl_data_ini for each action.
 	/// </summary>
-	private gameSystem.SHARED_DATA shared_data;
 	/// <summary>
 	/// Rows are indexed by app.skillIdxSta; tag_emy_chr_chg_chk reads columns 2, 3 and 8.
 	/// </summary>
-	private short[][] skill_data_tbl;
 	private int[] tag_idx;
 	/// <summary>
 	/// The row is picked by the item id in have_item_list[itemIdx], and column 2 is tested as a

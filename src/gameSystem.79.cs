@@ -14,6 +14,19 @@ using System.Security.Cryptography;
 
 public partial class gameSystem
 {
+	private int[][]	bt_map_kousei_dat_sub				= {};
+	private int[][]	bt_map_kousei_dat_sub2				= {};
+	private float[][][]	btl_chr_pos_dat_sub = {};
+	private float[][][]	btl_riku_pos_dat_sub = {};
+	private bool	cam_shake_flg;
+	private int[]	ply_next_lv							= {};
+	private int[]	ply_next_lv2							= {};
+	private short[]	ply_next_skill_lv = {};
+	public float	req_efe_delay;
+	private float	req_efe_size;
+	private float	req_efe_speed;
+	private string[]	retry_str							= {};
+	private int[][]	world_ptn_btl_btbg_tbl				= {};
     // 戦闘クエスト終了時に戦闘継続or終了or復活状態にする
     private void q_select(GameLib app)
     {

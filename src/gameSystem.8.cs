@@ -6,23 +6,6 @@ public partial class gameSystem
 	/// is the trigger bit that opens the menu, and _KEY_DIR_SELECT (0x400 = 1024) is the trigger
 	/// bit that talks or acts.
 	/// </summary>
-	public const int KEY_DIR_SC_UP = 0x00c;
-	public const int KEY_DIR_1 = 0x00f;
-	public const int KEY_DIR_2 = 0x010;
-	public const int KEY_DIR_3 = 0x011;
-	public const int KEY_DIR_7 = 0x015;
-	public const int KEY_DIR_8 = 0x016;
-	public const int KEY_DIR_9 = 0x017;
-	public const int KEY_DIR_10 = 0x018;
-	public const int KEY_DIR_13 = 0x01b;
-	public const int KEY_DIR_14 = 0x01c;
-	public const int KEY_DIR_15 = 0x01d;
-	public const int KEY_DIR_16 = 0x01e;
-	public const int KEY_DIR_18 = 0x020;
-	public const int KEY_DIR_20 = 0x022;
-	public const int KEY_DIR_22 = 0x024;
-	public const int KEY_DIR_23 = 0x025;
-	public const int KEY_DIR_24 = 0x026;
 	public const int KEY_DIR_SHARP = 0x030;
 	public const long _KEY_DIR_SELECT = 0x400L;
 	public const long _KEY_DIR_SOFT1 = 0x100L;

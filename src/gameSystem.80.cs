@@ -8,6 +8,15 @@ using System;
 
 public partial class gameSystem
 {
+	private int[,]	btl_bgm_bos_tbl						= new int[0,0];
+	private sbyte[][]	btl_mon_tag_thk_tbl					= {};
+	private int[]	btl_ptn_start						= {};
+	private int[,,]	emy_nanido_per_tbl					= new int[0,0,0];
+	private int[]	game_lv_def_late						= {};
+	private int[]	game_lv_late							= {};
+	private int[]	game_lv_spd_late						= {};
+	private int[]	slv_late								= {};
+	private int[]	taihou_str_tbl						= {};
     void pha_btl_ini2(GameLib app)
     {
         int cnt, main, grp, idx, atk, atk_base, wep, wep_base, def, def_base, mdef, para_hp, para_hp_max, sp_max, sp, do_chk, taihou_str, mons, group_num, enemy_num, pos_try, max_lv, big_per, lv_sum, mon_hp, mon_sp, mon_agi, mon_type, hp_late, sp_late, spd_late, def_late, mdef_late, hp_per, atk_per, def_per, mat_per, mdef_per, agi_per, skill_no, tag_idx, tag_per, down_lv, up_type, rnd, sensei_per, fuiuti_per;

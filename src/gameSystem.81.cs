@@ -3,6 +3,11 @@ using UnityEngine.UI;
 
 public partial class gameSystem : MonoBehaviour
 {
+	private string[]	ask_str2								= {};
+	private ColSet[]	cam_flush_col						= {};
+	private bool[]	cam_flush_flg						= new bool[3];
+	private int[]	cam_flush_num						= new int[3];
+	private int[]	cam_flush_tim						= new int[3];
 	void pha_btl(GameLib app)
 	{
 		snd_on_off_chk(app);

@@ -1,6 +1,12 @@
 using System;
 
 public partial class gameSystem {
+	public const int	KEY_DIR_27							= 41;
+	public const int	KEY_DIR_ALL = 55;
+	private short[][]	bt_map_kousei_dat					= {};
+	private string[]	skill_name_tbl						= {};
+	private string[]	tougijyou_level_tbl					= {};
+	private string[]	zoku_name_tbl						= {};
 	private void btl_draw_result(gameSystem.GameLib app) {
 		int chrNo = 0;
 		int color = 0;

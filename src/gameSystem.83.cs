@@ -1,4 +1,8 @@
 public partial class gameSystem{
+	private short[][]	btl_mon_thk_tbl						= {};
+	private int[]	hanten_emy_model_tbl					= {};
+	private int[][]	soubi_kouka_tbl						= {};
+	private int[]	un_learning_skl_list					= {};
 /// <summary>
 /// Sums one effect's strength across equipped gear, for one member (idx) or for the whole party
 /// (idx == -1). Each table row holds a primary effect, a secondary effect, and their two values.

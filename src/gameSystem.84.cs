@@ -15,6 +15,7 @@ using System.Xml.Serialization;
 using System;
 
 public partial class gameSystem {
+	private int[][]	btl_mon_act_tbl						= {};
     
 //	モンスターの行動を決める処理
     void emy_action_chk(GameLib app, int act_idx, int mode)

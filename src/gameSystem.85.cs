@@ -1,11 +1,19 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Research;
 
-[System.Serializable]
 public partial class gameSystem
 {
+	private bool	isReturnPhaCustom;
+	private int	memShopMenu_gamPha;
+	private int	memShopMenu_mnuFlg;
+	private int	memShopMenu_num;
+	private int	memShopMenu_shop_no;
+	private CustomEquip	nowCtrlCustomEquip;
+	private int	selSourceAtkLv;
+	private int	selSourceCharNum;
+	private int	selSourceItemNum;
+	private int	selSourceListNum;
 	//----------------------------------------------------
 	// レベルアップ
 	//----------------------------------------------------

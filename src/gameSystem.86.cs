@@ -13,6 +13,35 @@ using System;
 
 public partial class gameSystem
 {
+	private const long	BFIXED = _KEY_DIR_SC_UP;	// fix_div scales up by the same factor
+	public const long	_KEY_DIR_2							= 1L << KEY_DIR_2;
+	private bool	actMessageGameWait;
+	private int[][]	anime_link_tbl						= {};
+	private int[][]	anime_link_tbl2						= {};
+	private float[,]	btl_mon_pos_dat						= new float[0,0];
+	private sbyte[]	efe_buff_data_act_mode				= new sbyte[200];
+	private short[]	efe_buff_data_efe_file_no			= new short[200];
+	private short[]	efe_buff_data_mk_wait				= new short[200];
+	private int[]	efe_buff_data_mode					= new int[200];
+	private float[]	efe_buff_data_size					= new float[200];
+	private Vector3[]	efe_buff_hatudou_pos					= new Vector3[200];
+	private Vector3[]	efe_buff_target_pos					= new Vector3[200];
+	private int	efe_cam_idx;
+	private bool	efe_cam_idx_off_flg;
+	private int	efe_cam_time;
+	private bool	isHideWindowMessageGameWait;
+	private ItemTbxPicChangeTbl[]	itemTbxPicChangeTbl					= {};
+	private MessageGameWaitPara[]	messageGameWaitPara					= new MessageGameWaitPara[2];
+	private int	messageGameWaitParaCnt;
+	private int[][]	mov_efe_tbl							= {};
+	private GameObject	now_act_ply_obj2;
+	public byte	now_act_ply_obj_idx;
+	private byte	now_act_ply_obj_idx2;
+	private Vector3	now_act_ply_pos2;
+	private string	now_ply_motion_name2;
+	private int	req_efe_idx2;
+	private int	search_fixpi;
+	private int[]	sin90_tbl							= {};
 //-------------------------------------------------------------------------//
 // アイテム画像用TBXスクリプト.
 	private ItemTbxPicChangeTbl getClassItemTbxPicChangeTbl( GameLib app, int num )
@@ -450,7 +479,7 @@ public partial class gameSystem
 		}
 	}
 
-	private void i3d_flush()
+	private void i3d_flush(GameLib app)
 	{
 	}
 

@@ -18,21 +18,15 @@ using System.IO;
 
 #pragma warning disable 169
 
-public class gameSystem
+public partial class gameSystem
 {
+	private object	Glb;
+	private object	Slb;
     /// <summary>
     /// Each KEY_DIR_n constant equals n plus 14, so the values run as one numeric range offset from
     /// the direction number.
     /// </summary>
-    public const int KEY_DIR_2 = 16;
-    public const int KEY_DIR_5 = 19;
-    public const int KEY_DIR_6 = 20;
-    public const int KEY_DIR_10 = 24;
     public const int KEY_DIR_12 = 26;
-    public const int KEY_DIR_16 = 30;
-    public const int KEY_DIR_28 = 42;
-    public const int KEY_DIR_ANA_ALL = 50;
-    public const int SYS_KEY_BUTTON_ON = 256;
 
     /// <summary>
     /// Set only through set_tex_pofs; nothing shown here reads it.
@@ -43,10 +37,6 @@ public class gameSystem
     /// Actual screen size, used by fillRectRGB to widen a full-screen fill beyond the 960x640
     /// layout when screen_ofx or screen_ofy is nonzero.
     /// </summary>
-    private int screen_width;
-    private int screen_height;
-    private int screen_ofx;
-    private int screen_ofy;
     private int fonty;
 
     public gameSystem.GameLib gameLibWork;
@@ -56,7 +46,6 @@ public class gameSystem
     /// Holds the state the draw paths share: the 2D offsets, the current color, the alpha mode, the
     /// texture slot table and the sprite flip flag.
     /// </summary>
-    private gameSystem.SHARED_DATA shared_data;
 
     private sbyte chr_draw_scale_half_flg;
 

@@ -14,6 +14,28 @@ using UnityEngine;
 //システムクラス
 public partial class gameSystem
 {
+	private string[][]	data_in_bundle_tbl = {};
+	private int[]	e_pos								= new int[2];
+	private bool	network_act;
+	private int	news_flg;
+	private char[]	uni									= null; // size ?;
+	private int[]	num_keta_tbl							= {};
+	private string	nums = "         ";	// right-mode padding: num is appended and the last characters kept
+	private string	sdcard_path;
+	private int	storage_mode;
+	private object	sysFile;
+	private string[]	texture_tbl							= {};
+	private float	view_x;
+	private int	web_view_ctrl_pha;
+	private int	web_view_md;
+	private int	web_view_ml;
+	private int	web_view_mr;
+	private int	web_view_mt;
+	private string	web_view_url;
+	private int	web_view_window_h;
+	private int	web_view_window_w;
+	private int	web_view_window_x;
+	private int	web_view_window_y;
 	//2Dテクスチャ設定
 	private void java_image_ptn_set_file(GameLib app,string file,int imgIdx,Int16[] ptnTbl,int ptnIdx,int pal,int cen_flg)
 	{

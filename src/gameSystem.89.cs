@@ -17,6 +17,45 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	public int	cam_layer;
+	private int	clip_h;
+	private int	clip_w;
+	private int	clip_x;
+	private int	clip_y;
+	private float	draw_ofx;
+	private float	draw_ofy;
+	private float	draw_pofs;
+	private Dictionary<int, string> dynamic_font_tex_dict;
+	private int	end_cam_layer;
+	private int	font_render_flg;
+	private int	font_size;
+	private int	g3d_req_cnt;
+	private UnityEngine.GameObject	gobj2d;
+	private string[]	keep_read_tex_name					= new string[200];
+	private int	mtl_idx;
+	private Material[]	mtl_tbl								= new Material[500];
+	private bool[]	cobj_data_del_flg					= null; // size ?;
+	private bool[]	cobj_tex_del_flg						= null; // size ?;
+	private Dictionary<long, int>	mtl_dict;
+	private int[]	mtl_flg								= null; // size ?;
+	private int[]	mtl_s								= null; // size ?;
+	private int[]	mtl_tcnt								= null; // size ?;
+	private int[]	mtl_tno								= null; // size ?;
+	private int[]	req_flg								= null; // size ?;
+	private int[]	req_mtl								= null; // size ?;
+	private int[]	req_tno								= null; // size ?;
+	private int[]	req_vcnt								= null; // size ?;
+	private int	req_cnt;
+	private Color[][]	req_col								= new Color[5000][];
+	private Color	req_col2;
+	private int[][]	save_clip							= new int[10][];
+	private int	save_clip_idx;
+	private int	tex_font_ed;
+	private Font[]	tex_font_res							= new Font[2];
+	private int	tex_font_st;
+	private Texture2D[]	tex_tbl								= new Texture2D[200];
+	private float	view_scale;
+	private float	view_y;
 	// カメラ設定
 	private void g2d_camera_init(float zoom, float x, float y, float w, float h
 		, float w2, float h2, float cx, float cy)

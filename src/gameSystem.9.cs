@@ -2,6 +2,15 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem{
+	private short[]	kumo00_ptn							= {};
+	private short[]	kumo01_ptn							= {};
+	private short[]	kumo02_ptn							= {};
+	private short[]	sys00_ptn							= {};
+	private short[]	sys01_ptn							= {};
+	private short[]	sys05_ptn							= {};
+	private short[]	sys06_ptn							= {};
+	private int[]	win_col_ptn_tbl						= {};
+	private int[][]	win_col_tbl							= {};
 	//-----------------------------------------------------------
 	void paint_scr(GameLib app){
 		int i;

@@ -11,6 +11,21 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
+	private int	bold_col;
+	private bool	bold_flg;
+	private int	bold_type;
+	private float[][]	btl_chr_amb_light_col_tbl			= {};
+	private int	cam_shake_time;
+	private int	cam_shake_time2;
+	private int[]	cobj_ani_ed							= {};
+	private bool[]	cobj_ani_loop_flg					= {};
+	private int[]	cobj_ani_st							= {};
+	private int[]	cobj_ani_stop						= {};
+	private int[]	cobj_ani_tim							= {};
+	private UnityEngine.GameObject	gcam;
+	private System.Collections.Generic.Dictionary<int, FontStrReqPos>	font_str_req_dict;
+	private Vector2[][]	req_uv								= new Vector2[5000][];
+	private Vector3[][]	req_vert								= new Vector3[5000][];
 
 	// 文字列表示
 	// str:文字列 x:x座標 y:y座標 復帰値:次の表示x座標

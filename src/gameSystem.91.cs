@@ -12,6 +12,40 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	public const long	_KEY_DIR_MOVE						= 1L << KEY_DIR_MOVE;
+	public const int	KEY_DIR_MOVE = 49;
+	public const int	SYS_KEY_BUTTON_MOVE = 2048;	// a bit apart from ON, OFF and MOVE_END
+	private int	SysScreenSizeX;
+	private int	SysScreenSizeY;
+	private const int	TOUCH_CTRL_MAX = 2;	// touch_posi_idx_chk gives slot 0 (move pad) or 1
+	private string[]	ama_key								= {};
+	private object	ama_key_str;
+	private long	end_off_key;
+	private int	in_key_work;
+	private int[]	key_idx_flg_tbl						= {};
+	private int	l2r2_flg;
+	private static long[]	last_sys_key_buff					= new long[2];
+	private int[,]	sys_buton_old_posi					= null; // size ?;
+	private int[]	sys_req_release_req					= null; // size ?;
+	private int[,]	touch_posi_work						= null; // size ?;
+	private int	out_key_work;
+	private long[,]	sys_button_key						= new long[120,15];
+	private static int[]	sys_button_set_idx					= new int[120];
+	private static int[,,]	sys_button_set_move					= new int[120,3,2];
+	private static int[,]	sys_key_ana							= new int[120,2];
+	private static long	sys_key_buff_idx;
+	private static int[]	sys_key_draw_proc					= new int[120];
+	private static long	sys_key_old_cnt;
+	private static long	sys_key_old_cnt_w;
+	private static int[]	sys_key_proc							= new int[120];
+	private int	sys_key_req_num;
+	private int	sys_key_req_tag;
+	private int	sys_key_spd_x;
+	private int	sys_key_spd_y;
+	private static long[]	sys_off_key_buff						= new long[2];
+	private static long[]	sys_on_key_buff						= new long[2];
+	private int	touch_time;
+	private static long[]	up_sys_key_buff						= new long[2];
 	bool Input_GetButtonDown(int no)
 	{
 		// The prefix is looked up once and cached in ama_key_str. While it stays null, each call

@@ -4,6 +4,50 @@ using UnityEngine.UI;
 #if (UNITY_IOS)
 #endif
 public partial class gameSystem {
+	private const int	E_DIR_4DIR = 0x200;	// eight equal sectors of the 0x1000 circle
+	private const int	E_DIR_8DIR = 0x200;
+	private const float	PI = (float)System.Math.PI;
+	private KATAMUKI_KEY	_katamuki_key_work;
+	private KATAMUKI	_sys_katamuki;
+	private KATAMUKI	_sys_now_katamuki;
+	private int	backKeyChk;
+	private int	backKeyOnFlg;
+	private int	backKeyPadFlg;
+	private long	backKeyTrg;
+	private int	back_enable_flg;
+	private int[]	drag_key_area_max					= new int[3];
+	private int[]	drag_reset_flg						= new int[3];
+	private int[]	drag_sub_dist_x						= new int[3];
+	private int[]	drag_sub_dist_y						= new int[3];
+	private int[]	drag_wait							= new int[3];
+	private GameWork	gameWork;
+	private int	key_ctrl_move_flg;
+	private int	key_reset_buff_idx;
+	private int	key_up_down_flg;
+	private long	menuKeyTrg;
+	private int[]	drag_area_ht							= null; // size ?;
+	private int[]	drag_area_ht2						= null; // size ?;
+	private int[]	drag_area_wh							= null; // size ?;
+	private int[]	drag_area_wh2						= null; // size ?;
+	private int[]	drag_area_x							= null; // size ?;
+	private int[]	drag_area_x2							= null; // size ?;
+	private int[]	drag_area_y							= null; // size ?;
+	private int[]	drag_area_y2							= null; // size ?;
+	private int[]	drag_key_area_height					= null; // size ?;
+	private int[]	drag_key_area_ofx					= null; // size ?;
+	private int[]	drag_key_area_width					= null; // size ?;
+	private int[]	sys_touch_off_cnt					= null; // size ?;
+	private long[,,]	sys_touch_on_buff					= null; // size ?;
+	private int[]	sys_touch_on_cnt						= null; // size ?;
+	private int	old_ev_time;
+	private long	old_key;
+	private int[]	old_mv_x								= new int[3];
+	private int[]	old_mv_x2							= new int[3];
+	private int[]	old_mv_y								= new int[3];
+	private int[]	old_mv_y2							= new int[3];
+	private int	sensor_data_in;
+	private int	sys_touch_now_idx;
+	private int	sys_touch_swap;
 	
 	/**
 	* @brief カタムキキーの初期化
@@ -722,7 +766,7 @@ public partial class gameSystem {
 				this.shared_data.analog_key_dir_flg_old = 0;
 				this.shared_data.analog_key_dir_idx_old = 0;
 
-				for(int i = 0; i < 2; i++){ this.sys_on_key_buff[i] = 0; }
+				for(int i = 0; i < 2; i++){ sys_on_key_buff[i] = 0; }
 			}
 		}
 		key_ctrl_move_flg = 0;

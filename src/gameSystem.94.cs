@@ -11,6 +11,20 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int	check_key_dim_min_x;
+	private int	check_key_dim_sx;
+	private int	check_key_dim_sy;
+	private bool	double_touch_chk_flg;
+	private float[]	double_touch_chk_time				= new float[3];
+	private int[]	double_touch_stat					= new int[3];
+	private int[]	flick_start_x						= new int[4];
+	private int[]	flick_start_y						= new int[4];
+	private int[]	flick_time							= new int[4];
+	private int[]	drag_btn_list_all_num				= null; // size ?;
+	private int[]	drag_btn_select_idx					= null; // size ?;
+	private int[]	drag_btn_select_roll_cnt				= null; // size ?;
+	private int	sys_menu_csr_add_x_old;
+	private int	sys_menu_csr_add_y_old;
 	/// <summary>
 	/// Returns the touched item index when drag_ctrl reports code 18 (or when a queued one-row roll
 	/// finishes), else -1; list_start receives the first visible index and list_idx the selected
@@ -803,7 +817,7 @@ public partial class gameSystem
 		{
 			for (int j = 0; j < 8; j++)
 			{
-				gameSystem.sys_button_key[i, j] = -1L;
+				sys_button_key[i, j] = -1L;
 			}
 			gameSystem.sys_key_ana[i, 0] = 0;
 			gameSystem.sys_key_ana[i, 1] = 0;
@@ -817,7 +831,7 @@ public partial class gameSystem
 			gameSystem.sys_key_proc[i] = 0;
 			gameSystem.sys_key_draw_proc[i] = 0;
 			gameSystem.sys_button_set_idx[i] = -1;
-			gameSystem.sys_button_key[i, 12] = -1L;
+			sys_button_key[i, 12] = -1L;
 		}
 		for (int i = 0; i < 3; i++)
 		{
@@ -985,6 +999,6 @@ public partial class gameSystem
 	private int check_dim_csr_idx()
 	{
 		int idx = this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
-		return (int)gameSystem.sys_button_key[idx, 12];
+		return (int)sys_button_key[idx, 12];
 	}
 }

@@ -13,6 +13,68 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int	battle_auto_cancel;
+	private int	battle_auto_trg;
+	private int	battle_auto_wait;
+	private int	battle_semi_auto_trg;
+	private int	battle_waza_trg;
+	private int	check_dim_key_csr_num;
+	private int	check_dim_key_csr_num_chg_wait;
+	private int	check_dim_key_csr_x;
+	private int	check_dim_key_csr_y;
+	private int	check_key_dim_min_idx;
+	private int	check_key_dim_min_y;
+	private int[][]	check_key_dim_tbl					= new int[10][];
+	private int	check_key_dim_x;
+	private int	check_key_dim_x_max;
+	private int	check_key_dim_y;
+	private int	check_key_dim_y_max;
+	private bool	code_escape_on;
+	private bool	code_menu_on;
+	private int	dim_key_flg;
+	private long	global_joy;
+	private long	global_trg;
+	private int	icade_btn_num;
+	private int	icade_btn_on_cnt;
+	private bool[]	icade_button_selected				= new bool[12];
+	private int	icade_cur_loop_typ;
+	private int	icade_cur_snd_ok;
+	private int[]	icade_joy_act						= new int[12];
+	private sbyte[]	icade_joy_act_chk					= new sbyte[12];
+	private int[]	icade_joy_data_idx					= new int[12];
+	private long	icade_joy_mem;
+	private long[][]	icade_joy_tbl						= {};
+	private int	icade_not_flip_flg;
+	private int	icade_opt_chg_num;
+	private int	icade_page_over;
+	private int	icade_page_over_x;
+	private int	icade_page_over_y;
+	private int	ios_btag_scut_flg;
+	private int	ios_save_scut_flg;
+	private bool	l_code_escape_on;
+	private int	map_trb_button_ret;
+	private int	menu_ok_wait;
+	private long	new_gpad_key;
+	private int	not_game_pad_time;
+	private long	old_gpad_key;
+	private int	real_ana_key;
+	private int	real_ana_key_old;
+	private int	real_ana_key_trg;
+	private long	reset_gpad_key;
+	private int	st_select_key;
+	private int	sys_key_clr_time;
+	private int	sys_key_flg;
+	private int	sys_key_wait;
+	private int	sys_menu_csr_add_x;
+	private int	sys_menu_csr_add_y;
+	private int	sys_menu_csr_select;
+	private int	sys_menu_csr_select_idx;
+	private int	sys_move_key_timer;
+	private int	tag_typ_flg;
+	private int	trb_button_ret;
+	private int	zoom_down_flg;
+	private int	zoom_up_down_flg_old;
+	private int	zoom_up_flg;
 
 	private void dim_key_move_ctrl()
 	{

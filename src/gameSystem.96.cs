@@ -3,6 +3,14 @@ using UnityEngine.UI;
 
 public partial class gameSystem : MonoBehaviour
 {
+	private int	chk_real_ana_key;
+	private int	chk_real_ana_key_old;
+	private int	chk_real_ana_key_trg;
+	private int	icade_btn_num_trg;
+	private int	icade_button_type_now;
+	private static int[][]	icade_key_code_tbl					= {};
+	private int	icade_opt_chg_btn;
+	private short[]	icade_button_type					= null; // size ?;
 	private class CustomEquip
     {
         //装備カスタム

@@ -3,6 +3,13 @@
 //
 ///////////////////////////////////////////////////////////////////////////////
 public partial class gameSystem {
+	private int	analytics_item_cnt;
+	private int[]	analytics_item_req_idx				= new int[45];
+	private int[]	analytics_item_req_val				= new int[45];
+	private int[][]	analytics_item_send_idx_tbl			= {};
+	private string[][]	analytics_send_str					= {};
+	private sbyte[][]	analytics_option_mem					= null; // size ?;
+	private int[][]	opt_chg_chk_tbl						= {};
 
 	//アイテム計測リクエスト初期化
 	void analytics_item_init()

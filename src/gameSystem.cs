@@ -2,6 +2,37 @@ using System;
 
 public partial class gameSystem
 {
+	public const int	KEY_DIR_0 = 14;
+	public const long	_KEY_DIR_0							= 1L << KEY_DIR_0;
+	public const long	_KEY_DIR_1							= 1L << KEY_DIR_1;
+	public const int	KEY_LADDER = 24;	// tested as bit 24 (16777216) where its button is read
+	private string	analytics_privacy_url;
+	private string[]	analytics_qes_msg_str				= {};
+	private string[]	analytics_qes_str					= {};
+	private int	back_draw_cnt;
+	private int	coroutine_make_flg;
+	private int	coroutine_pha;
+	private int	daily_bonus_flg;
+	private string[]	e_prologue_str						= {};
+	private long	game_q_save_data;
+	private int[][]	get_res_mode_tbl						= {};
+	private bool	icade_active;
+	private short[]	kumo03_ptn							= {};
+	private int[]	logo_cnt_tim							= {};
+	private int[]	logo_pha_chg							= {};
+	private short[][][]	map_emy_bonus_tbl					= {};
+	private int[][]	map_escape_tbl						= {};
+	private float	movie_loop_cnt;
+	private int	msg_show_flg;
+	private short[][][]	nuru_chk_tbl_world					= {};
+	private int	otoiawase_wait;
+	private int	player_move_flg;
+	private string[][]	prologue2_str						= {};
+	private int[][][]	prologue_img_tbl						= {};
+	private string[]	prologue_str							= {};
+	private string[]	shokai_msg_str						= {};
+	private short[]	title_new_ptn						= {};
+	private string	ver_str;
 	private void paint_sub(GameLib app)
 	{
 		if (msg_show_flg > 0)

@@ -12,6 +12,11 @@ using UnityEngine;
 //
 ///////////////////////////////////////////////////////////////////////////////
 public partial class gameSystem {
+	private float	disp_height;
+	private float	disp_width;
+	private GameObject[]	gcam_tbl								= new GameObject[7];
+	private GameObject[]	gobj2d_tbl							= new GameObject[7];
+	private int	screen_rotate;
 
 	//////////////////////////////////
 	//下層２次元カメラ取得有効／無効

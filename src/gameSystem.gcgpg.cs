@@ -14,6 +14,44 @@ using System;
 //
 ///////////////////////////////////////////////////////////////////////////////
 public partial class gameSystem {
+	private string[]	achievement_id_tbl					= {};
+	private int	all_trophy_cnt;
+	private int	game_center_access;
+	private int	game_center_access_mode;
+	private int	game_center_chk_timer;
+	private sbyte[]	game_center_save						= new sbyte[8];
+	private sbyte[]	game_center_save_trans				= new sbyte[8];
+	private int	gc_authenticateLocalPlayer_result;
+	private int	gc_signin_chk_flg;
+	private int	gms_sign_in_btn_ctrl_draw;
+	private int	gms_sign_in_btn_ctrl_mode;
+	private int	gms_sign_in_btn_ctrl_wait;
+	private int	idx_trophy;
+	private int	loop_trophy;
+	private int	n_icon_w;
+	private int	n_icon_x;
+	private string[][]	notify_achievement_tbl				= {};
+	private int	notify_draw_idx;
+	private string	notify_draw_mes;
+	private string	notify_draw_tit;
+	private int	notify_dy;
+	private int	notify_h;
+	private string[]	notify_mes							= new string[10];
+	private int	notify_mh;
+	private int	notify_pha;
+	private int	notify_req_cnt;
+	private int	notify_req_idx;
+	private int	notify_spd;
+	private int	notify_th;
+	private string[]	notify_tit							= new string[10];
+	private int	notify_w;
+	private int	notify_wait;
+	private int	notify_x;
+	private int	notify_y;
+	private string	ns_msg_null;
+	private sbyte[]	game_center_save_back				= null; // size ?;
+	private sbyte[]	game_center_save_back_trans			= null; // size ?;
+	private int[][]	trophy_tbl							= {};
 
 	//Initialise
 	void game_center_ctrl_init(gameSystem.GameLib app)

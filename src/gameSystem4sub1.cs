@@ -1,4 +1,10 @@
 public partial class gameSystem {
+	private int[][]	chr_stat_hosei						= {};
+	private int[][]	chr_up_rank							= {};
+	private int[][]	equ_up_stat_tbl						= {};
+	private int[]	lvup_par_tbl							= {};
+	private int[]	map_monster_lv_tbl					= {};
+	private int[][]	stat_tbl								= {};
 	/// <summary>
 	/// Copies one map cell from the cell sheet into map_write_texture at (x, y) through the _id
 	/// variant of the buffer writer. Any idx at or above SYS_KEY_BUTTON_ON draws nothing.

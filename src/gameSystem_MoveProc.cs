@@ -8,7 +8,6 @@
  * the kakoi list build on those lookups.
  */
 using UnityEngine;
-using gameUty;
 
 public partial class gameSystem : MonoBehaviour 
 {
@@ -619,7 +618,7 @@ public partial class gameSystem : MonoBehaviour
 					// vibration time.
 					for(i = 0;i < 1;i++)
 					{
-						switch(app.move_cmd_para[l][app.move_pos_idx[l]][i][0])
+						switch((char)app.move_cmd_para[l][app.move_pos_idx[l]][i][0])
 						{
 							case 'E':	//EFE
 								efe_set(app,app.move_cmd_para[l][app.move_pos_idx[l]][i][1],app.move_cmd_para[l][app.move_pos_idx[l]][i][2],
@@ -927,8 +926,8 @@ public partial class gameSystem : MonoBehaviour
 		
 		b = app.plyIdx;
 		
-		d = muki_pos_get(app,0,(int)app.gchr_x[b],app.gchr_muki[b],60);
-		e = muki_pos_get(app,1,(int)app.gchr_y[b],app.gchr_muki[b],60);
+		d = muki_pos_get(app,0,app.gchr_x[b],app.gchr_muki[b],60);
+		e = muki_pos_get(app,1,app.gchr_y[b],app.gchr_muki[b],60);
 		
 		if(land_hit_chk(app,b,d,e) != 0)
 		{

@@ -11,6 +11,10 @@ using System.Text;
 
 public partial class gameSystem
 {
+	private int[]	item_base_tbl						= {};
+	private int[]	map_escape_ex_idx_tbl				= {};
+	private int[][]	map_escape_ex_tbl					= {};
+	private int	scr_snd_memo;
     /// <summary>
     /// コード文字列描画メイン.
     /// </summary>

@@ -12,6 +12,13 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private short[]	item_heal_hp_add_tbl					= {};
+	private short[]	item_heal_mp_add_tbl					= {};
+	private short[]	item_skill_gage_add_tbl				= {};
+	private int[]	non_jaaku_mon_tbl					= {};
+	private int[]	result_kmame_chishiki				= null; // size ?;
+	private int[]	result_mame_chishiki					= null; // size ?;
+	private int[]	slot_param_mode_rnd_tbl				= null; // size ?;
 	#region [行動ゲージのリザルト初期設定関数]
 	/// <summary>
 	/// Walks the turn queue in order and rescales btl_act_que_time_cnt for one side. Mode 0 scales
@@ -145,7 +152,7 @@ public partial class gameSystem
 		if(mode == 0)
 		{
 			app.btl_chr_alpha[app.btl_act_que_tbl[0]] = 100;
-			g3d_col_set_chr(app,app.btl_act_que_tbl[0],app.btl_chr_col[app.btl_act_que_tbl[0],0],app.btl_chr_col[app.btl_act_que_tbl[0],1],app.btl_chr_col[app.btl_act_que_tbl[0],2],1.0f);
+			g3d_col_set_chr(app,app.btl_act_que_tbl[0],app.btl_chr_col[app.btl_act_que_tbl[0],0],app.btl_chr_col[app.btl_act_que_tbl[0],1],app.btl_chr_col[app.btl_act_que_tbl[0],2],1.0f,0);
 			app.skillIdxSta = item_effect_no_tbl[app.have_item_list[i_idx]][4];
 		}
 		else
@@ -433,7 +440,7 @@ public partial class gameSystem
 				if(alpha < 0.0f)alpha = 0.0f;
 				for(cnt=0;cnt < app.btl_ply_max;cnt++)
 				{
-					g3d_col_set_chr(app,cnt,app.btl_chr_col[cnt,0],app.btl_chr_col[cnt,1],app.btl_chr_col[cnt,2],alpha);
+					g3d_col_set_chr(app,cnt,app.btl_chr_col[cnt,0],app.btl_chr_col[cnt,1],app.btl_chr_col[cnt,2],alpha,0);
 				}
 			}
 		}

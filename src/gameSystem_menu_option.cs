@@ -12,6 +12,20 @@ using UnityEngine;
 using System;
 
 public partial class gameSystem {
+	public const long	_KEY_DIR_6							= 1L << KEY_DIR_6;
+	public const long	_KEY_DIR_ANA_ALL2					= 1L << KEY_DIR_ANA_ALL2;
+	public const int	KEY_DIR_ANA_ALL2 = 51;
+	public const long	_KEY_DIR_ANA_ALL3					= 1L << KEY_DIR_ANA_ALL3;
+	public const long	_KEY_DIR_ANA_ALL4					= 1L << KEY_DIR_ANA_ALL4;
+	private sbyte[]	opt_dat_idx_clr						= null; // size ?;
+	private sbyte[]	opt_dat_idx_nor						= {};
+	private string[][]	opt_dat_str							= {};
+	private int[]	opt_idx_cnt							= {};
+	private string[]	opt_idx_str							= {};
+	private string[]	opt_setumei_tbl						= {};
+	private short[]	sound_test_num_tbl					= {};
+	private string[]	sound_test_str_tbl					= {};
+	private int[]	sys_sav_tbl							= {};
 
     //*****************************************
     // menu option

@@ -14,6 +14,34 @@ using System.Xml.Serialization;
 
 public partial class gameSystem
 {
+	private int[]	drag_end_x							= new int[3];
+	private int[]	drag_end_y							= new int[3];
+	private int[]	drag_idx								= new int[3];
+	private int[]	drag_mode							= new int[3];
+	private int[]	drag_set_flg							= new int[3];
+	private int[]	drag_start_x							= new int[3];
+	private int[]	drag_start_y							= new int[3];
+	private int[]	drag_time							= new int[3];
+	private int[]	drag_btn_add_idx						= null; // size ?;
+	private int[]	drag_btn_add_posx					= null; // size ?;
+	private int[]	drag_btn_add_posy					= null; // size ?;
+	private int[]	drag_btn_addx						= null; // size ?;
+	private int[]	drag_btn_addy						= null; // size ?;
+	private int[]	drag_btn_gyo							= null; // size ?;
+	private int[]	drag_btn_hosei_addx					= null; // size ?;
+	private int[]	drag_btn_hosei_addy					= null; // size ?;
+	private int[]	drag_btn_hoseix						= null; // size ?;
+	private int[]	drag_btn_hoseiy						= null; // size ?;
+	private int[]	drag_btn_idx							= null; // size ?;
+	private int[]	drag_btn_mode						= null; // size ?;
+	private int[]	drag_btn_retu						= null; // size ?;
+	private int[]	drag_btn_spdx						= null; // size ?;
+	private int[]	drag_btn_spdy						= null; // size ?;
+	private int[]	drag_btn_stat						= null; // size ?;
+	private int[]	drag_btn_width						= null; // size ?;
+	private int[]	drag_key_area_addx					= null; // size ?;
+	private int[]	drag_key_area_addy					= null; // size ?;
+	private int[]	drag_key_area_xlen					= null; // size ?;
 	//ドラッグ管理
 	/*---------------------------------------------------------
 	 * work   :ドラッグの座標取得
