@@ -119,7 +119,7 @@ public class GSys
 				mtl = game.makeMaterial(0, 0, dblend, 1, flg, 0, 0, tno, reset_mode);
 				mtl_tno = tno;
 			}
-			Material[] mtls = new Material[ren.materials.Length];
+			Material[] mtls = new Material[System.Math.Max(1, ren.materials.Length)];
 			for (int i = 0; i < mtls.Length; i++) mtls[i] = mtl;
 			ren.materials = mtls;
 		}

@@ -17,8 +17,8 @@ public partial class gameSystem
 	private int	cobweb_ctrl_cnt;
 	private COBWEB_TCB	cobweb_mag_lock;
 	private short[]	cobweb_yure_tbl						= {};
-	private COBWEB_CTRL[]	cobweb_ctrl_work						= null; // size ?;
-	private GCHR_PTN_CTRL[]	gchr_ptn_ctrl_work					= null; // size ?;
+	private COBWEB_CTRL[]	cobweb_ctrl_work						= {};	// no code builds webs (cobweb_ctrl_cnt is never set), so it holds none
+	private GCHR_PTN_CTRL[]	gchr_ptn_ctrl_work					= { new GCHR_PTN_CTRL { num = -1 } };	// gchr_ptn_ctrl_idx_get scans one control; num -1 = none
 	private long[][]	spc_key_buff							= new long[8][];
 	private int	spc_key_ed;
 	private int	spc_key_st;

@@ -827,4 +827,68 @@ public partial class gameSystem {
 		}
 		return ret;
 	}
+
+	//	Top-left of the message text: the window's text area, or where a %p code put it.
+	private int scr_msg_pos_x(gameSystem.GameLib app) {
+		return app.scr_tbox_msg_flg!=0 ? 480 : app.scr_msg_user_x!=-1 ? app.scr_msg_user_x : app.scr_msg_x;
+	}
+	private int scr_msg_pos_y(gameSystem.GameLib app) {
+		return app.scr_tbox_msg_flg!=0 ? 210 : 480+screen_ofy+(app.scr_msg_user_x!=-1 ? app.scr_msg_user_y : 46);
+	}
+
+	//	State pass (65534) over the page's lines: flag, variable, item and command codes run without
+	//	drawing. The per-code counters restart each pass, so codes whose bit is already set are not
+	//	applied again.
+	private void scr_msg_code_set(gameSystem.GameLib app) {
+		app.mes_flg_cnt=app.mes_hen_cnt=app.item_set_cnt=app.item_clr_cnt=app.mes_fuki_cnt=app.mes_flg_hen_rnd_cnt=app.tefe_set_cnt=app.top_msg_set_cnt=0;
+		for(int line=0; line<3; line++) {
+			if(!string.IsNullOrEmpty(app.scr_msg[line])) {
+				_code_drawString(app,app.scr_msg[line],0,65535,scr_msg_pos_x(app),scr_msg_pos_y(app)+line*38,0,65534);
+			}
+		}
+	}
+
+	//	Draws the page typed so far: scr_msg_put_cnt/KEY_DIR_6 characters, filled line by line; a
+	//	line drawn whole also runs its codes. Each line is recorded into history slot line+1, and
+	//	during a choice each option's marked span becomes touch key 14+option.
+	private void scr_msg_draw(gameSystem.GameLib app) {
+		int line,put,i,w;
+		int rest=app.scr_msg_put_cnt/KEY_DIR_6;
+		int flg=app.scr_tbox_msg_flg!=0 ? 1 : 32768;
+		app.mes_flg_cnt=app.mes_hen_cnt=app.item_set_cnt=app.item_clr_cnt=app.mes_fuki_cnt=app.mes_flg_hen_rnd_cnt=app.tefe_set_cnt=app.top_msg_set_cnt=0;
+		for(line=0; line<3; line++) {
+			put=app.scr_msg_put_cnt>=app.scr_msg_cnt_max ? 65535 : Math.Max(0,Math.Min(rest,app.scr_msg_cnt[line]));
+			rest-=app.scr_msg_cnt[line];
+			app.scr_keep_msg_idx2=line+1;
+			app.scr_keep_msg_line[line+1]=0;
+			if(!string.IsNullOrEmpty(app.scr_msg[line])) {
+				_code_drawString(app,app.scr_msg[line],0,65535,scr_msg_pos_x(app),scr_msg_pos_y(app)+line*38,flg,put);
+				app.scr_msg_draw_cnt++;
+			}
+		}
+		if(app.scr_msg_wait==2) {
+			for(i=0; i<app.uin_cnt/2 && i<3; i++) {
+				w=app.uin_posi[i][2]-app.uin_posi[i][0];
+				sys_key_req(14+i,app.uin_posi[i][0],app.uin_posi[i][1],w>0 ? w : 240,38,1,2);
+			}
+		}
+	}
+
+	//	Speaker name set by %N (codes below 10 are party members), drawn into history slot 0, which
+	//	msg_rireki_set keeps as the name. Once scr_go has marked the page as fully shown (999), the
+	//	page goes to the history and keys are let through again.
+	private void scr_name_draw(gameSystem.GameLib app) {
+		if(app.name_win_cod!=999 && app.name_win_idx<10 && app.scr_tbox_msg_flg==0) {
+			app.scr_keep_msg_idx2=0;
+			app.scr_keep_msg_line[0]=0;
+			code_string_draw(app,get_chr_name(app,app.name_win_idx),app.scr_msg_x,480+screen_ofy+8,0,0,2);
+		}
+		if(app.scr_msg_draw_chk==999) {
+			for(int i=0; i<4; i++) {
+				app.save_now_scr_msg[i]=app.now_scr_msg[i];
+			}
+			msg_rireki_set(app);
+			app.scr_msg_draw_chk=0;
+		}
+	}
 }

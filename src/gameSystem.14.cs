@@ -12,7 +12,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[][][]	eve_field_map_tbl					= null; // size ?;
+	private short[][][]	eve_field_map_tbl;
     /// <summary>
     /// flg picks the mode: 1 and 4 add, 0 removes, 2 and 3 only query. Modes 2 and 3 skip the name
     /// and code export below. Stackable items (below 100, or 354 and up) are counted in scr_flg
@@ -328,6 +328,26 @@ public partial class gameSystem
             if ((int)app.scr_hensu[522 + (int)app.scr_hensu[269 + idx]] == amr_no)
             {
                 cnt++;
+            }
+        }
+        return cnt;
+    }
+
+    /// <summary>
+    /// Works like chr_amr_chk over the four accessory slots (soubi_idx_tbl[2..5]), counting each
+    /// slot that holds ace_no.
+    /// </summary>
+    private int ace_soubi_chk(gameSystem.GameLib app, int idx, int ace_no)
+    {
+        int cnt = 0;
+        if (!app.battle_flg || idx < (int)app.btl_ply_max)
+        {
+            for (int i = 2; i < 6; i++)
+            {
+                if ((int)app.scr_hensu[soubi_idx_tbl[i] + (int)app.scr_hensu[269 + idx]] == ace_no)
+                {
+                    cnt++;
+                }
             }
         }
         return cnt;
@@ -1097,5 +1117,78 @@ public partial class gameSystem
         {
             itemMax = row;
         }
+    }
+
+    /// <summary>
+    /// Script special function 0: the table at adr is a run of blocks, each closed by a label
+    /// definition, and an empty block ends the run. Block k becomes eve_field_map_tbl[k], one row per
+    /// event (16-bit words closed by 0xA5A5): the event number, then the values (areas and the
+    /// like) it is shown for.
+    /// </summary>
+    private void make_eve_field_map_tbl(gameSystem.GameLib app, int adr)
+    {
+        int kind_max = 0;
+        int idx = adr;
+        int end = this.eve_field_map_blk_end(app, idx);
+        while (end > idx)
+        {
+            kind_max++;
+            idx = end + 3;
+            end = this.eve_field_map_blk_end(app, idx);
+        }
+        this.eve_field_map_tbl = new short[kind_max][][];
+        idx = adr;
+        for (int k = 0; k < kind_max; k++)
+        {
+            int rows = 0;
+            int[] cols = null;
+            this.calc_eve_field_map_tbl(app, idx, ref rows, ref cols, -1);
+            cols = new int[rows];
+            this.calc_eve_field_map_tbl(app, idx, ref rows, ref cols, -1);
+            this.eve_field_map_tbl[k] = new short[rows][];
+            for (int r = 0; r < rows; r++)
+            {
+                this.eve_field_map_tbl[k][r] = new short[cols[r]];
+            }
+            this.calc_eve_field_map_tbl(app, idx, ref rows, ref cols, k);
+            idx = this.eve_field_map_blk_end(app, idx) + 3;
+        }
+    }
+
+    // Position of the label closing the block at idx, or idx when the block is empty or unclosed.
+    private int eve_field_map_blk_end(gameSystem.GameLib app, int idx)
+    {
+        int pos = idx;
+        while (pos < 140998 && !this.isScrLabelData(app, pos))
+        {
+            pos += 2;
+        }
+        return pos < 140998 ? pos : idx;
+    }
+
+    /// <summary>
+    /// The first event of table kind, in table order, that lists value and whose done flag
+    /// (scr_flg[230 + event]) is still clear; 9999 when there is none.
+    /// </summary>
+    private short chk_event(gameSystem.GameLib app, int kind, int value)
+    {
+        if (this.eve_field_map_tbl != null && kind >= 0 && kind < this.eve_field_map_tbl.Length)
+        {
+            foreach (short[] row in this.eve_field_map_tbl[kind])
+            {
+                if (row.Length == 0 || row[0] < 0 || row[0] >= 170 || app.scr_flg[230 + row[0]] != 0)
+                {
+                    continue;
+                }
+                for (int i = 1; i < row.Length; i++)
+                {
+                    if (row[i] == value)
+                    {
+                        return row[0];
+                    }
+                }
+            }
+        }
+        return 9999;
     }
 }

@@ -317,6 +317,58 @@ public partial class gameSystem
             }
         }
     }
+    /// <summary>
+    /// One ply_stat_one_draw panel per member in a row from x: mode 1 is the battle window (187
+    /// per member), drawn again in mode KEY_DIR_SC_UP for the numbers over the gauges; mode 7 the
+    /// busts above a shop list, 188 apart like the soubi_para_draw boxes under them.
+    /// </summary>
+    private void ply_stat_one_draw_sub(gameSystem.GameLib app, int x, int y, int mode)
+    {
+        int i, act;
+        int max = app.battle_flg ? app.btl_ply_max : player_num_get(app);
+        int pitch = (mode == 7) ? 188 : 187;
+        for (i = 0; i < max; i++)
+        {
+            act = (app.battle_flg && app.btl_act_que_tbl[0] == i) ? 1 : 0;
+            ply_stat_one_draw(app, x + i * pitch, y, i, mode, act);
+            if (mode == 1)
+            {
+                ply_stat_one_draw(app, x + i * pitch, y, i, KEY_DIR_SC_UP, act);
+            }
+        }
+    }
+    /// <summary>
+    /// The party panels along the bottom of a menu. csr is the party slot under the cursor (99 all,
+    /// -1 none), sel the member whose screen is open, framed; ofy slides the row down. cdir 2 makes
+    /// the panels switch the member (keys 28 up); on the field menu itself (mode 0, flg 0) they pick
+    /// the member or the target (keys 14 up). mode 1 is a status screen.
+    /// </summary>
+    private void party_stat_draw(gameSystem.GameLib app, int csr, int sel, int mode, int cdir, int ofy, int flg)
+    {
+        int i, x;
+        int y = 540 + ofy;
+        int max = app.player_max;
+        for (i = 0; i < max; i++)
+        {
+            x = 386 - (max - 1) * 94 + i * 188;
+            ply_stat_one_draw(app, x, y, i, 0, (csr == 99 || csr == i) ? 1 : 0);
+            if (i == sel)
+            {
+                window_draw(app, x, y, 158, 92, SYS_KEY_BUTTON_ON, 11, 100);
+            }
+            if (app.dialogFlg == 0)
+            {
+                if (cdir == 2)
+                {
+                    sys_key_req(28 + i, x, y, 158, 92, 1, 2);
+                }
+                else if (mode == 0 && flg == 0 && (app.show_chr_sel != 0 || (app.mnuFlg & (0x80 | 0x2000)) != 0))
+                {
+                    sys_key_req(14 + i, x, y, 158, 92, 1, 2);
+                }
+            }
+        }
+    }
     void soubi_list_set(gameSystem.GameLib app, int soubi_chr, int mode)
     {
         int i, j;
@@ -516,6 +568,54 @@ public partial class gameSystem
         }
 
 
+    }
+    /// <summary>
+    /// Builds have_item_list for item menu tab mode: 0 the usable items and 4 the key items, in the
+    /// order of the owned-item list; 1 the weapons held, sorted, with their list slots in
+    /// shop_item_list and the discard marks in shop_price_list cleared; 2 armour and 3 accessories
+    /// in stock.
+    /// </summary>
+    private void item_list_make(gameSystem.GameLib app, int mode)
+    {
+        int i, no;
+        app.have_item_list_max = 0;
+        if (mode == 1)
+        {
+            for (i = 0; i < 150; i++)
+            {
+                if (app.scr_hensu[1700 + i] != -1)
+                {
+                    app.shop_item_list[app.have_item_list_max++] = (short)i;
+                }
+            }
+            wep_sort_list(app, app.shop_item_list, 0, app.have_item_list_max);
+            for (i = 0; i < app.have_item_list_max; i++)
+            {
+                app.have_item_list[i] = (short)((app.scr_hensu[1700 + app.shop_item_list[i]] & 0xFF) + 100);
+                app.shop_price_list[i] = 0;
+            }
+        }
+        else if (mode == 0 || mode == 4)
+        {
+            for (i = 0; i < app.scr_hensu[1237]; i++)
+            {
+                no = app.scr_hensu[1238 + i];
+                if ((no < 573) == (mode == 0))
+                {
+                    app.have_item_list[app.have_item_list_max++] = (short)no;
+                }
+            }
+        }
+        else
+        {
+            for (i = (mode == 2) ? 354 : 424; i < ((mode == 2) ? 424 : 573); i++)
+            {
+                if (app.scr_flg[720 + i] > 0)
+                {
+                    app.have_item_list[app.have_item_list_max++] = (short)i;
+                }
+            }
+        }
     }
     int get_have_item_num(gameSystem.GameLib app, int item_no, int flg)
     {

@@ -1061,4 +1061,73 @@ public partial class gameSystem
 		}
 	}
 
+	/// <summary>
+	/// 持ってるアイテムリストにあるか: 1 when item_no is in the owned-item list, else 0.
+	/// </summary>
+	private int have_item_list_chk(GameLib app, int item_no)
+	{
+		for (int i = 0; i < app.scr_hensu[1237]; i++)
+		{
+			if (app.scr_hensu[1238 + i] == item_no)
+			{
+				return 1;
+			}
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Appends item_no to the owned-item list unless it is there, so the list keeps the order in
+	/// which items were first obtained.
+	/// </summary>
+	private void have_item_list_add(GameLib app, int item_no)
+	{
+		if (have_item_list_chk(app, item_no) == 0)
+		{
+			app.scr_hensu[1238 + app.scr_hensu[1237]] = (short)item_no;
+			app.scr_hensu[1237]++;
+		}
+	}
+
+	/// <summary>
+	/// Brings the owned-item list back in line with the counts: entries whose count is 0 are
+	/// dropped, the rest keep their order, and owned items missing from it are appended by the
+	/// rules of have_item_list_init.
+	/// </summary>
+	private void have_item_list_reset(GameLib app)
+	{
+		int i, no, cnt = 0;
+		for (i = 0; i < app.scr_hensu[1237]; i++)
+		{
+			no = app.scr_hensu[1238 + i];
+			if ((no < 573 ? app.scr_flg[720 + no] : app.scr_flg[600 + no - 573]) != 0)
+			{
+				app.scr_hensu[1238 + cnt++] = (short)no;
+			}
+		}
+		app.scr_hensu[1237] = (short)cnt;
+		for (i = 0; i < 573 + keyitem_dat_max; i++)
+		{
+			if (i < 573 ? (app.scr_flg[720 + i] != 0 && (item_dat_tbl[i][0] & 0xb0) != 0) : app.scr_flg[600 + i - 573] != 0)
+			{
+				have_item_list_add(app, i);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Position of item_no in the list on screen (have_item_list), or -1.
+	/// </summary>
+	private int have_item_list_idx_get(GameLib app, int item_no)
+	{
+		for (int i = 0; i < app.have_item_list_max; i++)
+		{
+			if (app.have_item_list[i] == item_no)
+			{
+				return i;
+			}
+		}
+		return -1;
+	}
+
 }

@@ -1020,4 +1020,17 @@ public partial class gameSystem {
 
 		return ret;
 	}
+
+	/// <summary>
+	/// The boot loading bar under the dialog text: len runs 0 to 360 as the preload steps pass
+	/// (get_res_mode), and that many pixels of the 360-pixel bar are filled.
+	/// </summary>
+	void draw_gage(GameLib app, int len)
+	{
+		if (len > 360)
+			len = 360;
+		fillRectRGB(298, 378, 364, 14, unchecked((int)0xFF404040), 0, 1);
+		if (len > 0)
+			fillRectRGB(300, 380, len, 10, unchecked((int)0xFFFFB000), 0, 1);
+	}
 }

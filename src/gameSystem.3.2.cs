@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private int[]	charBusupPosion						= null; // size ?;
+	private int[]	charBusupPosion						= new int[100];	// by character number, two decimal digits in changeBustupPosition
 	private int	updateBustupPosion;
 	//----------------------------------------------
 	//----------------------------------------------

@@ -880,4 +880,9 @@ public partial class gameSystem {
 		x -= ((app.all_ptn[a + 2] & 0xFFFF) * scalex / 100 / 2);
 		draw_ptn_sub2(app, ptn, x, y, scalex, scaley, 0, alpha, rgb_alpha, 0, 0, 0, 0, 0, 0);
 	}
+
+	// Both map engines share the scroll-limit rectangles, so the lookup is gctrl_map_stop_set's.
+	private void map_stop_set(GameLib app, short x, short y) {
+		gctrl_map_stop_set(app, x, y);
+	}
 }

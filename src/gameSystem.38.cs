@@ -14,7 +14,7 @@ using UnityEngine;
 public partial class gameSystem 
 {	
 	private int[][]	move_point_tbl2						= {};
-	private short[][][]	nuru_chk_tbl							= null; // size ?;
+	private short[][][]	nuru_chk_tbl;
 	private int	player_old_mov;
 	private int[]	ply_act_kyori_tbl					= {};
 

@@ -24,9 +24,9 @@ public partial class gameSystem {
 	private int	menu_ret_cancel_flg;
 	private int[][]	mini_map_png_data_tbl				= {};
 	private short[]	mini_map_png_size_tbl				= {};
-	private sbyte[]	file_cash_buff						= null; // size ?;
-	private int[]	file_cash_buff_size					= null; // size ?;
-	private Delegate[][]	menu_func_tbl						= null; // size ?;
+	private sbyte[]	file_cash_buff;
+	private int[]	file_cash_buff_size					= new int[1];
+	private Delegate[][]	menu_func_tbl						= new Delegate[18][];	// menu stack: one slot per screen that add_menu pushes (18), so any nesting fits
 	private int[]	stat_bup_start_tbl					= {};
 	private int[,]	stat_hyoujyou_ofs_tbl				= new int[0,0];
 	private int[]	stat_hyoujyou_start_tbl				= {};

@@ -516,4 +516,223 @@ public partial class gameSystem
 		this.page_window_touch_init(app);
 		this.analytics_option_change_chk_start(app);
 	}
+
+	/// <summary>
+	/// Save screen, built like the load screen: sys_menu_pha 25 browses the five slots and 26 asks
+	/// for confirmation. Opened from the title side (title_jump, the clear data save) it runs as
+	/// game phase 25 instead of a menu.
+	/// </summary>
+	private void menu_save_init(gameSystem.GameLib app)
+	{
+		app.bk_selNum = app.selNum;
+		app.bk_selVec = app.selVec;
+		app.bk_selMax = app.selMax;
+		app.bk_selXlen = app.selXlen;
+		app.bk_selLoopMode = app.selLoopMode;
+		app.menu_csr = app.sys_save[4];
+		// selSys 0 is the save entry of the system menu; save_item_draw shows every slot usable.
+		app.selSys = 0;
+		this.save_item_make(app);
+		app.sftKeyChg = 3;
+		if (app.clr_save_flg != 0)
+		{
+			app.sftKeyChg = 9;
+		}
+		app.genFlg = 0;
+		app.selGrp = 1;
+		if (app.title_jump == 0)
+		{
+			add_menu(new gameSystem.Delegate(this.menu_save_ctrl), new gameSystem.Delegate(this.menu_save_draw), new gameSystem.Delegate(this.menu_save_ret));
+			app.sub_cock_draw_cancel_flg = 1;
+		}
+		else
+		{
+			app.sftKeyChg2 = 0;
+			app.gamPha = 25;
+		}
+		app.selEqu = 5;
+		if (app.menu_csr < 0 || app.menu_csr >= app.selEqu)
+		{
+			app.menu_csr = 0;
+		}
+		app.menu_idx_start = app.menu_csr;
+		app.menu_title = "セーブ";
+		this.menu_flick_init(app);
+		this.page_window_touch_init(app);
+		app.sys_menu_pha = 25;
+	}
+
+	private void menu_save_ctrl(gameSystem.GameLib app)
+	{
+		int num = 0;
+		int num3 = 0;
+		if (app.menu_act_time == 0 && app.title_menu_end_flg == 0)
+		{
+			if (app.sys_menu_pha == 25)
+			{
+				int num4 = this.menu_flick_chk(app, app.menu_csr, app.selEqu - 1);
+				if (num4 == 0)
+				{
+					num4 = this.page_window_touch_ctrl(app, 480, 83, 28, 36, app.selEqu, app.menu_csr);
+					if (num4 > 0)
+					{
+						if (num4 - 1 != app.menu_idx_start)
+						{
+							this.snd_req_sub(app, 23, 1);
+							this.menu_flick_set(app, num4 - 1, app.menu_idx_start, 1, 0);
+						}
+						else
+						{
+							this.page_window_touch_init(app);
+						}
+					}
+				}
+				else if (num4 == 2)
+				{
+					this.menu_flick_set(app, 0, app.menu_idx_start, 1, 1);
+				}
+				else if (num4 == 3)
+				{
+					this.menu_flick_set(app, app.selEqu - 1, app.menu_idx_start, 1, 1);
+				}
+				if (app.genCnt == 0)
+				{
+					app.menu_sel = this.menu_proc(app, app.menu_one_page_data, app.selEqu, app.selEqu, -1, -1, 95, 0, -1, app.cur_col, -1, 64, 3);
+				}
+				else
+				{
+					app.menu_sel = -1;
+				}
+				num4 = this.menu_flick_ctrl(app, ref app.menu_csr, 1);
+				if (num4 != 0)
+				{
+					if (app.menu_flick_jump_idx >= 0)
+					{
+						app.menu_idx_start = (app.menu_csr = app.menu_flick_jump_idx);
+						app.menu_flick_jump_idx = -1;
+					}
+					else
+					{
+						app.menu_idx_start = app.menu_csr;
+					}
+				}
+				// Empty slots and used ones alike can be saved to.
+				if (app.menu_sel != -1 && (app.joyTrg & 768L) == 0L)
+				{
+					app.selAsk = 0;
+					this.sel_ctrl_init(app, 1, app.selAsk, 2);
+					app.sys_menu_pha = 26;
+					app.sftKeyChg2 = 0;
+				}
+			}
+			else if (app.sys_menu_pha == 26)
+			{
+				if ((app.joyTrg & 786432L) != 0L)
+				{
+					int num6 = get_sc_key_idx(app.joyTrg & 786432L) - 4;
+					if (app.selAsk != num6)
+					{
+						app.selAsk = num6;
+						this.sel_ctrl_init(app, 1, app.selAsk, 2);
+						if (this.touch_mode == 0)
+						{
+							this.snd_req_sub(app, 22, 1);
+						}
+						else
+						{
+							num = 1;
+						}
+					}
+					else
+					{
+						num = 1;
+					}
+				}
+				else
+				{
+					app.selAsk = this.sel_ctrl(app);
+				}
+				if ((app.joyTrg & 256L) != 0L)
+				{
+					this.snd_req_sub(app, 23, 1);
+					app.sys_menu_pha = 25;
+					num3 = 1;
+					app.sftKeyChg2 = 0;
+				}
+				else if ((app.joyTrg & 1024L) != 0L || num != 0)
+				{
+					this.snd_req_sub(app, 23, 1);
+					num3 = 1;
+					app.sys_menu_pha = 25;
+					app.sftKeyChg2 = 0;
+					if (app.selAsk != 1)
+					{
+						// Menu entries 3 and 4 are save numbers 4 and 5, as in the load screen.
+						int ret = this.game_save(app, this.now_get_game_time(app), app.menu_sel < 3 ? app.menu_sel : app.menu_sel + 1);
+						this.save_item_make(app);
+						app.dialogFlg = 4;
+						dialog(app, ret > 0 ? "セーブしました。" : "セーブできませんでした。");
+						if (app.title_jump != 0)
+						{
+							app.title_menu_end_flg = 1;
+						}
+						else
+						{
+							// The point shop and the review prompt saved first and go on here: the
+							// review opens the store page, a purchase finds no store and so stays
+							// unpaid. The return path (menu_save_ret, then menu_ctrl) reopens the
+							// shop while review_flg is still set, so it is kept for it.
+							if (ret > 0 && app.review_flg != 0)
+							{
+								this.review_jump_set(app);
+								app.review_flg = 1;
+							}
+							menu_ret_snd_cancel_flg = 1;
+							menu_ret_req_flg = 1;
+						}
+					}
+				}
+			}
+		}
+		if (app.title_jump != 0 && app.menu_act_time == 0)
+		{
+			if (app.title_menu_end_flg != 0)
+			{
+				app.selNum = app.bk_selNum;
+				app.selVec = app.bk_selVec;
+				app.selMax = app.bk_selMax;
+				app.selXlen = app.bk_selXlen;
+				app.selLoopMode = app.bk_selLoopMode;
+				// The clear data save comes from the ending, so it leaves to the title.
+				app.gamPha = app.clr_save_flg != 0 ? 5 : app.bk_gamPha;
+				this.bgm_req(app, app.bk_bgm);
+				app.sftKeyChg = 3;
+				app.sftKeyChg2 = 7;
+				this.sel_ctrl_sub_init(app, 1, app.selSys, 5, 1, 1);
+				app.map_rewrite_flg = 1;
+				app.title_jump = 0;
+				app.title_menu_end_flg = 0;
+			}
+			else if (num3 == 0 && app.sys_menu_pha == 25 && app.genCnt == 0 && (app.joyTrg & 256L) != 0L)
+			{
+				this.snd_req_sub(app, 23, 1);
+				app.title_menu_end_flg = 1;
+				app.sftKeyChg = 0;
+			}
+		}
+	}
+
+	// The slot pages are the load screen's; only the confirmation differs.
+	private void menu_save_draw(gameSystem.GameLib app)
+	{
+		this.menu_load_draw(app);
+		if (app.sys_menu_pha == 26)
+		{
+			string[] array = new string[2];
+			array[0] = string.Format("データ．{0}にセーブしますか？", this.get_str_large_num(app, app.menu_sel + 1, 1));
+			array[1] = app.sav_tmp_dat[app.menu_sel][0] != 0 ? "注意：データは上書きされます！" : string.Empty;
+			fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
+			this.sel_window_draw(app, 8, 205, array, this.menu_sel_ans_str_tbl[7], 2, app.selAsk + 1 & 1, 19, 1);
+		}
+	}
 }

@@ -16,7 +16,7 @@ public partial class gameSystem
 	private string[]	help_head_setumei					= {};
 	private short[]	help_ptn								= {};
 	private int[][]	help_ptn_tbl							= {};
-	private static char[][][]	help									= null; // size ?;
+	private static string[][]	help									= {};
 	private void menu_setting_ctrl(gameSystem.GameLib app)
 	{
 		// num becomes 1 when a touch shortcut should act as a confirm press this frame; num3 and

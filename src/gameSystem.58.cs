@@ -6,14 +6,14 @@ using Object = UnityEngine.Object;
 public partial class gameSystem
 {
 	private long[]	key_def_tbl							= {};
-	private int[]	drag_btn_height						= null; // size ?;
-	private int[]	drag_key_area_ofy					= null; // size ?;
-	private int[]	dram_roll_height						= null; // size ?;
-	private short[][]	dram_roll_icon_list					= null; // size ?;
-	private short[][]	dram_roll_list						= null; // size ?;
-	private int[]	dram_roll_move_flg					= null; // size ?;
-	private string[][]	dram_roll_str_list					= null; // size ?;
-	private int[]	dram_roll_width						= null; // size ?;
+	private int[]	drag_btn_height						= new int[3];
+	private int[]	drag_key_area_ofy					= new int[3];
+	private int[]	dram_roll_height						= new int[3];
+	private short[][]	dram_roll_icon_list					= new short[3][];
+	private short[][]	dram_roll_list						= new short[3][];
+	private int[]	dram_roll_move_flg					= new int[3];
+	private string[][]	dram_roll_str_list					= new string[3][];
+	private int[]	dram_roll_width						= new int[3];
 	private short[]	sys03_ptn							= {};
 	private short[]	sys04_ptn							= {};
 	private string[]	title_str_tbl						= {};

@@ -36,7 +36,7 @@ public partial class gameSystem
 	private int[]	btl_btbg_tbl							= {};
 	private int[]	chk_ani_name_tbl_idx_list			= {};
 	private float[][]	monster_pos_hosei					= {};
-	private int[]	cobj_ani_type						= null; // size ?;
+	private int[]	cobj_ani_type						= new int[65];	// one per GSYS.cobj_data_obj slot
 	/// <summary>
 	/// Queues an eased turn of a character toward the Euler angles vec over time frames, starting
 	/// after wait frames. It uses the first slot whose index is -1; when all KEY_DIR_16 slots are

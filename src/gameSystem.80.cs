@@ -1002,4 +1002,25 @@ public partial class gameSystem
 
         app.now_loading_type = 0;
     }
+
+    // Fills job_brain_tbl for each party member: seven (weight, action) pairs that auto_brain_set
+    // rolls in order (0 attack, 1 element skill, 2 heal or support skill, 3 BP skill, 5 item, 6
+    // defend); the first pair is the member's preferred action. A member whose magic outweighs its
+    // attack leans on skills, the others on attacks.
+    void btl_brain_set(GameLib app)
+    {
+        sbyte[] mag = { 40, 1, 30, 0, 25, 2, 15, 5, 10, 3, 10, 6, 5, 0 };
+        sbyte[] atk = { 45, 0, 20, 3, 20, 1, 15, 2, 10, 5, 10, 6, 5, 0 };
+
+        for (int cnt = 0; cnt < app.btl_ply_max; cnt += 1)
+        {
+            int chr = app.scr_hensu[269 + cnt];
+            sbyte[] tbl = app.btl_chr_mnd[cnt] + app.btl_chr_mnd2[cnt] > app.btl_chr_str[cnt] + app.btl_chr_atk2[cnt] ? mag : atk;
+
+            for (int i = 0; i < tbl.Length; i += 1)
+            {
+                app.job_brain_tbl[chr, i] = tbl[i];
+            }
+        }
+    }
 }

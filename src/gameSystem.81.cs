@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public partial class gameSystem : MonoBehaviour
 {
 	private string[]	ask_str2								= {};
-	private ColSet[]	cam_flush_col						= {};
+	private Color[]	cam_flush_col						= {};
 	private bool[]	cam_flush_flg						= new bool[3];
 	private int[]	cam_flush_num						= new int[3];
 	private int[]	cam_flush_tim						= new int[3];
@@ -426,5 +426,46 @@ public partial class gameSystem : MonoBehaviour
 		{
 			menu_stat_skill_draw(app);
 		}
+	}
+
+	// Puts this frame's battle models on the camera layer (shadows are their children): the party,
+	// the living enemies with their HP bars and the fallen ones while their death animation plays,
+	// then the target marks of the choosing phases.
+	void btl_char_disp(GameLib app)
+	{
+		int i, chr;
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			chr = app.scr_hensu[269 + i];
+			if (chr < 0 || GSYS.cobj_data_obj[chr] == null)
+			{
+				continue;
+			}
+			if (app.btl_chr_alpha[i] != 0)
+			{
+				g3d_req(GSYS.cobj_data_obj[chr]);
+			}
+			if (app.btl_chr_hp[i] > 0)
+			{
+				btl_chr_ani_ctrl(app, chr, 0);
+			}
+		}
+		for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
+		{
+			if (app.btl_chr_hp[i] <= 0 && ((app.btl_chr_flg[i] & 32) == 0 || app.btldeathTime <= 0))
+			{
+				continue;
+			}
+			emy_draw_ptn_sub(app, i, 0, 0, app.btl_chr_down_x[i], app.btl_chr_down_y[i], 0, 0);
+			if (app.btl_chr_hp[i] > 0 && app.btl_short_cut_num < KEY_DIR_2 && !app.result_start_flg)
+			{
+				emy_hp_bar_draw(app, i);
+			}
+		}
+		if (app.btl_pha == 6 || app.btl_pha == 7 || app.btl_pha == 23 || (app.btl_pha == 2 && app.btl_act_que_tbl[0] < app.btl_ply_max))
+		{
+			tag_sel_draw(app);
+		}
+		chr_ani_chg_chk(app);
 	}
 }

@@ -1464,4 +1464,30 @@ private void drawAtPointMapBuff_Write(int tex_idx, int x, int y, int wx, int wy,
 }
 
 //-------------------------------------------------------------------------//
+// now_col is the colour the text helpers return to after an outline or shadow pass.
+private void __setColor(GameLib app, int col)
+{
+	shared_data.now_col = col;
+	_setColor(col);
+}
+
+private void setShadowColor(GameLib app, int col)
+{
+	app.shadow_col = col;
+}
+
+private void setHutiColor(GameLib app, int col)
+{
+	app.huti_col = col;
+}
+
+// Scales each channel of 0xRRGGBB by par percent: 0xff8040 at 50 gives 0x7f4020.
+private int getColorPar(int col, int par)
+{
+	int r = ((col >> 16) & 255) * par / 100;
+	int g = ((col >> 8) & 255) * par / 100;
+	int b = (col & 255) * par / 100;
+	return (r << 16) | (g << 8) | b;
+}
+
 }

@@ -20,8 +20,6 @@ using System.IO;
 
 public partial class gameSystem
 {
-	private object	Glb;
-	private object	Slb;
     /// <summary>
     /// Each KEY_DIR_n constant equals n plus 14, so the values run as one numeric range offset from
     /// the direction number.
@@ -920,6 +918,76 @@ public partial class gameSystem
         }
         Buffer.BlockCopy(array, 0, data, 0, len);
         return len;
+    }
+
+    // The record store is the folder mem_path; records are made on their first save, so only the
+    // folder has to exist. A folder that cannot be made is reported as missing storage.
+    private void _initRecordStore(gameSystem.GameLib app)
+    {
+        try
+        {
+            Directory.CreateDirectory(mem_path);
+        }
+        catch (Exception)
+        {
+            this.shared_data.err_code = 1;
+        }
+    }
+
+    // Free bytes on the drive that holds mem_path; 0 when it cannot be read.
+    private long file_free_size(gameSystem.GameLib app)
+    {
+        try
+        {
+            return new DriveInfo(Path.GetPathRoot(Path.GetFullPath(mem_path))).AvailableFreeSpace;
+        }
+        catch (Exception)
+        {
+            return 0;
+        }
+    }
+
+    // Memory check before a resource load: 1 when at least size bytes are still available.
+    private int check_free_size(gameSystem.GameLib app, int size)
+    {
+        long free = GC.GetGCMemoryInfo().TotalAvailableMemoryBytes - GC.GetTotalMemory(false);
+        return free >= size ? 1 : 0;
+    }
+
+    // Record idx is the file "savedata" + idx; len bytes of buf from ofs are written.
+    private int data_idx_save(gameSystem.GameLib app, sbyte[] buf, int idx, int ofs, int len)
+    {
+        sbyte[] work = new sbyte[len];
+        Array.Copy(buf, ofs, work, 0, len);
+        return setRecord(app, idx, work, len);
+    }
+
+    // A missing record reads as zeros, which the callers take for "no data".
+    private int data_idx_load(gameSystem.GameLib app, sbyte[] buf, int idx, int len)
+    {
+        int ret = getRecord(app, idx, buf, len);
+        if (ret < 0)
+        {
+            Array.Clear(buf, 0, len);
+        }
+        return ret;
+    }
+
+    // len counts shorts, each stored low byte first.
+    private int data_idx_save_short(gameSystem.GameLib app, short[] buf, int idx, int ofs, int len)
+    {
+        sbyte[] work = new sbyte[len * 2];
+        data_move_short2byte(work, buf, 0, ofs, len);
+        return setRecord(app, idx, work, len * 2);
+    }
+
+    // Here len counts bytes, as the caller passes twice the array length.
+    private int data_idx_load_short(gameSystem.GameLib app, short[] buf, int idx, int len)
+    {
+        sbyte[] work = new sbyte[len];
+        int ret = getRecord(app, idx, work, len);
+        data_move_byte2short(buf, work, 0, 0, len / 2);
+        return ret;
     }
 
     private int java_get_bar_data(gameSystem.GameLib app, int name, sbyte[] buff, int pack, int ofs)

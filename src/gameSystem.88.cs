@@ -18,12 +18,11 @@ public partial class gameSystem
 	private int[]	e_pos								= new int[2];
 	private bool	network_act;
 	private int	news_flg;
-	private char[]	uni									= null; // size ?;
+	private System.Collections.Generic.Dictionary<int, char>	uni									= new System.Collections.Generic.Dictionary<int, char>();
 	private int[]	num_keta_tbl							= {};
 	private string	nums = "         ";	// right-mode padding: num is appended and the last characters kept
 	private string	sdcard_path;
 	private int	storage_mode;
-	private object	sysFile;
 	private string[]	texture_tbl							= {};
 	private float	view_x;
 	private int	web_view_ctrl_pha;
@@ -1273,4 +1272,75 @@ private void FontFree(int no)
         // web_view_ctrl.
         GSYS.webViewExit();
     }
+
+	// The poly shapes take flg as fillRectPolyAng does: 1 half-transparent, 2 additive, and any
+	// other value draws nothing. Positions are doubled and offset like fillRectRGB, so outlines and
+	// arcs line up with the filled strips of the same rounded rectangle.
+	private void drawLinePoly(int x,int y,int x2,int y2,int z,int color,int flg)
+	{
+		if(flg != 1 && flg != 2) return;
+		if(draw_pos_bai_flg != 0)
+		{
+			x *= 2;	y *= 2;	x2 *= 2;	y2 *= 2;
+		}
+		x += shared_data.sys_2d_ofs_x;	x2 += shared_data.sys_2d_ofs_x;
+		y += shared_data.sys_2d_ofs_y;	y2 += shared_data.sys_2d_ofs_y;
+		Color c = new Color(((color >> 16) & 0xff)/255f, ((color >> 8) & 0xff)/255f, (color & 0xff)/255f, (flg == 1) ? 128/255f : 1f);
+		drawLine(x,y,x2,y2,c,1,(flg == 2) ? Glb.Def.SPR_BLEND_ADD : Glb.Def.SPR_BLEND_NORMAL);
+	}
+
+	// An arc of radii rx, ry around (cen_x, cen_y) from fast_angle through angle_max degrees, 0
+	// pointing right and 90 down, so 180..269 is the top-left quarter. Built in steps of at most
+	// 10 degrees.
+	private void drawCirclePoly(int rx,int ry,int cen_x,int cen_y,int z,int color,int fast_angle,int angle_max,int flg)
+	{
+		int a, na;
+		int px = cen_x + (int)System.Math.Round(rx * System.Math.Cos(fast_angle * System.Math.PI / 180));
+		int py = cen_y + (int)System.Math.Round(ry * System.Math.Sin(fast_angle * System.Math.PI / 180));
+		for(a = fast_angle; a <= angle_max; a = na)
+		{
+			na = a + 10;
+			if(na > angle_max + 1) na = angle_max + 1;
+			int nx = cen_x + (int)System.Math.Round(rx * System.Math.Cos(na * System.Math.PI / 180));
+			int ny = cen_y + (int)System.Math.Round(ry * System.Math.Sin(na * System.Math.PI / 180));
+			drawLinePoly(px,py,nx,ny,z,color,flg);
+			px = nx;
+			py = ny;
+		}
+	}
+
+	// The filled sector of drawCirclePoly's arc, as triangles from the centre.
+	private void fillCirclePoly(int rx,int ry,int cen_x,int cen_y,int z,int color,int fast_angle,int angle_max,int flg)
+	{
+		int a, na;
+		if(flg != 1 && flg != 2) return;
+		if(draw_pos_bai_flg != 0)
+		{
+			rx *= 2;	ry *= 2;	cen_x *= 2;	cen_y *= 2;
+		}
+		cen_x += shared_data.sys_2d_ofs_x;
+		cen_y += shared_data.sys_2d_ofs_y;
+		Color c = new Color(((color >> 16) & 0xff)/255f, ((color >> 8) & 0xff)/255f, (color & 0xff)/255f, (flg == 1) ? 128/255f : 1f);
+		int blend = (flg == 2) ? Glb.Def.SPR_BLEND_ADD : Glb.Def.SPR_BLEND_NORMAL;
+		float px = cen_x + rx * (float)System.Math.Cos(fast_angle * System.Math.PI / 180);
+		float py = cen_y + ry * (float)System.Math.Sin(fast_angle * System.Math.PI / 180);
+		for(a = fast_angle; a <= angle_max; a = na)
+		{
+			na = a + 10;
+			if(na > angle_max + 1) na = angle_max + 1;
+			float nx = cen_x + rx * (float)System.Math.Cos(na * System.Math.PI / 180);
+			float ny = cen_y + ry * (float)System.Math.Sin(na * System.Math.PI / 180);
+			fillTriangle(cen_x,cen_y,px,py,nx,ny,blend,c,c,c);
+			px = nx;
+			py = ny;
+		}
+	}
+
+	// The Xperia Play shoulder buttons arrive as the Shift keys; like the pad path of
+	// Input_GetButtonDown, no press counts while sys_key_clr_time runs.
+	private bool xplay_key_down_chk(KeyCode key)
+	{
+		if(sys_key_clr_time > 0) return false;
+		return Input.GetKeyDown(key);
+	}
 }

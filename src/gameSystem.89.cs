@@ -34,17 +34,17 @@ public partial class gameSystem
 	private string[]	keep_read_tex_name					= new string[200];
 	private int	mtl_idx;
 	private Material[]	mtl_tbl								= new Material[500];
-	private bool[]	cobj_data_del_flg					= null; // size ?;
-	private bool[]	cobj_tex_del_flg						= null; // size ?;
+	private bool[]	cobj_data_del_flg					= new bool[65];	// one per GSYS.cobj_data_obj slot
+	private bool[]	cobj_tex_del_flg						= new bool[200];	// one per tex_tbl slot
 	private Dictionary<long, int>	mtl_dict;
-	private int[]	mtl_flg								= null; // size ?;
-	private int[]	mtl_s								= null; // size ?;
-	private int[]	mtl_tcnt								= null; // size ?;
-	private int[]	mtl_tno								= null; // size ?;
-	private int[]	req_flg								= null; // size ?;
-	private int[]	req_mtl								= null; // size ?;
-	private int[]	req_tno								= null; // size ?;
-	private int[]	req_vcnt								= null; // size ?;
+	private int[]	mtl_flg								= new int[5000];	// per batch of one req_flush, at most one per request
+	private int[]	mtl_s								= new int[5000];
+	private int[]	mtl_tcnt								= new int[5000];
+	private int[]	mtl_tno								= new int[5000];
+	private int[]	req_flg								= new int[5000];
+	private int[]	req_mtl								= new int[5000];
+	private int[]	req_tno								= new int[5000];
+	private int[]	req_vcnt								= new int[5000];
 	private int	req_cnt;
 	private Color[][]	req_col								= new Color[5000][];
 	private Color	req_col2;

@@ -680,4 +680,15 @@ public partial class gameSystem{
 			}
 		}
 	}
+
+	// window_draw in its plain colour; a frame with the cursor bit (16384) takes colour 4, as the
+	// title's selected boxes do.
+	void window_draw3(GameLib app, int x, int y, int wh, int ht, int mode){
+		window_draw(app, x, y, wh, ht, mode, ((mode & 16384) != 0) ? 4 : 0, 100);
+	}
+
+	// Dims whatever lies under a full-screen menu (map, battle or title) to a quarter.
+	void draw_menu_back(GameLib app){
+		fillRectRGB(0, 0, 960, 640, unchecked((int)0xC0000000), 0, 1);
+	}
 }

@@ -19,16 +19,16 @@ public partial class gameSystem
 	private int	SysScreenSizeY;
 	private const int	TOUCH_CTRL_MAX = 2;	// touch_posi_idx_chk gives slot 0 (move pad) or 1
 	private string[]	ama_key								= {};
-	private object	ama_key_str;
+	private string	ama_key_str;
 	private long	end_off_key;
-	private int	in_key_work;
-	private int[]	key_idx_flg_tbl						= {};
+	private long	in_key_work;
+	private long[]	key_idx_flg_tbl						= new long[KEY_ALL_WORK_IDX];	// key number -> its joy bit, 1L << i; the start code fills it
 	private int	l2r2_flg;
 	private static long[]	last_sys_key_buff					= new long[2];
-	private int[,]	sys_buton_old_posi					= null; // size ?;
-	private int[]	sys_req_release_req					= null; // size ?;
-	private int[,]	touch_posi_work						= null; // size ?;
-	private int	out_key_work;
+	private int[,]	sys_buton_old_posi					= new int[TOUCH_CTRL_MAX,3];
+	private int[]	sys_req_release_req					= new int[KEY_ALL_WORK_IDX];
+	private int[,]	touch_posi_work						= new int[TOUCH_CTRL_MAX,5];
+	private long	out_key_work;
 	private long[,]	sys_button_key						= new long[120,15];
 	private static int[]	sys_button_set_idx					= new int[120];
 	private static int[,,]	sys_button_set_move					= new int[120,3,2];

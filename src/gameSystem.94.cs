@@ -20,9 +20,9 @@ public partial class gameSystem
 	private int[]	flick_start_x						= new int[4];
 	private int[]	flick_start_y						= new int[4];
 	private int[]	flick_time							= new int[4];
-	private int[]	drag_btn_list_all_num				= null; // size ?;
-	private int[]	drag_btn_select_idx					= null; // size ?;
-	private int[]	drag_btn_select_roll_cnt				= null; // size ?;
+	private int[]	drag_btn_list_all_num				= new int[3];
+	private int[]	drag_btn_select_idx					= new int[3];
+	private int[]	drag_btn_select_roll_cnt				= new int[3];
 	private int	sys_menu_csr_add_x_old;
 	private int	sys_menu_csr_add_y_old;
 	/// <summary>

@@ -10,7 +10,7 @@ public partial class gameSystem : MonoBehaviour
 	private int	icade_button_type_now;
 	private static int[][]	icade_key_code_tbl					= {};
 	private int	icade_opt_chg_btn;
-	private short[]	icade_button_type					= null; // size ?;
+	private short[]	icade_button_type					= new short[12];
 	private class CustomEquip
     {
         //装備カスタム

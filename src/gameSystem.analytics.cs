@@ -8,7 +8,7 @@ public partial class gameSystem {
 	private int[]	analytics_item_req_val				= new int[45];
 	private int[][]	analytics_item_send_idx_tbl			= {};
 	private string[][]	analytics_send_str					= {};
-	private sbyte[][]	analytics_option_mem					= null; // size ?;
+	private sbyte[][]	analytics_option_mem					= new sbyte[0][];	// one row per opt_chg_chk_tbl row (none yet)
 	private int[][]	opt_chg_chk_tbl						= {};
 
 	//アイテム計測リクエスト初期化

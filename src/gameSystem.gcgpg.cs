@@ -49,8 +49,8 @@ public partial class gameSystem {
 	private int	notify_x;
 	private int	notify_y;
 	private string	ns_msg_null;
-	private sbyte[]	game_center_save_back				= null; // size ?;
-	private sbyte[]	game_center_save_back_trans			= null; // size ?;
+	private sbyte[]	game_center_save_back				= new sbyte[8];
+	private sbyte[]	game_center_save_back_trans			= new sbyte[8];
 	private int[][]	trophy_tbl							= {};
 
 	//Initialise

@@ -971,4 +971,33 @@ public partial class gameSystem {
 		}
 	}
 
+	// Draws the cut (cx, cy, cw, ch) of the texture in image slot tex_idx at size percent, with the
+	// alpha flags of draw_ptn_sub (1 half, 2 additive, 4 dark, 5 draw_req_alpha) and the turn and
+	// mirror of app.trans_mode. z has no use in 2D.
+	void drawTex_base(GameLib app, int tex_idx, int x, int y, int z, int alpha_flg, int cx, int cy, int cw, int ch, int size) {
+		int a = 0;
+		int alpha = 100;
+		if (app.trans_mode >= 4) shared_data.sprite_hanten_flg = 1;
+		if (alpha_flg == 2) a = 512 << 3;
+		else if (alpha_flg == 1) alpha = KEY_DIR_ANA_ALL;
+		else if (alpha_flg == 4) a = 1024 << 3;
+		else if (alpha_flg == 5) alpha = app.draw_req_alpha;
+		SprReqSub(shared_data.all_img[tex_idx], x, y, cx, cy, cw, ch, 0, 0, size, size, (app.trans_mode & 3) * 90, -1, a, alpha, 100);
+		shared_data.sprite_hanten_flg = 0;
+	}
+
+	// drawTex for the cut rect {x, y, w, h} of the texture instead of the whole of it.
+	void drawTex_cut(GameLib app, int tex_idx, int x, int y, int alpha_flg, int center_flg, int clip_flg, int[] rect) {
+		if (tex_idx >= 0 && app.texture_load_flg[tex_idx]) {
+			if (center_flg != 0) {
+				x -= rect[2] / 2;
+				y -= rect[3] / 2;
+			}
+			drawTex_base(app, tex_idx, x, y, 0, alpha_flg, rect[0], rect[1], rect[2], rect[3], app.draw_tex_scale);
+			if (clip_flg != 2) {
+				i3d_flush();
+			}
+		}
+	}
+
 }

@@ -3241,4 +3241,136 @@ public partial class gameSystem
         }
         return 0;
     }
+
+    /// <summary>
+    /// Sets a script flag. The vehicle flags 54 (ship), 58 (airship) and 65 (third vehicle) are read
+    /// through world_flg_ride_map_get, so they are also written to the current world's ride flag.
+    /// </summary>
+    private void scr_flg_set(GameLib app, int num, int value)
+    {
+        app.scr_flg[num] = (sbyte)value;
+        if (num == KEY_SENSOR_INIT)
+        {
+            world_flg_ride_map_set(app, 1, value);
+        }
+        else if (num == 58)
+        {
+            world_flg_ride_map_set(app, 2, value);
+        }
+        else if (num == 65)
+        {
+            world_flg_ride_map_set(app, 3, value);
+        }
+    }
+
+    // Message and movement scripts store variables here; the engine-reserved ones keep their side
+    // effects in script opcode 0x18 alone.
+    private void scr_hensu_set(GameLib app, int num, int value)
+    {
+        app.scr_hensu[num] = (short)value;
+    }
+
+    // A sum built by %A stays within what a non-negative 16-bit variable holds.
+    private int hensu_min_max_chk(int num, int value)
+    {
+        if (value < 0)
+        {
+            return 0;
+        }
+        if (value > short.MaxValue)
+        {
+            return short.MaxValue;
+        }
+        return value;
+    }
+
+    /// <summary>
+    /// Reads up to cnt numbers of a move point's *E, *D, *U, *F or *H code into slot of that point;
+    /// a ')' ends the list early. *E keeps the five efe_set arguments as low bytes, with the high
+    /// bytes that kinds 11, 12 and 17 read in bytes 5 and 6.
+    /// </summary>
+    private void scr_eve_move_para_set(GameLib app, string menustr, string src, char ch, int pointCnt, int slot, int cnt)
+    {
+        int[] para = new int[5];
+        for (int i = 0; i < cnt && app.str_end_cod != ')'; i++)
+        {
+            para[i] = str_num_get(app, menustr, app.str_num_idx, ",)");
+        }
+        switch (ch)
+        {
+            case 'E':
+                for (int i = 0; i < 5; i++)
+                {
+                    app.wk_move_efe_para[pointCnt][i] = (sbyte)para[i];
+                }
+                if (para[0] == 17)
+                {
+                    app.wk_move_efe_para[pointCnt][5] = (sbyte)(para[3] >> 8);
+                    app.wk_move_efe_para[pointCnt][6] = (sbyte)(para[3] >> 16);
+                }
+                else
+                {
+                    app.wk_move_efe_para[pointCnt][5] = (sbyte)(para[2] >> 8);
+                    app.wk_move_efe_para[pointCnt][6] = (sbyte)(para[3] >> 8);
+                }
+                break;
+            case 'D':
+            case 'U':
+            case 'F':
+                if (slot < app.wk_move_fset_para[pointCnt].Length)
+                {
+                    app.wk_move_fset_para[pointCnt][slot][0] = (short)para[0];
+                    app.wk_move_fset_para[pointCnt][slot][1] = (short)(ch == 'U' ? 1 : para[1]);
+                }
+                break;
+            case 'H':
+                if (slot < app.wk_move_hset_para[pointCnt].Length)
+                {
+                    app.wk_move_hset_para[pointCnt][slot][0] = (short)para[0];
+                    app.wk_move_hset_para[pointCnt][slot][1] = (short)para[1];
+                }
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Draws one line whose colour changes are written as %Cn% (n indexes col_tbl), the form
+    /// get_wep_name_code gives in mode 0, starting in colour col. cen 1 centres the visible text on
+    /// x; type goes to drawString_sub. The caller's colour is restored afterwards.
+    /// </summary>
+    private void _code_drawString2(GameLib app, string str, int x, int y, int col, int cen, int type)
+    {
+        int i;
+        int keep_col = shared_data.now_col;
+        // Splitting on '%' leaves text at even indexes and code bodies at odd ones.
+        string[] part = str.Split('%');
+        if (cen != 0)
+        {
+            int w = 0;
+            for (i = 0; i < part.Length; i += 2)
+            {
+                w += get_str_width(part[i]);
+            }
+            x -= w / 2;
+        }
+        for (i = 0; i < part.Length; i++)
+        {
+            if ((i & 1) != 0)
+            {
+                if (part[i].Length > 1 && part[i][0] == 'C')
+                {
+                    int.TryParse(part[i].Substring(1), out col);
+                }
+                continue;
+            }
+            if (part[i].Length == 0)
+            {
+                continue;
+            }
+            __setColor(app, (col >= 0 && col < col_tbl.Length) ? col_tbl[col] : keep_col);
+            drawString_sub(app, part[i], x, y, type & ~1);
+            x += get_str_width(part[i]);
+        }
+        __setColor(app, keep_col);
+    }
 }

@@ -16,9 +16,9 @@ public partial class gameSystem
 	private short[]	item_heal_mp_add_tbl					= {};
 	private short[]	item_skill_gage_add_tbl				= {};
 	private int[]	non_jaaku_mon_tbl					= {};
-	private int[]	result_kmame_chishiki				= null; // size ?;
-	private int[]	result_mame_chishiki					= null; // size ?;
-	private int[]	slot_param_mode_rnd_tbl				= null; // size ?;
+	private int[]	result_kmame_chishiki				= {};
+	private int[]	result_mame_chishiki					= {};
+	private int[]	slot_param_mode_rnd_tbl				= {};
 	#region [行動ゲージのリザルト初期設定関数]
 	/// <summary>
 	/// Walks the turn queue in order and rescales btl_act_que_time_cnt for one side. Mode 0 scales

@@ -17,7 +17,7 @@ public partial class gameSystem {
 	public const int	KEY_DIR_ANA_ALL2 = 51;
 	public const long	_KEY_DIR_ANA_ALL3					= 1L << KEY_DIR_ANA_ALL3;
 	public const long	_KEY_DIR_ANA_ALL4					= 1L << KEY_DIR_ANA_ALL4;
-	private sbyte[]	opt_dat_idx_clr						= null; // size ?;
+	private sbyte[]	opt_dat_idx_clr						= {};
 	private sbyte[]	opt_dat_idx_nor						= {};
 	private string[][]	opt_dat_str							= {};
 	private int[]	opt_idx_cnt							= {};

@@ -22,26 +22,26 @@ public partial class gameSystem
 	private int[]	drag_start_x							= new int[3];
 	private int[]	drag_start_y							= new int[3];
 	private int[]	drag_time							= new int[3];
-	private int[]	drag_btn_add_idx						= null; // size ?;
-	private int[]	drag_btn_add_posx					= null; // size ?;
-	private int[]	drag_btn_add_posy					= null; // size ?;
-	private int[]	drag_btn_addx						= null; // size ?;
-	private int[]	drag_btn_addy						= null; // size ?;
-	private int[]	drag_btn_gyo							= null; // size ?;
-	private int[]	drag_btn_hosei_addx					= null; // size ?;
-	private int[]	drag_btn_hosei_addy					= null; // size ?;
-	private int[]	drag_btn_hoseix						= null; // size ?;
-	private int[]	drag_btn_hoseiy						= null; // size ?;
-	private int[]	drag_btn_idx							= null; // size ?;
-	private int[]	drag_btn_mode						= null; // size ?;
-	private int[]	drag_btn_retu						= null; // size ?;
-	private int[]	drag_btn_spdx						= null; // size ?;
-	private int[]	drag_btn_spdy						= null; // size ?;
-	private int[]	drag_btn_stat						= null; // size ?;
-	private int[]	drag_btn_width						= null; // size ?;
-	private int[]	drag_key_area_addx					= null; // size ?;
-	private int[]	drag_key_area_addy					= null; // size ?;
-	private int[]	drag_key_area_xlen					= null; // size ?;
+	private int[]	drag_btn_add_idx						= new int[3];
+	private int[]	drag_btn_add_posx					= new int[3];
+	private int[]	drag_btn_add_posy					= new int[3];
+	private int[]	drag_btn_addx						= new int[3];
+	private int[]	drag_btn_addy						= new int[3];
+	private int[]	drag_btn_gyo							= new int[3];
+	private int[]	drag_btn_hosei_addx					= new int[3];
+	private int[]	drag_btn_hosei_addy					= new int[3];
+	private int[]	drag_btn_hoseix						= new int[3];
+	private int[]	drag_btn_hoseiy						= new int[3];
+	private int[]	drag_btn_idx							= new int[3];
+	private int[]	drag_btn_mode						= new int[3];
+	private int[]	drag_btn_retu						= new int[3];
+	private int[]	drag_btn_spdx						= new int[3];
+	private int[]	drag_btn_spdy						= new int[3];
+	private int[]	drag_btn_stat						= new int[3];
+	private int[]	drag_btn_width						= new int[3];
+	private int[]	drag_key_area_addx					= new int[3];
+	private int[]	drag_key_area_addy					= new int[3];
+	private int[]	drag_key_area_xlen					= new int[3];
 	//ドラッグ管理
 	/*---------------------------------------------------------
 	 * work   :ドラッグの座標取得

@@ -18,13 +18,13 @@ namespace UnityEngine
 	public enum TextureFormat { ARGB32 = 5 }
 
 	// Other phases are fed by the host as numbers (Moved 1, Stationary 2, Ended 3, Canceled 4).
-	public enum TouchPhase { Began = 0 }
+	public enum TouchPhase { Began = 0, Moved = 1, Ended = 3, Canceled = 4 }
 
 	public enum WrapMode { Loop = 2, ClampForever = 8 }
 
 	public enum KeyCode
 	{
-		Return = 13,
+		Return = 13, Escape = 27,
 		A = 97, B = 98, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
 		N = 110, O = 111, P = 112, R = 114, T = 116, U = 117, V = 118, X = 120, Y = 121,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,

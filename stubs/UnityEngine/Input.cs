@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		int m_fingerId;
 		TouchPhase m_phase;
-		internal Vector2 position;
+		public Vector2 position;
 
 		internal Touch(int fingerId, TouchPhase phase, Vector2 position)
 		{

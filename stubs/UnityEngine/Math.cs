@@ -5,8 +5,8 @@ namespace UnityEngine
 {
 	public struct Vector2
 	{
-		internal float x;
-		internal float y;
+		public float x;
+		public float y;
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 	}

@@ -46,6 +46,9 @@ namespace UnityEngine
 		float m_volume = 1f;
 
 		public float volume { get => m_volume; set => m_volume = value; }
+		// No sound device: a play is counted so the host can see it.
+		public int playCount;
+		public void Play() { playCount++; }
 	}
 
 	// Only named by the game (`using Random = UnityEngine.Random;`); no member is used.

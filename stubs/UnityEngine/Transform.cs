@@ -21,6 +21,18 @@ namespace UnityEngine
 			if (p != null) p.children.Add(this);
 		}
 
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			Vector3 pos = position;
+			Quaternion rot = rotation;
+			SetParent(p);
+			if (worldPositionStays)
+			{
+				position = pos;
+				rotation = rot;
+			}
+		}
+
 		internal Matrix4x4 LocalToWorld
 		{
 			get

@@ -1,0 +1,83 @@
+// The host's part: builds what the game's Unity scene holds, ticks frames through the stand-in's
+// player loop and turns typed commands into input, printing what the screen shows.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public class Host
+{
+	public gameSystem Game;
+	readonly TextWriter output;
+
+	public Host(TextWriter output)
+	{
+		this.output = output;
+		Player.RethrowExceptions = true;
+		GameObject cam = new GameObject("Main Camera");
+		cam.AddComponent<Camera>();
+		new GameObject("Particle2").AddComponent<ParticleScript2>();
+		Game = cam.AddComponent<gameSystem>();
+	}
+
+	public gameSystem.GameLib App => Game.gameLibWork;
+
+	// Screen points are layout points: (0,0) top left of the 960x640 layout.
+	static Vector2 Screen(float x, float y) => new Vector2(x, Player.ScreenHeight - y);
+
+	public void Tap(float x, float y)
+	{
+		Player.AddTouch(0, TouchPhase.Began, Screen(x, y));
+		Player.Tick();
+		Player.AddTouch(0, TouchPhase.Ended, Screen(x, y));
+		Player.Tick();
+	}
+
+	public void Drag(float x1, float y1, float x2, float y2, int steps)
+	{
+		Player.AddTouch(0, TouchPhase.Began, Screen(x1, y1));
+		Player.Tick();
+		for (int i = 1; i <= steps; i++)
+		{
+			Player.AddTouch(0, TouchPhase.Moved, Screen(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps));
+			Player.Tick();
+		}
+		Player.AddTouch(0, TouchPhase.Ended, Screen(x2, y2));
+		Player.Tick();
+	}
+
+	public void Key(KeyCode key, int frames)
+	{
+		Player.SetKey(key, true);
+		Player.Tick(Math.Max(1, frames));
+		Player.SetKey(key, false);
+		Player.Tick();
+	}
+
+	public string Screen()
+	{
+		return "phase " + App.gamPha + " mode " + App.gamMod + "\n" + Player.ScreenTextDump();
+	}
+
+	// Runs one command line; false when it is not understood.
+	public bool Run(string line)
+	{
+		string[] w = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0 || w[0].StartsWith("#")) return true;
+		switch (w[0])
+		{
+		case "frames": Player.Tick(w.Length > 1 ? int.Parse(w[1]) : 1); return true;
+		case "tap": Tap(float.Parse(w[1]), float.Parse(w[2])); return true;
+		case "drag": Drag(float.Parse(w[1]), float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4]), 5); return true;
+		case "press":
+		case "hold":
+			KeyCode key;
+			if (!Enum.TryParse(w[1], true, out key)) return false;
+			Key(key, w[0] == "hold" && w.Length > 2 ? int.Parse(w[2]) : 1);
+			return true;
+		case "back": Key(KeyCode.Escape, 1); return true;
+		case "screen": output.WriteLine(Screen()); return true;
+		}
+		return false;
+	}
+}
