@@ -14,9 +14,12 @@ public class Host
 	{
 		this.output = output;
 		Player.RethrowExceptions = true;
-		GameObject cam = new GameObject("Main Camera");
+		GameObject cam = new GameObject();
+		cam.name = "Main Camera";
 		cam.AddComponent<Camera>();
-		new GameObject("Particle2").AddComponent<ParticleScript2>();
+		GameObject particle = new GameObject();
+		particle.name = "Particle2";
+		particle.AddComponent<ParticleScript2>();
 		Game = cam.AddComponent<gameSystem>();
 	}
 

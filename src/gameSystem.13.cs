@@ -5,7 +5,6 @@ using Random = UnityEngine.Random;
 public partial class gameSystem{
 	public const long	_KEY_DIR_NUM = 0xC3FFFC000L;	// the menu slot keys, the mask tested just before its one use
 	private int[][]	item_heal_hmp_add_tbl				= {};
-	private Delegate	menu_memo_init;
 	private int	menu_ret_req_flg;
 	private int	menu_ret_snd_cancel_flg;
 	private sbyte	menu_stat_img_set_flg;
@@ -1725,5 +1724,80 @@ public partial class gameSystem{
 			}
 		}
 		app.cptDrw |= app.mnuFlg ;
+	}
+	
+	// The cursor sel_ctrl moves: selNum from 0 below selMax; selVec 0 is a column (up and down),
+	// 1 a row (left and right), 2 a grid selXlen wide; selLoopMode 1 wraps at the ends.
+	private void sel_ctrl_sub_init( GameLib app, int vec, int num, int max, int xlen, int loop )
+	{
+		app.selVec = vec ;
+		app.selNum = num ;
+		app.selMax = max ;
+		app.selXlen = xlen ;
+		app.selLoopMode = loop ;
+	}
+	
+	private void sel_ctrl_init( GameLib app, int vec, int num, int max )
+	{
+		sel_ctrl_sub_init( app, vec, num, max, 1, 1 ) ;
+	}
+	
+	// Moves selNum by the held-key repeat (joyCnt), with the cursor sound, and returns it. A tap
+	// on a tagged button has already put that button's number in selNum (sys_key_chk).
+	private int sel_ctrl( GameLib app )
+	{
+		int num, start, xlen, col, top ;
+		bool loop = app.selLoopMode != 0 ;
+		
+		if( app.selMax <= 0 ){
+			return app.selNum ;
+		}
+		num = app.selNum ;
+		if( num < 0 || num >= app.selMax ){
+			num = 0 ;
+		}
+		start = num ;
+		xlen = 1 ;
+		if( app.selVec == 1 ){
+			xlen = app.selMax ;
+		} else if( app.selVec == 2 && app.selXlen > 1 ){
+			xlen = app.selXlen ;
+		}
+		col = num % xlen ;
+		top = num - col ;
+		if( app.selVec != 0 && ( app.joyCnt & 128 ) != 0 ){
+			if( col > 0 ){
+				num -- ;
+			} else if( loop ){
+				num = System.Math.Min( top + xlen, app.selMax ) - 1 ;
+			}
+		} else if( app.selVec != 0 && ( app.joyCnt & 64 ) != 0 ){
+			if( col + 1 < xlen && num + 1 < app.selMax ){
+				num ++ ;
+			} else if( loop ){
+				num = top ;
+			}
+		} else if( app.selVec != 1 && ( app.joyCnt & 1 ) != 0 ){
+			if( num - xlen >= 0 ){
+				num -= xlen ;
+			} else if( loop ){
+				// the last row that has this column
+				num = ( app.selMax - 1 ) / xlen * xlen + col ;
+				if( num >= app.selMax ){
+					num -= xlen ;
+				}
+			}
+		} else if( app.selVec != 1 && ( app.joyCnt & 8 ) != 0 ){
+			if( num + xlen < app.selMax ){
+				num += xlen ;
+			} else if( loop ){
+				num = col ;
+			}
+		}
+		if( num != start ){
+			snd_req_sub( app, KEY_DIR_8, 1 ) ;
+		}
+		app.selNum = num ;
+		return num ;
 	}
 }

@@ -985,4 +985,39 @@ public partial class gameSystem
 
         app.scr_hensu[765] = get_now_quest(app, app.scr_flg, 0);
     }
+
+    // A status gauge: num of num_max fills that share of a 94 x 8 bar at (x, y). type picks the
+    // colour: 0 HP (red once at a fifth or less), 1 MP, 3 EP, 4 the response gauge.
+    private void stat_gage_draw(gameSystem.GameLib app, int num, int num_max, int x, int y, int type)
+    {
+        this.stat_gage_draw_sub(app, num, num_max, x, y, type, 100, 100);
+    }
+
+    // stat_gage_draw at x_scale and y_scale percent of the bar's size. The current colour is left
+    // alone, since callers draw the figures next to the bar in it.
+    private void stat_gage_draw_sub(gameSystem.GameLib app, int num, int num_max, int x, int y, int type, int x_scale, int y_scale)
+    {
+        int[] gage_col_tbl = { 0x20e040, 0x40a0ff, 0xe0e040, 0xffb000, 0xff8000 };
+        int w = 94 * x_scale / 100;
+        int h = 8 * y_scale / 100;
+        int len = 0;
+        int col = gage_col_tbl[(type >= 0 && type < gage_col_tbl.Length) ? type : 0];
+        if (num_max > 0 && num > 0)
+        {
+            len = (int)((long)w * num / num_max);
+            if (len > w)
+            {
+                len = w;
+            }
+        }
+        if (type == 0 && num * 5 <= num_max)
+        {
+            col = 0xff3020;
+        }
+        this.fillRectRGB(x, y, w, h, unchecked((int)0xFF202020), 0, 1);
+        if (len > 0)
+        {
+            this.fillRectRGB(x, y, len, h, col | unchecked((int)0xFF000000), 0, 1);
+        }
+    }
 }

@@ -682,6 +682,40 @@ public partial class gameSystem
 		return max;
 	}
 	
+	// Adds add to the play record counter at scr_hensu[idx] (the records screen lists them) and
+	// lets trophy_data_chk look at it. Counters read through sint_get take two words and stop at
+	// 99999999, the rest one word; 1012, the best combo, keeps the larger value instead of adding.
+	void Update_Counter(GameLib app,int idx,long add)
+	{
+		int[] two_word_tbl = {1005, 1007, 1010, 1073, 1075, 1085, 1097, 1099, 1101, 1103};
+		long w;
+		
+		if(System.Array.IndexOf(two_word_tbl, idx) >= 0)
+		{
+			w = sint_get(app,app.scr_hensu,idx) + add;
+			if(w > 99999999)
+				w = 99999999;
+			sint_set(app,app.scr_hensu,idx,(int)w);
+		}
+		else
+		{
+			w = app.scr_hensu[idx];
+			if(idx == 1012)
+			{
+				if(add > w)
+					w = add;
+			}
+			else
+			{
+				w += add;
+			}
+			if(w > short.MaxValue)
+				w = short.MaxValue;
+			app.scr_hensu[idx] = (short)w;
+		}
+		trophy_data_chk(app, idx);
+	}
+	
 	void hen_gold_add(GameLib app,int gold)
 	{
 		int w;

@@ -871,4 +871,18 @@ public partial class gameSystem {
 		}
 		return retu ;
 	}
+
+	// Party size: the filled slots among scr_hensu[269..274], where -1 is empty.
+	int player_num_get( GameLib app )
+	{
+		int i ;
+		int retu = 0 ;
+		
+		for( i=0 ;i<6 ;i++ ) {
+			if( app.scr_hensu[269 + i] >= 0 ) {
+				retu++ ;
+			}
+		}
+		return retu ;
+	}
 }

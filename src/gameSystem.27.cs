@@ -722,4 +722,76 @@ public partial class gameSystem {
         ushort pos = 4;
         this.sel_ctrl_init(app, 0, sel, (int)pos);
     }
+
+    /// <summary>
+    /// Stores name for character chr as name_str_tbl indices in its ten two-byte slots at
+    /// scr_flg[1352 + chr * 20], low byte first. A code of 67 or more takes two slots, the second
+    /// left empty; empty slots are -1, and characters missing from the table are dropped.
+    /// </summary>
+    private void name_data_set(GameLib app, string name, int chr)
+    {
+        short[] work = new short[10];
+        int pos = 0;
+        for (int i = 0; i < 10; i++)
+        {
+            work[i] = -1;
+        }
+        for (int i = 0; i < name.Length && pos < 10; i++)
+        {
+            int code = this.get_char_to_idx(name[i]);
+            if (code < 0)
+            {
+                continue;
+            }
+            if (code >= 67 && pos >= 9)
+            {
+                break;
+            }
+            work[pos] = (short)code;
+            pos += (code >= 67) ? 2 : 1;
+        }
+        for (int i = 0; i < 10; i++)
+        {
+            app.scr_flg[1352 + chr * 20 + i * 2] = (sbyte)(work[i] & 255);
+            app.scr_flg[1352 + chr * 20 + i * 2 + 1] = (sbyte)((work[i] >> 8) & 255);
+        }
+    }
+
+    /// <summary>
+    /// Rebuilds ply_name_tbl[chr] from the codes name_data_set stored.
+    /// </summary>
+    private void name_str_set(GameLib app, int chr)
+    {
+        System.Text.StringBuilder name = new System.Text.StringBuilder();
+        int sub = 1352 + chr * 20;
+        for (int pos = 0; pos < 10; pos++)
+        {
+            int code = (short)((app.scr_flg[sub + pos * 2] & 255) | ((app.scr_flg[sub + pos * 2 + 1] & 255) << 8));
+            if (code >= 0 && code < this.name_str_tbl.Length)
+            {
+                name.Append(this.name_str_tbl[code]);
+                if (code >= 67)
+                {
+                    pos++;
+                }
+            }
+        }
+        app.ply_name_tbl[chr] = name.ToString();
+    }
+
+    /// <summary>
+    /// The entered name of character chr, or its default name while it has none.
+    /// </summary>
+    private string get_chr_name(GameLib app, int chr)
+    {
+        if (chr >= 0 && chr < app.ply_name_tbl.Length && !string.IsNullOrEmpty(app.ply_name_tbl[chr]))
+        {
+            return app.ply_name_tbl[chr];
+        }
+        if (chr >= 0 && chr < this.chr_name_tbl.Length)
+        {
+            return this.chr_name_tbl[chr];
+        }
+        return string.Empty;
+    }
 }

@@ -5,8 +5,8 @@ public partial class gameSystem
 	private bool	kakin_point_henkou;
 	private string[][]	map_ptn_file_tbl						= {};
 	private int[][]	map_zoom_limit_tbl					= {};
-	private int[]	title_bg_spd_tbl						= {};
-	private int[]	title_bg_y_tbl						= {};
+	private int[]	title_bg_spd_tbl						= { 65535, 98302, 131070 };
+	private int[]	title_bg_y_tbl						= { 40, 100, 160, 220 };
 	private int[][]	top_half_area_tbl					= {};
 	private int	twitter_req_mode;
 	private int	twitter_req_time;
@@ -742,6 +742,17 @@ public partial class gameSystem
 		return ptn;
 	}
 
+	// スキルアイコン: magic takes its element's icon (70 + element, as the ACE items), the other
+	// skills the weapon icon; -1 for no skill.
+	int get_skill_icon(int skill_no)
+	{
+		if (skill_no < 0)
+		{
+			return -1;
+		}
+		return (skill_no < 108) ? 70 + skill_zoku_get(skill_no) : 85;
+	}
+
 	int all_zoku_max_chk(GameLib app, int chr)
 	{
 		int i;
@@ -922,5 +933,105 @@ public partial class gameSystem
 			twitter_sel_idx = 0;
 			app.not_flip_cnt = 1;
 		}
+	}
+
+	// HP a heal skill restores when cast with magic power mnd by the member in party slot idx: its
+	// power (column 7) raised by a twenty-fifth of it per point of magic. Skills of type 10 that
+	// heal no HP (status cures 17-20, revival 22, escape 117, float 133, ward 250, 259) and all other
+	// types give 0.
+	int heel_hp_damage_get(GameLib app, int mnd, int skl_no, int idx)
+	{
+		int[] no_heal = { KEY_DIR_3, KEY_DIR_4, KEY_DIR_5, KEY_DIR_6, KEY_DIR_8, 117, 133, 250, 259 };
+		if (skill_data_tbl[skl_no][2] != 10)
+		{
+			return 0;
+		}
+		for (int i = 0; i < no_heal.Length; i++)
+		{
+			if (skill_data_tbl[skl_no][8] == no_heal[i] || skill_data_tbl[skl_no][9] == no_heal[i])
+			{
+				return 0;
+			}
+		}
+		int heal = skill_data_tbl[skl_no][7] + skill_data_tbl[skl_no][7] * mnd / 25;
+		if (idx >= 0)
+		{
+			heal = bskill_pw_get(app, app.scr_hensu[269 + idx], skl_no, heal, 0);
+		}
+		return heal > 99999 ? 99999 : heal;
+	}
+
+	// Text offered for sharing: mode 0 from the menu, 1 to 3 after a rare gacha draw, 4 to 7 for
+	// the damage milestones (scr_flg 223 to 226).
+	string twitter_str_get(GameLib app)
+	{
+		if (twitter_req_mode >= 1 && twitter_req_mode <= 3)
+		{
+			return "聖なる武器の塔でレア武器を手に入れた！";
+		}
+		if (twitter_req_mode >= 4)
+		{
+			return string.Format("{0}ダメージを記録した！", slong_get(app, app.scr_hensu, 1079));
+		}
+		return string.Format("{0}たちと冒険中！", get_chr_name(app, app.scr_hensu[269]));
+	}
+
+	// Share prompt opened by twitter_req: yes hands the text to the share service, which may fail.
+	// A milestone prompt (modes 4 to 7) is asked once: its sys_save byte 73 + mode is set whatever
+	// the answer. The prompt takes this frame's keys, so nothing under it reacts to them.
+	void twitter_ctrl(GameLib app)
+	{
+		int sel = -1;
+		if ((app.joyTrg & 786432L) != 0)
+		{
+			// Touch keys 18 and 19 of the yes/no window: touching the chosen answer confirms it.
+			int i = get_sc_key_idx(app.joyTrg & 786432L) - 4;
+			if (i == twitter_sel_idx)
+			{
+				sel = i;
+			}
+			else
+			{
+				twitter_sel_idx = i;
+				snd_req_sub(app, KEY_DIR_8, 1);
+			}
+		}
+		else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0)
+		{
+			sel = 1;
+		}
+		else if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+		{
+			sel = twitter_sel_idx;
+		}
+		else if ((app.joyTrg & 192L) != 0)
+		{
+			twitter_sel_idx ^= 1;
+			snd_req_sub(app, KEY_DIR_8, 1);
+		}
+		if (sel != -1)
+		{
+			snd_req_sub(app, KEY_DIR_9, 1);
+			if (sel == 0 && !Share.post(twitter_str_get(app)))
+			{
+				dialog(app, "投稿できませんでした。");
+			}
+			if (twitter_req_mode >= 4 && twitter_req_mode <= 7)
+			{
+				app.sys_save[73 + twitter_req_mode] = 1;
+				data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
+			}
+			twitter_req_stat = 0;
+			app.not_flip_cnt = 1;
+		}
+		app.joyTrg = 0;
+		app.joyCnt = 0;
+	}
+
+	void twitter_draw(GameLib app)
+	{
+		string[] str = { twitter_str_get(app), "ツイッターに投稿しますか？" };
+		fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
+		sel_window_draw(app, 8, 205, str, menu_sel_ans_str_tbl[7], 2, twitter_sel_idx + 1 & 1, 19, 1);
 	}
 }

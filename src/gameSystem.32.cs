@@ -13,6 +13,17 @@ public partial class gameSystem
 	private sbyte[]	icade_opt_typ_tbl					= {};
 	private int[]	tougijyou_btl_cnt_tbl				= {};
 	private double[,]	ueki_syuukaku_time					= new double[0,0];
+	// Opens the iCade button setup on its first row: icade_config_ctrl puts the cursor on
+	// selOption on its first frame, since _selNum is -1 then, and no button swap is pending.
+	private void icade_config_init(GameLib app)
+	{
+		app.selOption = 0;
+		app.selOpt = 0;
+		icade_opt_chg_btn = -1;
+		shared_data.menu_select_flg = 0;
+		icade_key_csr_init();
+	}
+
 	private void icade_config_ctrl(GameLib app)
 	{
 		shared_data.key_spr_not_draw = 0;

@@ -15,6 +15,9 @@ public partial class gameSystem
 	private int[]	mark_alpha_tbl						= {};
 	private int	mini_map_posi;
 	private int	mini_map_posi_w;
+	private int	mini_map_point_map = -1;	// area << 2 | place the marks below belong to
+	private int	mini_map_point_cnt;
+	private int[,]	mini_map_point = new int[64, 5];	// x, y, w, h (dots), kind
 	//*******************************************************************************
 	//	マップ描画
 	//*******************************************************************************
@@ -855,6 +858,56 @@ public partial class gameSystem
 		return pos;
 	}
 
+	// Straight-line distance, rounded by get_sqrt: (0,0) to (3,4) gives 5.
+	int sub_dis_get( gameSystem.GameLib app, int x1, int y1, int x2, int y2 )
+	{
+		long subX = x2 - x1;
+		long subY = y2 - y1;
+
+		return get_sqrt( subX * subX + subY * subY );
+	}
+
+	// Distance without the root: the longer side plus half the shorter, at most about 12 percent
+	// over the true distance; (0,0) to (3,4) gives 5.
+	int sub_dis_get_light( gameSystem.GameLib app, int x1, int y1, int x2, int y2 )
+	{
+		int		subX, subY;
+
+		subX = x2 - x1;
+		if( subX < 0 ) {
+			subX *= -1;
+		}
+		subY = y2 - y1;
+		if( subY < 0 ) {
+			subY *= -1;
+		}
+		if( subX > subY ) {
+			return ( subX + subY / 2 );
+		}
+		return ( subY + subX / 2 );
+	}
+
+	// Direction from (x1,y1) to (x2,y2) in whole degrees 0..359, counted the way chr_spd_set
+	// splits a speed: 0 toward larger x, 90 toward smaller y (up the screen), 180 left, 270 down.
+	short sub_deg_get( gameSystem.GameLib app, int x1, int y1, int x2, int y2 )
+	{
+		int deg = (int)System.Math.Round( System.Math.Atan2( y1 - y2, x2 - x1 ) * 180 / System.Math.PI );
+
+		if( deg < 0 ) {
+			deg += 360;
+		}
+		if( deg >= 360 ) {
+			deg -= 360;
+		}
+		return (short)deg;
+	}
+
+	// Product of a speed and a sin_get/cos_get value, whose 1.0 is 65536 (_KEY_DIR_2).
+	int mulFX( gameSystem.GameLib app, int a, int b )
+	{
+		return (int)( (long)a * b / _KEY_DIR_2 );
+	}
+
 	int sub_dis_get2( gameSystem.GameLib app, int x1, int y1, int x2, int y2 )
 	{
 		int		subX, subY;
@@ -1128,5 +1181,98 @@ public partial class gameSystem
 
 			}
 		}
+	}
+
+	//-------------------------------------------------------------------------------
+	//	Minimap marks of the current map in dots: kind 2 an exit, 3 an unopened chest, -1 an opened
+	//	chest; kind 1 removes the mark at x, y. The marks start over when the map changes.
+	//-------------------------------------------------------------------------------
+	void mini_map_point_set( gameSystem.GameLib app, int x, int y, int w, int h, int kind )
+	{
+		int i, j;
+		int map = app.scr_hensu[ 299 ] << 2 | app.scr_hensu[ 300 ];
+
+		if( mini_map_point_map != map ) {
+			mini_map_point_map = map;
+			mini_map_point_cnt = 0;
+		}
+		for( i = 0; i < mini_map_point_cnt; i ++ ) {
+			if( mini_map_point[ i, 0 ] == x && mini_map_point[ i, 1 ] == y ) {
+				break;
+			}
+		}
+		if( kind == 1 ) {
+			// The last mark takes the place of the removed one.
+			if( i < mini_map_point_cnt ) {
+				mini_map_point_cnt --;
+				for( j = 0; j < 5; j ++ ) {
+					mini_map_point[ i, j ] = mini_map_point[ mini_map_point_cnt, j ];
+				}
+			}
+			return;
+		}
+		if( i == mini_map_point_cnt ) {
+			if( i >= mini_map_point.GetLength( 0 ) ) {
+				return;
+			}
+			mini_map_point_cnt ++;
+		}
+		mini_map_point[ i, 0 ] = x;
+		mini_map_point[ i, 1 ] = y;
+		mini_map_point[ i, 2 ] = w;
+		mini_map_point[ i, 3 ] = h;
+		mini_map_point[ i, 4 ] = kind;
+	}
+
+	//-------------------------------------------------------------------------------
+	//	Minimap in the top right corner: the map around the followed character shrunk by
+	//	mini_map_zoom (sized by game_map_show_init when the map loads), the marks, then the
+	//	frame. Image maps (mini_map_png_act) are shown by game_map_show instead.
+	//-------------------------------------------------------------------------------
+	void mini_map_draw( gameSystem.GameLib app )
+	{
+		int i, x, y, zw, zh, dw, dh, ox, oy, px, py, beforeTex;
+
+		if( app.mini_map_zoom <= 0 || app.mini_map_png_act != 0 ) {
+			return;
+		}
+		zw = app.mini_map_put_w * 60 / app.mini_map_zoom;
+		zh = app.mini_map_put_h * 60 / app.mini_map_zoom;
+		x = 960 + screen_ofx - zw - 16;
+		y = 16 - screen_ofy;
+		mini_map_write( app, x, y, app.mini_map_put_w, app.mini_map_put_h );
+
+		// The view origin as mini_map_write's scroll puts it: centred on the character, then
+		// held inside the scroll limits.
+		dw = app.mini_map_put_w * 60;
+		dh = app.mini_map_put_h * 60;
+		ox = app.gchr_x[ app.v2_scr_chr ] - dw / 2 + 30;
+		oy = app.gchr_y[ app.v2_scr_chr ] - dh / 2 + 30;
+		if( ox < app.scr_min_x ) {
+			ox = app.scr_min_x;
+		} else if( ox + dw >= app.scr_max_x ) {
+			ox = app.scr_max_x - dw;
+		}
+		if( oy < app.scr_min_y ) {
+			oy = app.scr_min_y;
+		} else if( oy + dh >= app.scr_max_y ) {
+			oy = app.scr_max_y - dh;
+		}
+		beforeTex = shared_data.fill_tex_no;
+		shared_data.fill_tex_no = -1;
+		if( mini_map_point_map == ( app.scr_hensu[ 299 ] << 2 | app.scr_hensu[ 300 ] ) ) {
+			for( i = 0; i < mini_map_point_cnt; i ++ ) {
+				px = mini_map_point[ i, 0 ] - ox;
+				py = mini_map_point[ i, 1 ] - oy;
+				if( px + mini_map_point[ i, 2 ] <= 0 || px >= dw || py + mini_map_point[ i, 3 ] <= 0 || py >= dh ) {
+					continue;
+				}
+				__setColor( app, mini_map_point[ i, 4 ] == 2 ? 0x00FFFF : mini_map_point[ i, 4 ] == 3 ? 0xFFFF00 : 0x808080 );
+				_fillRect( x + px / app.mini_map_zoom, y + py / app.mini_map_zoom,
+							System.Math.Max( 4, mini_map_point[ i, 2 ] / app.mini_map_zoom ), System.Math.Max( 4, mini_map_point[ i, 3 ] / app.mini_map_zoom ) );
+			}
+		}
+		shared_data.fill_tex_no = beforeTex;
+		mini_map_waku_draw( app, x, y, zw, zh );
 	}
 }

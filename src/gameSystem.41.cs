@@ -1346,4 +1346,31 @@ public partial class gameSystem {
 
 		return ret;
 	}
+
+	//================================================================
+	//	Chest numbering of a map: the places of an area share the area's opened-chest bits, so a
+	//	place's first bit is the count of chests (map_item_max_tbl) in the places before it.
+	//================================================================
+	int get_map_item_num(GameLib app, int map, int pla)
+	{
+		int i;
+		int item_startNo = 0;
+		for( i = 0; i < pla && map >= 0 && map < map_item_max_tbl.Length && i < map_item_max_tbl[map].Length; i++ )
+		{
+			if( map_item_max_tbl[map][i] > 0 ){
+				item_startNo += map_item_max_tbl[map][i];
+			}
+		}
+		return item_startNo;
+	}
+
+	// Number of chests in the place; 0 for a place the table does not list.
+	int get_map_item_cnt(GameLib app, int map, int pla)
+	{
+		if( map < 0 || map >= map_item_max_tbl.Length || pla < 0 || pla >= map_item_max_tbl[map].Length || map_item_max_tbl[map][pla] < 0 )
+		{
+			return 0;
+		}
+		return map_item_max_tbl[map][pla];
+	}
 }

@@ -2554,4 +2554,30 @@ public partial class gameSystem
     // ret stays 0 except after a party swap, where it is 10.
     return ret ;
   }
+
+  //-------------------------------------------------------------------------------
+  //  Damage floor: takes dmg HP from party slot idx (-1: every member). The damage never
+  //  knocks anyone out, and only members still above 1 HP count; returns how many were hurt.
+  //-------------------------------------------------------------------------------
+  int party_dmg( GameLib app, int idx, int dmg )
+  {
+    int i, chr, hp ;
+    int ret = 0 ;
+
+    for( i = 0; i < 6; i ++ )
+    {
+      chr = app.scr_hensu[ 269 + i ] ;
+      if( chr < 0 || ( idx != -1 && idx != i ) )
+      {
+        continue ;
+      }
+      hp = sint_get2( app, app.scr_hensu, 394 + chr, 1115 + chr ) ;
+      if( hp > 1 )
+      {
+        sint_set2( app, app.scr_hensu, 394 + chr, 1115 + chr, System.Math.Max( 1, hp - dmg ) ) ;
+        ret ++ ;
+      }
+    }
+    return ret ;
+  }
 }

@@ -1028,4 +1028,111 @@ public partial class gameSystem
         }
         this.wep_sort_list(app, app.shop_item_list, index, app.mnuMax);
     }
+
+    // Every weapon held, equipped ones included, takes one parameter block, so the limit is the
+    // number of blocks in the work area (0x4b0 shorts of 8, as wep_work_clr bounds them).
+    private int get_now_wep_have_max(GameLib app)
+    {
+        return 0x4b0 / 8;
+    }
+
+    // Sorts list[sta..max) of weapon list slots (150 + character for an equipped weapon) by item
+    // number, then by attack level, highest first. Other entries go to the end in their order.
+    private void wep_sort_list(GameLib app, short[] list, int sta, int max)
+    {
+        int i, j, idx, item, para, kw;
+        short lw;
+        int[] key = new int[Math.Max(max - sta, 0)];
+        for (i = 0; i < key.Length; i++)
+        {
+            idx = list[sta + i];
+            item = -1;
+            para = -1;
+            if ((idx >= 150) && (idx < 158))
+            {
+                item = app.scr_hensu[514 + (idx - 150)];
+                para = app.scr_hensu[0x69e + (idx - 150)];
+            }
+            else if ((idx >= 0) && (idx < 150) && (app.scr_hensu[0x6a4 + idx] != -1))
+            {
+                item = (app.scr_hensu[0x6a4 + idx] & 0xff) + 100;
+                para = (app.scr_hensu[0x6a4 + idx] >> 8) & 0xff;
+            }
+            key[i] = (item < 0) ? int.MaxValue : (item * 1000) + 999 - Math.Max(this.get_wep_param(app, para, 1), 0);
+        }
+        for (i = 1; i < key.Length; i++)
+        {
+            kw = key[i];
+            lw = list[sta + i];
+            for (j = i - 1; (j >= 0) && (key[j] > kw); j--)
+            {
+                key[j + 1] = key[j];
+                list[sta + j + 1] = list[sta + j];
+            }
+            key[j + 1] = kw;
+            list[sta + j + 1] = lw;
+        }
+    }
+
+    // Lists in have_item_list the weapons chr may equip for the custom menu, led by the one chr
+    // has equipped (150 + chr). chr -1 (the farm) lists every weapon, led by those of the party.
+    private void wep_list_set(GameLib app, int chr)
+    {
+        int i, c, head;
+        app.have_item_list_max = 0;
+        for (i = 0; i < 6; i++)
+        {
+            c = (chr == -1) ? app.scr_hensu[269 + i] : ((i == 0) ? chr : -1);
+            if ((c >= 0) && (app.scr_hensu[514 + c] >= 100) && (app.scr_hensu[514 + c] < 0x162))
+            {
+                app.have_item_list[app.have_item_list_max++] = (short) (150 + c);
+            }
+        }
+        head = app.have_item_list_max;
+        for (i = 0; i < 150; i++)
+        {
+            if ((app.scr_hensu[0x6a4 + i] != -1) && ((chr == -1) || ((item_dat_tbl[(app.scr_hensu[0x6a4 + i] & 0xff) + 100][3] & (1 << chr)) != 0)))
+            {
+                app.have_item_list[app.have_item_list_max++] = (short) i;
+            }
+        }
+        this.wep_sort_list(app, app.have_item_list, head, app.have_item_list_max);
+    }
+
+    // Whether weapon idx (150 + character when equipped) can serve wep_list_set2's list: it is not
+    // sel_list_idx and has a slot of type mode (any type for 0) levelled from 1 to lv_max.
+    private bool chk_wep_slot_lv(GameLib app, int idx, int mode, int lv_max, int sel_list_idx)
+    {
+        int i, type, lv;
+        int para = (idx >= 150) ? app.scr_hensu[0x69e + (idx - 150)] : ((app.scr_hensu[0x6a4 + idx] >> 8) & 0xff);
+        if (idx == sel_list_idx)
+        {
+            return false;
+        }
+        for (i = 0; i < 4; i++)
+        {
+            type = this.get_wep_param(app, para, 10 + i);
+            lv = this.get_wep_param(app, para, 2 + i);
+            if ((type > 0) && ((mode == 0) || (type == mode)) && (lv > 0) && (lv <= lv_max))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    // Experience the weapon chr has equipped needs for its next attack level, add_lv levels on:
+    // ten points a level, 0 at the 999 cap.
+    private int get_equ_wep_next_exp(GameLib app, int chr, int add_lv)
+    {
+        int lv = Math.Max(this.get_wep_param(app, app.scr_hensu[0x69e + chr], 1), 0) + add_lv;
+        return (lv >= 999) ? 0 : ((lv + 1) * 10);
+    }
+
+    // The same for the weapon in list slot list_idx.
+    private int get_have_wep_next_exp(GameLib app, int list_idx, int add_lv)
+    {
+        int lv = Math.Max(this.get_wep_param(app, (app.scr_hensu[0x6a4 + list_idx] >> 8) & 0xff, 1), 0) + add_lv;
+        return (lv >= 999) ? 0 : ((lv + 1) * 10);
+    }
 }

@@ -735,4 +735,50 @@ public partial class gameSystem
 			this.sel_window_draw(app, 8, 205, array, this.menu_sel_ans_str_tbl[7], 2, app.selAsk + 1 & 1, 19, 1);
 		}
 	}
+
+	/// <summary>
+	/// The input side of a paged list with one entry on each of page_max pages (the save slots):
+	/// left/right or the arrow keys slide to the neighbouring page, wrapping at the ends, and the
+	/// select key or the slot's button (KEY_DIR_4) picks the entry under app.menu_csr, which is
+	/// returned; otherwise -1. The position, size and colour arguments set the list's own
+	/// drawing, which the save screens do themselves through save_item_draw.
+	/// </summary>
+	private int menu_proc(gameSystem.GameLib app, string[] item_str, int item_max, int page_max, int x, int y, int w, int h, int title, int col, int sel_col, int item_h, int line_max)
+	{
+		if (app.menu_pos_spd_x != 0 || app.menu_pos_add_x != 0 || page_max <= 0)
+		{
+			return -1;
+		}
+		if ((app.joyCnt & 128L) != 0L || (app.joyTrg & gameSystem._KEY_DIR_SC_UP) != 0L)
+		{
+			this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
+			if (app.menu_csr > 0)
+			{
+				app.menu_pos_spd_x = 1;
+			}
+			else
+			{
+				this.menu_flick_set(app, page_max - 1, app.menu_csr, 1, 1);
+			}
+			return -1;
+		}
+		if ((app.joyCnt & 64L) != 0L || (app.joyTrg & gameSystem._KEY_DIR_SC_DN) != 0L)
+		{
+			this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
+			if (app.menu_csr < page_max - 1)
+			{
+				app.menu_pos_spd_x = -1;
+			}
+			else
+			{
+				this.menu_flick_set(app, 0, app.menu_csr, 1, 1);
+			}
+			return -1;
+		}
+		if ((app.joyTrg & (gameSystem._KEY_DIR_SELECT | gameSystem._KEY_DIR_4)) != 0L && app.menu_csr >= 0 && app.menu_csr < item_max && !string.IsNullOrEmpty(item_str[app.menu_csr]))
+		{
+			return app.menu_csr;
+		}
+		return -1;
+	}
 }

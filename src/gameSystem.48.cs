@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 public partial class gameSystem
 {
 	private int	disp_size_ofs;
-	private static int[]	help_head							= new int[10];
+	private static string[]	help_head							= new string[10];
 	private string[]	help_head_setumei					= {};
 	private short[]	help_ptn								= {};
 	private int[][]	help_ptn_tbl							= {};
@@ -891,5 +891,30 @@ public partial class gameSystem
 		app.genFlg = 0;
 		// Registers the item menu callbacks last, after all the state they read has been set.
 		this.add_menu(new gameSystem.Delegate(this.menu_item_ctrl), new gameSystem.Delegate(this.menu_item_draw), new gameSystem.Delegate(this.menu_item_ret));
+	}
+
+	/// <summary>
+	/// Puts the current names into a fixed text: the message name code *n&lt;slot&gt;&lt;len&gt;* (len 1 to 9,
+	/// A for 10) becomes that party member's name cut to len characters, as in script messages.
+	/// </summary>
+	private string get_pname_chg(GameLib app, string str)
+	{
+		if (str == null)
+		{
+			return string.Empty;
+		}
+		int s;
+		while ((s = str.IndexOf("*n")) >= 0 && s + 4 < str.Length && str[s + 4] == '*')
+		{
+			int slot = str[s + 2] - '0';
+			int len = (str[s + 3] == 'A') ? 10 : str[s + 3] - '0';
+			string name = (slot >= 0 && slot < app.ply_name_tbl.Length && app.ply_name_tbl[slot] != null) ? app.ply_name_tbl[slot] : string.Empty;
+			if (len >= 0 && len < name.Length)
+			{
+				name = name.Substring(0, len);
+			}
+			str = str.Substring(0, s) + name + str.Substring(s + 5);
+		}
+		return str;
 	}
 }

@@ -19,6 +19,13 @@ public partial class gameSystem
 	private int[]	wep_para_use_tbl						= {};
     //--------------------
 
+    // Entries of the member window per custom group: armour is listed for the whole party, so one;
+    // the others one per member.
+    int getKeyCntMenuChrSel(GameLib app, int grp)
+    {
+        return (grp == 1) ? 1 : app.player_max;
+    }
+
     void menu_custom_ctrl(GameLib app)
     {
         Int32 i;

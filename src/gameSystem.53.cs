@@ -233,6 +233,37 @@ public partial class gameSystem {
         }
     }
 
+    // Accessories in slots the equipped weapon no longer opens (no weapon, or slot type 0) go back
+    // to stock.
+    void remove_ace_chk(gameSystem.GameLib app,int chr) {
+        for(int slot=0;slot<4;slot++) {
+            if(app.scr_hensu[soubi_idx_tbl[2+slot]+chr]>=100&&(app.scr_hensu[514+chr]<100||get_wep_param(app,app.scr_hensu[1694+chr],10+slot)<=0)) {
+                item_soubi(app,2+slot,9999,chr,-1,0);
+            }
+        }
+    }
+
+    // After the equipment changed: a registered auto command (984: 3 = skill) naming a magic or
+    // skill chr can no longer use, such as one an accessory gave, goes back to a plain attack (4).
+    void ace_skill_reset(gameSystem.GameLib app,int chr) {
+        if(app.scr_hensu[984+chr]==3&&app.scr_hensu[992+chr]<173&&!chr_skill_have_chk(app,chr,app.scr_hensu[992+chr])) {
+            app.scr_hensu[984+chr]=4;
+            app.scr_hensu[992+chr]=0;
+        }
+    }
+
+    // Script commands (EQU_SET and the like) change weapons and slots, so the party's accessories
+    // are checked against them again after each one.
+    void ace_soubi_hensu_chk(gameSystem.GameLib app) {
+        for(int i=0;i<6;i++) {
+            int chr=app.scr_hensu[269+i];
+            if(chr>=0) {
+                remove_ace_chk(app,chr);
+                ace_skill_reset(app,chr);
+            }
+        }
+    }
+
     void menu_stat_init(gameSystem.GameLib app) {
         app.sftKeyChg=3;
         app.sftKeyChg2=0;

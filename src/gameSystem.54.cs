@@ -298,6 +298,65 @@ public partial class gameSystem{
 		}
 	}
 	
+	/* スキル一覧 描画 (mode 0: 魔法メニュー, 1: 戦闘中, 4: ステータスのスキル) */
+	/* The group tabs of use_zoku_tbl (keys 14 up), the skill under the cursor, the page and the  */
+	/* list (keys 20 up). In battle item_show_mode picks magic (2), skills (3) or combos (6).      */
+	private void chr_skill_draw(gameSystem.GameLib app, int mode){
+		int n, x, per = 8, retu = 2;
+		int draw_type = 3, option = 0;
+		int max = app.have_item_list_max;
+		bool list_on = (mode == 4) ? (app.selPos == 1) : (app.selSys == 1);
+		
+		if(app.battle_flg){
+			option = 1;
+			draw_type = (app.item_show_mode == 3) ? 1 : ((app.item_show_mode == 6) ? 11 : 2);
+			if(app.item_show_mode == 6){
+				per = 3;
+				retu = 1;
+			}
+		}
+		else if(mode == 0){
+			draw_type = 2;
+		}
+		
+		/* 属性タブ */
+		for(n = 0; n < app.use_zoku_max; n++){
+			x = 268 + n * 95;
+			if(n == app.selGrp){
+				window_draw(app, x - 6, KEY_DIR_6 - 6, 80, 80, SYS_KEY_BUTTON_ON, 11, 100);
+			}
+			draw_ptn_sub2(app, (app.use_zoku_tbl[n] < 5) ? 70 + app.use_zoku_tbl[n] : 85, x, KEY_DIR_6, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+			if(app.dialogFlg == 0 && (app.mnuFlg & 8320) == 0){
+				sys_key_req(14 + n, x, KEY_DIR_6, 80, 80, 1, 2);
+			}
+		}
+		
+		/* 選択中のスキル */
+		window_draw(app, 6, 96, 948, 74, 4, 1, 100);
+		__setColor(app, 0xFFFFFF);
+		setShadowColor(app, 0);
+		if(max <= 0){
+			drawString_sub(app, "使えるスキルがありません。", 480, 117, 9);
+			return;
+		}
+		drawString_sub(app, skill_name_tbl[app.have_item_list[app.itemIdx]], 480, 117, 9);
+		
+		/* 一覧 */
+		if(app.menu_flick_jump_idx >= 0){
+			page_window_draw(app, 480, 184, KEY_DIR_14, KEY_DIR_22, (max + per - 1) / per, app.menu_flick_jump_idx / per, 0, 960);
+		}
+		else{
+			page_window_draw(app, 480, 184, KEY_DIR_14, KEY_DIR_22, (max + per - 1) / per, app.itemIdxSta / per, app.menu_pos_add_x, 960);
+		}
+		item_list_draw2(app, 86, 215, (retu == 2) ? 383 : 788, 74, 404, 80, app.have_item_list, skill_name_tbl, app.itemIdxSta, per, max, retu, app.itemIdx, list_on ? 0 : 1, draw_type, option, 20);
+		if(max > per){
+			draw_ptn_sub2(app, 254, 10 - (app.sysTim / 4) % 4, 288, 100, 100, 0, 70, 100, 0, 0, 0, 0, 0, 0);
+			sys_key_req(KEY_DIR_SC_UP, 10, 290, KEY_DIR_ANA_ALL, 60, 1, 2);
+			draw_ptn_sub2(app, 255, 900 + (app.sysTim / 4) % 4, 288, 100, 100, 0, 70, 100, 0, 0, 0, 0, 0, 0);
+			sys_key_req(KEY_DIR_SC_DN, 895, 290, KEY_DIR_ANA_ALL, 60, 1, 2);
+		}
+	}
+	
 	/* スキル画面 戻り */
 	private void menu_stat_skill_ret(gameSystem.GameLib app){
 		if(app.selSys == 0){

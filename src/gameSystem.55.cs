@@ -2,9 +2,6 @@ using System;
 public partial class gameSystem
 {
 	private int[]	amr_def_tbl							= {};
-	private int	menu_soubi_sub_ctrl;
-	private int	menu_soubi_sub_draw;
-	private int	menu_soubi_sub_ret;
 	private int	selSourceAtkLvAdd;
 	private int[]	soubi_idx_tbl						= {};
 	private int[]	zoku_icon_tbl						= {};
@@ -585,5 +582,188 @@ public partial class gameSystem
 		this.menu_flick_init(app);
 		this.page_window_touch_init(app);
 		this.add_menu(new gameSystem.Delegate(this.menu_soubi_sub_ctrl), new gameSystem.Delegate(this.menu_soubi_sub_draw), new gameSystem.Delegate(this.menu_soubi_sub_ret));
+	}
+	/* 装備品選択 制御: picks what goes into slot selEqu from the list soubi_list_set made (weapon list
+	 * slots, item numbers, 9999 to take it off); keys 14-21 the list, 29 the skills of an ACE item. */
+	private void menu_soubi_sub_ctrl(GameLib app)
+	{
+		int idx, ret, last_top, item;
+		int chr = app.scr_hensu[269 + app.show_chr];
+		int touch_flg = 0;
+		if ((app.mnuFlg & 0x400000) != 0)
+		{
+			// Back from the skill view, menu_stat_skill_ret having made the list again.
+			app.mnuFlg &= ~0x400000;
+			app.selSys = 0;
+			app.menu_title = "装備";
+		}
+		if (app.dialogFlg != 0 || app.have_item_list_max <= 0)
+		{
+			return;
+		}
+		item = app.have_item_list[app.itemIdx];
+		if ((app.joyCnt & 0x4C9L) == 0L && app.menu_pos_add_x == 0)
+		{
+			if ((app.joyTrg & 0x3FC000L) != 0L)
+			{
+				idx = this.get_sc_key_idx(app.joyTrg & 0x3FC000L) + app.itemIdxSta;
+				if (idx != app.itemIdx)
+				{
+					this.snd_req_sub(app, KEY_DIR_8, 1);
+					app.itemIdx = idx;
+				}
+				else
+				{
+					touch_flg = 1;
+				}
+			}
+			else if ((app.joyTrg & _KEY_DIR_15) != 0L && item >= 424 && item < 573)
+			{
+				this.snd_req_sub(app, KEY_DIR_9, 1);
+				app.selSys = 1;
+				this.menu_stat_skill_init(app);
+				return;
+			}
+		}
+		last_top = app.have_item_list_max / 8 * 8;
+		if (last_top == app.have_item_list_max)
+		{
+			last_top -= 8;
+		}
+		ret = this.menu_flick_chk(app, app.itemIdxSta, last_top);
+		if (ret == 0)
+		{
+			ret = this.page_window_touch_ctrl(app, 480, 206, KEY_DIR_14, KEY_DIR_22, (app.have_item_list_max + 8 - 1) / 8, app.itemIdxSta / 8);
+			if (ret > 0)
+			{
+				if (ret - 1 != app.itemIdxSta / 8)
+				{
+					this.snd_req_sub(app, KEY_DIR_9, 1);
+					this.menu_flick_set(app, ret - 1, app.itemIdxSta, 8, 0);
+				}
+				else
+				{
+					this.page_window_touch_init(app);
+				}
+			}
+		}
+		else if (ret == 2)
+		{
+			this.menu_flick_set(app, 0, app.itemIdxSta, 8, 1);
+		}
+		else if (ret == 3)
+		{
+			this.menu_flick_set(app, last_top / 8, app.itemIdxSta, 8, 1);
+		}
+		if (ret == 0)
+		{
+			if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || touch_flg != 0)
+			{
+				item = app.have_item_list[app.itemIdx];
+				if (app.selEqu >= 2 && item != 9999 && ((item_dat_tbl[item][2] == 0 && chr_soubi_chk(app, app.show_chr, item) != 0 && app.scr_hensu[this.soubi_idx_tbl[app.selEqu] + chr] != item) || this.ring_soubi_ok_chk(app, app.show_chr, app.selEqu - 2, item) != 1))
+				{
+					app.dialogFlg = 2;
+					this.dialog(app, "装備できません！");
+					return;
+				}
+				this.snd_req_sub(app, KEY_DIR_9, 1);
+				if (app.selEqu == 0 && item != 9999)
+				{
+					item = ((app.scr_hensu[1700 + item] >> 8) & 255) << 16 | ((app.scr_hensu[1700 + item] & 255) + 100);
+				}
+				this.item_soubi(app, app.selEqu, item, chr, -1, 0);
+				this.remove_ace_chk(app, chr);
+				this.ace_skill_reset(app, chr);
+				this.menu_soubi_sub_ret(app);
+				return;
+			}
+			this.item_csr_ctrl3(app, 4, app.have_item_list_max, 2, ref app.itemIdx, ref app.itemIdxSta);
+		}
+		idx = app.itemIdxSta;
+		ret = this.menu_flick_ctrl(app, ref app.itemIdxSta, 8);
+		if (ret != 0)
+		{
+			if (app.menu_flick_jump_idx >= 0)
+			{
+				app.itemIdx = app.itemIdxSta = app.menu_flick_jump_idx;
+				if (app.menu_flick_jump_csr >= 0)
+				{
+					app.itemIdx = app.menu_flick_jump_csr;
+				}
+				app.menu_flick_jump_idx = -1;
+				app.menu_flick_jump_csr = -1;
+			}
+			else
+			{
+				app.itemIdx += app.itemIdxSta - idx;
+			}
+			if (app.itemIdx >= app.have_item_list_max)
+			{
+				app.itemIdx = app.have_item_list_max - 1;
+			}
+		}
+	}
+	/* 装備品選択 描画: the text of the item under the cursor, the stats with it on (soubi_param_draw
+	 * previews it while show_equ_sel is set) and the list. */
+	private void menu_soubi_sub_draw(GameLib app)
+	{
+		int chr = app.scr_hensu[269 + app.show_chr];
+		int max = app.have_item_list_max;
+		int item = -1;
+		this.window_draw(app, 6, 8, 948, 74, 4, 1, 100);
+		this.window_draw(app, 6, 88, 948, 110, 4, 4, 100);
+		__setColor(app, 16777215);
+		setShadowColor(app, 0);
+		if (max > 0)
+		{
+			item = app.have_item_list[app.itemIdx];
+			if (item == 9999)
+			{
+				this.drawString_sub(app, "装備を外します。", 480, 16, 9);
+			}
+			else
+			{
+				if (app.selEqu == 0)
+				{
+					item = (app.scr_hensu[1700 + item] & 255) + 100;
+				}
+				for (int l = 0; l < 2; l++)
+				{
+					this.drawString_sub(app, this.get_quest_setumei_chg(app, gameSystem.item_setumei_tbl[(item << 1) + l]), 480, 16 + l * 30, 9);
+				}
+			}
+		}
+		this.soubi_param_draw(app, 6, 88, chr, -1);
+		if (app.menu_flick_jump_idx >= 0)
+		{
+			this.page_window_draw(app, 480, 206, KEY_DIR_14, KEY_DIR_22, (max + 8 - 1) / 8, app.menu_flick_jump_idx / 8, 0, 960);
+		}
+		else
+		{
+			this.page_window_draw(app, 480, 206, KEY_DIR_14, KEY_DIR_22, (max + 8 - 1) / 8, app.itemIdxSta / 8, app.menu_pos_add_x, 960);
+		}
+		this.item_list_draw2(app, 86, 226, 383, 74, 404, 80, app.have_item_list, gameSystem.item_nam_tbl, app.itemIdxSta, 8, max, 2, app.itemIdx, 0, 5, 0, 14);
+		if (max > 8)
+		{
+			this.draw_ptn_sub2(app, 254, 10 - app.sysTim / 4 % 4, 288, 100, 100, 0, 70, 100, 0, 0, 0, 0, 0, 0);
+			this.sys_key_req(KEY_DIR_SC_UP, 10, 290, KEY_DIR_ANA_ALL, 60, 1, 2);
+			this.draw_ptn_sub2(app, 255, 900 + app.sysTim / 4 % 4, 288, 100, 100, 0, 70, 100, 0, 0, 0, 0, 0, 0);
+			this.sys_key_req(KEY_DIR_SC_DN, 895, 290, KEY_DIR_ANA_ALL, 60, 1, 2);
+		}
+		if (item >= 424 && item < 573)
+		{
+			this.skill_chk_btn_draw(app, 8, 580, app.selEqu, 29);
+		}
+		else
+		{
+			this.skill_chk_btn_draw(app, 8, 580, -1, -1);
+		}
+	}
+	/* 装備品選択 戻り: back to the slots; the preview stops with show_equ_sel. */
+	private void menu_soubi_sub_ret(GameLib app)
+	{
+		app.show_equ_sel = 0;
+		app.mnuFlg &= ~0x400000;
+		this.kill_menu();
 	}
 }

@@ -215,6 +215,119 @@ public partial class gameSystem
 		kill_menu();
 	}
 
+	//menu_memo_init=================
+	// Field menu slot 3: the quest log, one quest a page, drawn by menu_quest_draw from the list
+	// set_quest_list makes for show_quest (0 current, 1 past).
+	private void menu_memo_init(GameLib app)
+	{
+		app.show_quest = app.selSys;
+		app.sftKeyChg = 3;
+		app.sftKeyChg2 = 0;
+		app.selOptSta = 1;
+		app.sub_cock_draw_cancel_flg = 1;
+		menu_memo_list_set(app);
+		app.menu_title = "クエスト";
+		add_menu(menu_memo_ctrl, menu_quest_draw, menu_memo_ret);
+	}
+
+	// The quest list of show_quest from its first page; genCnt counts the quests still open,
+	// which menu_quest_draw shows the search button by.
+	private void menu_memo_list_set(GameLib app)
+	{
+		set_quest_list(app, app.show_quest);
+		app.itemIdx = 0;
+		app.itemIdxSta = 0;
+		app.genCnt = 0;
+		for (int i = 0; i < app.have_item_list_max; i++)
+		{
+			if (app.scr_flg[400 + app.have_item_list[i]] == 1) app.genCnt++;
+		}
+		menu_flick_init(app);
+		page_window_touch_init(app);
+	}
+
+	//menu_memo_ctrl=================
+	// Left and right (and the turn keys) slide to the next page, up and down switch between the
+	// current and the past log, and key 14 jumps to the newest quest (current) or the next one
+	// still open (past).
+	private void menu_memo_ctrl(GameLib app)
+	{
+		int i, ret;
+		int max = app.have_item_list_max;
+		int idx = app.itemIdxSta;
+
+		if (app.dialogFlg != 0) return;
+		if ((app.joyTrg & 9L) != 0L && app.menu_pos_add_x == 0)
+		{
+			snd_req_sub(app, KEY_DIR_8, 1);
+			app.show_quest ^= 1;
+			menu_memo_list_set(app);
+			return;
+		}
+		if (max <= 0) return;
+		ret = menu_flick_chk(app, app.itemIdxSta, max - 1);
+		if (ret == 2)
+		{
+			menu_flick_set(app, 0, app.itemIdxSta, 1, 1);
+		}
+		else if (ret == 3)
+		{
+			menu_flick_set(app, max - 1, app.itemIdxSta, 1, 1);
+		}
+		else if (ret == 0)
+		{
+			if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 0x4000L) != 0L)
+			{
+				snd_req_sub(app, KEY_DIR_9, 1);
+				if (app.show_quest == 0)
+				{
+					idx = max - 1;
+				}
+				else
+				{
+					for (i = 1; i < max; i++)
+					{
+						if (app.scr_flg[400 + app.have_item_list[(app.itemIdxSta + i) % max]] == 1)
+						{
+							idx = (app.itemIdxSta + i) % max;
+							break;
+						}
+					}
+				}
+				app.itemIdx = app.itemIdxSta = idx;
+			}
+			else
+			{
+				item_csr_ctrl3(app, 1, max, 1, ref app.itemIdx, ref app.itemIdxSta);
+			}
+		}
+		ret = menu_flick_ctrl(app, ref app.itemIdxSta, 1);
+		if (ret != 0)
+		{
+			if (app.menu_flick_jump_idx >= 0)
+			{
+				app.itemIdxSta = app.menu_flick_jump_idx;
+				app.menu_flick_jump_idx = -1;
+				app.menu_flick_jump_csr = -1;
+			}
+			if (app.itemIdxSta >= max)
+			{
+				app.itemIdxSta = max - 1;
+			}
+			app.itemIdx = app.itemIdxSta;
+		}
+	}
+
+	//menu_memo_ret=================
+	private void menu_memo_ret(GameLib app)
+	{
+		app.sftKeyChg2 = 0;
+		app.sub_cock_draw_cancel_flg = 0;
+		app.menu_title = "MENU";
+		sel_ctrl_sub_init(app, 2, app.selMnu, KEY_DIR_SC_UP, 6, 1);
+		kill_menu();
+	}
+
 	//menu_rireki_init=================
 	private void menu_rireki_init(GameLib app)
 	{
@@ -454,5 +567,38 @@ public partial class gameSystem
 
 		sel_ctrl_init(app, 1, app.selGrp, app.use_zoku_max);
 		add_menu(menu_skill_ctrl, menu_skill_draw, menu_skill_ret);
+	}
+
+	/// <summary>
+	/// Item and quest descriptions take the name code of get_pname_chg and the number codes of
+	/// script messages: *Q…* (full-width digits) and *q…* (plain) show scr_flg (array digit 0) or
+	/// scr_hensu[idx] plus an offset digit, e.g. "*Qx11x42x*" shows scr_hensu[42] + 1.
+	/// </summary>
+	private string get_quest_setumei_chg(GameLib app, string str)
+	{
+		str = get_pname_chg(app, str);
+		int s, e;
+		while ((s = str.IndexOf("*Q")) >= 0 || (s = str.IndexOf("*q")) >= 0)
+		{
+			e = str.IndexOf('*', s + 2);
+			if (e < 0)
+			{
+				break;
+			}
+			string code = str.Substring(s, e - s);
+			string val;
+			try
+			{
+				int g = int.Parse(code.Substring(6, code.Length - 7));
+				int v = ((code[3] == '0') ? app.scr_flg[g] : app.scr_hensu[g]) + (code[4] - '0');
+				val = (code[1] == 'Q') ? get_str_large_num(app, v, 1) : v.ToString();
+			}
+			catch (Exception)
+			{
+				val = string.Empty;
+			}
+			str = str.Substring(0, s) + val + str.Substring(e + 1);
+		}
+		return str;
 	}
 }

@@ -552,6 +552,84 @@ public partial class gameSystem{
 		app.menu_title = "MENU";
 		kill_menu();
 	}
+	
+	/*
+	 * 使えるスキル一覧: the skills chr can use (chr_skill_have_chk) into have_item_list, those whose
+	 * group is in the mask sel: bit g for group g (0-4 the elements of magic, ids below 108; 5 the
+	 * skills, 108-172), -1 all, 0 the group of the current tab use_zoku_tbl[selGrp]. mode 1 and 16
+	 * keep magic only, 17 skills only; 4 with sel -1 is the battle menu's skill tab. The menus
+	 * (mode 0 and 4 with sel 0) first make the tabs: one per group chr has a skill in.
+	 */
+	void use_skill_list_set( GameLib app, int sel, int chr, int mode ){
+		int skl, grp, mask;
+		if( sel == 0 && ( mode == 0 || mode == 4 ) ){
+			app.use_zoku_max = 0;
+			for( grp = 0; grp < 6; grp++ ){
+				for( skl = 0; skl < 173; skl++ ){
+					if( ( skl < 108 ? skill_zoku_get( skl ) : 5 ) == grp && chr_skill_have_chk( app, chr, skl ) ){
+						app.use_zoku_tbl[app.use_zoku_max++] = (short)grp;
+						break;
+					}
+				}
+			}
+			if( app.use_zoku_max == 0 ){
+				app.use_zoku_tbl[app.use_zoku_max++] = 0;
+			}
+			if( app.selGrp >= app.use_zoku_max ){
+				app.selGrp = 0;
+			}
+		}
+		mask = sel;
+		if( sel == 0 ){
+			mask = ( app.selGrp < app.use_zoku_max ) ? 1 << app.use_zoku_tbl[app.selGrp] : 0;
+		}
+		else if( mode == 4 && sel == -1 ){
+			mask = 1 << 5;
+		}
+		app.have_item_list_max = 0;
+		for( skl = 0; skl < 173; skl++ ){
+			grp = ( skl < 108 ) ? skill_zoku_get( skl ) : 5;
+			if( ( mask & ( 1 << grp ) ) == 0 || ( ( mode == 1 || mode == 16 ) && grp == 5 ) || ( mode == 17 && grp != 5 ) ){
+				continue;
+			}
+			if( chr_skill_have_chk( app, chr, skl ) ){
+				app.have_item_list[app.have_item_list_max++] = (short)skl;
+			}
+		}
+	}
+	
+	/*
+	 * A skill chr can use: learned (bit skl+1 of the block at 602 + chr*15), or given by an
+	 * accessory its slot accepts (ring_soubi_ok_chk): the triples of ace_use_skill_type_tbl
+	 * {0 its element's group / 1 the character's group, skill_data_tbl[6], skill_type_tbl}, as in
+	 * menu_stat_skill_ace_list_set.
+	 */
+	bool chr_skill_have_chk( GameLib app, int chr, int skl ){
+		int slot, n, grp, ace;
+		int pidx = get_party_idx( app, chr );
+		byte[] tbl;
+		if( skl < 0 || skl >= 173 ){
+			return false;
+		}
+		if( sint_bit_get( app, app.scr_hensu, 602 + chr * 15, 15, skl + 1 ) != 0 ){
+			return true;
+		}
+		for( slot = 0; pidx >= 0 && slot < 4; slot++ ){
+			ace = app.scr_hensu[soubi_idx_tbl[2 + slot] + chr];
+			if( ace < 424 || ace >= 573 || ring_soubi_ok_chk( app, pidx, slot, ace ) != 1 ){
+				continue;
+			}
+			tbl = ace_use_skill_type_tbl[ace - 424];
+			for( n = 0; n + 2 < tbl.Length; n += 3 ){
+				grp = ( tbl[n] == 0 ) ? item_dat_tbl[ace][1] : 5 + chr;
+				if( skl >= skl_start_tbl[grp] && skl < skl_start_tbl[grp] + skl_max_tbl[grp]
+					&& skill_type_tbl[skl] == tbl[n + 2] && skill_data_tbl[skl][6] == tbl[n + 1] ){
+					return true;
+				}
+			}
+		}
+		return false;
+	}
 		
 	/* ============================================================ */
 	/* メニュー処理（陣形） */

@@ -621,6 +621,87 @@ public partial class gameSystem
         return now_sel;
     }
 
+    // Moves app.itemIdx by the held keys (up 1, down 8, left 128, right 64) in a list of max
+    // entries shown dsp rows of retu from itemIdxSta, which scrolls a row at a time to keep it in
+    // view. It stops at the edges, which the callers handle.
+    void item_csr_ctrl(GameLib app, int dsp, int max, int retu)
+    {
+        int top = 0;
+        item_csr_ctrl3(app, max, max, retu, ref app.itemIdx, ref top);
+        while (app.itemIdx < app.itemIdxSta)
+        {
+            app.itemIdxSta -= retu;
+        }
+        while (app.itemIdx >= app.itemIdxSta + dsp * retu)
+        {
+            app.itemIdxSta += retu;
+        }
+        if (app.itemIdxSta < 0)
+        {
+            app.itemIdxSta = 0;
+        }
+    }
+
+    // Moves idx by the held keys in the page of dsp rows of retu starting at sta, with the key
+    // sound. Left past the first column or the turn key KEY_DIR_SC_UP starts the slide to the page
+    // before, right past the last column or KEY_DIR_SC_DN the one after (wrapping, as menu_proc
+    // does), for the callers' menu_flick_ctrl to finish. Up and down stop at the page and list
+    // edges, which the callers handle.
+    void item_csr_ctrl3(GameLib app, int dsp, int max, int retu, ref int idx, ref int sta)
+    {
+        int old = idx;
+        int per = dsp * retu;
+        int pages = (per > 0) ? (max + per - 1) / per : 0;
+        bool prev = (app.joyTrg & _KEY_DIR_SC_UP) != 0 || ((app.joyCnt & 128) != 0 && (idx - sta) % retu == 0);
+        bool next = (app.joyTrg & _KEY_DIR_SC_DN) != 0 || ((app.joyCnt & 64) != 0 && ((idx - sta) % retu == retu - 1 || idx + 1 >= max));
+        if (pages > 1 && app.menu_pos_spd_x == 0 && (prev || next))
+        {
+            snd_req_sub(app, KEY_DIR_8, 1);
+            if (prev)
+            {
+                if (sta > 0)
+                {
+                    app.menu_pos_add_x = 0;
+                    app.menu_pos_spd_x = 1;
+                }
+                else
+                {
+                    menu_flick_set(app, pages - 1, sta, per, 1);
+                }
+            }
+            else if (sta / per < pages - 1)
+            {
+                app.menu_pos_add_x = 0;
+                app.menu_pos_spd_x = -1;
+            }
+            else
+            {
+                menu_flick_set(app, 0, sta, per, 1);
+            }
+            return;
+        }
+        if ((app.joyCnt & 1) != 0 && idx - retu >= sta)
+        {
+            idx -= retu;
+        }
+        else if ((app.joyCnt & 8) != 0 && idx + retu < sta + dsp * retu && idx + retu < max)
+        {
+            idx += retu;
+        }
+        else if ((app.joyCnt & 128) != 0 && (idx - sta) % retu > 0)
+        {
+            idx--;
+        }
+        else if ((app.joyCnt & 64) != 0 && (idx - sta) % retu < retu - 1 && idx + 1 < max)
+        {
+            idx++;
+        }
+        if (idx != old)
+        {
+            snd_req_sub(app, KEY_DIR_8, 1);
+        }
+    }
+
     void dram_roll_item_draw(GameLib app, int drag_id, int x, int y, ref int draw_idx_sta, int stop_sel, int draw_type)
     {
         setFont(0, KEY_DIR_12);

@@ -630,4 +630,26 @@ public partial class gameSystem {
 			clip_enable_flg = true;
 		}
 	}
+
+	/* アクセサリ装備可否: 1 when item fits accessory slot `slot` of the member in party slot
+	 * party_idx. The weapon must open the slot; an ACE item (424-572) also needs a slot for any
+	 * element (26) or for its own (27 + element) of at least its level, as soubi_param_draw shows
+	 * it working. */
+	private int ring_soubi_ok_chk(GameLib app, int party_idx, int slot, int item) {
+		int chr = (party_idx >= 0) ? app.scr_hensu[269 + party_idx] : -1;
+		if (chr < 0 || slot < 0 || slot > 3 || app.scr_hensu[514 + chr] < 100) {
+			return 0;
+		}
+		int para = app.scr_hensu[1694 + chr];
+		int type = get_wep_param(app, para, 10 + slot);
+		if (type <= 0) {
+			return 0;
+		}
+		if (item >= 424 && item < 573) {
+			if ((type != 26 && item_dat_tbl[item][1] != type - 27) || ace_use_skill_type_tbl[item - 424][1] > get_wep_param(app, para, 2 + slot)) {
+				return 0;
+			}
+		}
+		return 1;
+	}
 }

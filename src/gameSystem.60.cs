@@ -736,4 +736,97 @@ public partial class gameSystem
                 }
             }
         }
-    }
+    
+        // Paged menus slide sideways a page at a time. menu_pos_add_x is the slide so far in pixels
+        // and menu_pos_spd_x its direction: 1 moves the page right to bring in the previous one, -1
+        // brings in the next. menu_flick_jump_idx holds the first index of a page set as a target
+        // (-1 for the neighbour), menu_flick_jump_csr a cursor to land on there (-1: the caller's
+        // default).
+        void menu_flick_init(GameLib app)
+        {
+            app.menu_pos_add_x = 0;
+            app.menu_pos_spd_x = 0;
+            app.menu_flick_jump_idx = -1;
+            app.menu_flick_jump_csr = -1;
+            flick_start_x[0] = flick_start_y[0] = -1;
+            flick_time[0] = 0;
+        }
+
+        // Reads a sideways flick over the screen for a paged menu whose current page starts at
+        // index now and whose last page starts at last. Returns 0 when nothing happened, 1 while a
+        // slide runs or a flick has started one toward a neighbour, 2 for a flick past the last
+        // page and 3 for one before the first, which the caller turns into a jump to the other end.
+        int menu_flick_chk(GameLib app, int now, int last)
+        {
+            int dir;
+            if (app.menu_pos_spd_x != 0)
+            {
+                return 1;
+            }
+            dir = flick_chk(KEY_DIR_ANA_ALL, 0, 0, 0, 0, -screen_ofx, -screen_ofy, screen_width, screen_height);
+            if (last <= 0 || (dir != 0 && dir != 2))
+            {
+                return 0;
+            }
+            snd_req_sub(app, KEY_DIR_8, 1);
+            if (dir == 0)
+            {
+                // The finger moved right: the previous page.
+                if (now <= 0)
+                {
+                    return 3;
+                }
+                app.menu_pos_spd_x = 1;
+            }
+            else
+            {
+                if (now >= last)
+                {
+                    return 2;
+                }
+                app.menu_pos_spd_x = -1;
+            }
+            app.menu_pos_add_x = 0;
+            return 1;
+        }
+
+        // Starts a slide to page page from the page holding index now, page_size indexes to a page.
+        // mode 0 slides toward it; mode 1, a wrap from one end to the other asked for by a key or
+        // flick, slides on in the asked direction, which is the opposite one.
+        void menu_flick_set(GameLib app, int page, int now, int page_size, int mode)
+        {
+            int now_page = now / page_size;
+            if (page == now_page)
+            {
+                return;
+            }
+            app.menu_flick_jump_idx = page * page_size;
+            app.menu_flick_jump_csr = -1;
+            app.menu_pos_add_x = 0;
+            app.menu_pos_spd_x = (page < now_page) ? 1 : -1;
+            if (mode != 0)
+            {
+                app.menu_pos_spd_x = -app.menu_pos_spd_x;
+            }
+        }
+
+        // Runs the slide, 120 pixels a frame. When the page has moved all 960 pixels, idx moves by
+        // step (back for a slide to the right) and 1 is returned; the caller then takes
+        // menu_flick_jump_idx instead if one is set. Otherwise 0.
+        int menu_flick_ctrl(GameLib app, ref int idx, int step)
+        {
+            if (app.menu_pos_spd_x == 0)
+            {
+                return 0;
+            }
+            app.menu_pos_add_x += app.menu_pos_spd_x * 120;
+            if (app.menu_pos_add_x > -960 && app.menu_pos_add_x < 960)
+            {
+                return 0;
+            }
+            idx -= app.menu_pos_spd_x * step;
+            app.menu_pos_add_x = 0;
+            app.menu_pos_spd_x = 0;
+            return 1;
+        }
+}

@@ -1004,4 +1004,164 @@ int stat_abnormal_chr_get(GameLib app, int mode) {
 	return(rtn);
 }
 
+/// <summary>
+/// A number of the tactic chosen for party member chr_idx (scr_hensu[1013 + chr] % 6: 0 all-out, 1
+/// balanced, 2 attacks only, 3 mind the HP, 4 defend and heal, as menu_tactics_draw describes
+/// them). Mode 4 is the weight factor of action a (0 forbids it), 0 the percent chance of the a-th
+/// strongest skill, 1 the HP percent under which an ally is healed, 2 how many skill candidates are
+/// tried, 3 the heal-skill factor and 5 the defend percent.
+/// </summary>
+int sakusen_num_chg_get(GameLib app, int a, int mode, int chr_idx) {
+	// actions 0 attack, 1 element skill, 2 heal skill, 3 BP skill, 4 (none), 5 item, 6 defend
+	int[,]	fac		= { { 2, 3, 2, 3, 0, 0, 0 }, { 2, 2, 2, 2, 0, 1, 1 }, { 3, 0, 0, 0, 0, 0, 0 }, { 1, 1, 3, 1, 0, 2, 2 }, { 0, 0, 3, 0, 0, 2, 3 } };
+	int[]	heel	= { 30, 40, 20, 60, 70 };
+	int[]	cand	= { 4, 3, 1, 3, 2 };
+	int[]	per		= { 60, 50, 30, 50, 50 };
+	int		t		= app.scr_hensu[1013 + app.scr_hensu[269 + chr_idx]] % 6;
+	
+	if(t < 0 || t > 4) {
+		t = 1;
+	}
+	switch(mode) {
+		case 4:
+			return((a >= 0 && a < 7) ? fac[t, a] : 0);
+		case 0:
+			return(per[t] - a * 10 < 10 ? 10 : per[t] - a * 10);
+		case 1:
+			return(heel[t]);
+		case 2:
+			return(cand[t] < app.bh_item_list_max ? cand[t] : app.bh_item_list_max);
+		case 3:
+			return(fac[t, 2]);
+	}
+	return(t == 4 ? 40 : (t == 3 ? 20 : 10));
+}
+
+/// <summary>
+/// The heal skill of bh_item_list (indices into have_item_list) that suits ally tag: among those the
+/// acting member chr_idx can pay for, the smallest heal that covers the HP tag lacks, else the
+/// largest. Returns its have_item_list index, or -1.
+/// </summary>
+int best_heel_skill_get(GameLib app, int tag, int mode, int chr_idx) {
+	int		i, s, v;
+	int		best	= -1;
+	int		best_v	= 0;
+	int		need	= app.btl_chr_hp_max[tag] - app.btl_chr_hp_write[tag];
+	
+	for(i = 0; i < app.bh_item_list_max; i++) {
+		s = app.have_item_list[app.bh_item_list[i]];
+		if(skill_use_chk(app, app.scr_hensu[269 + chr_idx], s, app.btl_chr_sp_write[chr_idx], 1) != 0) {
+			continue;
+		}
+		v = heel_hp_damage_get(app, app.btl_chr_mnd[chr_idx] + app.btl_chr_mnd2[chr_idx], s, chr_idx);
+		if(v > 0 && (best == -1 || (v >= need ? (best_v < need || v < best_v) : (best_v < need && v > best_v)))) {
+			best = app.bh_item_list[i];
+			best_v = v;
+		}
+	}
+	return(best);
+}
+
+/// <summary>
+/// The item of have_item_list that suits ally tag: mode 0 for HP, 1 for SP, read from the heal
+/// tables the way btl_item_use_dat_set does; the smallest that covers what tag lacks, else the
+/// largest. Returns its list index, or -1.
+/// </summary>
+int best_heel_item_get(GameLib app, int tag, int mode) {
+	int		i, it, v;
+	int		best	= -1;
+	int		best_v	= 0;
+	int		need	= mode == 0 ? app.btl_chr_hp_max[tag] - app.btl_chr_hp_write[tag] : app.btl_chr_sp_max[tag] - app.btl_chr_sp_write[tag];
+	
+	for(i = 0; i < app.have_item_list_max; i++) {
+		it = app.have_item_list[i];
+		if((item_effect_no_tbl[it][2] & 3) == 3) {
+			v = item_heal_hmp_add_tbl[mode][item_dat_tbl[it][2] - KEY_DIR_3];
+		}else if((item_effect_no_tbl[it][2] & 3) == 1 + mode) {
+			v = mode == 0 ? item_heal_hp_add_tbl[item_dat_tbl[it][2] - 1] : item_heal_mp_add_tbl[item_dat_tbl[it][2] - 11];
+		}else {
+			continue;
+		}
+		if(best == -1 || (v >= need ? (best_v < need || v < best_v) : (best_v < need && v > best_v))) {
+			best = i;
+			best_v = v;
+		}
+	}
+	return(best);
+}
+
+/// <summary>
+/// A support skill of bh_item_list that raises a parameter (column 8 code 0-3, shown by status bit
+/// 1 << code) and a living ally still without that rise. Sets itemIdx to the skill's have_item_list
+/// index and returns the ally, or -1.
+/// </summary>
+int skill_all_up_kouka_tag_chk(GameLib app, int mode) {
+	int		i, s, t;
+	int		chr_idx	= app.btl_act_que_tbl[0];
+	
+	for(i = 0; i < app.bh_item_list_max; i++) {
+		s = app.have_item_list[app.bh_item_list[i]];
+		if(skill_data_tbl[s][2] != 11 || skill_data_tbl[s][8] < 0 || skill_data_tbl[s][8] > 3 ||
+			skill_use_chk(app, app.scr_hensu[269 + chr_idx], s, app.btl_chr_sp_write[chr_idx], 1) != 0) {
+			continue;
+		}
+		for(t = 0; t < app.btl_ply_max; t++) {
+			if(app.btl_chr_hp[t] > 0 && (app.btl_chr_stat[t] & (1 << skill_data_tbl[s][8])) == 0) {
+				app.itemIdx = app.bh_item_list[i];
+				return(t);
+			}
+		}
+	}
+	return(-1);
+}
+
+/// <summary>
+/// Returns 1 when skill skl would do nothing on tag: a revival on a standing target, anything else
+/// on a fallen one, a rise (ally skills, code 0-3) or a lowering or ailment (code 4-16) that tag
+/// already shows as status bit 1 << code, or a heal on full HP.
+/// </summary>
+int skill_kouka_tag_chk(GameLib app, int skl, int tag, int chr_idx) {
+	int		code	= skill_data_tbl[skl][8];
+	
+	if(tag < 0 || tag >= app.btl_chr_max) {
+		return(1);
+	}
+	if(code == KEY_DIR_8) {
+		return(app.btl_chr_hp[tag] > 0 ? 1 : 0);
+	}
+	if(app.btl_chr_hp[tag] <= 0) {
+		return(1);
+	}
+	if((skill_data_tbl[skl][2] >= 10 ? code >= 0 && code <= 3 : code >= 4 && code <= KEY_DIR_2 && code != 14) && (app.btl_chr_stat[tag] & (1 << code)) != 0) {
+		return(1);
+	}
+	if(skill_data_tbl[skl][2] == 10 && app.btl_chr_hp_write[tag] >= app.btl_chr_hp_max[tag] &&
+		heel_hp_damage_get(app, app.btl_chr_mnd[chr_idx] + app.btl_chr_mnd2[chr_idx], skl, chr_idx) > 0) {
+		return(1);
+	}
+	return(0);
+}
+
+/// <summary>
+/// An item of have_item_list that raises every parameter (item_effect_no_tbl bit 0x10000000) and a
+/// living ally whose attack is not raised yet. Sets Attack_Target and returns the list index, or
+/// -1.
+/// </summary>
+int support_item_tag_set(GameLib app) {
+	int		i, t;
+	
+	for(i = 0; i < app.have_item_list_max; i++) {
+		if((item_effect_no_tbl[app.have_item_list[i]][2] & 0x10000000) == 0) {
+			continue;
+		}
+		for(t = 0; t < app.btl_ply_max; t++) {
+			if(app.btl_chr_hp[t] > 0 && app.btl_chr_add_str[t] <= 0) {
+				app.Attack_Target = (short)t;
+				return(i);
+			}
+		}
+	}
+	return(-1);
+}
+
 }

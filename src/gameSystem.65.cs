@@ -872,4 +872,142 @@ public partial class gameSystem
 	{
 		return app.btl_act_que_tbl[0];
 	}
+
+	/// <summary>
+	/// Float has ended for idx (or a floater fell): the model goes back down onto its battle spot,
+	/// party members shifted by btl_chr_pos like btl_alpha_pos_reset, enemies at their area.
+	/// </summary>
+	private void btl_fuyuu_pos_reset(GameLib app, int idx)
+	{
+		if (idx < app.btl_ply_max)
+		{
+			btl_chr_pos_reset(app, idx, 1, app.btl_chr_pos[idx] * -0.35f, app.btl_chr_scale[idx, 0], app.btl_chr_scale[idx, 1], app.btl_chr_scale[idx, 2]);
+		}
+		else
+		{
+			M_postTranslate2(9 + idx - app.btl_ply_max, emy_pos_get(app, idx, app.btl_chr_area[idx] - 5, 0), emy_pos_get(app, idx, app.btl_chr_area[idx] - 5, 1), emy_pos_get(app, idx, app.btl_chr_area[idx] - 5, 2) + app.btl_chr_pos_ofsz[idx]);
+		}
+		app.kp_add_fuyuu_ofs_y[idx] = 0f;
+	}
+
+	/// <summary>
+	/// The shrink on idx is lifted: its offset is dropped and the model put back on its spot, unless
+	/// it floats. The caller restores the scale.
+	/// </summary>
+	private void btl_mini_pos_reset(GameLib app, int idx)
+	{
+		app.kp_add_mini_ofs_x[idx] = 0f;
+		if ((app.btl_chr_flg2[idx] & 4) == 0)
+		{
+			btl_fuyuu_pos_reset(app, idx);
+		}
+	}
+
+	/// <summary>
+	/// Shrinks idx: flg2 bit 0x2000000 (one of the 0xC2000000 bits the cure clears) marks it, and the
+	/// model eases to half its kept scale.
+	/// </summary>
+	private void btl_mini_dat_set(GameLib app, int idx)
+	{
+		app.btl_chr_flg2[idx] |= 0x2000000;
+		btl_chr_scale_req_set(app, idx, (int)(app.btl_chr_scale_kp[idx, 0] * 50f), KEY_DIR_16, 10);
+	}
+
+	/// <summary>
+	/// Normal-attack corrections btl_damage_get leaves out: an attacker holding a charge
+	/// (btl_chr_charged_flg) hits half as hard again. At least 1 is returned.
+	/// </summary>
+	private int nor_atk_dam_chk_chk(GameLib app, int idx, int tag, int dam)
+	{
+		if (idx < app.btl_ply_max && app.btl_chr_charged_flg[idx] != 0)
+		{
+			dam += dam / 2;
+		}
+		return dam < 1 ? 1 : dam;
+	}
+
+	/// <summary>
+	/// The follow-up hits of the allies renkei_set sent after tag: each one that joined against tag
+	/// deals its own normal-attack damage 6 frames after the previous one, or shows a 0 on a miss.
+	/// </summary>
+	private void renkei_dam_set(GameLib app, int tag)
+	{
+		int dam;
+		int wait = app.keep_atk_wait + 6;
+		for (int i = 0; i < app.btl_ply_max; i++)
+		{
+			if (i == app.btl_act_que_tbl[0] || (app.btl_chr_flg2[i] & 0x80000) == 0 || app.renkei_atk_chr_idx[i] != tag)
+			{
+				continue;
+			}
+			dam = 0;
+			if (app.renkei_atk_hit_flg[i] && app.btl_chr_hp[tag] > 0)
+			{
+				dam = btl_damage_get(app, i, tag, 0);
+				if (dam < 1)
+				{
+					dam = 1;
+				}
+			}
+			if (dam_draw_req_sub(app, tag, dam * -1, wait, 0) != 0)
+			{
+				skl_combo_num_add(app, i);
+			}
+			wait += 6;
+		}
+	}
+
+	/// <summary>
+	/// Charges the cannon once the gauge is open (scr_hensu[20] at 75 or more): the first empty pip
+	/// in scr_hensu[1050..] gets level 1, or 2 for a kill (mode 1), and with every pip full the lowest
+	/// one goes up a level, to 5. scr_hensu[1055] marks the cannon ready once all pips are filled.
+	/// </summary>
+	private void taihou_ply_charge(GameLib app, int idx, int mode)
+	{
+		int i;
+		int low = -1;
+		int max = get_taihou_charge_max(app);
+		if (app.scr_hensu[20] < 75 || idx >= app.btl_ply_max || max == 0)
+		{
+			return;
+		}
+		for (i = 0; i < max; i++)
+		{
+			if (app.scr_hensu[1050 + i] == 0)
+			{
+				app.scr_hensu[1050 + i] = (short)(1 + mode);
+				break;
+			}
+			if (app.scr_hensu[1050 + i] < 5 && (low == -1 || app.scr_hensu[1050 + i] < app.scr_hensu[1050 + low]))
+			{
+				low = i;
+			}
+		}
+		if (i == max && low != -1)
+		{
+			app.scr_hensu[1050 + low]++;
+		}
+		if (app.scr_hensu[1050 + max - 1] != 0)
+		{
+			app.scr_hensu[1055] = 1;
+		}
+	}
+
+	/// <summary>
+	/// Counts one landed hit of a party member towards the combo (equipment effect 127 adds more),
+	/// capped at 999 like the other combo counters.
+	/// </summary>
+	private void skl_combo_num_add(GameLib app, int idx)
+	{
+		if (idx >= app.btl_ply_max)
+		{
+			return;
+		}
+		app.skl_combo_num += 1 + soubi_kouka_chk(app, idx, 127);
+		if (app.skl_combo_num > 999)
+		{
+			app.skl_combo_num = 999;
+		}
+		app.skl_combo_num_flg = true;
+	}
 }

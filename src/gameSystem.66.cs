@@ -777,4 +777,24 @@ public partial class gameSystem
         }
         app.over_kill_num[idx] = 0;
     }
+
+
+    // Bonus item of a big enemy beaten on a monster group's ground: the rare drop of one of this
+    // battle's monsters, starting from a random one; -1 off any group or when none has a rare drop.
+    private int get_big_monster_item(gameSystem.GameLib app, int map_no, int group)
+    {
+        int i;
+        int e;
+
+        if (group < 0 || app.btl_emy_max <= 0)
+            return -1;
+
+        e = srnd(app) % app.btl_emy_max;
+        for (i = 0; i < app.btl_emy_max; i++)
+        {
+            if (app.monster_dat_tbl[(e + i) % app.btl_emy_max][17] != -1)
+                return app.monster_dat_tbl[(e + i) % app.btl_emy_max][17];
+        }
+        return -1;
+    }
 }

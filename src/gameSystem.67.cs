@@ -974,4 +974,13 @@ public partial class gameSystem
         }
     }
 
+    /// <summary>
+    /// Logs which equipment item_no set off its effect: mode 0 for the allies' follow-up attacks that
+    /// renkei_set gathered, mode 1 for the parameter rises def_action_set gave.
+    /// </summary>
+    private void item_kouka_msg_set(gameSystem.GameLib app, int item_no, int mode)
+    {
+        this.btl_msg_log_set2(app, item_nam_tbl[item_no] + (mode == 0 ? "の効果で仲間が追撃！" : "の効果で能力が上がった！"), KEY_DIR_14);
+    }
+
 }

@@ -717,4 +717,22 @@ public partial class gameSystem {
 
 		return n;
 	}
+
+	/// <summary>
+	/// The order in which enemy idx's planned action on tag comes: 1 plus the number of other living
+	/// fighters whose gauge runs out before idx's. Never 0, which emy_chk_think_target reads as no
+	/// plan; btl_cock_draw draws the smallest value nearest the bar.
+	/// </summary>
+	int  get_chk_think_target_cnt(GameLib  app, int  idx, int  tag) {
+		int  n;
+		int  cnt = 1;
+
+		for( n=0; n<app.btl_chr_max; n++ ) {
+			if( n != idx && app.btl_chr_hp[n] > 0 && app.btl_act_que_time_cnt[n] < app.btl_act_que_time_cnt[idx] ) {
+				cnt++;
+			}
+		}
+
+		return cnt;
+	}
 }

@@ -463,6 +463,30 @@ public partial class gameSystem
         return dam;
     }
 
+    // How many icons btl_stat_ptn_draw draws for stat: mode 0 the raised or lowered parameters
+    // (stat_up_flg_list / stat_down_flg_list), mode 1 the ailments (stat_darw_list).
+    private int st_icon_draw_num_get(GameLib app, int stat, int mode)
+    {
+        int i, cnt = 0;
+        if (mode == 0)
+        {
+            for (i = 0; i < 4; i++)
+            {
+                if ((stat & (stat_up_flg_list[i] | stat_down_flg_list[i])) != 0)
+                    cnt++;
+            }
+        }
+        else
+        {
+            for (i = 0; i < stat_darw_list.Length; i++)
+            {
+                if ((stat & stat_darw_list[i]) != 0)
+                    cnt++;
+            }
+        }
+        return cnt;
+    }
+
     private void btl_stat_ptn_draw(GameLib app, int idx, int x, int y, int stat)
     {
         int j, k;
@@ -820,5 +844,14 @@ public partial class gameSystem
                 count_icon++;
             }
         }
+    }
+
+    // Element of fighter idx: for a party member its element number mode (0-3) of
+    // scr_hensu[864 + chr * 4], -1 where none is set, for an enemy btl_mst_zoku.
+    private int get_chr_zoku(GameLib app, int idx, int mode)
+    {
+        if (idx >= app.btl_ply_max)
+            return app.btl_mst_zoku[idx - app.btl_ply_max];
+        return app.scr_hensu[864 + app.scr_hensu[269 + idx] * 4 + mode];
     }
 }

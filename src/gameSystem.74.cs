@@ -956,4 +956,11 @@ public partial class gameSystem{
             }
         }
     }
+
+    // Number of cannon charge pips: one per charge level that taihou_charge_hosei_tbl corrects
+    // damage for, at most the five save slots scr_hensu[1050..1054] before the ready flag at 1055.
+    private int get_taihou_charge_max(GameLib app)
+    {
+        return taihou_charge_hosei_tbl.Length < 5 ? taihou_charge_hosei_tbl.Length : 5;
+    }
 }

@@ -732,4 +732,26 @@ public partial class gameSystem : MonoBehaviour
 			}
 		}
 	}
+
+	// Adds add (negative to spend) to the BP gauge of the member in slot idx, scr_hensu[800 + chr],
+	// kept between 0 and its maximum scr_hensu[792 + chr] and mirrored in btl_chr_bp_write.
+	private void ply_charge(GameLib app, int idx, int add)
+	{
+		if(idx < 0 || idx >= app.btl_ply_max)
+		{
+			return;
+		}
+		int chr = app.scr_hensu[269 + idx];
+		int bp = app.scr_hensu[800 + chr] + add;
+		if(bp > app.scr_hensu[792 + chr])
+		{
+			bp = app.scr_hensu[792 + chr];
+		}
+		if(bp < 0)
+		{
+			bp = 0;
+		}
+		app.scr_hensu[800 + chr] = (short)bp;
+		app.btl_chr_bp_write[idx] = bp;
+	}
 }

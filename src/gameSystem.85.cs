@@ -14,6 +14,12 @@ public partial class gameSystem
 	private int	selSourceCharNum;
 	private int	selSourceItemNum;
 	private int	selSourceListNum;
+	// 錬成表: an entry per weapon (source = item - 100) or armour (item - 354) with what it becomes;
+	// a second entry with rebirth set gives its rebirth. Materials per made item (10000 + item for
+	// a rebirth).
+	private CustomEquip[]	custom_wep_tbl						= {};
+	private CustomEquip[]	custom_amr_tbl						= {};
+	private CustomMaterial[]	custom_material_tbl					= {};
 	//----------------------------------------------------
 	// レベルアップ
 	//----------------------------------------------------
@@ -673,5 +679,314 @@ public partial class gameSystem
 	private int getMaxCustomMenu(GameLib app)
 	{
 		return ((isPhaCustom(app))?2:4);
+	}
+	//----------------------------------------------------
+	// 錬成表
+	//----------------------------------------------------
+	// The entry of item dest (a weapon or armour number); for a rebirth (10000 + item) the entry
+	// that gives that item's rebirth.
+	private CustomEquip getClassSourceCustomEquip(int dest)
+	{
+		int item = (dest>=10000)?dest-10000:dest;
+		int baseNum = (item>=354)?354:100;
+		CustomEquip[] tbl = (baseNum==354)?custom_amr_tbl:custom_wep_tbl;
+		for(int i=0;i<tbl.Length;i++)
+		{
+			if(tbl[i].source+baseNum==item && (tbl[i].rebirth!=-1)==(dest>=10000))
+				return tbl[i];
+		}
+		return null;
+	}
+	// The entry that is made into dest (the step before it); for a rebirth, the entry of the item
+	// that is reborn.
+	private CustomEquip getClassDestCustomEquip(int dest)
+	{
+		if(dest>=10000)
+			return getClassSourceCustomEquip(dest);
+		int baseNum = (dest>=354)?354:100;
+		CustomEquip[] tbl = (baseNum==354)?custom_amr_tbl:custom_wep_tbl;
+		for(int i=0;i<tbl.Length;i++)
+		{
+			for(int o=0;o<3;o++)
+			{
+				if(tbl[i].rebirth==-1 && tbl[i].dest[o]!=-1 && tbl[i].dest[o]+baseNum==dest)
+					return tbl[i];
+			}
+		}
+		return null;
+	}
+	// The k-th thing item can be made into: its upgrades, then its rebirth; -1 past the last. Only
+	// the first three are asked for, the buttons the screen has keys for.
+	private int getOptItemNumCustomEquip(int item, int k)
+	{
+		CustomEquip tbl = getClassSourceCustomEquip(item);
+		int baseNum = (item>=354)?354:100;
+		if(tbl!=null)
+		{
+			for(int i=0;i<3;i++)
+			{
+				if(tbl.dest[i]!=-1 && k--==0)
+					return tbl.dest[i]+baseNum;
+			}
+		}
+		if(k==0 && item<10000 && getClassSourceCustomEquip(10000+item)!=null)
+			return 10000+item;
+		return -1;
+	}
+	// Steps from source to dest along the table (a rebirth counts one), 0 when dest does not come
+	// after source.
+	private int getCntCustomEquip(int source,int dest)
+	{
+		int item = (dest>=10000)?dest-10000:dest;
+		int cnt = (dest>=10000)?1:0;
+		CustomEquip tbl;
+		while(item!=source)
+		{
+			tbl = getClassDestCustomEquip(item);
+			if(tbl==null || cnt>=64)
+				return 0;
+			item = tbl.source+((item>=354)?354:100);
+			cnt++;
+		}
+		return cnt;
+	}
+	// The slot levels (slotType 0 main, 1 sub) the steps from source to dest add up to.
+	private int getSlotAddCustomEquip(int slotType,int source,int dest)
+	{
+		int item = (dest>=10000)?dest-10000:dest;
+		int total = 0;
+		CustomEquip tbl;
+		if(getCntCustomEquip(source,dest)==0)
+			return 0;
+		while(item!=source)
+		{
+			tbl = getClassSourceCustomEquip(item);
+			if(tbl!=null)
+				total += tbl.slotAdd[slotType];
+			item = getClassDestCustomEquip(item).source+((item>=354)?354:100);
+		}
+		return total;
+	}
+	private CustomMaterial getClassCustomMaterial(int itemNum)
+	{
+		for(int i=0;i<custom_material_tbl.Length;i++)
+		{
+			if(custom_material_tbl[i].itemNum==itemNum)
+				return custom_material_tbl[i];
+		}
+		return null;
+	}
+	// All the materials for making itemNum are in stock.
+	private bool isHaveMaterialCustomEquip(GameLib app,int itemNum)
+	{
+		CustomMaterial material = getClassCustomMaterial(itemNum);
+		if(material!=null)
+		{
+			for(int i=0;i<3;i++)
+			{
+				if(material.num[i]!=-1 && get_have_item_num(app,material.num[i],1)<material.cnt[i])
+					return false;
+			}
+		}
+		return true;
+	}
+	// The item a rebirth (10000 + item) gives, or -1.
+	private int getItemRebirth(int itemNum,int baseNum)
+	{
+		CustomEquip tbl = (itemNum>=10000)?getClassSourceCustomEquip(itemNum):null;
+		return (tbl!=null)?tbl.rebirth+baseNum:-1;
+	}
+	// mode 0: a weapon's attack or an armour's defence, the gap a rebirth keeps as attack levels.
+	private int getItemPara(GameLib app,int itemNum,int mode)
+	{
+		if(mode==0 && itemNum>=100 && itemNum<354)
+			return wep_str_tbl[itemNum-100];
+		if(mode==0 && itemNum>=354 && itemNum<424)
+			return amr_def_tbl[itemNum-354];
+		return 0;
+	}
+	//----------------------------------------------------
+	// 操作中
+	//----------------------------------------------------
+	// Puts itemNum on the screen: button 0 is itemNum, the others what it can be made into.
+	// first (from the base list) also makes it the source: listNum its list entry, chr its owner.
+	private void setupCustomEquip(GameLib app,int itemNum,int listNum,int chr,bool first)
+	{
+		int baseNum = (itemNum>=354)?354:100;
+		CustomEquip tbl;
+		if(first)
+		{
+			selSourceItemNum = itemNum;
+			selSourceListNum = listNum;
+			selSourceCharNum = chr;
+			selSourceAtkLv = (baseNum==100)?Math.Max(get_wep_param(app,getParaNumHaveItem(app,listNum),1),0):0;
+			actSelBaseButtom = false;
+		}
+		nowCtrlCustomEquip = new CustomEquip(itemNum-baseNum,-1);
+		tbl = getClassSourceCustomEquip(itemNum);
+		if(tbl!=null)
+			nowCtrlCustomEquip.copy(tbl);
+		nowCtrlCustomEquip.baseNum = baseNum;
+		nextIdxCustomEquip = new CustomEquip(-1,-1);
+		tbl = getClassDestCustomEquip(itemNum);
+		if(tbl!=null)
+			nextIdxCustomEquip.copy(tbl);
+		keyStaCustomEquip = 14;
+		keyCntCustomEquip = 1;
+		while(keyCntCustomEquip<4 && getOptItemNumCustomEquip(itemNum,keyCntCustomEquip-1)!=-1)
+			keyCntCustomEquip++;
+		selIdxCustomEquip = 0;
+	}
+	// Button idx: 0 the item shown, then what it can be made into; -1 for none.
+	private int getNowCtrlItemNumCustomEquip(int idx)
+	{
+		int item = nowCtrlCustomEquip.source+nowCtrlCustomEquip.baseNum;
+		if(idx==0)
+			return item;
+		return (idx<keyCntCustomEquip)?getOptItemNumCustomEquip(item,idx-1):-1;
+	}
+	// The arrow j leads to: 0 back to the step before, otherwise on from button j.
+	private int getNextItemNumCustomEquip(int j)
+	{
+		if(j==0)
+			return nextIdxCustomEquip.source+nowCtrlCustomEquip.baseNum;
+		return getNowCtrlItemNumCustomEquip(j);
+	}
+	// The item on button ix + 1 can itself be made into something.
+	private bool isNextIdxCustomEquip(int ix)
+	{
+		int item = getNowCtrlItemNumCustomEquip(ix+1);
+		return item>=0 && item<10000 && getOptItemNumCustomEquip(item,0)!=-1;
+	}
+	private bool isAfterCustomEquip(int itemNum)
+	{
+		return itemNum>=0 && getCntCustomEquip(selSourceItemNum,itemNum)>0;
+	}
+	// Grey: not made from the source or short of materials; the source itself only when its
+	// materials are asked about.
+	private bool isGrayButtomCustomEquip(int itemNum,bool material)
+	{
+		if(itemNum<0)
+			return true;
+		if(itemNum==selSourceItemNum)
+			return material;
+		return !isAfterCustomEquip(itemNum) || !isHaveMaterialCustomEquip(gameLibWork,itemNum);
+	}
+	private bool isActCustomEquip(GameLib app)
+	{
+		return isAfterCustomEquip(selDestItemNum) && isHaveMaterialCustomEquip(app,selDestItemNum);
+	}
+	// The base weapon in list entry idx is marked as a favourite.
+	private bool isLockCustomEquip(GameLib app,int idx)
+	{
+		return get_wep_param(app,getParaNumHaveItem(app,idx),14)>0;
+	}
+	private bool isThereTableCustomEquip(GameLib app,int itemNum)
+	{
+		return getOptItemNumCustomEquip(itemNum,0)!=-1;
+	}
+	// itemNum can be made into something now, all materials in stock.
+	private bool isThereMaterialCustomEquip(GameLib app,int itemNum)
+	{
+		int item;
+		for(int k=0;k<3;k++)
+		{
+			item = getOptItemNumCustomEquip(itemNum,k);
+			if(item!=-1 && isHaveMaterialCustomEquip(app,item))
+				return true;
+		}
+		return false;
+	}
+	// The materials of dest with the counts used, for the confirmation list.
+	private void setListMaterialCustomEquip(int dest,ref short max,ref short[] list,ref short[] cnt)
+	{
+		CustomMaterial material = getClassCustomMaterial(dest);
+		max = 0;
+		for(int i=0;material!=null && i<3;i++)
+		{
+			if(material.num[i]!=-1)
+			{
+				list[max] = (short)material.num[i];
+				cnt[max] = (short)material.cnt[i];
+				max++;
+			}
+		}
+	}
+	private void deleteMaterialItem(GameLib app)
+	{
+		CustomMaterial material = getClassCustomMaterial(selDestItemNum);
+		for(int i=0;material!=null && i<3;i++)
+		{
+			if(material.num[i]!=-1)
+			{
+				app.item_chk_cnt = material.cnt[i];
+				item_chk(app,material.num[i],0);
+			}
+		}
+	}
+	//----------------------------------------------------
+	// 武器パラメータ
+	//----------------------------------------------------
+	private void addParaCustomEquip(GameLib app,int paraNum,int mode,int add,int max)
+	{
+		int num = Math.Max(get_wep_param(app,paraNum,mode),0)+add;
+		set_wep_param(app,paraNum,mode,Math.Min(num,max));
+	}
+	// The sub slot (0-2) of slotType in weapon paraNum; add opens a free one for it. -1 if none.
+	private int getSubSlotNumCustomEquip(GameLib app,int paraNum,int slotType,bool add)
+	{
+		int o;
+		if(slotType<=0)
+			return -1;
+		for(o=0;o<3;o++)
+		{
+			if(get_wep_param(app,paraNum,11+o)==slotType)
+				return o;
+		}
+		for(o=0;add && o<3;o++)
+		{
+			if(get_wep_param(app,paraNum,11+o)==0)
+			{
+				set_wep_param(app,paraNum,11+o,slotType);
+				set_wep_param(app,paraNum,3+o,0);
+				return o;
+			}
+		}
+		return -1;
+	}
+	// Slot type the slot items 44-48 give (1-5, the stat kinds of all_stat_add), -1 for others.
+	private int getSlotTypeFromSlotTypeAddItem(int itemNum)
+	{
+		return (itemNum>=44 && itemNum<49)?itemNum-43:-1;
+	}
+	private void setHaveWepList(GameLib app,int num,int wep,int paraNum)
+	{
+		app.scr_hensu[1700+num] = (short)(((paraNum&255)<<8)|(wep&255));
+	}
+	//----------------------------------------------------
+	// 所持リスト
+	//----------------------------------------------------
+	// The weapon of a custom list entry: 150 + character for an equipped one, else a list slot.
+	private int getItemNumHaveWepList(GameLib app,int idx)
+	{
+		if(idx>=150)
+			return app.scr_hensu[514+(idx-150)];
+		return (app.scr_hensu[1700+idx]&255)+100;
+	}
+	// The armour of an armour list entry: 9990 + character for an equipped one, else the item.
+	private int getItemNumHaveAmrList(GameLib app,int idx)
+	{
+		if(idx>=9990)
+			return app.scr_hensu[522+(idx-9990)];
+		return idx;
+	}
+	// The parameter block of a weapon list entry, -1 for anything else.
+	private int getParaNumHaveItem(GameLib app,int idx)
+	{
+		if(idx>=150 && idx<158)
+			return app.scr_hensu[1694+(idx-150)];
+		if(idx>=0 && idx<150 && app.scr_hensu[1700+idx]!=-1)
+			return (app.scr_hensu[1700+idx]>>8)&255;
+		return -1;
 	}
 }

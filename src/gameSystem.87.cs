@@ -1509,5 +1509,58 @@ public partial class gameSystem
             drawImage(this.shared_data.all_img[num], x, y, px, py, sx, sy, scale, scale, (float)rot, cenx, ceny, setColor, setColor, setColor, setColor, 0, this.shared_data.sprite_hanten_flg);
         }
     }
+    /// <summary>
+    /// Keeps the music channel in step with the sound switches: while the music volume
+    /// (sys_save[2]) is 0 or sound is off (sys_save[20]) the channel is stopped once, and when
+    /// both allow sound again, or the option screen asks for it (_soundFlg), the remembered
+    /// bgm_no is started again.
+    /// </summary>
+    private void snd_on_off_chk(gameSystem.GameLib app)
+    {
+        if (app.sys_save[2] == 0 || app.sys_save[20] != 0)
+        {
+            if (this.shared_data.sound_all_stop_flg == 0)
+            {
+                Slb.SndDrv.se_stop(Slb.AudioTable.CH_BGM);
+                this.shared_data.sound_all_stop_flg = 1;
+            }
+        }
+        else if (this.shared_data.sound_all_stop_flg != 0 || this.shared_data._soundFlg != 0)
+        {
+            this.shared_data.sound_all_stop_flg = 0;
+            this.shared_data._soundFlg = 0;
+            if (this.shared_data.bgm_no >= 0)
+            {
+                Slb.SndDrv.bgm_req(this.shared_data.bgm_no);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Hands both saved volumes to the sound device: music from sys_save[2], effects from
+    /// sys_save[26].
+    /// </summary>
+    private void snd_vol_chg(gameSystem.GameLib app)
+    {
+        this.snd_vol_chg_idx(0, app.sys_save[2]);
+        this.snd_vol_chg_idx(1, app.sys_save[26]);
+    }
+
+    /// <summary>
+    /// idx 0 is the music volume and 1 the effects volume, vol a percent clamped to 0..100.
+    /// Slb.SndDrv has no volume call, so the level goes straight to its device.
+    /// </summary>
+    private void snd_vol_chg_idx(int idx, int vol)
+    {
+        if (vol < 0)
+        {
+            vol = 0;
+        }
+        else if (vol > 100)
+        {
+            vol = 100;
+        }
+        SoundDevice.set_volume(idx, vol);
+    }
 #pragma warning restore 169
 }

@@ -23,7 +23,7 @@ public partial class gameSystem
 	private string	nums = "         ";	// right-mode padding: num is appended and the last characters kept
 	private string	sdcard_path;
 	private int	storage_mode;
-	private string[]	texture_tbl							= {};
+	private string[]	texture_tbl							= { "tex/sys00", "tex/sys01", "tex/sys02", "tex/sys03", "tex/sys04", "tex/sys05", "tex/sys06", "tex/sys07", "tex/sys08", "tex/sys09", "tex/sys10", "tex/sys11", "tex/sys12", "tex/sys13", "tex/start" };
 	private float	view_x;
 	private int	web_view_ctrl_pha;
 	private int	web_view_md;

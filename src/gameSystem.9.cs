@@ -9,8 +9,9 @@ public partial class gameSystem{
 	private short[]	sys01_ptn							= {};
 	private short[]	sys05_ptn							= {};
 	private short[]	sys06_ptn							= {};
-	private int[]	win_col_ptn_tbl						= {};
-	private int[][]	win_col_tbl							= {};
+	private int[]	win_col_ptn_tbl = new int[12];	// placeholder: pattern 0 for every window kind until the UI sheet has its rects
+	// Placeholder colours (fill top, fill bottom, frame top, frame bottom), one scheme for every kind.
+	private int[][]	win_col_tbl							= { new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 } };
 	//-----------------------------------------------------------
 	void paint_scr(GameLib app){
 		int i;

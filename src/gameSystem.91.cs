@@ -1043,4 +1043,49 @@ public void sys_key_release(int key_dir) {
         }
 		return;
 	}
+	/// <summary>
+	/// Held state of the numbers Input_GetButtonDown reads, on the same two paths: the arrow and
+	/// letter keys while GetPlatformPrefix yields null, else the prefixed pad buttons and axes.
+	/// </summary>
+	bool Input_GetButton(int no)
+	{
+		KeyCode[] key_tbl = { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.LeftArrow, KeyCode.A, KeyCode.B, KeyCode.X, KeyCode.Y, KeyCode.R, KeyCode.L, KeyCode.P, KeyCode.M, KeyCode.H };
+		if (ama_key_str == null) {
+			ama_key_str = GetPlatformPrefix ();
+		}
+		if (ama_key_str == null) {
+			return no >= 0 && no < key_tbl.Length && Input.GetKey (key_tbl [no]);
+		}
+		if (sys_key_clr_time > 0) return false;
+		if (no >= 4) {
+			if (no == 10) {
+				// The trigger axis counts as held from 20 percent either way, as in Input_GetButtonDown.
+				float ana = Input.GetAxisRaw(ama_key_str + ama_key[no]);
+				return ana * 100 >= 20 || ana * 100 <= -20;
+			}
+			return no != 11 && Input.GetButton (ama_key_str + ama_key [no]);
+		}
+		float pad_x = Input.GetAxisRaw(ama_key_str + "DpadX");
+		float pad_y = Input.GetAxisRaw(ama_key_str + "DpadY");
+		switch (no) {
+		case 0: return pad_y > 0;
+		case 1: return pad_y < 0;
+		case 2: return pad_x > 0;
+		default: return pad_x < 0;
+		}
+	}
+
+	/// <summary>
+	/// The prefix of the pad's axis and button names (the controller map whose buttons ama_key
+	/// names), or null while no controller is connected, which keeps input on the keyboard path.
+	/// </summary>
+	string GetPlatformPrefix()
+	{
+		foreach (string name in Input.GetJoystickNames ()) {
+			if (!string.IsNullOrEmpty (name)) {
+				return "Amazon_";
+			}
+		}
+		return null;
+	}
 }

@@ -1120,4 +1120,41 @@ public partial class gameSystem {
 		
 	}
 	
+	/**
+	 * @brief 1フレームのキー入力
+	 * Reads touch and keys (key_ctrl), then the pad and iCade grid (icade_key_ctrl), then makes
+	 * joyCnt, the held-key repeat mask menus move their cursors by: a key's bit is set on the
+	 * frame it goes down, then after 8 frames held every 4th frame, the same pace as the pad
+	 * cursor repeat. _joyCnterOld[0] keeps last frame's held keys, [1] how long they have been held.
+	 */
+	private void key_proc(GameLib app){
+		long held;
+		key_ctrl();
+		icade_key_ctrl();
+		held = app.joy;
+		if((held & ~app._joyCnterOld[0]) != 0 || held == 0){
+			app.joyCnt = held & ~app._joyCnterOld[0];
+			app._joyCnterOld[1] = 0;
+		}else{
+			app._joyCnterOld[1]++;
+			app.joyCnt = 0;
+			if(app._joyCnterOld[1] >= 8 && (app._joyCnterOld[1] - 8) % 4 == 0){
+				app.joyCnt = held;
+			}
+		}
+		app._joyCnterOld[0] = held;
+	}
+
+	/**
+	 * @brief タッチ位置クリア
+	 * Forgets every touch point and release point, so a tap made before the pad position changed
+	 * no longer steers the player.
+	 */
+	private void touch_pos_clr(){
+		for(int i = 0;i < 3;i++){
+			touch_pos_x[i] = touch_pos_y[i] = -1;
+			last_touch_pos_x[i] = last_touch_pos_y[i] = -1;
+		}
+	}
+	
 }

@@ -7,9 +7,10 @@ public partial class gameSystem {
 	private int[]	analytics_item_req_idx				= new int[45];
 	private int[]	analytics_item_req_val				= new int[45];
 	private int[][]	analytics_item_send_idx_tbl			= {};
-	private string[][]	analytics_send_str					= {};
-	private sbyte[][]	analytics_option_mem					= new sbyte[0][];	// one row per opt_chg_chk_tbl row (none yet)
-	private int[][]	opt_chg_chk_tbl						= {};
+	// Placeholder rows (category, action, label) until the analytics events have their names.
+	private string[][]	analytics_send_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new string[] { "", "", "" }, KEY_DIR_31));
+	private sbyte[][]	analytics_option_mem					= new sbyte[1][];	// one row per opt_chg_chk_tbl row
+	private int[][]	opt_chg_chk_tbl = { new int[] { -1 } };	// the end mark alone: no option is tracked yet
 
 	//アイテム計測リクエスト初期化
 	void analytics_item_init()

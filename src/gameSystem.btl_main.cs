@@ -222,6 +222,8 @@ public partial class gameSystem
 			}
 			if ((app.other_flg & 8) != 0)
 			{
+				// a counter: btl_efe_draw and dam_draw_req take the counter's user from Attack_Target
+				app.Attack_Target = (short)app.btl_counter_use_idx;
 				btl_efe_draw(app, a);
 			}
 			else if (app.tag_set_idx_max == 0)
@@ -325,7 +327,7 @@ public partial class gameSystem
 		}
 		if (living_chr_get(app, 1) == 0)
 		{
-			app.btl_end_flg = app.result_start_flg = app.battle_end_flg = true;
+			app.btl_end_flg = app.result_start_flg = true;
 			btl_msg_log_clear(app);
 			get_skill_tbl_clear(app);
 			btl_pha_result_ini_set(app);
@@ -517,9 +519,9 @@ public partial class gameSystem
 			app.btl_com_dat = 1;
 			app.skillIdxSta = 0;
 			app.ret_btl_pha[app.ret_btl_pha_idx++] = 2;
+			app.btl_pha = 7;
 			fast_tag_set_sub(app, 1, 0, 0);
 			app.tag_set_flg = false;
-			app.btl_pha = 7;
 			break;
 		default:	// the special and the skill command both open the actor's skill list
 			menu_skill_init(app);
@@ -539,6 +541,7 @@ public partial class gameSystem
 		app.btl_chr_flg[app.btl_act_que_tbl[0]] &= ~4;
 		app.ret_btl_pha_idx = 0;
 		app.skillIdxSta = 0;
+		app.sftKeyChg = app.sftKeyChg2 = 0;
 		app.btl_menu_move_set_flg = true;
 		btl_chr_icade_reset(app);
 		app.btl_pha = 2;
@@ -609,7 +612,7 @@ public partial class gameSystem
 			}
 			app.tag_set_flg = false;
 		}
-		if (!conf || (app.btl_pha == 7 && app.btl_chr_hp[cur] <= 0))
+		if (!conf || (app.btl_pha == 7 && (app.btl_chr_hp[cur] <= 0 || (app.btl_com_dat == 1 && btl_atk_chk(app, cur) == 0))))
 		{
 			return;
 		}
@@ -623,6 +626,7 @@ public partial class gameSystem
 		else
 		{
 			kill_menu();	// the skill or item list is done with
+			app.sftKeyChg = app.sftKeyChg2 = 0;
 			app.itemIdx = app.itemIdxKeep;
 			app.scr_hensu[992 + app.scr_hensu[269 + a]] = app.have_item_list[app.itemIdx];
 			if (app.btl_com_dat == 3)
@@ -788,7 +792,7 @@ public partial class gameSystem
 			{
 				skl_combo_num_add(app, a);
 			}
-			app.dam_draw_position = (app.dam_draw_position + 1) % 7;
+			app.dam_draw_position = (short)((app.dam_draw_position + 1) % 7);
 			if (code >= 4 && code <= KEY_DIR_2 && code != 14)
 			{
 				kyoutuu_stat_set(app, t, code, -pw, skill_data_tbl[s][12] > 0 ? skill_data_tbl[s][12] : 100, wait + 4, 1);

@@ -6,20 +6,20 @@ public partial class gameSystem
 	public const long	_KEY_DIR_0							= 1L << KEY_DIR_0;
 	public const long	_KEY_DIR_1							= 1L << KEY_DIR_1;
 	public const int	KEY_LADDER = 24;	// tested as bit 24 (16777216) where its button is read
-	private string	analytics_privacy_url;
-	private string[]	analytics_qes_msg_str				= {};
-	private string[]	analytics_qes_str					= {};
+	private string	analytics_privacy_url = "https://example.invalid/privacy";
+	private string[]	analytics_qes_msg_str				= { "利用状況を送信しますか？", "送信する内容は下記をご覧ください。" };
+	private string[]	analytics_qes_str					= { "送信する", "送信しない" };
 	private int	back_draw_cnt;
 	private int	coroutine_make_flg;
 	private int	coroutine_pha;
 	private int	daily_bonus_flg;
 	private string[]	e_prologue_str						= {};
 	private long	game_q_save_data;
-	private int[][]	get_res_mode_tbl						= {};
+	private int[][]	get_res_mode_tbl						= { new int[] { 1, 3, 4 }, new int[] { 1, 8, 4 } };
 	private bool	icade_active;
 	private short[]	kumo03_ptn							= {};
-	private int[]	logo_cnt_tim							= {};
-	private int[]	logo_pha_chg							= {};
+	private int[]	logo_cnt_tim							= { 90 };
+	private int[]	logo_pha_chg							= { 5 };
 	private short[][][]	map_emy_bonus_tbl					= {};
 	private int[][]	map_escape_tbl						= {};
 	private float	movie_loop_cnt;
@@ -30,7 +30,7 @@ public partial class gameSystem
 	private string[][]	prologue2_str						= {};
 	private int[][][]	prologue_img_tbl						= {};
 	private string[]	prologue_str							= {};
-	private string[]	shokai_msg_str						= {};
+	private string[]	shokai_msg_str						= { "ごあいさつ", "タップで次へ進みます。" };
 	private short[]	title_new_ptn						= {};
 	private string	ver_str;
 	private void paint_sub(GameLib app)
@@ -2637,6 +2637,80 @@ public partial class gameSystem
 				}
 				return;
 			}
+		}
+	}
+
+	// A title button: the label on a window frame, highlighted while sel equals idx, with touch key
+	// key and pad-cursor number idx. off 1 greys it out and gives it no touch area (nothing to
+	// continue or load).
+	private void draw_ptn_key_sub(GameLib app, string str, int x, int y, int w, int h, int key, int idx, int sel, int off)
+	{
+		int keep_col = shared_data.now_col;
+		int mode = KEY_DIR_2;
+		int col = 0;
+		int rgb_alpha = 100;
+		int str_col = 16777215;
+		if (off != 0)
+		{
+			rgb_alpha = 50;
+			str_col = 8421504;
+		}
+		else if (sel == idx)
+		{
+			mode |= 16384;
+			col = 4;
+			str_col = 16776960;
+		}
+		window_draw(app, x, y, w, h, mode, col, rgb_alpha);
+		__setColor(app, str_col);
+		setHutiColor(app, 0);
+		drawString_sub(app, str, x + w / 2, y + (h - font_size) / 2, 5);
+		__setColor(app, keep_col);
+		if (off == 0)
+		{
+			sys_key_req_num_tag(idx, 1);
+			sys_key_req(key, x, y, w, h, 1, 2);
+		}
+	}
+
+	// The title's buttons are 200 x 72.
+	private void draw_ptn_key2(GameLib app, string str, int x, int y, int key, int idx, int sel, int off)
+	{
+		draw_ptn_key_sub(app, str, x, y, 200, 72, key, idx, sel, off);
+	}
+
+	private void draw_ptn_key(GameLib app, string str, int x, int y, int key, int idx, int sel)
+	{
+		draw_ptn_key2(app, str, x, y, key, idx, sel, 0);
+	}
+
+	// Between these two the title draws a sub-screen (load, save, help, options) over its own
+	// picture: title_menu_back dims the picture, the dimming fading in while a negative
+	// menu_act_time (opening) and out while a positive one (closing) runs to 0, and
+	// title_menu_back_end counts menu_act_time toward 0, which nothing else does on the title.
+	private void title_menu_back(GameLib app)
+	{
+		int t = (app.menu_act_time < 0) ? 10 + app.menu_act_time : app.menu_act_time;
+		if (app.menu_act_time == 0 || t > 10)
+		{
+			t = 10;
+		}
+		else if (t < 0)
+		{
+			t = 0;
+		}
+		fillRectRGB(0, 0, 960, 640, (16 * t) << 24, 0, 1);
+	}
+
+	private void title_menu_back_end(GameLib app)
+	{
+		if (app.menu_act_time > 0)
+		{
+			app.menu_act_time--;
+		}
+		else if (app.menu_act_time < 0)
+		{
+			app.menu_act_time++;
 		}
 	}
 }

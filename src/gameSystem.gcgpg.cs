@@ -923,4 +923,28 @@ public partial class gameSystem {
 		gms_sign_in_btn_ctrl(app, 2);
 		gc_achivement_ctrl(app, 2);
 	}
+
+	// Trophies earned by records: a trophy_tbl row {id, num, record, value} is reached once the
+	// record scr_hensu[record] (1005 gold spent, 1078 best weapon level, 1079 best damage) is at
+	// least value. rec -1 checks every such row, as after a load.
+	void trophy_data_chk(gameSystem.GameLib app, int rec)
+	{
+		long val;
+		for (int i=0; i<trophy_tbl.Length && trophy_tbl[i][0]!=-1; i++) {
+			int[] row = trophy_tbl[i];
+			if ((row.Length<4) || ((rec!=-1) && (row[2]!=rec)) || (bit_data_get(game_center_save, row[1], KEY_DIR_16)!=0)) {
+				continue;
+			}
+			if (row[2]==1079) {
+				val = slong_get(app, app.scr_hensu, 1079);
+			} else if (row[2]==1005) {
+				val = sint_get(app, app.scr_hensu, 1005);
+			} else {
+				val = app.scr_hensu[row[2]];
+			}
+			if (val>=row[3]) {
+				trophy_set(app, row[0], row[1]);
+			}
+		}
+	}
 }

@@ -17,7 +17,23 @@ public partial class gameSystem : MonoBehaviour
 		GSYS = new GSys(this);
 
 		gameLibWork = new GameLib();
+		// Save-slot summaries: columns up to 113 + 5 (save_item_make), a name per party member.
+		for (int i = 0; i < gameLibWork.sav_tmp_dat.Length; i++)
+		{
+			gameLibWork.sav_tmp_dat[i] = new short[119];
+			gameLibWork.sav_tmp_dat_name[i] = new string[6];
+		}
 		shared_data = new SHARED_DATA();
+		for (int i = 0; i < shared_data.key_disp_ofs.Length; i++)
+		{
+			shared_data.key_disp_ofs[i] = new KeyOfs();
+		}
+		// Image slots start empty (-1).
+		img_load_type = new sbyte[shared_data.all_img.Length];
+		for (int i = 0; i < shared_data.all_img.Length; i++)
+		{
+			shared_data.all_img[i] = -1;
+		}
 		gameWork = new GameWork();
 		_sys_katamuki = new KATAMUKI();
 		_sys_now_katamuki = new KATAMUKI();
@@ -63,6 +79,9 @@ public partial class gameSystem : MonoBehaviour
 			onKeyEventBack(0);
 		}
 		sys_touch_ctrl();
+		// Every key rectangle is marked for release; the ones this frame's draw registers again
+		// are kept, the rest released after it (sys_key_req_sub -2 / -3).
+		sys_key_req(-2, 0, 0, 0, 0, 0, 0);
 
 		req_init();
 		g2d_req_init(layer_zoom[1]);
@@ -80,6 +99,7 @@ public partial class gameSystem : MonoBehaviour
 		{
 			paint_sub(app);
 		}
+		sys_key_req(-3, 0, 0, 0, 0, 0, 0);
 		notify_ctrl();
 		req_flush(0);
 		req_end();
@@ -93,6 +113,8 @@ public partial class gameSystem : MonoBehaviour
 	private void touch_input_set()
 	{
 		int buf = sys_touch_swap;
+		// touch_posi_ctrl lets held keys go after two frames without touches.
+		sys_key_old_cnt = Input.touchCount;
 		for (int i = 0; i < Input.touchCount; i++)
 		{
 			Touch touch = Input.GetTouch(i);

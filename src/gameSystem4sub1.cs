@@ -995,7 +995,7 @@ public partial class gameSystem {
 			}
 			drawTex_base(app, tex_idx, x, y, 0, alpha_flg, rect[0], rect[1], rect[2], rect[3], app.draw_tex_scale);
 			if (clip_flg != 2) {
-				i3d_flush();
+				i3d_flush(app);
 			}
 		}
 	}

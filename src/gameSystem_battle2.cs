@@ -939,6 +939,29 @@ public partial class gameSystem
 	}
 	#endregion
 	
+	#region [キャラ番号からの並び順取得関数]
+	/// <summary>
+	/// Returns the party slot holding character chr (scr_hensu[269+slot]), or -1 when none does.
+	/// </summary>
+	int btl_narabi_idx_get( GameLib app, int chr )
+	{
+		for(int cnt = 0; cnt < 6; cnt++)
+		{
+			if(chr >= 0 && app.scr_hensu[269+cnt] == chr)return cnt;
+		}
+		return -1;
+	}
+	
+	/// <summary>
+	/// The same among the members taking part in this battle (slots below btl_ply_max), or -1.
+	/// </summary>
+	int btl_narabi_idx_get2( GameLib app, int chr )
+	{
+		int cnt = btl_narabi_idx_get( app, chr );
+		return (cnt < app.btl_ply_max) ? cnt : -1;
+	}
+	#endregion
+	
 	#region [戦闘中の特定のモンスターチェック用関数]
 	/// <summary>
 	/// Returns 1 when the enemy in slot idx has a btl_emy_no listed in non_jaaku_mon_tbl. Party

@@ -936,4 +936,41 @@ public partial class gameSystem {
             add_menu(new Delegate(menu_setting_ctrl), new Delegate(menu_setting_draw), new Delegate(menu_setting_ret));			/*メニューのデリゲート登録*/
         }
     }
+
+    // Moves the option cursor (selOpt) up or down by the held-key repeat over the line_cnt rows of
+    // its page, page_size options to a page, wrapping inside the page; page changes are left to
+    // the left/right keys and flicks.
+    private void opt_csr_ctrl(gameSystem.GameLib app, int page_size, int line_cnt) {
+        int top = app.selOpt / page_size * page_size;
+        int old = app.selOpt;
+        if ((app.joyCnt & 1L) != 0) {
+            app.selOpt--;
+            if (app.selOpt < top) {
+                app.selOpt = top + line_cnt - 1;
+            }
+        } else if ((app.joyCnt & 8L) != 0) {
+            app.selOpt++;
+            if (app.selOpt >= top + line_cnt) {
+                app.selOpt = top;
+            }
+        }
+        if (app.selOpt != old) {
+            snd_req_sub(app, KEY_DIR_8, 1);
+        }
+    }
+
+    // A volume bar: val of max fills that share of the w-pixel track at (x, y), 42 pixels high to
+    // match the touch area menu_option_draw registers for it, with the percent at the right end.
+    private void vol_gage_draw(gameSystem.GameLib app, int val, int max, int x, int y, int w) {
+        int len = (max > 0) ? w * val / max : 0;
+        if (len < 0) {
+            len = 0;
+        } else if (len > w) {
+            len = w;
+        }
+        fillRectRGB(x, y + 14, w, 14, unchecked((int)0xFF404040), 0, 1);
+        fillRectRGB(x, y + 14, len, 14, unchecked((int)0xFF00C0FF), 0, 1);
+        fillRectRGB(x + len - 6, y, 12, 42, unchecked((int)0xFFFFFFFF), 0, 1);
+        draw_kazu_str_sub(app, val, 1, x + w + 64, y + 8, 1, 8, -1);
+    }
 }

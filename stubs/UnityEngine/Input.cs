@@ -37,6 +37,11 @@ namespace UnityEngine
 
 		public static bool GetButtonDown(string buttonName) => buttonName != null && buttons.Down(buttonName);
 		public static bool GetButtonUp(string buttonName) => buttonName != null && buttons.Up(buttonName);
+		public static bool GetButton(string buttonName) => buttonName != null && buttons.Held(buttonName);
+
+		// Names of the connected game controllers (the host sets them); empty while none is.
+		internal static readonly List<string> joysticks = new List<string>();
+		public static string[] GetJoystickNames() => joysticks.ToArray();
 
 		public static int touchCount => touches.Count;
 
@@ -57,6 +62,7 @@ namespace UnityEngine
 			keys.Reset();
 			buttons.Reset();
 			axes.Clear();
+			joysticks.Clear();
 			pendingTouches.Clear();
 			touches.Clear();
 		}

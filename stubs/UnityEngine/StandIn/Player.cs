@@ -62,6 +62,13 @@ namespace UnityEngine.StandIn
 		// Input.GetAxisRaw(name) answers this value until it is changed.
 		public static void SetAxis(string name, float value) => Input.axes[name] = value;
 
+		// The game controllers Input.GetJoystickNames reports as connected (none by default).
+		public static void SetJoystickNames(params string[] names)
+		{
+			Input.joysticks.Clear();
+			Input.joysticks.AddRange(names);
+		}
+
 		// A touch seen by Input.touchCount/GetTouch during the next frame only. Phases other than
 		// Began are given as numbers: (TouchPhase)1 Moved, 2 Stationary, 3 Ended, 4 Canceled.
 		public static void AddTouch(int fingerId, TouchPhase phase, Vector2 position) =>
