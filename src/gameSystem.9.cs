@@ -5,10 +5,11 @@ public partial class gameSystem{
 	private short[]	kumo00_ptn							= {};
 	private short[]	kumo01_ptn							= {};
 	private short[]	kumo02_ptn							= {};
-	private short[]	sys00_ptn							= {};
-	private short[]	sys01_ptn							= {};
-	private short[]	sys05_ptn							= {};
-	private short[]	sys06_ptn							= {};
+	// Placeholder rects {x, y, w, h} = 16 on the blank UI sheets, as many records as each table has ids.
+	private short[]	sys00_ptn = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat((short)16, 320 * 4));
+	private short[]	sys01_ptn = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat((short)16, 10 * 4));
+	private short[]	sys05_ptn = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat((short)16, 1 * 4));
+	private short[]	sys06_ptn = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat((short)16, 4 * 4));
 	private int[]	win_col_ptn_tbl = new int[12];	// placeholder: pattern 0 for every window kind until the UI sheet has its rects
 	// Placeholder colours (fill top, fill bottom, frame top, frame bottom), one scheme for every kind.
 	private int[][]	win_col_tbl							= { new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 }, new int[] { 0x402000, 0x100800, 0xFFFFFF, 0xA0A0A0 } };

@@ -6,6 +6,7 @@ public partial class gameSystem
 	public const long	_KEY_DIR_0							= 1L << KEY_DIR_0;
 	public const long	_KEY_DIR_1							= 1L << KEY_DIR_1;
 	public const int	KEY_LADDER = 24;	// tested as bit 24 (16777216) where its button is read
+	// Placeholder wording and address for the first-start screens (analytics question, intro); the real ones are unknown.
 	private string	analytics_privacy_url = "https://example.invalid/privacy";
 	private string[]	analytics_qes_msg_str				= { "利用状況を送信しますか？", "送信する内容は下記をご覧ください。" };
 	private string[]	analytics_qes_str					= { "送信する", "送信しない" };
@@ -18,7 +19,7 @@ public partial class gameSystem
 	private int[][]	get_res_mode_tbl						= { new int[] { 1, 3, 4 }, new int[] { 1, 8, 4 } };
 	private bool	icade_active;
 	private short[]	kumo03_ptn							= {};
-	private int[]	logo_cnt_tim							= { 90 };
+	private int[]	logo_cnt_tim							= { 90 };	// one logo, shown 3 s
 	private int[]	logo_pha_chg							= { 5 };
 	private short[][][]	map_emy_bonus_tbl					= {};
 	private int[][]	map_escape_tbl						= {};
@@ -33,6 +34,7 @@ public partial class gameSystem
 	private string[]	shokai_msg_str						= { "ごあいさつ", "タップで次へ進みます。" };
 	private short[]	title_new_ptn						= {};
 	private string	ver_str;
+
 	private void paint_sub(GameLib app)
 	{
 		if (msg_show_flg > 0)
