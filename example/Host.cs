@@ -57,9 +57,18 @@ public class Host
 		Player.Tick();
 	}
 
+	// The phase, then each text run of the last frame: "x,y text", with its colour when not white
+	// (a highlighted entry is drawn yellow).
 	public string Screen()
 	{
-		return "phase " + App.gamPha + " mode " + App.gamMod + "\n" + Player.ScreenTextDump();
+		string s = "phase " + App.gamPha + " mode " + App.gamMod + "\n";
+		foreach (TextRun r in Player.ScreenText())
+		{
+			string col = r.Color.r >= 0.99f && r.Color.g >= 0.99f && r.Color.b >= 0.99f ? "" :
+				string.Format(" #{0:x2}{1:x2}{2:x2}", (int)(r.Color.r * 255 + 0.5f), (int)(r.Color.g * 255 + 0.5f), (int)(r.Color.b * 255 + 0.5f));
+			s += (int)Math.Floor(r.X + 0.5f) + "," + (int)Math.Floor(r.Y + 0.5f) + " " + r.Text + col + "\n";
+		}
+		return s;
 	}
 
 	// Runs one command line; false when it is not understood.

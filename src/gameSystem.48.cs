@@ -12,11 +12,12 @@ using System.Xml.Serialization;
 public partial class gameSystem
 {
 	private int	disp_size_ofs;
-	private static string[]	help_head							= new string[10];
-	private string[]	help_head_setumei					= {};
+	// Placeholder help, the real topics and texts unknown: the grid's ten topics, two description lines each, and a text of one line padded with blank lines to the 15 a page shows (the scroll sums take no fewer).
+	private static string[]	help_head							= {"項目１", "項目２", "項目３", "項目４", "項目５", "項目６", "項目７", "項目８", "項目９", "項目１０"};
+	private string[]	help_head_setumei					= {"この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", "", "この項目の説明は未作成です。", ""};
 	private short[]	help_ptn								= {};
 	private int[][]	help_ptn_tbl							= {};
-	private static string[][]	help									= {};
+	private static string[][]	help									= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Prepend(System.Linq.Enumerable.Repeat("", 14), "この項目の本文は未作成です。")), 10));
 	private void menu_setting_ctrl(gameSystem.GameLib app)
 	{
 		// num becomes 1 when a touch shortcut should act as a confirm press this frame; num3 and

@@ -63,7 +63,7 @@ public partial class gameSystem
 "",
 "",
 "",
-"",
+"戻る",	// 3: the sub-screens' back label (they set sftKeyChg 3 and go back on _KEY_DIR_SOFT1, which key_ctrl gives the back key for "戻る")
 "",
 "",
 "OK（はい）",

@@ -1300,7 +1300,7 @@ public partial class GameLib{
 	public bool[]	takara_kara_flg			= new bool[4];
 	public bool[]	takara_kara_flg_kp		= new bool[4];
 
-	public short[][]	btl_get_skill			= new short[5][];
+	public short[][]	btl_get_skill			= { new short[KEY_DIR_16], new short[KEY_DIR_16], new short[KEY_DIR_16], new short[KEY_DIR_16], new short[KEY_DIR_16] };	// skills learned per party slot (get_skill_tbl_clear, now_get_skill_max)
 	
 	public short[]	mon_set_area_tbl		= new short[4];
 	

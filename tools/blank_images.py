@@ -11,7 +11,7 @@ IMAGES = {
 }
 SHEET = (256, 256)
 SHEETS = ["set_000", "set_005", "set_006", "set_007", "set_008", "set_010", "set_019", "set_025",
-	"set1_025"] + ["tex/sys%02d" % i for i in range(14)]
+	"set1_025", "set_004", "set_012", "set_013", "set_014"] + ["tex/sys%02d" % i for i in range(14)]
 
 
 def png(w, h):

@@ -31,4 +31,26 @@ public class StartTests
 		Assert.Contains("オプション", screen);
 		Assert.Contains("ヘルプ", screen);
 	}
+
+	// The title's Options and Help open their screens (placeholder rows), and the back key (Escape,
+	// the "戻る" soft label of sftKeyTbl[3]) brings the title back.
+	[Fact]
+	public void Options_and_help_open_from_the_title_and_the_back_key_returns()
+	{
+		Host host = BootToTitle();
+		foreach (string line in new[] { "tap 304 560", "frames 5", "tap 304 560", "frames 30" }) host.Run(line);
+		Assert.Equal(19, host.App.gamPha);
+		Assert.Contains("BGM音量", host.Screen());
+		host.Run("back");
+		host.Run("frames 30");
+		Assert.Equal(7, host.App.gamPha);
+
+		foreach (string line in new[] { "tap 96 560", "frames 5", "tap 96 560", "frames 30" }) host.Run(line);
+		Assert.Equal(18, host.App.gamPha);
+		Assert.Contains("項目１０", host.Screen());
+		host.Run("back");
+		host.Run("frames 30");
+		Assert.Equal(7, host.App.gamPha);
+		Assert.Contains("ヘルプ", host.Screen());
+	}
 }
