@@ -13,6 +13,11 @@ static class Program
 		while ((line = input.ReadLine()) != null)
 		{
 			if (!host.Run(line)) Console.WriteLine("? " + line);
+			if (UnityEngine.StandIn.Player.QuitRequested)
+			{
+				Console.WriteLine("the game quit");
+				break;
+			}
 		}
 		return 0;
 	}

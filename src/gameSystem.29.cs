@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 public partial class gameSystem {
 	public const int	KEY_DIR_ASTER = 47;
-	private string[]	ask_str								= {};
+	private string[]	ask_str = { "いいえ", "はい" };	// [1] labels button 0, the yes of the callers
 	private bool	clip_enable_flg;
 	private string[]	gatya_ace_help						= {};
 	private short[][]	gatya_atk_tbl						= {};

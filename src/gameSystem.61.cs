@@ -376,7 +376,8 @@ public partial class gameSystem {
     int screen_width, screen_height;
     int screen_ofx;
     float [,] btl_cam_dat;
-    short [,] sel_btn_pos_tbl;
+    // Placeholder layout {x offset, width, spacing} of two-button rows inside the 944-wide window; the real rows are unknown.
+    short [,] sel_btn_pos_tbl = { { 142, 300, 360 }, { 142, 300, 360 }, { 142, 300, 360 } };
 
     private void set_3d_camera(GameLib app, int type, int mode, int time, int wait) {
         set_3d_camera_sub(app, type, mode, time, wait, Vector3.zero);

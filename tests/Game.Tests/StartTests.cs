@@ -53,4 +53,25 @@ public class StartTests
 		Assert.Equal(7, host.App.gamPha);
 		Assert.Contains("ヘルプ", host.Screen());
 	}
+
+	// The back key on the title asks whether to quit: "no" keeps the title, "yes" quits; a second
+	// start finds the first start's saves and goes to the logo without the first-start screens.
+	[Fact]
+	public void Back_on_the_title_asks_to_quit_and_a_second_start_skips_the_first_start_screens()
+	{
+		Host host = BootToTitle();
+		host.Run("back");
+		host.Run("frames 10");
+		Assert.Contains("ゲームを終了しますか？", host.Screen());
+		foreach (string line in new[] { "tap 296 360", "frames 3", "tap 296 360", "frames 10" }) host.Run(line);
+		Assert.Equal(0, host.App.game_end_flg);
+		Assert.False(Player.QuitRequested);
+		foreach (string line in new[] { "back", "frames 10", "tap 652 360", "frames 3", "tap 652 360", "frames 3" }) host.Run(line);
+		Assert.True(Player.QuitRequested);
+
+		Player.Reset();
+		host = new Host(TextWriter.Null);
+		host.Run("frames 30");
+		Assert.Equal(4, host.App.gamPha);
+	}
 }
