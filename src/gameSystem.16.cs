@@ -17,7 +17,7 @@ public partial class gameSystem
 	private int	keyitem_dat_max;
 	private int[][]	map_floor_tbl						= {};
 	private int[][]	map_jump_pos_tbl						= {};
-	private int[][]	map_mon_png_tbl						= {};
+	private int[][]	map_mon_png_tbl						= {new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}};	// placeholder: no field monster sheets (areas 0-20)
 	private short[][]	map_monster_group_tbl				= {};
 	private int[][]	map_pos_tbl							= {};
 	private string[]	map_str								= {};

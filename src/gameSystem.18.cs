@@ -13,7 +13,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int[][]	KyukaTbl								= {};
+	private int[][]	KyukaTbl								= {new int[] {-1, 0}};	// placeholder: no ice floor in group 0
 	private int[][]	chr_soubi_wep_tbl					= {};
 	// 氷床移動チェック
 	void ice_yuka_mov_chk_sub(GameLib app,int cidx,int midx)  {

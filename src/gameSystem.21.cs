@@ -15,8 +15,8 @@ public partial class gameSystem
 	private int	code_analytics_value;
 	private int	code_trophy_num;
 	private int[][]	rnd_sel_tbl							= {};
-	private int[]	tbl_make_base						= {};
-	private int[]	tbl_make_makFlg						= {};
+	private int[]	tbl_make_base						= {16, 2, 3};	// placeholder: the smallest block headers the readers accept
+	private int[]	tbl_make_makFlg						= {1, 0, 0};	// placeholder: character table records every block, the others stop at the first match
 	private string[]	tougijyou_emy_grp_name				= {};
 	/// <summary>
 	/// mode 1 parses the whole message in one call, whatever the typing speed, and skips input

@@ -13,7 +13,7 @@ using UnityEngine;
 
 public partial class gameSystem 
 {	
-	private int[][]	move_point_tbl2						= {};
+	private int[][]	move_point_tbl2						= {new int[] {0, 1, 2, 3}, new int[] {0, 1, 2, 3}, new int[] {0, 1, 2, 3}, new int[] {0, 1, 2, 3}};	// placeholder: all four corners for each of the four directions
 	private short[][][]	nuru_chk_tbl;
 	private int	player_old_mov;
 	private int[]	ply_act_kyori_tbl					= {};

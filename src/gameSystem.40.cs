@@ -13,7 +13,7 @@ public partial class gameSystem
 {
 	private int[][]	chr_ver_chk_tbl						= {};
 	private int[][]	jmp_chk_hosei_tbl					= {};
-	private int[][]	move_point_tbl						= {};
+	private int[][]	move_point_tbl						= {new int[] {1, 3}, new int[] {0, 1}, new int[] {0, 2}, new int[] {2, 3}, new int[] {0, 1, 3}, new int[] {1, 0, 2}, new int[] {0, 2, 3}, new int[] {1, 3, 2}};	// leading corners (0 top left, 1 top right, 2 bottom left, 3 bottom right) per direction (right, up, left, down, then diagonals as muki_pos_get2 moves them), the leading one in the middle
 	private int	warp_chk_flg;
 
 void gchr_hig_get(GameLib app, int num, short x, short y)

@@ -15,12 +15,12 @@ public partial class gameSystem {
 	private int	cock_draw_alpha;
 	private int	delegate_idx;
 	private string[]	eng_map_str							= {};
-	private int[][]	home_map_pos_tbl						= {};
+	private int[][]	home_map_pos_tbl						= {new int[] {-1}};	// placeholder: no home maps
 	private int[][][]	map_floor_num_sp_data				= {};
 	private int[][]	map_floor_num_sp_tbl					= {};
 	private int[][]	map_floor_num_tbl					= {};
 	private int	map_name_pos_y;
-	private string[][]	map_png_name_tbl						= {};
+	private string[][]	map_png_name_tbl						= {new string[] {"map_chip"}};	// placeholder: one chip sheet group
 	private int	menu_ret_cancel_flg;
 	private int[][]	mini_map_png_data_tbl				= {};
 	private short[]	mini_map_png_size_tbl				= {};

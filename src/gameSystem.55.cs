@@ -3,7 +3,7 @@ public partial class gameSystem
 {
 	private int[]	amr_def_tbl							= {};
 	private int	selSourceAtkLvAdd;
-	private int[]	soubi_idx_tbl						= {};
+	private int[]	soubi_idx_tbl						= {514, 522, 530, 466, 594, 1219};	// placeholder: the -1 columns game_data_init sets, order guessed
 	private int[]	zoku_icon_tbl						= {};
 	private void menu_soubi_draw(GameLib app)
 	{

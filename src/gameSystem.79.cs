@@ -19,7 +19,7 @@ public partial class gameSystem
 	private float[][][]	btl_chr_pos_dat_sub = {};
 	private float[][][]	btl_riku_pos_dat_sub = {};
 	private bool	cam_shake_flg;
-	private int[]	ply_next_lv							= {};
+	private int[]	ply_next_lv							= {10, 10};	// placeholder: levels 0-1 only
 	private int[]	ply_next_lv2							= {};
 	private short[]	ply_next_skill_lv = {};
 	public float	req_efe_delay;

@@ -29,7 +29,7 @@ public partial class gameSystem
 	private int	otoiawase_wait;
 	private int	player_move_flg;
 	private string[][]	prologue2_str						= {};
-	private int[][][]	prologue_img_tbl						= {};
+	private int[][][]	prologue_img_tbl						= {new int[][] {}};	// placeholder: no prologue pictures
 	private string[]	prologue_str							= {};
 	private string[]	shokai_msg_str						= { "ごあいさつ", "タップで次へ進みます。" };
 	private short[]	title_new_ptn						= {};

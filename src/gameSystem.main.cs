@@ -79,6 +79,8 @@ public partial class gameSystem : MonoBehaviour
 			onKeyEventBack(0);
 		}
 		sys_touch_ctrl();
+		// The map loader (Unity ran it as a coroutine) while phase 11/12 or game_end_chk ask for it.
+		map_load_ctrl(app);
 		// Every key rectangle is marked for release; the ones this frame's draw registers again
 		// are kept, the rest released after it (sys_key_req_sub -2 / -3).
 		sys_key_req(-2, 0, 0, 0, 0, 0, 0);

@@ -1,10 +1,10 @@
 public partial class gameSystem {
-	private int[][]	chr_stat_hosei						= {};
-	private int[][]	chr_up_rank							= {};
+	private int[][]	chr_stat_hosei						= {new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}};	// placeholder: no bonus
+	private int[][]	chr_up_rank							= {new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}};	// placeholder: rank 0 for all
 	private int[][]	equ_up_stat_tbl						= {};
-	private int[]	lvup_par_tbl							= {};
+	private int[]	lvup_par_tbl							= {100};	// placeholder: rank 0 = 100%
 	private int[]	map_monster_lv_tbl					= {};
-	private int[][]	stat_tbl								= {};
+	private int[][]	stat_tbl								= {new int[]{100, 10, 10, 10, 10, 10}, new int[]{100, 10, 10, 10, 10, 10}};	// placeholder: levels 0-1 only
 	/// <summary>
 	/// Copies one map cell from the cell sheet into map_write_texture at (x, y) through the _id
 	/// variant of the buffer writer. Any idx at or above SYS_KEY_BUTTON_ON draws nothing.

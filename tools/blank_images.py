@@ -8,10 +8,13 @@ IMAGES = {
 	"tex/start1": (568, 384),	# boot splash, drawn scaled to 1136x768 (init_start_draw)
 	"set_001": (1136, 640),		# logo (paint_sub phase 4)
 	"set_003": (1136, 720),		# title background (draw_title)
+	"map_chip": (1020, 60),		# first map's chip sheet: 17 chips of 60x60 a row (gctrl_map_png_set)
+	"map_chip_up": (1020, 60),	# its overlay sheet
 }
 SHEET = (256, 256)
 SHEETS = ["set_000", "set_005", "set_006", "set_007", "set_008", "set_010", "set_019", "set_025",
-	"set1_025", "set_004", "set_012", "set_013", "set_014"] + ["tex/sys%02d" % i for i in range(14)]
+	"set1_025", "set_004", "set_012", "set_013", "set_014",
+	"set_002", "set1_006", "set1_005", "set1_023"] + ["tex/sys%02d" % i for i in range(14)]
 
 
 def png(w, h):

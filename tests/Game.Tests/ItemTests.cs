@@ -51,9 +51,7 @@ public class ItemTests
 	{
 		Host host = Equipped();
 		var app = host.App;
-		int[][] up = G.Get<int[][]>(host.Game, "equ_up_stat_tbl");
-		up[5] = new int[8];
-		up[10] = new int[8];
+		G.Get<int[][]>(host.Game, "equ_up_stat_tbl")[110 - 100] = new int[8];
 		app.scr_hensu[514] = 105;	// weapon 105 with parameter block 3
 		app.scr_hensu[1694] = 3;
 		app.scr_hensu[1700] = (5 << 8) | (110 - 100);	// in stock: weapon 110, block 5

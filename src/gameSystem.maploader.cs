@@ -1,0 +1,165 @@
+/*
+ * The map loader: the work Unity ran as a coroutine on the way into a map. Phase 11 asks for it
+ * with coroutine_make_flg 1 (a new map) and game_end_chk with 2 (a move inside the loaded map);
+ * phase 12 waits until coroutine_pha and coroutine_make_flg are both 0, and get_res_mode step 8
+ * waits while coroutine_pha is 1. map_load_ctrl runs one step per frame from Update: the map files
+ * and chip tables, then the map's images, then the script and the character state.
+ */
+using System;
+
+public partial class gameSystem
+{
+	private int	map_load_step;
+
+	/// <summary>
+	/// One step of the map load per call. Step 0 starts (coroutine_pha 1); a move inside the loaded
+	/// map skips the file and image steps. The last step sets coroutine_pha and
+	/// coroutine_make_flg back to 0.
+	/// </summary>
+	private void map_load_ctrl(GameLib app)
+	{
+		if (coroutine_make_flg == 0)
+		{
+			return;
+		}
+		int area = app.scr_hensu[299];
+		int place = app.scr_hensu[300];
+		switch (map_load_step)
+		{
+		case 0:
+			coroutine_pha = 1;
+			map_load_step = (coroutine_make_flg == 2 && app.fldNum == area && app.plaNum == place) ? 3 : 1;
+			break;
+		case 1:
+			map_load_rows_make(app);
+			// gctrl_map_png_set builds chgWlk, which the layout reader translates through.
+			gctrl_map_png_set(app, area, place);
+			gctrl_map_ptn_tbl_get(app, area, place);
+			gctrl_map_height_get(app, area, place);
+			gctrl_map_worp_get(app, area, place);
+			gctrl_map_stop_get(app, area, place);
+			map_load_layer_clr(app);
+			app.fldNum = area;
+			app.plaNum = place;
+			// The map code that warps compare with worpMap: area << 2 | place.
+			app.mapNum = (short)(((area & 0x3f) << 2) | place);
+			map_load_step = 2;
+			break;
+		case 2:
+			// Phase 11 freed the field character sheets and the map-dependent sheets.
+			map_chr_img_set(app, area);
+			char_font_set(app, (area <= 0) ? KEY_DIR_18 : USER_KEY_BUTTON_MAX);
+			mini_map_png_clr(app);
+			map_load_step = 3;
+			break;
+		case 3:
+			gchr_init(app);
+			gctrl_gchr_init(app);
+			sp_chr_init(app);
+			emy_pos_init(app);
+			emy_pos_area_init(app);
+			init_eve_field_map_tbl(app);
+			map_load_script(app, area, place);
+			home_map_set(app, app.mapNum);
+			// View 0 follows the player over the whole screen; the first field frame centres it
+			// (gctrl_gchr_init leaves next_sroll_init set).
+			gctrl_map_stop_set(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]);
+			gctrl_v2_scr_data_set(app, 0, app.plyIdx, 0, 0, app.map_put_size_x, app.map_put_size_y,
+				app.map_put_size_x * app.map_cel_size, app.map_put_size_y * app.map_cel_size);
+			gctrl_v2_scr_stop_set(app, 0, app.scr_min_x, app.scr_min_y, app.scr_max_x, app.scr_max_y);
+			game_map_show_init(app);
+			app.map_rewrite_flg = 1;
+			map_load_step = 0;
+			coroutine_pha = 0;
+			coroutine_make_flg = 0;
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Makes, on the first load, the rows of the per-map arrays the loader fills (gctrl_mem_init
+	/// makes only the base layers' rows): scroll rectangles, warps and the layers below.
+	/// </summary>
+	private void map_load_rows_make(GameLib app)
+	{
+		if (app.map_ex_data[0] != null)
+		{
+			return;
+		}
+		for (int i = 0; i < app.map_ex_data.Length; i++)
+		{
+			app.map_ex_data[i] = new sbyte[SYS_KEY_BUTTON_ON];
+			app.map_ex2_data[i] = new sbyte[SYS_KEY_BUTTON_ON];
+			app.map_emy_data[i] = new sbyte[SYS_KEY_BUTTON_ON];
+			app.map_ex_data_hit[i] = new short[SYS_KEY_BUTTON_ON];
+		}
+		for (int i = 0; i < app.scr_stop.Length; i++)
+		{
+			app.scr_stop[i] = new short[4];
+		}
+		for (int i = 0; i < app.map_worp.Length; i++)
+		{
+			app.map_worp[i] = new sbyte[11];
+		}
+		// and the field's: chest counts, field monster sheets, top messages, warp targets, choice
+		// rectangles.
+		for (int i = 0; i < app.map_item_max_keep_tbl.Length; i++)
+		{
+			app.map_item_max_keep_tbl[i] = new sbyte[2];
+		}
+		for (int i = 0; i < app.map_mon_put_dat.Length; i++)
+		{
+			app.map_mon_put_dat[i] = new short[2];
+		}
+		for (int i = 0; i < app.map_mon_pat_tbl.Length; i++)
+		{
+			app.map_mon_pat_tbl[i] = new short[6];
+		}
+		for (int i = 0; i < app.top_msg_tbl.Length; i++)
+		{
+			app.top_msg_tbl[i] = new short[8];
+		}
+		for (int i = 0; i < app.worp_para.Length; i++)
+		{
+			app.worp_para[i] = new int[4];
+		}
+		for (int i = 0; i < app.uin_posi.Length; i++)
+		{
+			app.uin_posi[i] = new short[3];
+		}
+	}
+
+	/// <summary>
+	/// The layers no reader fills (overlay chips, third layer, encounter groups) are emptied: -1 is
+	/// "none" for each of them.
+	/// </summary>
+	private void map_load_layer_clr(GameLib app)
+	{
+		for (int x = 0; x < app.map_size_x; x++)
+		{
+			for (int y = 0; y < app.map_size_y; y++)
+			{
+				app.map_ex_data[x][y] = -1;
+				app.map_ex2_data[x][y] = -1;
+				app.map_emy_data[x][y] = -1;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Copies the map's script (file "scr_AA_P", area and place) into scr_data and starts it at its
+	/// first label; a missing file leaves an empty script.
+	/// </summary>
+	private void map_load_script(GameLib app, int area, int place)
+	{
+		int size;
+		byte[] buff = sysFile.fread_buff(string.Format("scr_{0:D2}_{1}", area, place), out size);
+		size = Math.Min(size, app.scr_data.Length);
+		Array.Clear(app.scr_data, 0, app.scr_data.Length);
+		for (int i = 0; i < size; i++)
+		{
+			app.scr_data[i] = (sbyte)buff[i];
+		}
+		scr_init(app, gctrl_map_idx_get(app, area, place), size);
+	}
+}
