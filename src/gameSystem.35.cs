@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private int[]	mark_alpha_tbl						= {};
+	private int[]	mark_alpha_tbl						= {0, 10, 20, 30, 40, 50, 40, 30, 20, 10};	// placeholder: blink of the tap-target marker
 	private int	mini_map_posi;
 	private int	mini_map_posi_w;
 	private int	mini_map_point_map = -1;	// area << 2 | place the marks below belong to

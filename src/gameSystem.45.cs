@@ -413,6 +413,35 @@ public partial class gameSystem {
         for (i_c = 0; i_c < 2; i_c++) {
             app.hako_nose_chr[i_c] = new sbyte[9];
         }
+        // Battle damage queue: columns 0-7 of req_dam_tbl; six digits (value, frame, delay) a slot.
+        for (i_c = 0; i_c < 4000; i_c++) {
+            app.req_dam_tbl[i_c] = new short[8];
+            app.btl_dam_moji[i_c] = new sbyte[6][];
+            for (int d = 0; d < 6; d++) {
+                app.btl_dam_moji[i_c][d] = new sbyte[3];
+            }
+        }
+        // Route points: 20 a slot as in wk_move_*; one flag, variable and command group a point (the
+        // loops run to 1). A command row is 6: gctrl_gchr_think reads [1]-[5]; the m code stores 2.
+        for (i_c = 0; i_c < 16; i_c++) {
+            app.move_efe_para[i_c] = new sbyte[20][];
+            app.move_snd_para[i_c] = new sbyte[20][];
+            app.move_fset_para[i_c] = new short[20][][];
+            app.move_hset_para[i_c] = new short[20][][];
+            app.move_cmd_para[i_c] = new short[20][][];
+            for (int p = 0; p < 20; p++) {
+                app.move_efe_para[i_c][p] = new sbyte[7];
+                app.move_snd_para[i_c][p] = new sbyte[2];
+                app.move_fset_para[i_c][p] = new short[][] { new short[2] };
+                app.move_hset_para[i_c][p] = new short[][] { new short[2] };
+                app.move_cmd_para[i_c][p] = new short[][] { new short[6] };
+            }
+        }
+        for (i_c = 0; i_c < 20; i_c++) {
+            app.wk_move_fset_para[i_c] = new short[][] { new short[2] };
+            app.wk_move_hset_para[i_c] = new short[][] { new short[2] };
+            app.wk_move_cmd_para[i_c] = new short[][] { new short[2] };
+        }
     }
     /// <summary>
     /// Reads up to 524288 bytes into the shared any_buff and keeps a reference to that array, not a

@@ -13,7 +13,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[][]	chr_ptn_idx_tbl						= {};
+	private short[][]	chr_ptn_idx_tbl						= {new short[] {0, 0}, new short[] {KEY_DIR_MAX, 0}};	// placeholder: image 1 (the player) on the field character sheet (slot 0)
 	private int[,]	hukidasi_ptn_tbl						= new int[0,0];
     void gchr_disp(GameLib app, int num)
     {

@@ -1245,7 +1245,7 @@ public partial class GameLib{
 
 	public short[]	btl_emy_lv			= new short[4]; // “®“IGŒü‚¯‚ÊŒû’²®—p
 
-	public int[][]	monster_dat_tbl		= new int[4][]; // ŽÀÛ‚É‘»Ý‚·‚é‚Ù‚»‚»‚½‚¿—p
+	public int[][]	monster_dat_tbl		= { new int[22], new int[22], new int[22], new int[22] };	// ŽÀÛ‚É‘»Ý‚·‚é‚Ù‚»‚»‚½‚¿—p; 22 fields an enemy: the copy loops run to 22, as monster_dat_tbl_uni
 	public int[]	monster_dat_tbl_uni	= new int[22];
 	public short[]	now_monster_group_tbl=new short[4];
 	
@@ -1287,7 +1287,7 @@ public partial class GameLib{
 	public int[]	keep_death_hp			= new int[4];
 
 	// át‚è‚Ô‚ñ
-	public int[][]	draw_2d_req_efe_tbl		= new int[10][]; 
+	public int[][]	draw_2d_req_efe_tbl		= { new int[4], new int[4], new int[4], new int[4], new int[4], new int[4], new int[4], new int[4], new int[4], new int[4] };	// effect, x, y, delay: [0]-[3] in the 2D effect queue
 
 	
 	// Ž‚Ñ—p
@@ -1306,18 +1306,18 @@ public partial class GameLib{
 	
 	// ƒŒƒxƒ‹ƒAƒbƒv‚²‚É”Ô†‚Æ‚Á‚Ä‚¨‚­
 	public sbyte[] req_sound			= new sbyte[2];
-	public sbyte[][] lvup_cnt			= new sbyte[4][];
-	public sbyte[][] lvup_ani			= new sbyte[4][];
+	public sbyte[][] lvup_cnt			= { new sbyte[5], new sbyte[5], new sbyte[5], new sbyte[5] };	// [track][party slot]: the battle init clears slots 0-4
+	public sbyte[][] lvup_ani			= { new sbyte[5], new sbyte[5], new sbyte[5], new sbyte[5] };	// [track][party slot]: the battle init clears slots 0-4
 	public sbyte[] get_skill_tbl_idx	= new sbyte[5];
 
-	public sbyte[][] btl_mon_ev_cnt		= new sbyte[4][];
+	public sbyte[][] btl_mon_ev_cnt		= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 events an enemy: the init and old_db loops run to 20
 	public sbyte[][][] btl_dam_moji		= new sbyte[4000][][];
 	public sbyte[] btl_emy_atk_tag		= new sbyte[4];
 	public sbyte[] keep_chr_narabi		= new sbyte[5];
 	public sbyte[] stat_icon_draw_time	= new sbyte[4];
 
-	public bool[][] steal_end_chk			= new bool[4][];
-	public bool[][] btl_mon_ev_chk			= new bool[4][];
+	public bool[][] steal_end_chk			= { new bool[3], new bool[3], new bool[3], new bool[3] };	// three steal items an enemy ([0]-[2], monster_dat_tbl columns 16-18)
+	public bool[][] btl_mon_ev_chk			= { new bool[20], new bool[20], new bool[20], new bool[20] };	// 20 events an enemy: the init loops run to 20
 	public bool[]	death_dam_req_flg		= new bool[5];
 
 	public bool[]	action_two_flg			= new bool[12];
@@ -1401,9 +1401,9 @@ public partial class GameLib{
 	public GameObject[] btl_efe_obj_id_tag	= new GameObject[9];
 	public GameObject[] btl_efe_obj_id_ijou	= new GameObject[8]; // ÊÝÅÚ½Ì¯Ä—p
 
-	public sbyte[][] btl_chr_stat_counter	= new sbyte[12][]; // ó‘Ô‚±‚¤‚©‚¢BigObject
-	public sbyte[][] btl_stat_chk_start_cnt	= new sbyte[12][]; // ó‘ÔŽnã»¸Ä¶³Ý½Ä¶³ÆÊÈİÌß¼Ş®İ
-	public sbyte[][] btl_stat_chk_max_cnt	= new sbyte[12][]; 
+	public sbyte[][] btl_chr_stat_counter	= { new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45] };	// ó‘Ô‚±‚¤‚©‚¢BigObject; 45 counter slots: the status clear loop runs to 45
+	public sbyte[][] btl_stat_chk_start_cnt	= { new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45] };	// ó‘ÔŽnã»¸Ä¶³Ý½Ä¶³ÆÊÈİÌß¼Ş®İ; 45 counter slots, as btl_chr_stat_counter
+	public sbyte[][] btl_stat_chk_max_cnt	= { new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45], new sbyte[45] };	// 45 counter slots, as btl_chr_stat_counter
 
 	public sbyte[] btl_chr_skill_tag		= new sbyte[12];
 	public short[] btl_up_damage			= new short[12];
@@ -1454,7 +1454,7 @@ public partial class GameLib{
 	public int[]	req_dam_tbl_num					= new int[4000];
 	public short[][]	req_dam_tbl					= new short[4000][];
 	public short[]	btl_tag_set_tbl					= new short[4000];
-	public short[][]	btl_emy_skill				= new short[4][];
+	public short[][]	btl_emy_skill				= { new short[5], new short[5], new short[5], new short[5] };	// five skills an enemy: the init and the skill pick loop run to 5
 
 	public sbyte[]	btl_chr_death_turn				= new sbyte[4];
 	public string[] btl_mon_name					= new string[4];
@@ -1480,28 +1480,28 @@ public partial class GameLib{
 	public int[] move_lop_flg						= new int[16];
 	public int[] move_wait_time						= new int[16];
 	public short[] move_chr_spd_mem					= new short[16];
-	public short[][] move_pos_x						= new short[16][];
-	public short[][] move_pos_y						= new short[16][];
-	public short[][] move_spd						= new short[16][];
-	public short[][] move_wait						= new short[16][];
-	public sbyte[][] move_muki						= new sbyte[16][];
-	public sbyte[][] move_jmp						= new sbyte[16][];
-	public sbyte[][] move_pyon_cnt					= new sbyte[16][];
-	public int[][] move_flg_set						= new int[16][];
-	public int[][] move_flg_clr						= new int[16][];
-	public sbyte[][] move_pyon_rot					= new sbyte[16][];
-	public sbyte[][] move_ang						= new sbyte[16][];
-	public sbyte[][] move_ang_cnt					= new sbyte[16][];
-	public sbyte[][] move_alpha						= new sbyte[16][];
-	public sbyte[][] move_alpha_time				= new sbyte[16][];
-	public sbyte[][] move_pyon_rot_frame			= new sbyte[16][];
-	public sbyte[][] move_draw_ofx					= new sbyte[16][];
-	public sbyte[][] move_draw_ofy					= new sbyte[16][];
-	public sbyte[][] move_blend_add					= new sbyte[16][];
-	public sbyte[][] move_blend_add_cnt				= new sbyte[16][];
-	public sbyte[][] move_blend_add_time			= new sbyte[16][];
-	public int[][] move_pos_z						= new int[16][];
-	public int[][] move_zspd						= new int[16][];
+	public short[][] move_pos_x						= { new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public short[][] move_pos_y						= { new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public short[][] move_spd						= { new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public short[][] move_wait						= { new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_muki						= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_jmp						= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_pyon_cnt					= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public int[][] move_flg_set						= { new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public int[][] move_flg_clr						= { new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_pyon_rot					= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_ang						= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_ang_cnt					= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_alpha						= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_alpha_time				= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_pyon_rot_frame			= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_draw_ofx					= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_draw_ofy					= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_blend_add					= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_blend_add_cnt				= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public sbyte[][] move_blend_add_time			= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public int[][] move_pos_z						= { new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
+	public int[][] move_zspd						= { new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20], new int[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
 	public int[] move_alpha_obj						= new int[16];
 	public int[] move_alpha_now						= new int[16];
 	public int[] move_alpha_spd						= new int[16];
@@ -1519,7 +1519,7 @@ public partial class GameLib{
 	public int[] wk_move_flg_set					= new int[20];
 	public int[] wk_move_flg_clr					= new int[20];
 	public sbyte[] wk_move_pyon_rot					= new sbyte[20];
-	public sbyte[][] move_pru_cnt					= new sbyte[16][];
+	public sbyte[][] move_pru_cnt					= { new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20], new sbyte[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
 	public sbyte[] wk_move_pru_cnt					= new sbyte[20];
 	public sbyte[] wk_move_ang						= new sbyte[20];
 	public sbyte[] wk_move_ang_cnt					= new sbyte[20];
@@ -1534,16 +1534,16 @@ public partial class GameLib{
 	public int[] wk_move_pos_z						= new int[20];
 	public int[] wk_move_zspd						= new int[20];
 	public sbyte[][][] move_efe_para				= new sbyte[16][][];
-	public sbyte[][] wk_move_efe_para				= new sbyte[20][];
+	public sbyte[][] wk_move_efe_para				= { new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7], new sbyte[7] };	// bytes 0-6 of a point's effect (scr_eve_move_para_set, the copy loop)
 	public sbyte[][][] move_snd_para				= new sbyte[16][][];
-	public sbyte[][] wk_move_snd_para				= new sbyte[20][];
+	public sbyte[][] wk_move_snd_para				= { new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2], new sbyte[2] };	// sound and its argument ([0], [1])
 	public short[][][][] move_fset_para				= new short[16][][][];
 	public short[][][] wk_move_fset_para			= new short[20][][];
 	public short[][][][] move_hset_para				= new short[16][][][];
 	public short[][][] wk_move_hset_para			= new short[20][][];
 	public short[][][][] move_cmd_para				= new short[16][][][];
 	public short[][][] wk_move_cmd_para				= new short[20][][];
-	public short[][] move_ptn_num					= new short[16][];
+	public short[][] move_ptn_num					= { new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20], new short[20] };	// 20 points a slot, as the wk_move_* arrays the m code copies from
 	public short[] wk_move_ptn_num					= new short[20];
 
 	public short[] scr_btl_wait						= new short[4];

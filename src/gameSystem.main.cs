@@ -67,6 +67,8 @@ public partial class gameSystem : MonoBehaviour
 		notify_ctrl_init();
 		news_window_init();
 		image_set_tbl(14);
+		// The copy check: the title and the item lists read the flag it gives.
+		shared_data.crack_flg = crack_chk();
 	}
 
 	private void Update()

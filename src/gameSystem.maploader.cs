@@ -56,6 +56,8 @@ public partial class gameSystem
 			gchr_init(app);
 			gctrl_gchr_init(app);
 			sp_chr_init(app);
+			// No boss-fight power-up carries into a map (nothing else starts it at -1).
+			bos_war_item_init(app);
 			emy_pos_init(app);
 			emy_pos_area_init(app);
 			init_eve_field_map_tbl(app);

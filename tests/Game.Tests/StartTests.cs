@@ -38,7 +38,7 @@ public class StartTests
 	public void Options_and_help_open_from_the_title_and_the_back_key_returns()
 	{
 		Host host = BootToTitle();
-		foreach (string line in new[] { "tap 304 560", "frames 5", "tap 304 560", "frames 30" }) host.Run(line);
+		foreach (string line in new[] { "tap 447 560", "frames 5", "tap 447 560", "frames 30" }) host.Run(line);
 		Assert.Equal(19, host.App.gamPha);
 		Assert.Contains("BGM音量", host.Screen());
 		host.Run("back");

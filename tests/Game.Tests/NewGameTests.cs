@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class NewGameTests
+{
+	// Boots the game as the example does: intro message, analytics question, logo, title menu
+	// (a copy of StartTests.BootToTitle).
+	static Host BootToTitle()
+	{
+		Player.Reset();
+		string save = Path.Combine(AppContext.BaseDirectory, "save");
+		if (Directory.Exists(save)) Directory.Delete(save, true);
+		Host host = new Host(TextWriter.Null);
+		foreach (string line in new[] { "frames 120", "tap 480 320", "frames 20", "tap 480 490", "frames 300", "tap 480 320", "frames 10" })
+		{
+			host.Run(line);
+		}
+		return host;
+	}
+
+	// ニューゲーム, the さくさく mode, the prologue and the map load reach the field of area 20.
+	static Host NewGameToField()
+	{
+		Host host = BootToTitle();
+		foreach (string line in new[] { "tap 447 431", "frames 5", "tap 447 431", "frames 30" }) host.Run(line);
+		Assert.Equal(57, host.App.gamPha);
+		foreach (string line in new[] { "tap 243 421", "frames 5", "tap 243 421", "frames 30" }) host.Run(line);
+		Assert.Equal(43, host.App.gamPha);
+		host.Run("frames 500");
+		host.Run("frames 60");
+		return host;
+	}
+
+	[Fact]
+	public void New_game_reaches_the_field_of_the_first_map_and_the_player_walks()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		Assert.Equal(13, app.gamPha);
+		Assert.Equal(20, app.scr_hensu[299]);
+		int x = app.gchr_x[app.plyIdx];
+		int y = app.gchr_y[app.plyIdx];
+		// The script puts the player on cell (4, 3).
+		Assert.Equal(4 * 60, x);
+		Assert.Equal(3 * 60, y);
+		host.Run("hold RightArrow 20");
+		host.Run("frames 10");
+		Assert.True(app.gchr_x[app.plyIdx] > x, "x " + x + " -> " + app.gchr_x[app.plyIdx]);
+		Assert.Equal(y, app.gchr_y[app.plyIdx]);
+	}
+}
