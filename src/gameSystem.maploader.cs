@@ -71,6 +71,8 @@ public partial class gameSystem
 			gctrl_v2_scr_stop_set(app, 0, app.scr_min_x, app.scr_min_y, app.scr_max_x, app.scr_max_y);
 			game_map_show_init(app);
 			app.map_rewrite_flg = 1;
+			// A tap made on an earlier screen must not become a walk target in this map.
+			touch_pos_clr();
 			map_load_step = 0;
 			coroutine_pha = 0;
 			coroutine_make_flg = 0;
@@ -79,55 +81,51 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Makes, on the first load, the rows of the per-map arrays the loader fills (gctrl_mem_init
-	/// makes only the base layers' rows): scroll rectangles, warps and the layers below.
+	/// Makes, on the first load, the rows of the per-map arrays the loader and the field fill that
+	/// nothing else makes (gctrl_mem_init makes only the base layers' rows): the layers below,
+	/// scroll rectangles, warps, chest counts, field monster sheets, top messages, warp targets and
+	/// choice rectangles.
 	/// </summary>
 	private void map_load_rows_make(GameLib app)
 	{
-		if (app.map_ex_data[0] != null)
-		{
-			return;
-		}
 		for (int i = 0; i < app.map_ex_data.Length; i++)
 		{
-			app.map_ex_data[i] = new sbyte[SYS_KEY_BUTTON_ON];
-			app.map_ex2_data[i] = new sbyte[SYS_KEY_BUTTON_ON];
-			app.map_emy_data[i] = new sbyte[SYS_KEY_BUTTON_ON];
-			app.map_ex_data_hit[i] = new short[SYS_KEY_BUTTON_ON];
+			app.map_ex_data[i] = app.map_ex_data[i] ?? new sbyte[SYS_KEY_BUTTON_ON];
+			app.map_ex2_data[i] = app.map_ex2_data[i] ?? new sbyte[SYS_KEY_BUTTON_ON];
+			app.map_emy_data[i] = app.map_emy_data[i] ?? new sbyte[SYS_KEY_BUTTON_ON];
+			app.map_ex_data_hit[i] = app.map_ex_data_hit[i] ?? new short[SYS_KEY_BUTTON_ON];
 		}
 		for (int i = 0; i < app.scr_stop.Length; i++)
 		{
-			app.scr_stop[i] = new short[4];
+			app.scr_stop[i] = app.scr_stop[i] ?? new short[4];
 		}
 		for (int i = 0; i < app.map_worp.Length; i++)
 		{
-			app.map_worp[i] = new sbyte[11];
+			app.map_worp[i] = app.map_worp[i] ?? new sbyte[11];
 		}
-		// and the field's: chest counts, field monster sheets, top messages, warp targets, choice
-		// rectangles.
 		for (int i = 0; i < app.map_item_max_keep_tbl.Length; i++)
 		{
-			app.map_item_max_keep_tbl[i] = new sbyte[2];
+			app.map_item_max_keep_tbl[i] = app.map_item_max_keep_tbl[i] ?? new sbyte[2];
 		}
 		for (int i = 0; i < app.map_mon_put_dat.Length; i++)
 		{
-			app.map_mon_put_dat[i] = new short[2];
+			app.map_mon_put_dat[i] = app.map_mon_put_dat[i] ?? new short[2];
 		}
 		for (int i = 0; i < app.map_mon_pat_tbl.Length; i++)
 		{
-			app.map_mon_pat_tbl[i] = new short[6];
+			app.map_mon_pat_tbl[i] = app.map_mon_pat_tbl[i] ?? new short[6];
 		}
 		for (int i = 0; i < app.top_msg_tbl.Length; i++)
 		{
-			app.top_msg_tbl[i] = new short[8];
+			app.top_msg_tbl[i] = app.top_msg_tbl[i] ?? new short[8];
 		}
 		for (int i = 0; i < app.worp_para.Length; i++)
 		{
-			app.worp_para[i] = new int[4];
+			app.worp_para[i] = app.worp_para[i] ?? new int[4];
 		}
 		for (int i = 0; i < app.uin_posi.Length; i++)
 		{
-			app.uin_posi[i] = new short[3];
+			app.uin_posi[i] = app.uin_posi[i] ?? new short[3];
 		}
 	}
 

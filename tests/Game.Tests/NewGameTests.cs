@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -46,9 +45,11 @@ public class NewGameTests
 		// The script puts the player on cell (4, 3).
 		Assert.Equal(4 * 60, x);
 		Assert.Equal(3 * 60, y);
-		host.Run("hold RightArrow 20");
-		host.Run("frames 10");
-		Assert.True(app.gchr_x[app.plyIdx] > x, "x " + x + " -> " + app.gchr_x[app.plyIdx]);
+		// The room (10x8 cells) is centred on the screen: cell (7, 3) is at 600-660, 260-320.
+		// Tapping it walks the player three cells to the right.
+		host.Run("tap 630 290");
+		host.Run("frames 60");
+		Assert.Equal(7 * 60, app.gchr_x[app.plyIdx]);
 		Assert.Equal(y, app.gchr_y[app.plyIdx]);
 	}
 }
