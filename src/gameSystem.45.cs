@@ -27,7 +27,7 @@ public partial class gameSystem {
 	private sbyte[]	file_cash_buff;
 	private int[]	file_cash_buff_size					= new int[1];
 	private Delegate[][]	menu_func_tbl						= new Delegate[18][];	// menu stack: one slot per screen that add_menu pushes (18), so any nesting fits
-	private int[]	stat_bup_start_tbl					= {};
+	private int[]	stat_bup_start_tbl					= { 704 };	// the first character's portrait starts at the pattern menu_bup_draw gives it (ptn_char)
 	private int[,]	stat_hyoujyou_ofs_tbl				= new int[0,0];
 	private int[]	stat_hyoujyou_start_tbl				= {};
     /// <summary>

@@ -375,7 +375,7 @@ public partial class gameSystem {
     public int req_efe_idx;
     int screen_width, screen_height;
     int screen_ofx;
-    float [,] btl_cam_dat;
+    float [,] btl_cam_dat = { {0f, 5f, -10f, 20f, 0f, 0f, 45f} };	// placeholder: camera 0 only; x, y, z, rotation x, y, z, field of view
     // Placeholder layout {x offset, width, spacing} of two-button rows inside the 944-wide window; the real rows are unknown.
     short [,] sel_btn_pos_tbl = { { 142, 300, 360 }, { 142, 300, 360 }, { 142, 300, 360 } };
 
@@ -710,5 +710,5 @@ public partial class gameSystem {
     public const int KEY_SENSOR_INIT = 54;
 
     static string[] item_nam_tbl, item_setumei_tbl;
-    string[][] menu_sel_str_tbl, menu_sel_ans_str_tbl;
+    string[][] menu_sel_str_tbl, menu_sel_ans_str_tbl = { null, null, null, null, null, null, null, new string[] { "いいえ", "はい" } };	// rows 0-6 unknown; 7: the save/load question's buttons, no (0, left) and yes
 }

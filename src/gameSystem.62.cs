@@ -12,7 +12,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private string[]	anime_name_tbl						= {};
+	private string[]	anime_name_tbl						= {"a00", "a01", "a02", "a03", "a04", "a05", "a06", "a07", "a08", "a09", "a10", "a11", "a12", "a13", "a14", "a15", "a16", "a17", "a18", "a19", "a20", "a21"};	// placeholder: party clip names (22, the layer loop's count), as in the cha prefabs
 	private short[]	btbg00_ptn							= {};
 	private short[]	btbg01_ptn							= {};
 	private short[]	btbg02_ptn							= {};
@@ -35,7 +35,7 @@ public partial class gameSystem
 	private int[][]	btl_btbg_chg_tbl						= {};
 	private int[]	btl_btbg_tbl							= {};
 	private int[]	chk_ani_name_tbl_idx_list			= {};
-	private float[][]	monster_pos_hosei					= {};
+	private float[][]	monster_pos_hosei					= { new float[] {0f, 0f, 0f} };	// placeholder: image 0, no correction
 	private int[]	cobj_ani_type						= new int[65];	// one per GSYS.cobj_data_obj slot
 	/// <summary>
 	/// Queues an eased turn of a character toward the Euler angles vec over time frames, starting

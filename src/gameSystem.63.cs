@@ -13,7 +13,7 @@ public partial class gameSystem {
 	private GSys	GSYS;
 	private int[]	ace_tex_chg_tbl						= {};
 	private int[]	amr_tex_chg_tbl						= {};
-	private int[]	anime_layer_tbl						= {};
+	private int[]	anime_layer_tbl						= new int[22];	// placeholder: layer 0 for each party clip
 	private int[][]	chart_chk_tbl						= {};
 	private int[]	wep_tex_chg_tbl						= {};
 	//---------------------------------------

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private int[]	btl_mon_atk_efe_dat					= {};
+	private int[]	btl_mon_atk_efe_dat					= {104, 0};	// placeholder: image 0: effect 104 (the one used in auto battle), no extra delay
 	private int[]	buki_effect_no_tbl					= {};
 	private int[]	dam_move2							= {};
 	private int[,]	num_size_tbl2						= new int[0,0];

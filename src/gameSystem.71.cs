@@ -4,11 +4,11 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	private const long	KEY_MANUVA = 100;	// a percentage: 200 combos add 40% at most
-	private long[]	buturi_dam_bairitu					= {};
-	private long[]	mahou_dam_bairitu					= {};
-	private int[]	stat_down_flg_list					= {};
+	private long[]	buturi_dam_bairitu					= {100};	// placeholder: character 0 takes 100% physical damage
+	private long[]	mahou_dam_bairitu					= {100};	// placeholder: character 0 takes 100% magic damage
+	private int[]	stat_down_flg_list					= new int[4];	// placeholder: the four lowered-parameter bits are unknown (0 shows none)
 	private int[]	stat_icon_list						= {};
-	private int[]	stat_up_flg_list						= {};
+	private int[]	stat_up_flg_list						= new int[4];	// placeholder: the four raised-parameter bits are unknown (0 shows none)
 	private long[]	taihou_charge_hosei_tbl				= {};
     private int add_para_hosei_dam_get(GameLib app, int use_idx, int target_idx, int dam, int mode)
     {

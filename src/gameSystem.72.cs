@@ -22,9 +22,9 @@ public partial class gameSystem {
 	/// Rows are indexed by enemy image number: columns 0 and 1 shift the anchor, column 2 adds
 	/// width, and column 4 is an extra y shift used only above scale 1.5.
 	/// </summary>
-	private short[][] btl_mon_tap_aera_ofs_tbl;
+	private short[][] btl_mon_tap_aera_ofs_tbl = { new short[5] };	// placeholder: image 0, no offsets
 	
-	private short[][] skill_data_tbl;
+	private short[][] skill_data_tbl = { new short[14] };	// placeholder: one skill row (0), columns 0-13 read
 	
 	
 	

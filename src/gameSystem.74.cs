@@ -13,7 +13,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem{
 	private int[]	b_chk_area							= {};
-	private int[][]	b_key_tbl							= {};
+	private int[][]	b_key_tbl							= { new int[] {28, 29, 30, 31, 32}, new int[] {33, 34, 35} };	// placeholder: touch key ids of the right-hand and left-hand commands, free of the battle's other keys
 	private string[]	esc_ask_str							= {};
 
     /// <summary>

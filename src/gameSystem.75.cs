@@ -1,8 +1,8 @@
 public partial class gameSystem
 {
 	private int[]	boss_tex_chg_monster					= {};
-	private short[][]	btl_chr_cen_pos_tbl					= {};
-	private int[]	btl_mon_model_size					= {};
+	private short[][]	btl_chr_cen_pos_tbl					= { new short[] {720, 160}, new short[] {720, 240}, new short[] {720, 320}, new short[] {720, 400}, new short[] {720, 480}, new short[] {150, 200}, new short[] {270, 200}, new short[] {390, 200}, new short[] {150, 300}, new short[] {270, 300}, new short[] {390, 300}, new short[] {150, 400}, new short[] {270, 400}, new short[] {390, 400} };	// placeholder: screen centres of areas 0-4 (party) and 5-13 (enemy 3x3 grid) at normal size
+	private int[]	btl_mon_model_size					= {0};	// placeholder: monster image 0, normal size
 	private int[]	kachin_tex_chg_monster				= {};
 	private void btl_init(GameLib app)
 	{

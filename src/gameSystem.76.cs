@@ -3,10 +3,10 @@ using UnityEngine;
 
 public partial class gameSystem : MonoBehaviour
 {
-	private int[]	emy_anime_layer_tbl					= {};
-	private int[]	emy_anime_layer_tbl2					= {};
-	private string[]	emy_anime_name_tbl					= {};
-	private int[]	mon_icon_tbl							= {};
+	private int[]	emy_anime_layer_tbl					= new int[7];	// placeholder: layer 0 for each enemy clip
+	private int[]	emy_anime_layer_tbl2					= new int[7];	// placeholder: as emy_anime_layer_tbl
+	private string[]	emy_anime_name_tbl					= {"e0", "e1", "e2", "e3", "e4", "e5", "e6"};	// placeholder: enemy clip names, as in the mon prefabs
+	private int[]	mon_icon_tbl							= {0};	// placeholder: image 0, icon pattern unknown
 	private void btl_emy_model_set(GameLib app, int idx, int area, int flg)
 	{
 		if((app.btl_chr_flg2[idx] & (1<<27)) != 0)

@@ -14,10 +14,10 @@ using System.Security.Cryptography;
 
 public partial class gameSystem
 {
-	private int[][]	bt_map_kousei_dat_sub				= {};
+	private int[][]	bt_map_kousei_dat_sub				= { new int[] {0} };	// placeholder: background 0, layout 0 only
 	private int[][]	bt_map_kousei_dat_sub2				= {};
-	private float[][][]	btl_chr_pos_dat_sub = {};
-	private float[][][]	btl_riku_pos_dat_sub = {};
+	private float[][][]	btl_chr_pos_dat_sub = { new float[][] { new float[] {3f, 0f, 0f, 0f, 270f, 0f} } };	// placeholder: a party of one; x, y, z, rotation x, y, z
+	private float[][][]	btl_riku_pos_dat_sub = { new float[][] { new float[] {3f, 0f, 0f, 0f, 270f, 0f} } };	// placeholder: as btl_chr_pos_dat_sub
 	private bool	cam_shake_flg;
 	private int[]	ply_next_lv							= {10, 10};	// placeholder: levels 0-1 only
 	private int[]	ply_next_lv2							= {};

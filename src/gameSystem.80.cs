@@ -9,14 +9,14 @@ using System;
 public partial class gameSystem
 {
 	private int[,]	btl_bgm_bos_tbl						= new int[0,0];
-	private sbyte[][]	btl_mon_tag_thk_tbl					= {};
-	private int[]	btl_ptn_start						= {};
-	private int[,,]	emy_nanido_per_tbl					= new int[0,0,0];
-	private int[]	game_lv_def_late						= {};
-	private int[]	game_lv_late							= {};
-	private int[]	game_lv_spd_late						= {};
-	private int[]	slv_late								= {};
-	private int[]	taihou_str_tbl						= {};
+	private sbyte[][]	btl_mon_tag_thk_tbl					= { new sbyte[] {100, 6} };	// placeholder: target row 0: always a random front member
+	private int[]	btl_ptn_start						= {0};	// placeholder: character 0 only
+	private int[,,]	emy_nanido_per_tbl					= { { {100, 100, 100, 100, 100, 100, 100, 100}, {100, 100, 100, 100, 100, 100, 100, 100} } };	// placeholder: monster kind 0, difficulties 0-1, all 100%
+	private int[]	game_lv_def_late						= {100, 100};	// placeholder: difficulties 0-1 at 100%
+	private int[]	game_lv_late							= {100, 100};	// placeholder: difficulties 0-1 at 100%
+	private int[]	game_lv_spd_late						= {100, 100};	// placeholder: difficulties 0-1 at 100%
+	private int[]	slv_late								= {100, 100};	// placeholder: difficulties 0-1 at 100%
+	private int[]	taihou_str_tbl						= {1, 1};	// placeholder: cannon levels 0-1
     void pha_btl_ini2(GameLib app)
     {
         int cnt, main, grp, idx, atk, atk_base, wep, wep_base, def, def_base, mdef, para_hp, para_hp_max, sp_max, sp, do_chk, taihou_str, mons, group_num, enemy_num, pos_try, max_lv, big_per, lv_sum, mon_hp, mon_sp, mon_agi, mon_type, hp_late, sp_late, spd_late, def_late, mdef_late, hp_per, atk_per, def_per, mat_per, mdef_per, agi_per, skill_no, tag_idx, tag_per, down_lv, up_type, rnd, sensei_per, fuiuti_per;

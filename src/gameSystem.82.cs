@@ -3,7 +3,7 @@ using System;
 public partial class gameSystem {
 	public const int	KEY_DIR_27							= 41;
 	public const int	KEY_DIR_ALL = 55;
-	private short[][]	bt_map_kousei_dat					= {};
+	private short[][]	bt_map_kousei_dat					= { new short[] {0} };	// placeholder: layout 0, no background layers
 	private string[]	skill_name_tbl						= {};
 	private string[]	tougijyou_level_tbl					= {};
 	private string[]	zoku_name_tbl						= {};

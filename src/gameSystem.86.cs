@@ -18,7 +18,7 @@ public partial class gameSystem
 	private bool	actMessageGameWait;
 	private int[][]	anime_link_tbl						= {};
 	private int[][]	anime_link_tbl2						= {};
-	private float[,]	btl_mon_pos_dat						= new float[0,0];
+	private float[,]	btl_mon_pos_dat						= { {-2f, 0f, -1.5f, 0f, 90f, 0f}, {-3.5f, 0f, -1.5f, 0f, 90f, 0f}, {-5f, 0f, -1.5f, 0f, 90f, 0f}, {-2f, 0f, 0f, 0f, 90f, 0f}, {-3.5f, 0f, 0f, 0f, 90f, 0f}, {-5f, 0f, 0f, 0f, 90f, 0f}, {-2f, 0f, 1.5f, 0f, 90f, 0f}, {-3.5f, 0f, 1.5f, 0f, 90f, 0f}, {-5f, 0f, 1.5f, 0f, 90f, 0f} };	// placeholder: enemy areas 0-8 (3x3 grid) at normal size; x, y, z, rotation x, y, z
 	private sbyte[]	efe_buff_data_act_mode				= new sbyte[200];
 	private short[]	efe_buff_data_efe_file_no			= new short[200];
 	private short[]	efe_buff_data_mk_wait				= new short[200];

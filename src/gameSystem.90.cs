@@ -14,7 +14,7 @@ public partial class gameSystem{
 	private int	bold_col;
 	private bool	bold_flg;
 	private int	bold_type;
-	private float[][]	btl_chr_amb_light_col_tbl			= {};
+	private float[][]	btl_chr_amb_light_col_tbl			= { new float[] {1f, 1f, 1f, 1f} };	// placeholder: field 0, untinted
 	private int	cam_shake_time;
 	private int	cam_shake_time2;
 	private int[]	cobj_ani_ed							= {};

@@ -11,6 +11,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int dbg_pha = -1;
 	private int	btl_result_exp_rest;		// experience the result screen has still to hand out
 
 	void btl_main(GameLib app)
@@ -38,6 +39,7 @@ public partial class gameSystem
 			snd_req_sub(app, KEY_DIR_9, 1);
 		}
 		a = app.btl_act_que_tbl[0];
+		if (app.btl_pha != dbg_pha) { System.Console.WriteLine("DBGP " + app.btl_pha + " hp " + app.btl_chr_hp[0] + "/" + app.btl_chr_hp[1] + " que " + a + " agl " + app.btl_chr_agl[0] + "/" + app.btl_chr_agl[1] + " t " + app.btl_act_que_time_cnt[0] + "/" + app.btl_act_que_time_cnt[1]); dbg_pha = app.btl_pha; }
 		switch (app.btl_pha)
 		{
 		case 0:		// opening: the status window and the party slide in
@@ -65,6 +67,7 @@ public partial class gameSystem
 			btl_que_chr_pos_ini_chk(app);
 			btl_data_ini(app);
 			a = app.btl_act_que_tbl[0];
+			System.Console.WriteLine("DBGT a=" + a + " auto=" + app.btl_auto_flg + " bers=" + berserker_chk(app, a) + " flg=" + app.btl_chr_flg[a] + " stat=" + btl_stat_turn_chk(app, a));
 			if (btl_stat_turn_chk(app, a) != 0)
 			{
 				app.btl_pha = 5;

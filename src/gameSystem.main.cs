@@ -80,6 +80,11 @@ public partial class gameSystem : MonoBehaviour
 		{
 			onKeyEventBack(0);
 		}
+		// The device's menu key (Android): the field asks for it through menuKeyChk.
+		if (Input.GetKeyDown(KeyCode.Menu))
+		{
+			onKeyEventMenu();
+		}
 		sys_touch_ctrl();
 		// The map loader (Unity ran it as a coroutine) while phase 11/12 or game_end_chk ask for it.
 		map_load_ctrl(app);
@@ -104,6 +109,12 @@ public partial class gameSystem : MonoBehaviour
 			paint_sub(app);
 		}
 		sys_key_req(-3, 0, 0, 0, 0, 0, 0);
+		// not_flip_cnt holds the keys off for that many frames (key_proc clears them while it is
+		// set; effects, messages and menus set it to 1-3); nothing in the game counts it down.
+		if (app.not_flip_cnt > 0)
+		{
+			app.not_flip_cnt--;
+		}
 		notify_ctrl();
 		req_flush(0);
 		req_end();

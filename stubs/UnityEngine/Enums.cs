@@ -30,6 +30,6 @@ namespace UnityEngine
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
 		PageUp = 280, PageDown = 281,
 		F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287,
-		RightShift = 303, LeftShift = 304,
+		RightShift = 303, LeftShift = 304, Menu = 319,
 	}
 }
