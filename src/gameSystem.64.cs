@@ -9,7 +9,7 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private float[,]	btl_atk_snd_req_tbl					= new float[0,0];
+	private float[,]	btl_atk_snd_req_tbl					= { {0f, -1f} };	// placeholder: character 0: the hit at the attack clip's start, no second hit
 	private string[]	c_ani_name							= {};
 	private int[]	heel_item_tbl						= {};
 	private int[]	heel_skill_tbl						= {};

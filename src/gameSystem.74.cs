@@ -12,7 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-	private int[]	b_chk_area							= {};
+	private int[]	b_chk_area							= {5, 8, 6, 9};	// placeholder: enemy areas of the 2x2 target picker's slots (the grid's first two columns and rows)
 	private int[][]	b_key_tbl							= { new int[] {28, 29, 30, 31, 32}, new int[] {33, 34, 35} };	// placeholder: touch key ids of the right-hand and left-hand commands, free of the battle's other keys
 	private string[]	esc_ask_str							= {};
 

@@ -1550,7 +1550,7 @@ public partial class GameLib{
 	public short[] scr_btl_wait_chr					= new short[4];
 	public int[] scr_btl_wait_dat					= new int[4];
 	public int[] scr_btl_wait_label					= new int[4];
-	public int[] btl_que_chr_pos_ini				= new int[12];
+	public int[] btl_que_chr_pos_ini				= {-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1};	// -1: no queue placement request (as btl_que_chr_pos_ini_init leaves it; only a battle's end calls that)
 	public short[] toki_btl_skl_use_select			= new short[12];
 
 	public int[] gchr_atr_size_x					= new int[180];

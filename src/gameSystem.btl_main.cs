@@ -11,7 +11,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int dbg_pha = -1;
 	private int	btl_result_exp_rest;		// experience the result screen has still to hand out
 
 	void btl_main(GameLib app)
@@ -24,7 +23,7 @@ public partial class gameSystem
 			menu_ctrl(app);
 			if (app.btl_jump == 0)
 			{
-				app.btl_menu_move_set_flg = true;
+				app.btl_menu_move_set_flg = false;
 			}
 			return;
 		}
@@ -39,7 +38,6 @@ public partial class gameSystem
 			snd_req_sub(app, KEY_DIR_9, 1);
 		}
 		a = app.btl_act_que_tbl[0];
-		if (app.btl_pha != dbg_pha) { System.Console.WriteLine("DBGP " + app.btl_pha + " hp " + app.btl_chr_hp[0] + "/" + app.btl_chr_hp[1] + " que " + a + " agl " + app.btl_chr_agl[0] + "/" + app.btl_chr_agl[1] + " t " + app.btl_act_que_time_cnt[0] + "/" + app.btl_act_que_time_cnt[1]); dbg_pha = app.btl_pha; }
 		switch (app.btl_pha)
 		{
 		case 0:		// opening: the status window and the party slide in
@@ -67,7 +65,6 @@ public partial class gameSystem
 			btl_que_chr_pos_ini_chk(app);
 			btl_data_ini(app);
 			a = app.btl_act_que_tbl[0];
-			System.Console.WriteLine("DBGT a=" + a + " auto=" + app.btl_auto_flg + " bers=" + berserker_chk(app, a) + " flg=" + app.btl_chr_flg[a] + " stat=" + btl_stat_turn_chk(app, a));
 			if (btl_stat_turn_chk(app, a) != 0)
 			{
 				app.btl_pha = 5;
@@ -89,7 +86,7 @@ public partial class gameSystem
 				else
 				{
 					semi_auto_msg_get(app, a);
-					app.btl_menu_move_set_flg = true;
+					app.btl_menu_move_set_flg = false;
 					app.btl_pha = 2;
 				}
 			}
@@ -477,7 +474,7 @@ public partial class gameSystem
 			return;
 		}
 		snd_req_sub(app, KEY_DIR_9, 1);
-		app.btl_menu_move_set_flg = false;
+		app.btl_menu_move_set_flg = true;
 		if (col == 0 || i == 0)
 		{
 			app.scr_hensu[984 + chr] = (short)(col == 0 ? i : 5);
@@ -545,7 +542,7 @@ public partial class gameSystem
 		app.ret_btl_pha_idx = 0;
 		app.skillIdxSta = 0;
 		app.sftKeyChg = app.sftKeyChg2 = 0;
-		app.btl_menu_move_set_flg = true;
+		app.btl_menu_move_set_flg = false;
 		btl_chr_icade_reset(app);
 		app.btl_pha = 2;
 	}

@@ -1,9 +1,8 @@
 #!/usr/bin/env python3
 """Writes the first battle's data into src/Data: the monster stat words set1_022 (format:
-shared/reference/data.md section 2.5) for monster 0, and the plain prefabs the battle loads
-(party model cha/cha00 and its shadow cha/S, monster model mon/mon00 and its shadow).
-Run from the project root: python3 tools/battle_data.py"""
-import json, os, struct
+shared/reference/data.md section 2.5) for monster 0. Run from the project root:
+python3 tools/battle_data.py"""
+import os, struct
 
 ROOT = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "src", "Data")
 

@@ -20,16 +20,18 @@ public class BattleJobTests
 		return host;
 	}
 
-	// Runs single frames until gamPha is phase, at most max frames.
-	static void FramesUntil(Host host, int phase, int max)
+	// Runs single frames until gamPha is phase (or done holds, when given), at most max frames.
+	static void FramesUntil(Host host, int phase, int max, Func<bool> done = null)
 	{
-		for (int i = 0; i < max && host.App.gamPha != phase; i++) host.Run("frames 1");
+		for (int i = 0; i < max && (done != null ? !done() : host.App.gamPha != phase); i++) host.Run("frames 1");
 	}
 
 	// The first map's script asks for a battle (group 0) after ten steps: walking three cells right
-	// and back leads through the battle setup (32, 49, 33, 52, 75, 76, 77) into the battle, 34.
+	// and back leads through the battle setup (32, 49, 33, 52, 75, 76, 77) into the battle, 34, where
+	// the attack command and a target start the attack. Winning and the way back to the field (47,
+	// 37, 71, 13) are not reached yet: the attack waits for its effect.
 	[Fact]
-	public void Walking_on_the_first_map_meets_an_encounter_and_the_battle_starts()
+	public void An_encounter_on_the_first_map_starts_a_battle_and_the_attack_command_attacks()
 	{
 		Host host = NewGameToField();
 		gameSystem.GameLib app = host.App;
@@ -44,5 +46,21 @@ public class BattleJobTests
 		// One party member and one enemy.
 		Assert.Equal(1, app.btl_ply_max);
 		Assert.True(app.btl_chr_hp[app.btl_ply_max] > 0);
+		// The party member is quicker and gets the command column (btl_pha 2).
+		FramesUntil(host, -1, 300, () => app.btl_pha == 2);
+		Assert.Equal(2, app.btl_pha);
+		Assert.Equal(0, app.btl_act_que_tbl[0]);
+		// Attack (right-hand column, bottom) opens the enemy picker (7); the enemy stands in area 9,
+		// the picker's bottom-left slot, and a second tap on it confirms.
+		host.Run("tap 900 450");
+		host.Run("frames 10");
+		Assert.Equal(7, app.btl_pha);
+		host.Run("tap 788 462");
+		host.Run("frames 10");
+		host.Run("tap 788 462");
+		// The attack plays out (4) until its hits wait for the effect (0x20): as far as it goes.
+		FramesUntil(host, -1, 300, () => app.btl_pha == 0x20);
+		Assert.Equal(0x20, app.btl_pha);
+		Assert.Equal(34, app.gamPha);
 	}
 }
