@@ -3,7 +3,7 @@ using System;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private int[][]	item_dat_tbl							= {};
+	private int[][]	item_dat_tbl							= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new int[4], 600));	// placeholder: items 0-599 (584, 585 and 599 are read by the battle result) with no flags, group, effect or wearers
 	private int[]	item_grp_tbl							= {};
 	private short[][]	map_bit_tbl							= {};
 	private int[][]	mini_map_town_point					= {};

@@ -15,8 +15,8 @@ public partial class gameSystem
 	private int[]	btl_mon_atk_efe_dat					= {104, 0};	// placeholder: image 0: effect 104 (the one used in auto battle), no extra delay
 	private int[]	buki_effect_no_tbl					= {};
 	private int[]	dam_move2							= {};
-	private int[,]	num_size_tbl2						= new int[0,0];
-	private int[]	ptn_col_tbl							= {};
+	private int[,]	num_size_tbl2						= { {100, 20} };	// placeholder: digit image 0 only; scale percent, digit pitch
+	private int[]	ptn_col_tbl							= {0xffffff};	// placeholder: colour 0 (white) only
     //生存,死亡チェック
     int living_chr_get(GameLib app, int mode)
     {

@@ -1256,10 +1256,10 @@ public partial class GameLib{
 	public short[][]	_tex_size			= new short[300][]; // ƒeƒNƒXƒ`ƒƒŽæ“¾—p
 
 	// dllŒÄ‚Ño‚µ—p
-	public long[]	srnd_x 				= new long[2];
-	public long[]	srnd_y 				= new long[2];
-	public long[]	srnd_z 				= new long[2];
-	public long[]	srnd_w 				= new long[2];
+	public long[]	srnd_x 				= {123456789, 0};	// placeholder: stream 0 starts from xorshift128's usual state (nothing in the code seeds it); the boot seeds stream 1
+	public long[]	srnd_y 				= {362436069, 0};
+	public long[]	srnd_z 				= {521288629, 0};
+	public long[]	srnd_w 				= {88675123, 0};
 	public long[]	push_srnd_x 		= new long[1];
 	public long[]	push_srnd_y 		= new long[1];
 	public long[]	push_srnd_z 		= new long[1];

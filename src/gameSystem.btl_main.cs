@@ -31,6 +31,9 @@ public partial class gameSystem
 		{
 			app.btldeathTime--;
 		}
+		// Effects queued by effect_request spawn once their wait is out, as paint_scr does in the
+		// field; pha_btl frees them in efe_control after this call.
+		draw_req_effect(0, 500);
 		// The auto button, shown while auto battle is on, hands the party back from the next turn.
 		if (app.btl_auto_flg_keep && app.btl_pha != 49 && (app.joyTrg & (1L << KEY_DIR_4)) != 0)
 		{
