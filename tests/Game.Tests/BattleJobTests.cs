@@ -6,19 +6,7 @@ using Xunit;
 public class BattleJobTests
 {
 	// Boots to the title and starts a new game to the field of area 20, as NewGameTests does.
-	static Host NewGameToField()
-	{
-		Player.Reset();
-		string save = Path.Combine(AppContext.BaseDirectory, "save");
-		if (Directory.Exists(save)) Directory.Delete(save, true);
-		Host host = new Host(TextWriter.Null);
-		foreach (string line in new[] { "frames 120", "tap 480 320", "frames 20", "tap 480 490", "frames 300", "tap 480 320", "frames 10" }) host.Run(line);
-		foreach (string line in new[] { "tap 447 431", "frames 5", "tap 447 431", "frames 30" }) host.Run(line);
-		foreach (string line in new[] { "tap 243 421", "frames 5", "tap 243 421", "frames 30" }) host.Run(line);
-		host.Run("frames 500");
-		host.Run("frames 60");
-		return host;
-	}
+	static Host NewGameToField() => NewGameTests.NewGameToField();
 
 	// Runs single frames until gamPha is phase (or done holds, when given), at most max frames.
 	static void FramesUntil(Host host, int phase, int max, Func<bool> done = null)

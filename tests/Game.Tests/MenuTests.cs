@@ -8,18 +8,7 @@ public class MenuTests
 	// Boots the game and starts a new game into the field of area 20, as NewGameTests does.
 	static Host NewGameToField()
 	{
-		Player.Reset();
-		string save = Path.Combine(AppContext.BaseDirectory, "save");
-		if (Directory.Exists(save)) Directory.Delete(save, true);
-		Host host = new Host(TextWriter.Null);
-		foreach (string line in new[] { "frames 120", "tap 480 320", "frames 20", "tap 480 490", "frames 300", "tap 480 320", "frames 10" })
-		{
-			host.Run(line);
-		}
-		foreach (string line in new[] { "tap 447 431", "frames 5", "tap 447 431", "frames 30" }) host.Run(line);
-		foreach (string line in new[] { "tap 243 421", "frames 5", "tap 243 421", "frames 30" }) host.Run(line);
-		host.Run("frames 500");
-		host.Run("frames 60");
+		Host host = NewGameTests.NewGameToField();
 		Assert.Equal(13, host.App.gamPha);
 		return host;
 	}

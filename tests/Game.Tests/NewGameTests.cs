@@ -5,25 +5,10 @@ using Xunit;
 
 public class NewGameTests
 {
-	// Boots the game as the example does: intro message, analytics question, logo, title menu
-	// (a copy of StartTests.BootToTitle).
-	static Host BootToTitle()
-	{
-		Player.Reset();
-		string save = Path.Combine(AppContext.BaseDirectory, "save");
-		if (Directory.Exists(save)) Directory.Delete(save, true);
-		Host host = new Host(TextWriter.Null);
-		foreach (string line in new[] { "frames 120", "tap 480 320", "frames 20", "tap 480 490", "frames 300", "tap 480 320", "frames 10" })
-		{
-			host.Run(line);
-		}
-		return host;
-	}
-
 	// ニューゲーム, the さくさく mode, the prologue and the map load reach the field of area 20.
-	static Host NewGameToField()
+	internal static Host NewGameToField()
 	{
-		Host host = BootToTitle();
+		Host host = StartTests.BootToTitle();
 		foreach (string line in new[] { "tap 447 431", "frames 5", "tap 447 431", "frames 30" }) host.Run(line);
 		Assert.Equal(57, host.App.gamPha);
 		foreach (string line in new[] { "tap 243 421", "frames 5", "tap 243 421", "frames 30" }) host.Run(line);

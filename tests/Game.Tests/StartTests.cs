@@ -8,7 +8,7 @@ using Xunit;
 public class StartTests
 {
 	// Boots the game as the example does: intro message, analytics question, logo, title menu.
-	static Host BootToTitle()
+	internal static Host BootToTitle()
 	{
 		Player.Reset();
 		string save = Path.Combine(AppContext.BaseDirectory, "save");
