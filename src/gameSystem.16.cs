@@ -18,7 +18,7 @@ public partial class gameSystem
 	private int[][]	map_floor_tbl						= {};
 	private int[][]	map_jump_pos_tbl						= {};
 	private int[][]	map_mon_png_tbl						= {new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}};	// placeholder: no field monster sheets (areas 0-20)
-	private short[][]	map_monster_group_tbl				= {};
+	private short[][]	map_monster_group_tbl				= {new short[] {0}};	// placeholder: map monster group 0 fights monster_group_tbl row 0
 	private int[][]	map_pos_tbl							= {};
 	private string[]	map_str								= new string[42] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };	// placeholder: the map names are unknown (index scr_hensu[260]; an empty save slot shows [41])
 	private string[]	mini_map_str							= {};

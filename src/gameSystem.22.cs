@@ -18,7 +18,7 @@ using Debug = UnityEngine.Debug;
 
 public partial class gameSystem
 {
-	private int[]	col_tbl								= {};
+	private int[]	col_tbl								= {0xFFFFFF, 0xFFFFFF, 0xFF0000};	// placeholder: text colour 0 (%C0, the weapon names' colour) white, 2 (the damage floor's flash, efe_set bg 2) red; the others unknown
 	private int[]	flg_eve_sys_set_cancel_tbl			= {};
 	// 値のランダムセット
 	private void flg_hen_rnd_set(GameLib app, int typ, int ridx, int rmax, int rnot)

@@ -10,11 +10,11 @@
 using System;
 
 public partial class gameSystem {
-	private string[][]	name_input_btn_str_tbl				= {};
-	private string[]	name_input_str2_tbl					= {};
-	private string[]	name_input_str3_tbl					= {};
-	private string[]	name_input_str_tbl					= {};
-	private string	name_str_tbl = "";
+	private string[][]	name_input_btn_str_tbl				= {new string[] {"ABC", "DEF", "GHI", "JKL", "MNO", "PQR", "STU", "VWX", "YZ"}, new string[] {"abc", "def", "ghi", "jkl", "mno", "pqr", "stu", "vwx", "yz"}, new string[] {"0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "!", "?", ".", "-", "&"}, new string[] {"あ", "か", "さ", "た", "な", "は", "ま", "や", "ら", "わ"}, new string[] {"ア", "カ", "サ", "タ", "ナ", "ハ", "マ", "ヤ", "ラ", "ワ"}, new string[] {}};	// placeholder: key labels of modes 0-5, the letters of each name_input_btn_tbl key (of a kana key its first)
+	private string[]	name_input_str2_tbl					= {"かな", "カナ", "その他", "決定"};	// placeholder: labels of modes 3-5 and confirm
+	private string[]	name_input_str3_tbl					= {"前へ", "次へ", "戻る", "削除"};	// placeholder: labels of the option page's page back, page forward, close and delete
+	private string[]	name_input_str_tbl					= {"ABC", "abc", "123", "ret"};	// placeholder: labels of modes 0-2, then delete
+	private string	name_str_tbl = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789!?.-&ぁあぃいぅうぇえぉおかがきぎくぐけげこごさざしじすずせぜそぞただちぢっつづてでとどなにぬねのはばぱひびぴふぶぷへべぺほぼぽまみむめもゃやゅゆょよらりるれろゎわをんァアィイゥウェエォオカガキギクグケゲコゴサザシジスズセゼソゾタダチヂッツヅテデトドナニヌネノハバパヒビピフブプヘベペホボポマミムメモャヤュユョヨラリルレロヮワヲン";	// placeholder: codes 0-25 A-Z, 26-51 a-z, 52-66 digits and signs, 67-147 and 148-228 hiragana and katakana (two slots each; get_input_info's bounds); codes 229 and up unknown
 
     private void name_input_draw(gameSystem.GameLib app, int input_mode)
     {

@@ -16,7 +16,7 @@ public partial class gameSystem
 	private int	game_synch_timer_old;
 	private int	mag_trg_cnt;
 	private int	mag_trg_flg;
-	private int[,]	map_dmg_ptn_tbl						= new int[,] {{-1, -1, 0}};	// placeholder: no damage floor in group 0
+	private int[,]	map_dmg_ptn_tbl						= new int[,] {{2, 2, 0}};	// placeholder: chip 2 of group 0 is a damage floor (layer 0)
 	private short[][][]	nuru_chk_tbl_base					= {};
 	private int	old_select_out_flg;
 	private int	pinch_flg;

@@ -3,11 +3,11 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int[]	col_idx_tbl							= {};
+	private int[]	col_idx_tbl							= {0, 0, 0, 0, 0};	// placeholder: weapon name colour by open slot count 0-4, all colour 0
 	private int[][]	para_icon_tbl						= {};
 	private string[]	wepSlotStr							= {};
-	private short[][]	wep_fast_kouka_tbl					= {};
-	private int[]	wep_str_tbl							= {};
+	private short[][]	wep_fast_kouka_tbl					= { new short[] {0, 0}, new short[] {0, 0} };	// placeholder: weapons 100 (the map script's) and 101 (forged from it) have one empty initial slot effect (mode 0)
+	private int[]	wep_str_tbl							= {10, 20};	// placeholder: the attack of weapons 100 (the map script's) and 101 (forged from it)
     private void wep_work_clr(GameLib app, int param_idx)
     {
         int ofs = (param_idx - 1) * 8;

@@ -3,8 +3,8 @@ using System;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private int[][]	item_dat_tbl							= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new int[4], 600));	// placeholder: items 0-599 (584, 585 and 599 are read by the battle result) with no flags, group, effect or wearers
-	private int[]	item_grp_tbl							= {};
+	private int[][]	item_dat_tbl							= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 600), i => i == 1 ? new int[] {0x90, 0, 1, 0} : i == 100 || i == 101 ? new int[] {1, 1, 0, 1} : new int[4]));	// placeholder: items 0-599 (584, 585 and 599 are read by the battle result) with no flags, group, effect or wearers, but for the map script's two: 1 a healing item (0x10 used in the field, 0x80 in battle; heal code 1), 100 and 101 (forged from 100) weapons (kind 1) character 0 wears
+	private int[]	item_grp_tbl							= {0, 1, 2, 3, 4};	// placeholder: the item menu's five tabs list by item_list_make mode 0-4 (items, held weapons, armour, accessories, key items)
 	private short[][]	map_bit_tbl							= {};
 	private int[][]	mini_map_town_point					= {};
 	

@@ -5,8 +5,8 @@ public partial class gameSystem {
 	private string[,]	personal_data						= new string[0,0];
 	private string[]	personal_data_idx					= {};
 	private int[]	skill_type_tbl						= {};
-	private int[]	skl_max_tbl							= {};
-	private int[]	skl_start_tbl						= {};
+	private int[]	skl_max_tbl							= new int[13];	// placeholder: the skill ranges of the five element groups and eight characters are unknown; all empty (each skill reads as group 0)
+	private int[]	skl_start_tbl						= new int[13];	// placeholder: as skl_max_tbl
 
     void menu_custom_ret(gameSystem.GameLib app) {
         if(app.selSys==0) {

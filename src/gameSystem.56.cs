@@ -4,7 +4,7 @@ using System;
 public partial class gameSystem
 {
 	private int[][]	map_item_max_tbl						= {};
-	private string[][]	quest_setumei_tbl					= {};
+	private string[][]	quest_setumei_tbl					= {new string[] {"このクエストの説明は未作成です。"}};	// placeholder: quest 0 (the map script's), its lines unknown
 	private string[]	rireki_str_tbl						= {};
 	private int[]	takara_sousuu_minus_chk				= {};
 	//menu_quest_draw=================

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private int[]	menu_bup_start_tbl					= {};
+	private int[]	menu_bup_start_tbl					= { 704 };	// placeholder: character 0's small portrait taken as its menu portrait's first pattern (stat_bup_start_tbl)
 
 	/* 道具メニューアイテム一覧 */
 	private void item_list_draw2(GameLib app, int sx, int sy, int wh, int ht, int xwh, int yht, short[] list, string[] draw_str_tbl, int draw_idx_sta, int draw_dip_max, int list_max, int x_line, int now_sel, int stop_sel, int draw_type, int option, int sys_key_st) {

@@ -375,9 +375,9 @@ public partial class gameSystem {
     public int req_efe_idx;
     int screen_width, screen_height;
     int screen_ofx;
-    float [,] btl_cam_dat = { {0f, 5f, -10f, 20f, 0f, 0f, 45f} };	// placeholder: camera 0 only; x, y, z, rotation x, y, z, field of view
-    // Placeholder layout {x offset, width, spacing} of two-button rows inside the 944-wide window; the real rows are unknown.
-    short [,] sel_btn_pos_tbl = { { 142, 300, 360 }, { 142, 300, 360 }, { 142, 300, 360 } };
+    float [,] btl_cam_dat = { {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f}, {0f, 5f, -10f, 20f, 0f, 0f, 45f} };	// placeholder: cameras 0-11 (dam_draw reads 11) all the same; x, y, z, rotation x, y, z, field of view
+    // Placeholder layout {x offset, width, spacing} of button rows inside the 944-wide window (row = button count - 1; +5 for party portraits); the real rows are unknown.
+    short [,] sel_btn_pos_tbl = { { 142, 300, 360 }, { 142, 300, 360 }, { 142, 300, 360 }, { 142, 300, 360 }, { 142, 300, 360 }, { 372, 200, 0 } };
 
     private void set_3d_camera(GameLib app, int type, int mode, int time, int wait) {
         set_3d_camera_sub(app, type, mode, time, wait, Vector3.zero);
@@ -709,6 +709,6 @@ public partial class gameSystem {
     public const int KEY_DIR_ANA_ALL4 = 53;
     public const int KEY_SENSOR_INIT = 54;
 
-    static string[] item_nam_tbl, item_setumei_tbl;
-    string[][] menu_sel_str_tbl, menu_sel_ans_str_tbl = { null, null, null, null, null, null, null, new string[] { "いいえ", "はい" } };	// rows 0-6 unknown; 7: the save/load question's buttons, no (0, left) and yes
+    static string[] item_nam_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 600), i => i == 1 ? "回復薬" : i == 100 ? "剣" : i == 101 ? "鋼の剣" : "")), item_setumei_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 1200), i => i == 2 ? "ＨＰを５０回復する。" : i == 200 ? "ふつうの剣。" : i == 202 ? "剣から錬成した剣。" : ""));	// placeholder: names and two description lines of items 0-599, only the map script's items 1 and 100 and the weapon 101 forged from 100 named
+    string[][] menu_sel_str_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 66), i => i == 10 ? new string[] { "だれに使いますか？" } : i == 31 ? new string[] { "この名前でよろしいですか？" } : i == 32 ? new string[] { "名前の入力をやめますか？" } : i == 33 || i == 34 || i == 49 ? new string[] { "だれの装備にしますか？" } : i == 51 ? new string[] { "よろしいですか？" } : i == 59 ? new string[] { "防具を選んでください。" } : i == 64 ? new string[] { "錬成しますか？" } : i == 65 ? new string[] { "転生しますか？" } : null)), menu_sel_ans_str_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 66), i => i == 7 || i == 31 || i == 32 || i == 51 || i == 64 || i == 65 ? new string[] { "いいえ", "はい" } : i == 10 || i == 33 || i == 34 || i == 49 || i == 59 ? new string[] { "%P" } : null));	// most rows unknown; 7: the save/load question's buttons, no (0, left) and yes; 31, 32: the name screen's confirm and leave questions, 51: the field menu's slot 4 question, 64, 65: the custom menu's forge and rebirth questions, no and yes; the party member choice of 10 the field item's target and 33, 59, 34, 49 the custom menu's groups (placeholder questions)
 }

@@ -16,7 +16,7 @@ public partial class gameSystem
 	private int[]	buki_effect_no_tbl					= {};
 	private int[]	dam_move2							= {};
 	private int[,]	num_size_tbl2						= { {100, 20} };	// placeholder: digit image 0 only; scale percent, digit pitch
-	private int[]	ptn_col_tbl							= {0xffffff};	// placeholder: colour 0 (white) only
+	private int[]	ptn_col_tbl							= {0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff};	// placeholder: colours 0-6 (dam_draw picks 0, 1 and 6), all white
     //生存,死亡チェック
     int living_chr_get(GameLib app, int mode)
     {

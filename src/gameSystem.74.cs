@@ -14,7 +14,7 @@ using UnityEngine.UI;
 public partial class gameSystem{
 	private int[]	b_chk_area							= {5, 8, 6, 9};	// placeholder: enemy areas of the 2x2 target picker's slots (the grid's first two columns and rows)
 	private int[][]	b_key_tbl							= { new int[] {28, 29, 30, 31, 32}, new int[] {33, 34, 35} };	// placeholder: touch key ids of the right-hand and left-hand commands, free of the battle's other keys
-	private string[]	esc_ask_str							= {};
+	private string[]	esc_ask_str							= {"はい", "いいえ"};	// placeholder: the labels are unknown; 0 leaves the battle, 1 goes back
 
     /// <summary>
     /// Queues effect efe_no at (x, y) in the first free slot of app.draw_2d_req_efe_tbl, where each

@@ -27,7 +27,7 @@ public partial class gameSystem {
 	private short[][]	monster_group_tbl					= { new short[] {0, 0, 0, 0, 1, 1, -1, -1} };	// placeholder: group 0, one monster 0
 	private string[]	monster_name_tbl						= {"MON00"};	// placeholder: monster 0
 	private short[][]	monster_skill_tbl					= {};
-	private short[][]	monster_stat_tbl						= { new short[] {10, 0, 5, 5, 1, 5, 5, 3, 2} };	// placeholder: level 1 bases (HP, SP, atk, def, mat, mdef, agi, exp, gold)
+	private short[][]	monster_stat_tbl						= { new short[] {10, 0, 56, 5, 1, 5, 12, 3, 2} };	// placeholder: level 1 bases (HP, SP, atk, def, mat, mdef, agi, exp, gold)
 	private int[][]	ran_dam_draw_wait					= {};
 	private int[][]	ran_efe_draw_tbl						= {};
 	private int[][]	ran_end_efe_draw_tbl					= {};

@@ -49,7 +49,7 @@ partial class gameSystem
 	/// The row is picked by the item id in have_item_list[itemIdx], and column 2 is tested as a
 	/// bitmask.
 	/// </summary>
-	private int[][] item_effect_no_tbl;
+	private int[][] item_effect_no_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 600), i => i == 1 ? new int[] {0, 0, 1, 0, 0} : new int[5]));	// placeholder: items 0-599 with no battle effect, but item 1 (the map script's): one target (range 0), a heal (bit 1)
 	/// <summary>
 	/// Returns the target index actually used, which can differ from the argument when the actor
 	/// has status bit 8192. Targets are filled by skl_target_set, and every non -1 entry in

@@ -25,7 +25,7 @@ public partial class gameSystem
 	public float	req_efe_delay;
 	private float	req_efe_size;
 	private float	req_efe_speed;
-	private string[]	retry_str							= {};
+	private string[]	retry_str							= {"５０ＦＡＰで全回復して続ける", "戦闘の始めから再挑戦する", "タイトルへ戻る"};	// placeholder: the labels are unknown; these follow the texts pha_btl_game_over asks with
 	private int[][]	world_ptn_btl_btbg_tbl				= {};
     // 戦闘クエスト終了時に戦闘継続or終了or復活状態にする
     private void q_select(GameLib app)

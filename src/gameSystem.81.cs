@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem : MonoBehaviour
 {
-	private string[]	ask_str2								= {};
+	private string[]	ask_str2								= {"はい", "いいえ"};	// placeholder: the labels are unknown; 0 carries the choice out, 1 goes back
 	private Color[]	cam_flush_col						= {};
 	private bool[]	cam_flush_flg						= new bool[3];
 	private int[]	cam_flush_num						= new int[3];
@@ -192,6 +192,7 @@ public partial class gameSystem : MonoBehaviour
 		__setColor(app, 0x000000);
 		_fillRect(0, 0, 960, 640);
 		GSYS.game_btl_flg = false;
+		app.battle_flg = false;	// the field's menus read it (a victory leaves it set)
 		draw_now_loading(app, app.sysTim, icade_col_par_get());
 	}
 
@@ -450,6 +451,7 @@ public partial class gameSystem : MonoBehaviour
 				btl_chr_ani_ctrl(app, chr, 0);
 			}
 		}
+		draw3d_end();	// the party's models end the 3D pass; the rest goes to the 2D layer
 		for (i = app.btl_ply_max; i < app.btl_chr_max; i++)
 		{
 			if (app.btl_chr_hp[i] <= 0 && ((app.btl_chr_flg[i] & 32) == 0 || app.btldeathTime <= 0))

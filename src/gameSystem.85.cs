@@ -17,9 +17,9 @@ public partial class gameSystem
 	// 錬成表: an entry per weapon (source = item - 100) or armour (item - 354) with what it becomes;
 	// a second entry with rebirth set gives its rebirth. Materials per made item (10000 + item for
 	// a rebirth).
-	private CustomEquip[]	custom_wep_tbl						= {};
+	private CustomEquip[]	custom_wep_tbl						= { new CustomEquip(0, 1), new CustomEquip(1, -1) };	// placeholder: weapon 100 (the map script's) is made into weapon 101, which is made into nothing
 	private CustomEquip[]	custom_amr_tbl						= {};
-	private CustomMaterial[]	custom_material_tbl					= {};
+	private CustomMaterial[]	custom_material_tbl					= { new CustomMaterial(101, 1, 1, -1, 0, -1, 0) };	// placeholder: weapon 101 takes one of item 1 (the map script's healing item, the only other item held)
 	//----------------------------------------------------
 	// レベルアップ
 	//----------------------------------------------------

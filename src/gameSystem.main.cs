@@ -148,11 +148,16 @@ public partial class gameSystem : MonoBehaviour
 		sys_touch_on_buff[buf, n, 1] = x;
 		sys_touch_on_buff[buf, n, 2] = y;
 		sys_touch_on_cnt[buf] = n + 1;
-		// The field's tap-to-walk reads the last press.
+		// The field's tap-to-walk reads the last press; a release ends the touch (the menus' flicks
+		// wait for it).
 		if (kind == 0)
 		{
 			touch_pos_x[0] = last_touch_pos_x[0] = x;
 			touch_pos_y[0] = last_touch_pos_y[0] = y;
+		}
+		else if (kind == 2)
+		{
+			touch_pos_x[0] = touch_pos_y[0] = -1;
 		}
 	}
 

@@ -39,6 +39,7 @@ public partial class gameSystem
 			gctrl_map_worp_get(app, area, place);
 			gctrl_map_stop_get(app, area, place);
 			map_load_layer_clr(app);
+			map_load_emy_get(app, area, place);
 			app.fldNum = area;
 			app.plaNum = place;
 			// The map code that warps compare with worpMap: area << 2 | place.
@@ -59,6 +60,9 @@ public partial class gameSystem
 			// No boss-fight power-up carries into a map (nothing else starts it at -1).
 			bos_war_item_init(app);
 			emy_pos_init(app);
+			map_load_emy_pos_make(app);
+			// The enemy slots start empty (-1); making the player pops the map's enemies into them.
+			emy_data_init(app, 0);
 			emy_pos_area_init(app);
 			init_eve_field_map_tbl(app);
 			map_load_script(app, area, place);
@@ -130,8 +134,8 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// The layers no reader fills (overlay chips, third layer, encounter groups) are emptied: -1 is
-	/// "none" for each of them.
+	/// The overlay chip, third and encounter layers are emptied (-1 is "none" for each of them);
+	/// map_load_emy_get then reads the encounter layer.
 	/// </summary>
 	private void map_load_layer_clr(GameLib app)
 	{
@@ -142,6 +146,59 @@ public partial class gameSystem
 				app.map_ex_data[x][y] = -1;
 				app.map_ex2_data[x][y] = -1;
 				app.map_emy_data[x][y] = -1;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Reads the encounter layer into map_emy_data: bytes 0 and 1 the width and height, then one
+	/// signed byte a cell, row-major, -1 for none. It is taken as data kind 1: GameLib declares the
+	/// per-cell layers no reader fills as map_emy_data, map_ex_data, map_ex2_data, map_ex_data_hit
+	/// (gameSystem.98.cs), and in that order they fall on the kinds without a reader, 1, 2, 5, 6.
+	/// </summary>
+	private void map_load_emy_get(GameLib app, int area, int place)
+	{
+		if (map_data_read(app, 1, gctrl_map_idx_get(app, area, place), app.any_buff) > 0)
+		{
+			int sx = app.any_buff[0] & 255;
+			int sy = app.any_buff[1] & 255;
+			for (int y = 0; y < sy; y++)
+			{
+				for (int x = 0; x < sx; x++)
+				{
+					app.map_emy_data[x][y] = app.any_buff[2 + y * sx + x];
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Gathers the cells of each encounter group into the enemy position work (emy_pos_get draws
+	/// a visible enemy's cell from its group's list: idx_tbl the group, tbl the x, y byte pairs,
+	/// idx_cnt their count); a map with any group has visible enemies (map_emy_flg).
+	/// </summary>
+	private void map_load_emy_pos_make(GameLib app)
+	{
+		app.map_emy_flg = 0;
+		for (int y = 0; y < app.map_size_y; y++)
+		{
+			for (int x = 0; x < app.map_size_x; x++)
+			{
+				int grp = app.map_emy_data[x][y];
+				if (grp < 0)
+				{
+					continue;
+				}
+				int p = 0;
+				while (app.emy_pos_work_idx_tbl[p] != grp && app.emy_pos_work_idx_tbl[p] != -1)
+				{
+					p++;
+				}
+				app.emy_pos_work_idx_tbl[p] = (sbyte)grp;
+				app.emy_pos_work_tbl[p][app.emy_pos_work_idx_cnt[p] * 2] = (sbyte)x;
+				app.emy_pos_work_tbl[p][app.emy_pos_work_idx_cnt[p] * 2 + 1] = (sbyte)y;
+				app.emy_pos_work_idx_cnt[p]++;
+				app.map_emy_flg = 1;
 			}
 		}
 	}

@@ -1,7 +1,7 @@
 public partial class gameSystem {
 	private int[][]	chr_stat_hosei						= {new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}};	// placeholder: no bonus
 	private int[][]	chr_up_rank							= {new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}, new int[]{0, 0, 0, 0, 0, 0}};	// placeholder: rank 0 for all
-	private int[][]	equ_up_stat_tbl						= {};
+	private int[][]	equ_up_stat_tbl						= { new int[8], new int[8] };	// placeholder: weapons 100 (the map script's) and 101 (forged from it) add no percentages
 	private int[]	lvup_par_tbl							= {100};	// placeholder: rank 0 = 100%
 	private int[]	map_monster_lv_tbl					= {};
 	private int[][]	stat_tbl								= {new int[]{100, 10, 10, 10, 10, 10}, new int[]{100, 10, 10, 10, 10, 10}};	// placeholder: levels 0-1 only

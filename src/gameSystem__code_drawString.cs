@@ -11,7 +11,7 @@ using System.Text;
 
 public partial class gameSystem
 {
-	private int[]	item_base_tbl						= {};
+	private int[]	item_base_tbl						= {0, 100, 354, 424, 573};	// placeholder: kinds 0-4 at the id ranges the code splits at (items, weapons, armour, accessories, key items); the later kinds unknown
 	private int[]	map_escape_ex_idx_tbl				= {};
 	private int[][]	map_escape_ex_tbl					= {};
 	private int	scr_snd_memo;

@@ -12,7 +12,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[]	item_heal_hp_add_tbl					= {};
+	private short[]	item_heal_hp_add_tbl					= {50};	// placeholder: heal code 1 (item 1) restores 50 HP; the other codes unknown
 	private short[]	item_heal_mp_add_tbl					= {};
 	private short[]	item_skill_gage_add_tbl				= {};
 	private int[]	non_jaaku_mon_tbl					= {};

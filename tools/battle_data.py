@@ -17,10 +17,10 @@ def set1_022():
 
 
 # Placeholder prefabs of the effects the first battle plays: 104, the normal attack
-# (get_btl_atk_efe_no while sys_save[22] is not 1), 101, the hit (68.cs), and 7, the enemy's death
-# (66.cs). Each is an empty object whose efe_end ends it after one second and gives back its count
-# in req_efe_idx.
-EFE = [7, 101, 104]
+# (get_btl_atk_efe_no while sys_save[22] is not 1), 101, the hit (68.cs), 102, the mark of a
+# critical hit (btl_damage_get's request of kind 3, 68.cs), and 7, the enemy's death (66.cs). Each
+# is an empty object whose efe_end ends it after one second and gives back its count in req_efe_idx.
+EFE = [7, 101, 102, 104]
 
 
 def efe_prefab(no):

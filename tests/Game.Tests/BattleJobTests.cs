@@ -70,4 +70,146 @@ public class BattleJobTests
 		Assert.Equal(13, app.gamPha);
 		Assert.Equal(new[] { 47, 37, 71, 13 }, phases.ToArray());
 	}
+
+	// The battle of the first map (as above) at the party member's first command column (btl_pha 2).
+	static Host InBattle()
+	{
+		Host host = NewGameToField();
+		host.Run("tap 630 290");
+		host.Run("frames 60");
+		host.Run("tap 450 290");
+		FramesUntil(host, -1, 600, () => host.App.gamPha == 34 && host.App.btl_pha == 2);
+		Assert.Equal(2, host.App.btl_pha);
+		host.Run("frames 5");	// the columns slide in
+		return host;
+	}
+
+	// Defend (right-hand column, second from the top), then frames until the next command column,
+	// or until the monster's attack is under way when stop is set, or the battle is left.
+	static void Defend(Host host, bool stop = false)
+	{
+		gameSystem.GameLib app = host.App;
+		host.Run("frames 5");
+		host.Run("tap 893 192");
+		FramesUntil(host, -1, 600, () => app.gamPha != 34 || app.btl_pha == 2 || (stop && app.btl_pha == 4 && app.btl_act_que_tbl[0] == 1));
+	}
+
+	// Defends until the party is wiped out and the game-over menu is up (gamPha 39).
+	static Host Wiped()
+	{
+		Host host = InBattle();
+		for (int i = 0; i < 10 && host.App.gamPha == 34; i++) Defend(host);
+		FramesUntil(host, 39, 60);
+		Assert.Equal(39, host.App.gamPha);
+		host.Run("frames 10");	// the menu comes up
+		return host;
+	}
+
+	// The monster's gauge starts further from its turn than the party member's; defending lets it
+	// fill: it attacks the party member (btl_effect 20), and the hit, halved by the guard, is taken
+	// when the action ends.
+	[Fact]
+	public void The_monster_attacks_on_its_turn_and_its_damage_is_taken()
+	{
+		Host host = InBattle();
+		gameSystem.GameLib app = host.App;
+		for (int i = 0; i < 5 && app.btl_pha == 2; i++) Defend(host, true);
+		Assert.Equal(4, app.btl_pha);
+		Assert.Equal(20, app.btl_effect);
+		Assert.Equal(0, app.Attack_Target);
+		int hp = app.btl_chr_hp[0];
+		FramesUntil(host, -1, 300, () => app.btl_pha == 2);
+		Assert.Equal(2, app.btl_pha);
+		Assert.InRange(app.btl_chr_hp[0], 1, hp - 1);
+		Assert.Equal(app.btl_chr_hp[0], app.btl_chr_hp_write[0]);
+	}
+
+	// A wiped-out party gets the game-over menu; its second entry, confirmed with yes, restarts the
+	// battle from its setup (gamPha 49) with the party whole.
+	[Fact]
+	public void A_wiped_out_party_retries_the_battle_from_its_start()
+	{
+		Host host = Wiped();
+		gameSystem.GameLib app = host.App;
+		string s = host.Screen();
+		Assert.Contains("ゲームオーバー", s);
+		Assert.Contains("戦闘の始めから再挑戦する", s);
+		// A tap selects the entry, a second confirms; the question's yes likewise.
+		foreach (string line in new[] { "tap 480 340", "frames 10", "tap 480 340", "frames 10" }) host.Run(line);
+		Assert.Contains("この戦闘の始めから再挑戦します。", host.Screen());
+		foreach (string line in new[] { "tap 480 335", "frames 10", "tap 480 335" }) host.Run(line);
+		FramesUntil(host, 49, 60);
+		Assert.Equal(49, app.gamPha);
+		FramesUntil(host, -1, 300, () => app.gamPha == 34 && app.btl_pha == 2);
+		Assert.Equal(2, app.btl_pha);
+		Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
+		Assert.True(app.btl_chr_hp[1] > 0);
+	}
+
+	// The game-over menu's last entry goes back to the title.
+	[Fact]
+	public void A_wiped_out_party_can_go_back_to_the_title()
+	{
+		Host host = Wiped();
+		foreach (string line in new[] { "tap 480 420", "frames 10", "tap 480 420", "frames 10", "tap 480 335", "frames 10", "tap 480 335" }) host.Run(line);
+		FramesUntil(host, 7, 60);
+		Assert.Equal(7, host.App.gamPha);
+	}
+
+	// With 50 points (the billing stand-in sells none, so the test sets them) the first entry revives
+	// the party in place: the battle goes on from the turn end with everyone whole.
+	[Fact]
+	public void A_wiped_out_party_with_50_points_is_revived_and_fights_on()
+	{
+		Host host = Wiped();
+		gameSystem.GameLib app = host.App;
+		app.kakin_hensu[0] = 50;
+		foreach (string line in new[] { "frames 2", "tap 480 260", "frames 10", "tap 480 260", "frames 10", "tap 480 335", "frames 10", "tap 480 335" }) host.Run(line);
+		FramesUntil(host, 34, 60);
+		Assert.Equal(34, app.gamPha);
+		FramesUntil(host, -1, 300, () => app.btl_pha == 2);
+		Assert.Equal(2, app.btl_pha);
+		Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
+		Assert.Equal(-50, app.btl_shouhi_agp_num);
+	}
+
+	// Auto (left-hand column, middle) lets the party member choose for itself: it attacks and wins.
+	[Fact]
+	public void Auto_battle_attacks_and_wins()
+	{
+		Host host = InBattle();
+		gameSystem.GameLib app = host.App;
+		host.Run("tap 18 380");
+		Assert.True(app.btl_auto_flg);
+		FramesUntil(host, -1, 300, () => app.btl_pha == 19);
+		Assert.Equal(19, app.btl_pha);
+		Assert.Equal(0, app.btl_chr_hp[1]);
+	}
+
+	// The map's encounter layer puts one visible enemy (map group 0) two cells above the player; a tap
+	// there walks into it and starts its battle. Unlike the script's battle it may be fled: the flee
+	// command (left-hand column, top) asks yes or no (49), and yes leaves (16) for the field, where
+	// the enemy still stands.
+	[Fact]
+	public void Walking_into_the_field_enemy_starts_a_battle_that_can_be_fled()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		Assert.Equal(1, app.map_emy_flg);
+		Assert.Equal(new[] { 0, 1, 4, 1 }, new[] { app.emy_group_no[0], app.emy_active[0], app.emy_pos_x[0], app.emy_pos_y[0] });
+		Assert.Equal(-1, app.emy_group_no[1]);
+		host.Run("tap 450 170");
+		FramesUntil(host, -1, 600, () => app.gamPha == 34 && app.btl_pha == 2);
+		Assert.Equal(2, app.btl_pha);
+		Assert.Equal(0, app.btl_emy_pos_num);
+		Assert.True(app.btl_esc_flg);
+		foreach (string line in new[] { "frames 5", "tap 18 296", "frames 10" }) host.Run(line);
+		Assert.Equal(49, app.btl_pha);
+		Assert.Contains("戦闘から離脱しますか？", host.Screen());
+		host.Run("tap 292 363");
+		FramesUntil(host, 13, 300);
+		Assert.Equal(13, app.gamPha);
+		Assert.Equal(16, app.btl_pha);
+		Assert.Equal(1, app.emy_active[0]);
+	}
 }

@@ -37,7 +37,7 @@ public class MenuTests
 		Assert.Equal(32, app.mnuFlg);
 
 		// Items (slot 0) and Equipment (slot 1) stay locked until the story sets scr_hensu[20] to
-		// 24 (main_menu_lock_chk); the placeholder script does not, so the test does.
+		// 24 (main_menu_lock_chk); the map script does after the first battle, here the test does.
 		host.Run("tap 18 101");
 		host.Run("frames 30");
 		Assert.Equal(32, app.mnuFlg);
@@ -80,5 +80,139 @@ public class MenuTests
 		foreach (string line in new[] { "frames 60", "back", "frames 30", "back", "frames 30", "back", "frames 30" }) host.Run(line);
 		Assert.Equal(0, app.mnuFlg);
 		Assert.Equal(13, app.gamPha);
+	}
+
+	// Runs the lines, each tap or key followed by 30 frames.
+	static void Do(Host host, params string[] lines)
+	{
+		foreach (string line in lines) { host.Run(line); host.Run("frames 30"); }
+	}
+
+	// The first battle (as battle.txt: ten steps, attack, the result screen) and back in the field,
+	// where the map script has unlocked Items and Equipment and given the healing item and the weapon.
+	static Host AfterFirstBattle()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		void Until(Func<bool> done) { for (int i = 0; i < 600 && !done(); i++) host.Run("frames 1"); }
+		foreach (string line in new[] { "tap 630 290", "frames 60", "tap 450 290" }) host.Run(line);
+		Until(() => app.gamPha == 34 && app.btl_pha == 2);
+		foreach (string line in new[] { "frames 5", "tap 900 450", "frames 10", "tap 788 462", "frames 10", "tap 788 462" }) host.Run(line);
+		Until(() => app.btl_pha == 19);
+		for (int i = 0; i < 10 && app.gamPha == 34; i++) Do(host, "tap 480 320");
+		Until(() => app.gamPha == 13);
+		host.Run("frames 30");
+		Assert.Equal(13, app.gamPha);
+		Assert.Equal(24, app.scr_hensu[20]);
+		return host;
+	}
+
+	// After the first battle the map script gave the weapon 100: Equipment puts it on from stock
+	// (ATK rises by its attack, 10), and the list's 装備を外す puts it back.
+	[Fact]
+	public void Equipment_puts_the_weapon_on_and_takes_it_off()
+	{
+		Host host = AfterFirstBattle();
+		gameSystem.GameLib app = host.App;
+		int Atk() => (int)G.Call(host.Game, "chr_para_get", app, 0, 0);
+		Do(host, "press Menu");
+		Assert.Equal(-1, app.scr_hensu[514]);
+		Assert.Equal(100, (app.scr_hensu[1700] & 0xFF) + 100);	// in stock (low byte: id - 100)
+		Assert.Equal(10, Atk());
+		// Equipment (slot 1), its weapon slot (selected, so one tap opens the list), the sword.
+		Do(host, "tap 178 117", "tap 200 260", "tap 146 236");
+		Assert.Equal(100, app.scr_hensu[514]);
+		Assert.Equal(-1, app.scr_hensu[1700]);
+		Assert.Equal(20, Atk());
+		Do(host, "tap 200 260");
+		Assert.Contains("装備を外す", host.Screen());
+		Do(host, "tap 146 251");
+		Assert.Equal(-1, app.scr_hensu[514]);
+		Assert.Equal(100, (app.scr_hensu[1700] & 0xFF) + 100);
+		Assert.Equal(10, Atk());
+	}
+
+	// Items (slot 0) lists the script's three healing items; used on the party member (hurt by the
+	// damage floor, cell (4, 5)) it heals and one is gone. Back in the field, a tap walks.
+	[Fact]
+	public void Items_uses_the_healing_item_on_the_party_member()
+	{
+		Host host = AfterFirstBattle();
+		gameSystem.GameLib app = host.App;
+		int Hp() => (int)G.Call(host.Game, "chr_para_get", app, 0, 6);
+		host.Run("tap 450 410");
+		host.Run("frames 60");
+		Assert.Equal(95, Hp());
+		Do(host, "press Menu", "tap 18 101");
+		Assert.Equal(1, app.have_item_list_max);
+		Assert.Equal(1, app.have_item_list[0]);
+		Assert.Equal(3, app.scr_flg[720 + 1]);
+		Do(host, "tap 146 240");
+		Assert.Contains("だれに使いますか？", host.Screen());
+		Do(host, "tap 480 374");
+		Assert.Equal(110, Hp());
+		Assert.Equal(2, app.scr_flg[720 + 1]);
+		// Out of the menus the field takes taps again (the list's flick ended with the release).
+		Do(host, "back", "back", "back");
+		Assert.Equal(0, app.mnuFlg);
+		int x = app.gchr_x[app.plyIdx];
+		Do(host, "tap 630 290");
+		Assert.NotEqual(x, app.gchr_x[app.plyIdx]);
+	}
+
+	// Skills (slot 6) lists the skills the shown member can use (use_skill_list_set): none learned.
+	[Fact]
+	public void Skills_lists_the_members_skills()
+	{
+		Host host = AfterFirstBattle();
+		gameSystem.GameLib app = host.App;
+		Do(host, "press Menu", "tap 18 277");
+		Assert.Equal(6, app.selMnu);
+		Assert.Equal(32 | 16, app.mnuFlg);
+		Assert.Equal(0, app.have_item_list_max);
+		Assert.Contains("使えるスキルがありません。", host.Screen());
+	}
+
+	// Custom (slot 5): weapon forging, the member, the sword to forge from (its table entry makes it
+	// into weapon 101 for one healing item), the new weapon twice, 錬成する, はい: the stock entry is
+	// weapon 101 and a healing item is gone.
+	[Fact]
+	public void Custom_forges_the_sword_into_the_next_weapon()
+	{
+		Host host = AfterFirstBattle();
+		gameSystem.GameLib app = host.App;
+		Do(host, "press Menu", "tap 818 101");
+		Assert.Equal(5, app.selMnu);
+		Assert.Contains("だれの装備にしますか？", host.Screen());
+		Do(host, "tap 480 374");
+		Assert.Contains("ベースとなる武器を選択してください。", host.Screen());
+		Do(host, "tap 148 223", "tap 540 225", "tap 540 225", "tap 479 53");
+		Assert.Contains("錬成しますか？", host.Screen());
+		Do(host, "tap 660 363");
+		Assert.Contains("錬成しました。", host.Screen());
+		Assert.Equal(101, (app.scr_hensu[1700] & 0xFF) + 100);
+		Assert.Equal(2, app.scr_flg[720 + 1]);
+	}
+
+	// In the next battle the Item command (right-hand column, middle) lists the healing item; it and
+	// the party member in the ally picker use it: one fewer, a heal of 50 (item_heal_hp_add_tbl).
+	[Fact]
+	public void Battle_item_command_uses_the_healing_item()
+	{
+		Host host = AfterFirstBattle();
+		gameSystem.GameLib app = host.App;
+		for (int i = 0; i < 4 && app.gamPha == 13; i++) Do(host, i % 2 == 0 ? "tap 630 290" : "tap 450 290");
+		for (int i = 0; i < 600 && app.btl_pha != 2; i++) host.Run("frames 1");
+		Assert.Equal(34, app.gamPha);
+		Do(host, "tap 900 283");
+		Assert.Equal(9, app.btl_pha);
+		Assert.Equal(1, app.have_item_list[0]);
+		Do(host, "tap 200 230");
+		Assert.Equal(6, app.btl_pha);
+		host.Run("tap 890 509");
+		Assert.Equal(4, app.btl_pha);
+		Assert.Equal(3, app.btl_com_dat);
+		Assert.Equal(2, app.scr_flg[720 + 1]);
+		Assert.Equal(50, app.btl_damage_point);
 	}
 }

@@ -5,7 +5,15 @@ using Xunit;
 
 public class NewGameTests
 {
-	// ニューゲーム, the さくさく mode, the prologue and the map load reach the field of area 20.
+	// The name entry the map script opens for the leader on the field's first frame, as in newgame.txt:
+	// や three times (ゆ), か three times (き), ら twice, 削除 twice, 決定 twice, はい.
+	static readonly string[] NameEntry = {
+		"tap 479 357", "frames 5", "tap 479 357", "frames 5", "tap 479 357", "frames 30",
+		"tap 479 137", "frames 5", "tap 479 137", "frames 5", "tap 479 137", "frames 30",
+		"tap 641 357", "frames 5", "tap 641 357", "frames 30", "tap 107 467", "frames 5", "tap 107 467", "frames 30",
+		"tap 852 467", "frames 5", "tap 852 467", "frames 10", "tap 660 363", "frames 30" };
+
+	// ニューゲーム, the さくさく mode, the prologue, the map load and the name entry reach the field of area 20.
 	internal static Host NewGameToField()
 	{
 		Host host = StartTests.BootToTitle();
@@ -15,6 +23,8 @@ public class NewGameTests
 		Assert.Equal(43, host.App.gamPha);
 		host.Run("frames 500");
 		host.Run("frames 60");
+		Assert.Contains("名前を決めてください", host.Screen());
+		foreach (string line in NameEntry) host.Run(line);
 		return host;
 	}
 
@@ -36,5 +46,15 @@ public class NewGameTests
 		host.Run("frames 60");
 		Assert.Equal(7 * 60, app.gchr_x[app.plyIdx]);
 		Assert.Equal(y, app.gchr_y[app.plyIdx]);
+	}
+
+	// The name typed there is the leader's name afterwards: the status screen shows it.
+	[Fact]
+	public void The_name_typed_at_the_start_is_the_leaders_name()
+	{
+		Host host = NewGameToField();
+		Assert.Equal("ゆき", host.App.ply_name_tbl[0]);
+		foreach (string line in new[] { "press Menu", "frames 30", "tap 338 101", "frames 30" }) host.Run(line);
+		Assert.Contains("ゆき", host.Screen());
 	}
 }
