@@ -603,6 +603,15 @@ public partial class gameSystem
 					app.emy_ani_cnt[i] = 0;
 				}
 			}
+			else if (app.emy_repop_time[i] > 0)
+			{
+				app.emy_repop_time[i]--;
+			}
+			else
+			{
+				// An enemy emy_pop_kill took off comes back once its count has run out and a cell is free (nothing called emy_repop).
+				emy_repop(app, i);
+			}
 		}
 	}
 

@@ -212,4 +212,29 @@ public class BattleJobTests
 		Assert.Equal(16, app.btl_pha);
 		Assert.Equal(1, app.emy_active[0]);
 	}
+
+	// Beaten, the field enemy leaves the field (emy_pop_kill); when its count of 100 frames has run
+	// out and the player has left its cell, it comes back (emy_repop).
+	[Fact]
+	public void A_beaten_field_enemy_comes_back_after_its_count()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		host.Run("tap 450 170");
+		FramesUntil(host, -1, 600, () => app.gamPha == 34 && app.btl_pha == 2);
+		foreach (string line in new[] { "tap 900 450", "frames 10", "tap 788 462", "frames 10", "tap 788 462" }) host.Run(line);
+		FramesUntil(host, -1, 600, () => app.btl_pha == 19);
+		for (int i = 0; i < 10 && app.gamPha == 34; i++)
+		{
+			host.Run("tap 480 320");
+			FramesUntil(host, -1, 60, () => app.gamPha != 34);
+		}
+		FramesUntil(host, 13, 300);
+		host.Run("frames 150");
+		Assert.Equal(0, app.emy_active[0]);
+		Assert.Equal(0, app.emy_repop_time[0]);
+		host.Run("tap 450 290");
+		FramesUntil(host, -1, 150, () => app.emy_active[0] != 0);
+		Assert.Equal(1, app.emy_active[0]);
+	}
 }
