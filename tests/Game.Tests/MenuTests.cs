@@ -82,6 +82,30 @@ public class MenuTests
 		Assert.Equal(13, app.gamPha);
 	}
 
+	// As share.txt: System → Options (fourth entry), next page, its first row turns sharing on
+	// (sys_save[72]); back in the field menu the share button opens the prompt, はい hands the text
+	// to the share service, いいえ (selected, then confirmed) closes it.
+	[Fact]
+	public void Options_turn_sharing_on_and_the_field_menus_share_button_shares()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		Do(host, "press Menu", "tap 338 277", "tap 578 219", "tap 920 320", "tap 653 206");
+		Assert.Equal(1, app.sys_save[72]);
+		Do(host, "back", "back", "tap 378 468");
+		Assert.Contains("ゆきたちと冒険中！", host.Screen());
+		int posts = Share.requests.Count;
+		Do(host, "tap 660 363");
+		Assert.Equal(posts + 1, Share.requests.Count);
+		Assert.Equal("ゆきたちと冒険中！", Share.requests[posts]);
+		Do(host, "tap 480 320", "tap 378 468", "tap 300 363");
+		Assert.Contains("ツイッターに投稿しますか？", host.Screen());
+		Do(host, "tap 300 363");
+		Assert.DoesNotContain("ツイッターに投稿しますか？", host.Screen());
+		Assert.Equal(posts + 1, Share.requests.Count);
+		Assert.Equal(32, app.mnuFlg);
+	}
+
 	// Runs the lines, each tap or key followed by 30 frames.
 	static void Do(Host host, params string[] lines)
 	{
