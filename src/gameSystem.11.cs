@@ -850,11 +850,13 @@ public partial class gameSystem {
 
 	//	Draws the page typed so far: scr_msg_put_cnt/KEY_DIR_6 characters, filled line by line; a
 	//	line drawn whole also runs its codes. Each line is recorded into history slot line+1, and
-	//	during a choice each option's marked span becomes touch key 14+option.
+	//	during a choice each option's marked span becomes touch key 14+option; while typing or
+	//	waiting for the key, the whole screen is the select key (10), as on the other tap-to-go-on screens.
 	private void scr_msg_draw(gameSystem.GameLib app) {
 		int line,put,i,w;
 		int rest=app.scr_msg_put_cnt/KEY_DIR_6;
 		int flg=app.scr_tbox_msg_flg!=0 ? 1 : 32768;
+		msg_show_flg=1;		// a message shows: paint_sub lets msg_skip_wait run down, so keys reach it
 		app.mes_flg_cnt=app.mes_hen_cnt=app.item_set_cnt=app.item_clr_cnt=app.mes_fuki_cnt=app.mes_flg_hen_rnd_cnt=app.tefe_set_cnt=app.top_msg_set_cnt=0;
 		for(line=0; line<3; line++) {
 			put=app.scr_msg_put_cnt>=app.scr_msg_cnt_max ? 65535 : Math.Max(0,Math.Min(rest,app.scr_msg_cnt[line]));
@@ -871,6 +873,8 @@ public partial class gameSystem {
 				w=app.uin_posi[i][2]-app.uin_posi[i][0];
 				sys_key_req(14+i,app.uin_posi[i][0],app.uin_posi[i][1],w>0 ? w : 240,38,1,2);
 			}
+		} else if(app.scr_msg_wait<=1) {
+			sys_key_req(10,-screen_ofx,-screen_ofy,screen_width,screen_height,1,2);
 		}
 	}
 

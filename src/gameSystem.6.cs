@@ -13,7 +13,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[][]	chr_ptn_idx_tbl						= {new short[] {0, 0}, new short[] {KEY_DIR_MAX, 0}};	// placeholder: image 1 (the player) on the field character sheet (slot 0)
+	private short[][]	chr_ptn_idx_tbl						= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 64), i => i == 1 ? new short[] {KEY_DIR_MAX, 0} : i >= 62 ? new short[] {(short)(0x8000 | i - 62), 0} : new short[] {0, 0}));	// placeholder: image 1 (the player) on the field character sheet (slot 0); the chest images 62 (closed) and 63 (opened) there as the fixed patterns 0 and 1 (bit 0x8000); images 2-61 unknown
 	private int[,]	hukidasi_ptn_tbl						= new int[0,0];
     void gchr_disp(GameLib app, int num)
     {

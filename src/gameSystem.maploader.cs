@@ -129,7 +129,7 @@ public partial class gameSystem
 		}
 		for (int i = 0; i < app.uin_posi.Length; i++)
 		{
-			app.uin_posi[i] = app.uin_posi[i] ?? new short[3];
+			app.uin_posi[i] = app.uin_posi[i] ?? new short[4];
 		}
 	}
 

@@ -1,8 +1,8 @@
 #!/usr/bin/env python3
 """Writes the first map's data files into src/Data (formats: shared/reference/data.md sections 3-4):
 area 20 place 0, a 10x8 room of floor (chip 0) walled by chip 1 with one damage floor cell (chip 2),
-one height, one scroll rectangle, no warps, and a script that makes the player and starts a battle
-after STEPS steps. Run from the project root:
+one height, one scroll rectangle, no warps, and a script that makes the player, a treasure chest
+and a character to talk to, and starts a battle after STEPS steps. Run from the project root:
 python3 tools/map_data.py"""
 import os, struct
 
@@ -14,6 +14,8 @@ DMG = (4, 5)		# a damage floor cell (chip 2, map_dmg_ptn_tbl)
 EXIT = (8, 1)		# an exit marker character (type 12, shown on the minimap)
 ENC_GROUP = 0		# its monster group (monster_group_tbl row)
 ENEMY = (4, 1)		# the one cell of the visible enemy (encounter layer group 0)
+TALKER = (6, 4)		# a character to talk to (image 1), off the walks of the examples
+CHEST = (1, 3)		# a treasure chest (image 62), off the walks of the examples
 
 
 def layout():
@@ -63,27 +65,68 @@ def script():
 	# Name entry for character 0, once (placeholder flag 1711 marks it asked): message 31, \G(G=4,P=0)
 	# (msg_game_set: 277 = 4, the name screen; 317 = the character); label 30 is past it.
 	name = bytes([0x19]) + imm(1711) + imm(1) + bytes([0xFC, 30, 0x17]) + imm(1711) + imm(1) + bytes([0x02, 0xFC, 31]) + label(30)
+	talk = bytes([0x1A]) + imm(0xF7) + imm(3) + imm(4) + bytes([0xFC, 40])		# a talk event (type 4) goes to label 40
 	head_len = 3 + 5 + 5 + len(quest) + 3 + len(name)		# label 0, two variable sets, the quest, build characters, name entry
-	# End of frame; after STEPS steps (the step count 1097-1098 that encounter_chk adds to) an
-	# encounter: the count is cleared and message 6 asks for the battle; the gift; then jump to label 1.
-	loop = (label(1) + bytes([0x00, 0x1A]) + imm(0xFB) + imm(1097) + imm(STEPS) + bytes([0xFC, 0x05])
+	# The chest's event (type 13, set when it is talked to): op 0x27 opens it and puts its item id into
+	# the cell of label 8, op 0x24 gives that item (mode 1, the chest's count 1), message 9 names it;
+	# then the event ends (scr_hensu[3], scr_hensu[0], scr_flg[36]).
+	chest = (label(7) + bytes([0x27, 0xFC, 8, 0x24, 0xFC, 8]) + imm(1) + imm(1) + bytes([0x02, 0xFC, 9])
+		+ op_hensu(3, 0) + op_hensu(0, 0) + bytes([0x17]) + imm(36) + imm(0) + bytes([0x01, 0xFC, 0x01]))
+	# End of frame; a chest event goes to label 7; after STEPS steps (the step count 1097-1098 that
+	# encounter_chk adds to) an encounter: the count is cleared and message 6 asks for the battle; the
+	# gift; then jump to label 1.
+	loop = (label(1) + bytes([0x00, 0x1A]) + imm(0xF7) + imm(3) + imm(13) + bytes([0xFC, 0x07])
+		+ talk + bytes([0x1A]) + imm(0xFB) + imm(1097) + imm(STEPS) + bytes([0xFC, 0x05])
 		+ bytes([0x01, 0xFC, 0x01])
 		+ label(5) + op_hensu(1097, 0) + op_hensu(1098, 0) + bytes([0x02, 0xFC, 0x06]) + gift
 		+ bytes([0x00, 0x01, 0xFC, 0x01]))
 	# The battle request: \G(G=0,P=group,F=0) (msg_game_set: 277 = 0, a field battle; 317 = group;
 	# scr_btl_field = background 0, as the first battle takes it while scr_btl_field is still 0).
 	battle_msg = label(6) + b"\\G(G=0,P=%d,F=0)\\E" % ENC_GROUP
-	chr_tbl_adr = head_len + len(loop) + 3
+	chr_tbl_adr = head_len + len(loop) + len(chest) + 3
 	player = bytes([0xFF, 1, DOWN, 0x00, START[0], START[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
 	# The exit marker: type 12, image 1 (the only character sets the tables hold), alpha 1 (unseen).
 	exit_chr = bytes([0xFF, 1, DOWN, 0xC0, EXIT[0], EXIT[1], 0, 1, 1, 0, 0, 0, 0, 0, 1, 0])
-	chr_tbl = label(2) + player + exit_chr + bytes([0xFE])
-	eve_tbl_adr = head_len + len(loop) + len(chr_tbl) + 3
-	eve_tbl = label(3) + bytes([0xFF, 0x00, 0xFE])		# one block of event type 0
+	# The chest: image 62 (a closed chest), no type; its content is the event table's.
+	chest_chr = bytes([0xFF, 62, DOWN, 0x00, CHEST[0], CHEST[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+	talker = bytes([0xFF, 1, DOWN, 0x00, TALKER[0], TALKER[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+	chr_tbl = label(2) + player + exit_chr + chest_chr + talker + bytes([0xFE])
+	eve_tbl_adr = chr_tbl_adr + len(chr_tbl)
+	# One block: talking to character 2 (the chest) is event 13, its content one of item kind 0
+	# offset 1 (item 1).
+	eve_tbl = label(3) + bytes([0xFF, 13, 0xED, 2, 0xEC, 0, 1, 1, 0xFE])
+	# One more block, before the table's end: talking to the TALKER (its slot in the character table) is event 4.
+	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 4, 0xED, (chr_tbl.find(talker) - 3) // 16, 0xFE])
 	head = label(0) + op_hensu(1, chr_tbl_adr) + op_hensu(15, eve_tbl_adr) + quest + bytes([0x06, 0xFC, 0x02]) + name
 	assert len(head) == head_len
+	# Label 8 is a cell (the chest's item id); message 9 names the chest's content (*b0*).
+	chest_msg = label(8) + imm(0) + label(9) + b"*b0*" + "を手に入れた！".encode("cp932") + b"\\E"
 	# A closing label, and three bytes so the label scan reaches it.
-	return head + loop + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + label(4) + bytes(3)
+	return (head + loop + chest + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + chest_msg + talk_script()
+		+ label(4) + bytes(3))
+
+
+def talk_script():
+	# Placeholder story data, the TALKER's talk. Label 40: message 41 while flag 1712 is 0, else (label
+	# 43) message 42; after 41 the script reads its choice (scr_hensu[4]): はい (0) talks on at label 40.
+	# Label 44 ends the event (scr_hensu[3], scr_hensu[0], scr_flg[36]) and goes back to label 1.
+	def label(n):
+		return bytes([0xFF, 0xFC, n])
+	def imm(v):
+		return struct.pack("<H", v)
+	def sj(t):
+		return t.encode("cp932")
+	code = (label(40) + bytes([0x19]) + imm(1712) + imm(1) + bytes([0xFC, 43, 0x02, 0xFC, 41])
+		+ bytes([0x1A]) + imm(0xF7) + imm(4) + imm(0) + bytes([0xFC, 40, 0x01, 0xFC, 44])
+		+ label(43) + bytes([0x02, 0xFC, 42]) + label(44) + bytes([0x18]) + imm(3) + imm(0) + bytes([0x18]) + imm(0) + imm(0)
+		+ bytes([0x17]) + imm(36) + imm(0) + bytes([0x01, 0xFC, 1]))
+	# Message 41 sets flag 1712 (%U) and adds 1 to variable 3100 (%A; a word the code uses for nothing
+	# else), then asks はい/いいえ (\P options, \U, the answers at \4000 and \4001). Message 42 adds 1
+	# again and shows the variable on its second page (*qx10x3100x*: scr_hensu[3100] + 0).
+	first = (label(41) + b"%U(1712)%A(3100,1)" + sj("はじめまして。もう一度話す？") + b"\x00" + sj("\\Pはい\\P") + b"\x00"
+		+ sj("\\Pいいえ\\P") + b"\\U\\4000\x00" + sj("どうぞ。") + b"\\E\\4001\x00" + sj("またね。") + b"\\E")
+	again = label(42) + b"%A(3100,1)" + sj("また会ったね。") + b"\\K" + sj("話すのは") + b"*qx10x3100x*" + sj("回目。") + b"\\E"
+	return code + first + again
 
 
 FILES = {

@@ -6,14 +6,14 @@ public class FieldJobTests
 	static Host NewGameToField() => NewGameTests.NewGameToField();
 
 	// The first map's exit marker (a type 12 character on cell (8, 1)) is marked on the minimap
-	// as an exit (kind 2) when the map's characters are built.
+	// as an exit (kind 2) when the map's characters are built (the map's chest follows it).
 	[Fact]
 	public void The_minimap_marks_the_exit_of_the_first_map()
 	{
 		Host host = NewGameToField();
 		Assert.Equal(13, host.App.gamPha);
 		Assert.Equal(20 << 2, G.Get<int>(host.Game, "mini_map_point_map"));
-		Assert.Equal(1, G.Get<int>(host.Game, "mini_map_point_cnt"));
+		Assert.Equal(2, G.Get<int>(host.Game, "mini_map_point_cnt"));
 		int[,] mark = G.Get<int[,]>(host.Game, "mini_map_point");
 		Assert.Equal(new[] { 8 * 60, 1 * 60, 60, 60, 2 }, new[] { mark[0, 0], mark[0, 1], mark[0, 2], mark[0, 3], mark[0, 4] });
 	}
@@ -58,5 +58,61 @@ public class FieldJobTests
 		host.Run("frames 60");
 		Assert.Equal(5 * 60, app.gchr_y[app.plyIdx]);
 		Assert.Equal(hp - 15, Hp());
+	}
+
+	// The map's chest (image 62, character 2, on cell (1, 3)) is marked closed (kind 3) on the
+	// minimap. A tap walks the player next to it and opens it: its item (1, 回復薬) is given, it
+	// shows opened (image 63, its mark kind -1), a tap closes the message, its bit (the area's first
+	// chest) is set and the opened-chest count goes up; a second tap opens nothing.
+	[Fact]
+	public void The_chest_gives_its_item_once()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		int[,] mark = G.Get<int[,]>(host.Game, "mini_map_point");
+		Assert.Equal(new[] { 1 * 60, 3 * 60, 3 }, new[] { mark[1, 0], mark[1, 1], mark[1, 4] });
+		host.Run("tap 270 290");
+		host.Run("frames 90");
+		Assert.Contains("回復薬を手に入れた！", host.Screen());
+		host.Run("tap 480 320");
+		host.Run("frames 30");
+		Assert.Equal(1, app.scr_flg[720 + 1]);
+		Assert.Equal(63, app.gchr_image_num[2]);
+		Assert.DoesNotContain("回復薬を手に入れた！", host.Screen());
+		Assert.Equal(-1, mark[1, 4]);
+		Assert.Equal(1, app.scr_hensu[G.Get<short[][]>(host.Game, "tbx_hensu_idx_tbl")[20][0]] & 1);
+		Assert.Equal(1, app.scr_hensu[1105]);
+		host.Run("tap 270 290");
+		host.Run("frames 90");
+		Assert.DoesNotContain("回復薬を手に入れた！", host.Screen());
+		Assert.Equal(1, app.scr_flg[720 + 1]);
+		Assert.Equal(1, app.scr_hensu[1105]);
+	}
+
+	// The map's character on cell (6, 4) (placeholder story data): a tap walks the player up to it and
+	// talks (event 4). Its first message sets flag 1712 and adds 1 to variable 3100 by its control
+	// codes and asks a question; いいえ (the script reads the answer) ends the talk. After a step away,
+	// a second talk shows the second message by the flag, which adds 1 again.
+	[Fact]
+	public void Talking_to_the_character_sets_its_flag_and_variable()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		host.Run("tap 570 350");
+		host.Run("frames 100");
+		Assert.Contains("はじめまして。もう一度話す？", host.Screen());
+		Assert.Equal(1, app.scr_flg[1712]);
+		Assert.Equal(1, app.scr_hensu[3100]);
+		// The first tap on いいえ selects it, the second confirms.
+		foreach (string line in new[] { "tap 100 618", "frames 10", "tap 100 618", "frames 60" }) host.Run(line);
+		Assert.Contains("またね。", host.Screen());
+		Assert.Equal(1, app.scr_hensu[4]);
+		host.Run("tap 480 320");
+		host.Run("frames 60");
+		Assert.Equal(0, app.scr_hensu[3]);
+		Assert.Equal(0, app.scr_flg[36]);
+		foreach (string line in new[] { "tap 510 290", "frames 30", "tap 570 350", "frames 120" }) host.Run(line);
+		Assert.Contains("また会ったね。", host.Screen());
+		Assert.Equal(2, app.scr_hensu[3100]);
 	}
 }
