@@ -1,9 +1,9 @@
 #!/usr/bin/env python3
 """Writes the first map's data files into src/Data (formats: shared/reference/data.md sections 3-4):
 area 20 place 0, a 10x8 room of floor (chip 0) walled by chip 1 with one damage floor cell (chip 2),
-one height, one scroll rectangle, no warps, and a script that makes the player, a treasure chest
-and a character to talk to, and starts a battle after STEPS steps. Run from the project root:
-python3 tools/map_data.py"""
+one height, one scroll rectangle, no warps, and a script that makes the player, a treasure chest,
+a character to talk to and a step-on event, and starts a battle after STEPS steps. Run from the
+project root: python3 tools/map_data.py"""
 import os, struct
 
 W, H = 10, 8
@@ -16,6 +16,8 @@ ENC_GROUP = 0		# its monster group (monster_group_tbl row)
 ENEMY = (4, 1)		# the one cell of the visible enemy (encounter layer group 0)
 TALKER = (6, 4)		# a character to talk to (image 1), off the walks of the examples
 CHEST = (1, 3)		# a treasure chest (image 62), off the walks of the examples
+STEP = (3, 4)		# a step-on event (an unseen type 2 character), off the walks of the examples
+STEP_EVE = 1		# its map event number (table kind 4; done flag scr_flg[230 + STEP_EVE])
 
 
 def layout():
@@ -66,17 +68,18 @@ def script():
 	# (msg_game_set: 277 = 4, the name screen; 317 = the character); label 30 is past it.
 	name = bytes([0x19]) + imm(1711) + imm(1) + bytes([0xFC, 30, 0x17]) + imm(1711) + imm(1) + bytes([0x02, 0xFC, 31]) + label(30)
 	talk = bytes([0x1A]) + imm(0xF7) + imm(3) + imm(4) + bytes([0xFC, 40])		# a talk event (type 4) goes to label 40
-	head_len = 3 + 5 + 5 + len(quest) + 3 + len(name)		# label 0, two variable sets, the quest, build characters, name entry
+	head_len = 3 + 5 + 5 + len(quest) + 10 + 3 + len(name)		# label 0, two variable sets, the quest, the map events, build characters, name entry
 	# The chest's event (type 13, set when it is talked to): op 0x27 opens it and puts its item id into
 	# the cell of label 8, op 0x24 gives that item (mode 1, the chest's count 1), message 9 names it;
 	# then the event ends (scr_hensu[3], scr_hensu[0], scr_flg[36]).
 	chest = (label(7) + bytes([0x27, 0xFC, 8, 0x24, 0xFC, 8]) + imm(1) + imm(1) + bytes([0x02, 0xFC, 9])
 		+ op_hensu(3, 0) + op_hensu(0, 0) + bytes([0x17]) + imm(36) + imm(0) + bytes([0x01, 0xFC, 0x01]))
-	# End of frame; a chest event goes to label 7; after STEPS steps (the step count 1097-1098 that
-	# encounter_chk adds to) an encounter: the count is cleared and message 6 asks for the battle; the
-	# gift; then jump to label 1.
+	# End of frame; a chest event goes to label 7, a talk to label 40, a map message (type 22) to label
+	# 58; after STEPS steps (the step count 1097-1098 that encounter_chk adds to) an encounter: the
+	# count is cleared and message 6 asks for the battle; the gift; then jump to label 1.
 	loop = (label(1) + bytes([0x00, 0x1A]) + imm(0xF7) + imm(3) + imm(13) + bytes([0xFC, 0x07])
-		+ talk + bytes([0x1A]) + imm(0xFB) + imm(1097) + imm(STEPS) + bytes([0xFC, 0x05])
+		+ talk + bytes([0x1A]) + imm(0xF7) + imm(3) + imm(22) + bytes([0xFC, 58])
+		+ bytes([0x1A]) + imm(0xFB) + imm(1097) + imm(STEPS) + bytes([0xFC, 0x05])
 		+ bytes([0x01, 0xFC, 0x01])
 		+ label(5) + op_hensu(1097, 0) + op_hensu(1098, 0) + bytes([0x02, 0xFC, 0x06]) + gift
 		+ bytes([0x00, 0x01, 0xFC, 0x01]))
@@ -90,20 +93,29 @@ def script():
 	# The chest: image 62 (a closed chest), no type; its content is the event table's.
 	chest_chr = bytes([0xFF, 62, DOWN, 0x00, CHEST[0], CHEST[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
 	talker = bytes([0xFF, 1, DOWN, 0x00, TALKER[0], TALKER[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
-	chr_tbl = label(2) + player + exit_chr + chest_chr + talker + bytes([0xFE])
+	# The step-on event: type 2 (talk_chk mode 0 finds it under the player), alpha 1 (unseen).
+	step = bytes([0xFF, 1, DOWN, 0x20, STEP[0], STEP[1], 0, 1, 1, 0, 0, 0, 0, 0, 1, 0])
+	chr_tbl = label(2) + player + exit_chr + chest_chr + talker + step + bytes([0xFE])
 	eve_tbl_adr = chr_tbl_adr + len(chr_tbl)
 	# One block: talking to character 2 (the chest) is event 13, its content one of item kind 0
 	# offset 1 (item 1).
 	eve_tbl = label(3) + bytes([0xFF, 13, 0xED, 2, 0xEC, 0, 1, 1, 0xFE])
 	# One more block, before the table's end: talking to the TALKER (its slot in the character table) is event 4.
 	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 4, 0xED, (chr_tbl.find(talker) - 3) // 16, 0xFE])
-	head = label(0) + op_hensu(1, chr_tbl_adr) + op_hensu(15, eve_tbl_adr) + quest + bytes([0x06, 0xFC, 0x02]) + name
-	assert len(head) == head_len
+	# And stepping on the STEP character is event 22, a map message (eve_msg_go_chk, step_script()).
+	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 22, 0xED, (chr_tbl.find(step) - 3) // 16, 0xFE])
 	# Label 8 is a cell (the chest's item id); message 9 names the chest's content (*b0*).
 	chest_msg = label(8) + imm(0) + label(9) + b"*b0*" + "を手に入れた！".encode("cp932") + b"\\E"
+	body = loop + chest + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + chest_msg + talk_script()
+	# The map events: op 0x2E 0 builds the event lists from label 50 (make_eve_field_map_tbl), and
+	# scr_hensu[306] is where the map messages (\10000+event) are searched from: label 57.
+	msg_adr = head_len + len(body) + step_script().find(label(57)) + 3
+	assert msg_adr & 0xFF < 0xFC
+	head = (label(0) + op_hensu(1, chr_tbl_adr) + op_hensu(15, eve_tbl_adr) + quest + bytes([0x2E]) + imm(0) + bytes([0xFC, 50])
+		+ op_hensu(306, msg_adr) + bytes([0x06, 0xFC, 0x02]) + name)
+	assert len(head) == head_len
 	# A closing label, and three bytes so the label scan reaches it.
-	return (head + loop + chest + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + chest_msg + talk_script()
-		+ label(4) + bytes(3))
+	return head + body + step_script() + label(4) + bytes(3)
 
 
 def talk_script():
@@ -127,6 +139,26 @@ def talk_script():
 		+ sj("\\Pいいえ\\P") + b"\\U\\4000\x00" + sj("どうぞ。") + b"\\E\\4001\x00" + sj("またね。") + b"\\E")
 	again = label(42) + b"%A(3100,1)" + sj("また会ったね。") + b"\\K" + sj("話すのは") + b"*qx10x3100x*" + sj("回目。") + b"\\E"
 	return code + first + again
+
+
+def step_script():
+	# Placeholder story data, the step-on event. Labels 50-55: the map event lists, one block each
+	# (16-bit words, a row closed by 0xA5A5, a block by a label), kinds 0-3 empty rows, kind 4 (the map
+	# messages, chk_event(4, area)) one row: event STEP_EVE, shown in area 20; label 56 ends them.
+	# Label 58: the map message 10000+STEP_EVE (label 57), whose move path (%m, closed by the '*' that
+	# ends its *F code) walks the TALKER (character 3) one cell left when it closes and sets flag 1713
+	# there; then the movement script at label 59 walks the player one cell right. scr_hensu[278] = 0
+	# sets the event's done flag, then the event ends and the script goes back to label 1.
+	def label(n):
+		return bytes([0xFF, 0xFC, n])
+	def imm(v):
+		return struct.pack("<H", v)
+	rows = b"".join(label(50 + k) + imm(0xA5A5) for k in range(4)) + label(54) + imm(STEP_EVE) + imm(20) + imm(0xA5A5)
+	code = (label(58) + bytes([0x16, 0xFC, 57]) + imm(10000 + STEP_EVE) + bytes([0x22, 0xFC, 59])
+		+ bytes([0x18]) + imm(278) + imm(0) + bytes([0x18]) + imm(3) + imm(0) + bytes([0x18]) + imm(0) + imm(0)
+		+ bytes([0x17]) + imm(36) + imm(0) + bytes([0x01, 0xFC, 1]))
+	msg = label(57) + b"\\%d\x00%%m3(X5,Y4,*F1713,1)*" % (10000 + STEP_EVE) + "足元で何かが光った。".encode("cp932") + b"\\E"
+	return rows + label(55) + label(56) + code + msg + label(59) + bytes([0x00, 0x80])
 
 
 FILES = {

@@ -115,4 +115,32 @@ public class FieldJobTests
 		Assert.Contains("また会ったね。", host.Screen());
 		Assert.Equal(2, app.scr_hensu[3100]);
 	}
+
+	// The map's step-on event on cell (3, 4) (placeholder story data, map event 1 of area 20): the
+	// player walks onto it and its map message shows; a tap closes it, the message's move path walks
+	// the map's character (slot 3) one cell left and sets flag 1713, a movement script walks the
+	// player one cell right and the event's done flag is set. Stepping back onto the cell fires
+	// nothing more.
+	[Fact]
+	public void Stepping_on_the_event_cell_shows_its_message_once()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		host.Run("tap 390 350");
+		host.Run("frames 90");
+		Assert.Equal(new[] { 3 * 60, 4 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
+		Assert.Contains("足元で何かが光った。", host.Screen());
+		host.Run("tap 480 320");
+		host.Run("frames 60");
+		Assert.Equal(5 * 60, app.gchr_x[3]);
+		Assert.Equal(1, app.scr_flg[1713]);
+		Assert.Equal(4 * 60, app.gchr_x[app.plyIdx]);
+		Assert.Equal(1, app.scr_flg[230 + 1]);
+		Assert.Equal(0, app.scr_hensu[3]);
+		host.Run("tap 390 350");
+		host.Run("frames 60");
+		Assert.Equal(3 * 60, app.gchr_x[app.plyIdx]);
+		Assert.Equal(0, app.scr_hensu[3]);
+		Assert.DoesNotContain("足元で", host.Screen());
+	}
 }
