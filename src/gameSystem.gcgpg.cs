@@ -14,7 +14,7 @@ using System;
 //
 ///////////////////////////////////////////////////////////////////////////////
 public partial class gameSystem {
-	private string[]	achievement_id_tbl					= {};
+	private string[]	achievement_id_tbl					= {"achievement_0"};	// placeholder: the game-service id of trophy_tbl row 0 is unknown
 	private int	all_trophy_cnt;
 	private int	game_center_access;
 	private int	game_center_access_mode;
@@ -30,7 +30,7 @@ public partial class gameSystem {
 	private int	loop_trophy;
 	private int	n_icon_w;
 	private int	n_icon_x;
-	private string[][]	notify_achievement_tbl				= {};
+	private string[][]	notify_achievement_tbl				= {new string[] {"トロフィー１", "敵を１体倒した"}};	// placeholder: title and message of trophy_tbl row 0, their real text unknown
 	private int	notify_draw_idx;
 	private string	notify_draw_mes;
 	private string	notify_draw_tit;
@@ -51,7 +51,7 @@ public partial class gameSystem {
 	private string	ns_msg_null;
 	private sbyte[]	game_center_save_back				= new sbyte[8];
 	private sbyte[]	game_center_save_back_trans			= new sbyte[8];
-	private int[][]	trophy_tbl							= {};
+	private int[][]	trophy_tbl							= {new int[] {0, 0, 1099, 1}, new int[] {-1}};	// placeholder: trophy 0 (bit 0) for the first enemy beaten (record 1099); the real trophies unknown
 
 	//Initialise
 	void game_center_ctrl_init(gameSystem.GameLib app)
@@ -312,6 +312,7 @@ public partial class gameSystem {
 	//アチーブメント通知
 	void gc_notifyAchievement(string title, string message)
 	{	
+		notify_req(title, message);
 		game_center_access_mode = 0;
 		game_center_access = 1;
 	}

@@ -237,4 +237,47 @@ public class BattleJobTests
 		FramesUntil(host, -1, 150, () => app.emy_active[0] != 0);
 		Assert.Equal(1, app.emy_active[0]);
 	}
+
+	// Beating the first enemy (record 1099) sets trophy 0: its bit in save/gc_save and its banner. The
+	// report fails while no one is signed in; in Records (field menu, System, third entry) the host
+	// lets the sign-in button sign in, and the achievements button reports the trophy and opens the list.
+	[Fact]
+	public void Beating_the_first_enemy_sets_a_trophy_reported_after_sign_in()
+	{
+		string file = Path.Combine(AppContext.BaseDirectory, "save", "gc_save");
+		GameService.signed_in = false;
+		GameService.achievements.Clear();
+		GameService.shown = 0;
+		try
+		{
+			Host host = InBattle();
+			gameSystem.GameLib app = host.App;
+			foreach (string line in new[] { "tap 900 450", "frames 10", "tap 788 462", "frames 10", "tap 788 462" }) host.Run(line);
+			FramesUntil(host, -1, 300, () => host.Screen().Contains("トロフィー１"));
+			Assert.Contains("敵を１体倒した", host.Screen());
+			Assert.Equal(new byte[] { 1, 0 }, new[] { File.ReadAllBytes(file)[0], File.ReadAllBytes(file)[8] });
+			FramesUntil(host, -1, 600, () => app.btl_pha == 19);
+			// Record 1103 (damage dealt) takes the one hit once, not on every frame it is shown.
+			Assert.Equal(app.btl_damage_max, app.scr_hensu[1103]);
+			for (int i = 0; i < 10 && app.gamPha == 34; i++)
+			{
+				host.Run("tap 480 320");
+				FramesUntil(host, -1, 60, () => app.gamPha != 34);
+			}
+			FramesUntil(host, 13, 300);
+			foreach (string line in new[] { "frames 120", "press Menu", "frames 30", "tap 338 277", "frames 30", "tap 418 189", "frames 30" }) host.Run(line);
+			Assert.Empty(GameService.achievements);
+			GameService.sign_in_allowed = true;
+			foreach (string line in new[] { "tap 814 47", "frames 10", "tap 480 587", "frames 30" }) host.Run(line);
+			Assert.True(GameService.signed_in);
+			Assert.Equal(100f, GameService.achievements["achievement_0"]);
+			Assert.Equal(1, GameService.shown);
+			Assert.Equal(1, File.ReadAllBytes(file)[8]);
+		}
+		finally
+		{
+			GameService.sign_in_allowed = false;
+			GameService.signed_in = false;
+		}
+	}
 }
