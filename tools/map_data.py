@@ -134,10 +134,11 @@ def talk_script():
 		+ bytes([0x17]) + imm(36) + imm(0) + bytes([0x01, 0xFC, 1]))
 	# Message 41 sets flag 1712 (%U) and adds 1 to variable 3100 (%A; a word the code uses for nothing
 	# else), then asks はい/いいえ (\P options, \U, the answers at \4000 and \4001). Message 42 adds 1
-	# again and shows the variable on its second page (*qx10x3100x*: scr_hensu[3100] + 0).
+	# again and shows the variable on its second page (*qx10x3100x*: scr_hensu[3100] + 0); the view
+	# follows the TALKER (character 3) on its first page and the player again on the second (VCHAR).
 	first = (label(41) + b"%U(1712)%A(3100,1)" + sj("はじめまして。もう一度話す？") + b"\x00" + sj("\\Pはい\\P") + b"\x00"
 		+ sj("\\Pいいえ\\P") + b"\\U\\4000\x00" + sj("どうぞ。") + b"\\E\\4001\x00" + sj("またね。") + b"\\E")
-	again = label(42) + b"%A(3100,1)" + sj("また会ったね。") + b"\\K" + sj("話すのは") + b"*qx10x3100x*" + sj("回目。") + b"\\E"
+	again = label(42) + b"%A(3100,1)%c(VCHAR=3)" + sj("また会ったね。") + b"\\K%c(VCHAR=0)" + sj("話すのは") + b"*qx10x3100x*" + sj("回目。") + b"\\E"
 	return code + first + again
 
 
@@ -145,9 +146,9 @@ def step_script():
 	# Placeholder story data, the step-on event. Labels 50-55: the map event lists, one block each
 	# (16-bit words, a row closed by 0xA5A5, a block by a label), kinds 0-3 empty rows, kind 4 (the map
 	# messages, chk_event(4, area)) one row: event STEP_EVE, shown in area 20; label 56 ends them.
-	# Label 58: the map message 10000+STEP_EVE (label 57), whose move path (%m, closed by the '*' that
-	# ends its *F code) walks the TALKER (character 3) one cell left when it closes and sets flag 1713
-	# there; then the movement script at label 59 walks the player one cell right. scr_hensu[278] = 0
+	# Label 58: the map message 10000+STEP_EVE (label 57), whose move path (%m; a '*' closes each of its
+	# *F and *H codes) walks the TALKER (character 3) one cell left when it closes and sets flag 1713
+	# and variable 3101 (7) there; then the movement script at label 59 walks the player one cell right. scr_hensu[278] = 0
 	# sets the event's done flag, then the event ends and the script goes back to label 1.
 	def label(n):
 		return bytes([0xFF, 0xFC, n])
@@ -157,7 +158,7 @@ def step_script():
 	code = (label(58) + bytes([0x16, 0xFC, 57]) + imm(10000 + STEP_EVE) + bytes([0x22, 0xFC, 59])
 		+ bytes([0x18]) + imm(278) + imm(0) + bytes([0x18]) + imm(3) + imm(0) + bytes([0x18]) + imm(0) + imm(0)
 		+ bytes([0x17]) + imm(36) + imm(0) + bytes([0x01, 0xFC, 1]))
-	msg = label(57) + b"\\%d\x00%%m3(X5,Y4,*F1713,1)*" % (10000 + STEP_EVE) + "足元で何かが光った。".encode("cp932") + b"\\E"
+	msg = label(57) + b"\\%d\x00%%m3(X5,Y4,*F1713,1,**H3101,7)*" % (10000 + STEP_EVE) + "足元で何かが光った。".encode("cp932") + b"\\E"
 	return rows + label(55) + label(56) + code + msg + label(59) + bytes([0x00, 0x80])
 
 

@@ -92,7 +92,8 @@ public class FieldJobTests
 	// The map's character on cell (6, 4) (placeholder story data): a tap walks the player up to it and
 	// talks (event 4). Its first message sets flag 1712 and adds 1 to variable 3100 by its control
 	// codes and asks a question; いいえ (the script reads the answer) ends the talk. After a step away,
-	// a second talk shows the second message by the flag, which adds 1 again.
+	// a second talk shows the second message by the flag, which adds 1 again and points the view at
+	// the character (%c(VCHAR=3), through map_stop_set).
 	[Fact]
 	public void Talking_to_the_character_sets_its_flag_and_variable()
 	{
@@ -114,13 +115,14 @@ public class FieldJobTests
 		foreach (string line in new[] { "tap 510 290", "frames 30", "tap 570 350", "frames 120" }) host.Run(line);
 		Assert.Contains("また会ったね。", host.Screen());
 		Assert.Equal(2, app.scr_hensu[3100]);
+		Assert.Equal(3, app.scr_hensu[291]);
 	}
 
 	// The map's step-on event on cell (3, 4) (placeholder story data, map event 1 of area 20): the
 	// player walks onto it and its map message shows; a tap closes it, the message's move path walks
-	// the map's character (slot 3) one cell left and sets flag 1713, a movement script walks the
-	// player one cell right and the event's done flag is set. Stepping back onto the cell fires
-	// nothing more.
+	// the map's character (slot 3) one cell left and sets flag 1713 and variable 3101, a movement
+	// script walks the player one cell right and the event's done flag is set. Stepping back onto the
+	// cell fires nothing more.
 	[Fact]
 	public void Stepping_on_the_event_cell_shows_its_message_once()
 	{
@@ -134,6 +136,7 @@ public class FieldJobTests
 		host.Run("frames 60");
 		Assert.Equal(5 * 60, app.gchr_x[3]);
 		Assert.Equal(1, app.scr_flg[1713]);
+		Assert.Equal(7, app.scr_hensu[3101]);
 		Assert.Equal(4 * 60, app.gchr_x[app.plyIdx]);
 		Assert.Equal(1, app.scr_flg[230 + 1]);
 		Assert.Equal(0, app.scr_hensu[3]);
