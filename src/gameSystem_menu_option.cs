@@ -18,15 +18,15 @@ public partial class gameSystem {
 	public const long	_KEY_DIR_ANA_ALL3					= 1L << KEY_DIR_ANA_ALL3;
 	public const long	_KEY_DIR_ANA_ALL4					= 1L << KEY_DIR_ANA_ALL4;
 	private sbyte[]	opt_dat_idx_clr						= {0, 1, 2};	// the table once sys_save[KEY_DIR_5] marks a cleared game: the same rows (what a cleared game adds is unknown)
-	private sbyte[]	opt_dat_idx_nor						= {0, 1, 2, 3, 4, 5, 6};	// option ids by row: the two volume bars (ids 0 and 1, as snd_vol_chg_idx takes them) and row 2, back to defaults; ctrl gives the first page three rows, so row 3 is never shown; rows 3 and 5 placeholders (unknown options), row 4 the share button's setting (placeholder: its real row is unknown), row 6 the difficulty (the save slots show it)
+	private sbyte[]	opt_dat_idx_nor						= {0, 1, 2, 3, 4, 5, 6, 7, 8};	// option ids by row: the two volume bars (ids 0 and 1, as snd_vol_chg_idx takes them) and row 2, back to defaults; ctrl gives the first page three rows, so row 3 is never shown; row 3 a placeholder (unknown option), rows 4 and 5 the share button's setting and the message speed (placeholders: their real rows are unknown), row 6 the difficulty (the save slots show it), row 7 the controls (ctrl's ui type row), row 8 the pad position (ctrl opens menu_setting_init)
 	// Placeholder names, value labels and descriptions (3 lines an id): the real option texts are unknown.
-	private string[][]	opt_dat_str							= {null, null, new[] {"実行"}, new[] {""}, new[] {"OFF", "ON"}, new[] {""}, new[] {"さくさく", "", "じっくり"}};	// value labels by id; the bars show none; 6: the game modes by scr_flg[140] (0 or 2 from the mode screen; 1 unknown)
-	private int[]	opt_idx_cnt							= {101, 101, 1, 1, 2, 1, 3};	// number of values of each id (a tap on a row cycles through them); 4: off and on
-	private string[]	opt_idx_str							= {"BGM音量", "効果音音量", "デフォルトに戻す", "", "ツイッター", "", "難易度"};
-	private string[]	opt_setumei_tbl						= {"BGMの音量を変えます。", "", "", "効果音の音量を変えます。", "", "", "BGMと効果音の音量を初期値に戻します。", "", "", "", "", "", "メニューにツイッター投稿ボタンを表示します。", "", "", "", "", "", "", "", ""};
+	private string[][]	opt_dat_str							= {null, null, new[] {"実行"}, new[] {""}, new[] {"OFF", "ON"}, new[] {"遅い", "速い", "一括"}, new[] {"さくさく", "", "じっくり"}, new[] {"タッチ", "タッチ2", "パッド", "パッド大"}, new[] {"設定"}};	// value labels by id; the bars show none; 5: txt_spd_chg's two speeds, 2 the whole page at once; 6: the game modes by scr_flg[140] (0 or 2 from the mode screen; 1 unknown); 7: sys_save[KEY_DIR_14]: 0 touch with route, 1 touch without (the "2" movers), 2 pad, 3 pad at 120%
+	private int[]	opt_idx_cnt							= {101, 101, 1, 1, 2, 3, 3, 4, 1};	// number of values of each id (a tap on a row cycles through them); 4: off and on
+	private string[]	opt_idx_str							= {"BGM音量", "効果音音量", "デフォルトに戻す", "", "ツイッター", "メッセージ速度", "難易度", "操作", "位置設定"};
+	private string[]	opt_setumei_tbl						= {"BGMの音量を変えます。", "", "", "効果音の音量を変えます。", "", "", "BGMと効果音の音量を初期値に戻します。", "", "", "", "", "", "メニューにツイッター投稿ボタンを表示します。", "", "", "メッセージの表示速度を変えます。", "", "", "", "", "", "移動の操作を切り替えます。", "", "", "パッドの位置を変えます。", "", ""};
 	private short[]	sound_test_num_tbl					= {};
 	private string[]	sound_test_str_tbl					= {};
-	private int[]	sys_sav_tbl							= {2, 26, -1, -1, 72, -1, 25};	// sys_save slot of each option id: BGM volume sys_save[2], effects volume sys_save[26] (snd_vol_chg); the reset row has none; 4: sys_save[72], which the field menu's share button and twitter_req read; 6: the game mode, sys_save[KEY_DIR_11] (set with scr_flg[140] on the mode screen)
+	private int[]	sys_sav_tbl							= {2, 26, -1, -1, 72, 6, 25, 28, -1};	// sys_save slot of each option id: BGM volume sys_save[2], effects volume sys_save[26] (snd_vol_chg); the reset row has none; 4: sys_save[72], which the field menu's share button and twitter_req read; 6: the game mode, sys_save[KEY_DIR_11] (set with scr_flg[140] on the mode screen); 5: the message speed, sys_save[6] (txt_spd_chg, scr_msg); 7: sys_save[KEY_DIR_14] (ctrl also keeps it in KEY_DIR_28 or 62 for the field's pad switch); 8: none (it opens the position menu)
 
     //*****************************************
     // menu option

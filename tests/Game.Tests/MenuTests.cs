@@ -106,6 +106,28 @@ public class MenuTests
 		Assert.Equal(32, app.mnuFlg);
 	}
 
+	// System → Options, next page: a tap selects the message speed row and a second sets 速い
+	// (sys_save[6], which sets the message speed); the controls row set to touch without route
+	// (sys_save[28] 1) keeps a tap on the field walking the player. The last page's row opens the
+	// pad position menu.
+	[Fact]
+	public void Options_set_the_message_speed_and_the_controls_and_open_the_pad_position()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		Do(host, "press Menu", "tap 338 277", "tap 578 219", "tap 920 320", "tap 653 308", "tap 653 308");
+		Assert.Equal(1, app.sys_save[6]);
+		Do(host, "tap 653 512", "tap 653 512");
+		Assert.Equal(1, app.sys_save[28]);
+		Do(host, "tap 920 320", "tap 653 206", "tap 653 206");
+		Assert.Contains("操作パッド、ボタンの透明度設定", host.Screen());
+		Do(host, "back", "back", "back", "back");
+		Assert.Equal(0, app.mnuFlg);
+		int x = app.gchr_x[app.plyIdx];
+		Do(host, "tap 630 290", "frames 30");
+		Assert.True(app.gchr_x[app.plyIdx] > x);
+	}
+
 	// Runs the lines, each tap or key followed by 30 frames.
 	static void Do(Host host, params string[] lines)
 	{
