@@ -2,10 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-	private static int[]	item_coin_price_tbl					= {};
-	private short[]	item_guild_shop_tbl					= {};
-	private static int[]	item_price_tbl						= {};
-	private int[]	item_shop_tbl						= {};
+	private static int[]	item_coin_price_tbl					= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 573 + KEY_ALL_WORK_IDX), i => i == 1 ? 1 : -1));	// placeholder: exchange (sale for the medals of scr_hensu 255/1233) prices unknown; items 0-692, only the healing item 1 taken
+	private short[]	item_guild_shop_tbl					= {1, 1};	// placeholder: the exchange list ({medals, item} pairs) is unknown; the healing item 1 for 1
+	private static int[]	item_price_tbl						= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 573 + KEY_ALL_WORK_IDX), i => i == 1 ? 10 : i == 100 ? 100 : -1));	// placeholder: gold prices unknown (items 0-692; -1 not for sale), but for the healing item 1 and the weapon 100
+	private int[]	item_shop_tbl						= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 573), i => i == 1 || i == 100 ? 1 : 0));	// placeholder: which shops (bit n: shop n) sell items 0-572 is unknown; shop 0 sells the healing item 1 and the weapon 100
 	private int	msg_skip_wait;
 
 	void shop_menu_make(GameLib app, int num, int shop_no) {

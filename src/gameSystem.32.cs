@@ -4,13 +4,13 @@ using System;
 public partial class gameSystem
 {
 	private short[][][]	btl_guild_tbl						= {};
-	private string[]	eng_icade_opt_btn_str				= {};
-	private string[]	eng_icade_opt_str					= {};
-	private string[]	icade_opt_btn_str					= {};
-	private sbyte[]	icade_opt_idx_cnt					= {};
-	private string[]	icade_opt_str						= {};
-	private sbyte[]	icade_opt_syssave_idx				= {};
-	private sbyte[]	icade_opt_typ_tbl					= {};
+	private string[]	eng_icade_opt_btn_str				= { "X", "-", "-", "R", "Y", "A", "L", "B" };	// placeholder: the pad key of buttons 4-11 (icade_key_code_tbl)
+	private string[]	eng_icade_opt_str					= { "iCade", "OK", "Cancel" };	// placeholder
+	private string[]	icade_opt_btn_str					= { "X", "-", "-", "R", "Y", "A", "L", "B" };	// placeholder: the pad key of buttons 4-11 (icade_key_code_tbl)
+	private sbyte[]	icade_opt_idx_cnt					= { 2, 1, 1 };	// placeholder rows: iCade OFF/ON, the confirm button, the back button
+	private string[]	icade_opt_str						= { "iCade", "決定", "キャンセル" };	// placeholder
+	private sbyte[]	icade_opt_syssave_idx				= { 101, 102, 103, 0 };	// placeholder: sys_save slot of each row, ended by 0
+	private sbyte[]	icade_opt_typ_tbl					= { 0, 1, 1 };	// placeholder: 0 OFF/ON, 1 a button
 	private int[]	tougijyou_btl_cnt_tbl				= {};
 	private double[,]	ueki_syuukaku_time					= new double[0,0];
 	// Opens the iCade button setup on its first row: icade_config_ctrl puts the cursor on

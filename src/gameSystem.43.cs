@@ -17,7 +17,7 @@ public partial class gameSystem
 	private int	mag_trg_cnt;
 	private int	mag_trg_flg;
 	private int[,]	map_dmg_ptn_tbl						= new int[,] {{2, 2, 0}};	// placeholder: chip 2 of group 0 is a damage floor (layer 0)
-	private short[][][]	nuru_chk_tbl_base					= {};
+	private short[][][]	nuru_chk_tbl_base					= {new short[][] {new short[] {15, 0, 0}, new short[] {-1, -1, 0}, new short[] {0, 0, 0}, new short[] {-1, -1, 0}}, new short[][] {new short[] {0, -15, 1}, new short[] {-1, -1, 0}, new short[] {0, 0, 1}, new short[] {-1, -1, 0}}, new short[][] {new short[] {-15, 0, 2}, new short[] {-1, -1, 0}, new short[] {0, 0, 2}, new short[] {-1, -1, 0}}, new short[][] {new short[] {0, 15, 3}, new short[] {-1, -1, 0}, new short[] {0, 0, 3}, new short[] {-1, -1, 0}}, new short[][] {new short[] {15, -15, 4}, new short[] {-1, -1, 0}, new short[] {0, 0, 4}, new short[] {-1, -1, 0}}, new short[][] {new short[] {-15, -15, 5}, new short[] {-1, -1, 0}, new short[] {0, 0, 5}, new short[] {-1, -1, 0}}, new short[][] {new short[] {-15, 15, 6}, new short[] {-1, -1, 0}, new short[] {0, 0, 6}, new short[] {-1, -1, 0}}, new short[][] {new short[] {15, 15, 7}, new short[] {-1, -1, 0}, new short[] {0, 0, 7}, new short[] {-1, -1, 0}}};	// placeholder: no sliding rows (the real look-ahead rows are unknown); per direction (right, up, left, down, then the diagonals as muki_pos_get2 moves them) row 0 one grid step ahead (the fast-move probe), row 2 the mover's own point, each closed by an end marker
 	private int	old_select_out_flg;
 	private int	pinch_flg;
    // プレイヤー自走

@@ -18,7 +18,7 @@ public partial class gameSystem
 	private int	SysScreenSizeX;
 	private int	SysScreenSizeY;
 	private const int	TOUCH_CTRL_MAX = 2;	// touch_posi_idx_chk gives slot 0 (move pad) or 1
-	private string[]	ama_key								= {};
+	private string[]	ama_key								= { "", "", "", "", "A", "B", "X", "Y", "R", "L", "Trigger", "Menu", "Home" };	// placeholder: pad button names after the prefix for numbers 4-12 (10 an axis; 0-3 read DpadX/DpadY)
 	private string	ama_key_str;
 	private long	end_off_key;
 	private long	in_key_work;

@@ -43,7 +43,13 @@ public partial class gameSystem
 	private sbyte[]	icade_joy_act_chk					= new sbyte[12];
 	private int[]	icade_joy_data_idx					= new int[12];
 	private long	icade_joy_mem;
-	private long[][]	icade_joy_tbl						= {};
+	// Joy bits of each button (-2 back, -3 menu): rows 0-3 the direction buttons, 4-10 the buttons
+	// in save slots 102-108; rows 7-10 are read only on an action request, at the column of its type.
+	private long[][]	icade_joy_tbl						= {
+		new long[] { 1 }, new long[] { 64 }, new long[] { 8 }, new long[] { 128 },
+		new long[] { _KEY_DIR_SELECT }, new long[] { -2 }, new long[] { -3 },	// placeholder: 102 confirm (as icade_setState takes it), 103 back, 104 menu
+		new long[] { 0 }, new long[] { 0 }, new long[] { 0 }, new long[] { 0 },	// placeholder: 105-108, no action requests are made
+	};
 	private int	icade_not_flip_flg;
 	private int	icade_opt_chg_num;
 	private int	icade_page_over;
@@ -903,6 +909,8 @@ public partial class gameSystem
 
 	private void icade_key_ctrl()
 	{
+		// This frame's key and pad events set the buttons (icade_setState) that the moves below read.
+		icade_key_event_chk();
 		// The grid must be rebuilt first, because cursor moves and presses read check_key_dim_tbl.
 		check_dim_key_get();
 		dim_key_move_ctrl();

@@ -8,7 +8,22 @@ public partial class gameSystem : MonoBehaviour
 	private int	chk_real_ana_key_trg;
 	private int	icade_btn_num_trg;
 	private int	icade_button_type_now;
-	private static int[][]	icade_key_code_tbl					= {};
+	// {code of key_code_event_*_chk, 0 press / 1 release, button (4096 + n: the button in sys_save[n]),
+	// 0 read as the code's down / 1 as its up, type}, ended by -1.
+	private static int[][]	icade_key_code_tbl					= {
+		new int[] { 24, 0, 0, 0, 0 }, new int[] { 24, 1, 0, 1, 0 },	// the stick or arrow keys: up, right, down, left
+		new int[] { 25, 0, 1, 0, 0 }, new int[] { 25, 1, 1, 1, 0 },
+		new int[] { 26, 0, 2, 0, 0 }, new int[] { 26, 1, 2, 1, 0 },
+		new int[] { 27, 0, 3, 0, 0 }, new int[] { 27, 1, 3, 1, 0 },
+		new int[] { 28, 0, 9, 0, 0 }, new int[] { 28, 1, 9, 1, 0 },	// placeholder: pad A, B, X, Y, L, R on the default buttons of slots 102-107 (icade_btn_data_init)
+		new int[] { 31, 0, 11, 0, 0 }, new int[] { 31, 1, 11, 1, 0 },
+		new int[] { 29, 0, 4, 0, 0 }, new int[] { 29, 1, 4, 1, 0 },
+		new int[] { 30, 0, 8, 0, 0 }, new int[] { 30, 1, 8, 1, 0 },
+		new int[] { 32, 0, 10, 0, 0 }, new int[] { 32, 1, 10, 1, 0 },
+		new int[] { 33, 0, 7, 0, 0 }, new int[] { 33, 1, 7, 1, 0 },
+		new int[] { 34, 0, 4096 + 102, 0, 0 }, new int[] { 34, 1, 4096 + 102, 1, 0 },	// placeholder: Return is the confirm button
+		new int[] { -1, 0, 0, 0, 0 },
+	};
 	private int	icade_opt_chg_btn;
 	private short[]	icade_button_type					= new short[12];
 	private class CustomEquip

@@ -148,15 +148,18 @@ public partial class gameSystem : MonoBehaviour
 		sys_touch_on_buff[buf, n, 1] = x;
 		sys_touch_on_buff[buf, n, 2] = y;
 		sys_touch_on_cnt[buf] = n + 1;
-		// The field's tap-to-walk reads the last press; a release ends the touch (the menus' flicks
-		// wait for it).
+		// A press is the touch and its first point (drag_ctrl, page_window_touch_ctrl); a release ends
+		// the touch and leaves its point in last_touch_pos (the field's and the menus' flicks read it).
 		if (kind == 0)
 		{
-			touch_pos_x[0] = last_touch_pos_x[0] = x;
-			touch_pos_y[0] = last_touch_pos_y[0] = y;
+			touch_pos_x[0] = first_touch_pos_x[0] = x;
+			touch_pos_y[0] = first_touch_pos_y[0] = y;
+			last_touch_pos_x[0] = last_touch_pos_y[0] = -1;
 		}
 		else if (kind == 2)
 		{
+			last_touch_pos_x[0] = x;
+			last_touch_pos_y[0] = y;
 			touch_pos_x[0] = touch_pos_y[0] = -1;
 		}
 	}

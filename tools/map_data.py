@@ -18,6 +18,8 @@ TALKER = (6, 4)		# a character to talk to (image 1), off the walks of the exampl
 CHEST = (1, 3)		# a treasure chest (image 62), off the walks of the examples
 STEP = (3, 4)		# a step-on event (an unseen type 2 character), off the walks of the examples
 STEP_EVE = 1		# its map event number (table kind 4; done flag scr_flg[230 + STEP_EVE])
+SHOP = (7, 5)		# a shopkeeper (image 1, buy and sell), off the walks of the examples
+EXCHANGE = (8, 4)	# an exchange counter (image 1), off the walks of the examples
 
 
 def layout():
@@ -50,13 +52,22 @@ def chip_attributes():
 	return bytes(123) + bytes([0, 20, 0])
 
 
+# Script bytes: a label (0xFF 0xFC n), a 16-bit word, Shift-JIS text.
+def label(n):
+	return bytes([0xFF, 0xFC, n])
+
+
+def imm(v):
+	return struct.pack("<H", v)
+
+
+def sj(t):
+	return t.encode("cp932")
+
+
 def script():
-	def label(n):
-		return bytes([0xFF, 0xFC, n])
 	def op_hensu(h, v):
 		return bytes([0x18]) + struct.pack("<HH", h, v)
-	def imm(v):
-		return struct.pack("<H", v)
 	# Placeholder story data: after the first battle (fought while the story is below 20, with the
 	# weakened early monsters, btl_chr_make), once, the story variable that unlocks the field menu's
 	# Items and Equipment (main_menu_lock_chk: 24), three of the healing item 1 and the weapon 100
@@ -67,6 +78,8 @@ def script():
 	# Name entry for character 0, once (placeholder flag 1711 marks it asked): message 31, \G(G=4,P=0)
 	# (msg_game_set: 277 = 4, the name screen; 317 = the character); label 30 is past it.
 	name = bytes([0x19]) + imm(1711) + imm(1) + bytes([0xFC, 30, 0x17]) + imm(1711) + imm(1) + bytes([0x02, 0xFC, 31]) + label(30)
+	# Past the opening, the message skip and the message history (game_data_init sets scr_flg[137], [177]) are allowed.
+	name += bytes([0x17]) + imm(137) + imm(0) + bytes([0x17]) + imm(177) + imm(0)
 	talk = bytes([0x1A]) + imm(0xF7) + imm(3) + imm(4) + bytes([0xFC, 40])		# a talk event (type 4) goes to label 40
 	head_len = 3 + 5 + 5 + len(quest) + 10 + 3 + len(name)		# label 0, two variable sets, the quest, the map events, build characters, name entry
 	# The chest's event (type 13, set when it is talked to): op 0x27 opens it and puts its item id into
@@ -79,6 +92,7 @@ def script():
 	# count is cleared and message 6 asks for the battle; the gift; then jump to label 1.
 	loop = (label(1) + bytes([0x00, 0x1A]) + imm(0xF7) + imm(3) + imm(13) + bytes([0xFC, 0x07])
 		+ talk + bytes([0x1A]) + imm(0xF7) + imm(3) + imm(22) + bytes([0xFC, 58])
+		+ bytes([0x1A]) + imm(0xF7) + imm(3) + imm(25) + bytes([0xFC, 60]) + bytes([0x1A]) + imm(0xF7) + imm(3) + imm(32) + bytes([0xFC, 65])
 		+ bytes([0x1A]) + imm(0xFB) + imm(1097) + imm(STEPS) + bytes([0xFC, 0x05])
 		+ bytes([0x01, 0xFC, 0x01])
 		+ label(5) + op_hensu(1097, 0) + op_hensu(1098, 0) + bytes([0x02, 0xFC, 0x06]) + gift
@@ -95,7 +109,9 @@ def script():
 	talker = bytes([0xFF, 1, DOWN, 0x00, TALKER[0], TALKER[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
 	# The step-on event: type 2 (talk_chk mode 0 finds it under the player), alpha 1 (unseen).
 	step = bytes([0xFF, 1, DOWN, 0x20, STEP[0], STEP[1], 0, 1, 1, 0, 0, 0, 0, 0, 1, 0])
-	chr_tbl = label(2) + player + exit_chr + chest_chr + talker + step + bytes([0xFE])
+	shop = bytes([0xFF, 1, DOWN, 0x00, SHOP[0], SHOP[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+	exchange = bytes([0xFF, 1, DOWN, 0x00, EXCHANGE[0], EXCHANGE[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+	chr_tbl = label(2) + player + exit_chr + chest_chr + talker + step + shop + exchange + bytes([0xFE])
 	eve_tbl_adr = chr_tbl_adr + len(chr_tbl)
 	# One block: talking to character 2 (the chest) is event 13, its content one of item kind 0
 	# offset 1 (item 1).
@@ -104,9 +120,12 @@ def script():
 	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 4, 0xED, (chr_tbl.find(talker) - 3) // 16, 0xFE])
 	# And stepping on the STEP character is event 22, a map message (eve_msg_go_chk, step_script()).
 	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 22, 0xED, (chr_tbl.find(step) - 3) // 16, 0xFE])
+	# Talking to the SHOP is event 25 and to the EXCHANGE event 32 (the types a shop opened outside a
+	# message sets on its exit, gameSystem.24.cs; shop_script()).
+	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 25, 0xED, (chr_tbl.find(shop) - 3) // 16, 0xFF, 32, 0xED, (chr_tbl.find(exchange) - 3) // 16, 0xFE])
 	# Label 8 is a cell (the chest's item id); message 9 names the chest's content (*b0*).
 	chest_msg = label(8) + imm(0) + label(9) + b"*b0*" + "を手に入れた！".encode("cp932") + b"\\E"
-	body = loop + chest + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + chest_msg + talk_script()
+	body = loop + chest + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + chest_msg + talk_script() + shop_script()
 	# The map events: op 0x2E 0 builds the event lists from label 50 (make_eve_field_map_tbl), and
 	# scr_hensu[306] is where the map messages (\10000+event) are searched from: label 57.
 	msg_adr = head_len + len(body) + step_script().find(label(57)) + 3
@@ -122,12 +141,6 @@ def talk_script():
 	# Placeholder story data, the TALKER's talk. Label 40: message 41 while flag 1712 is 0, else (label
 	# 43) message 42; after 41 the script reads its choice (scr_hensu[4]): はい (0) talks on at label 40.
 	# Label 44 ends the event (scr_hensu[3], scr_hensu[0], scr_flg[36]) and goes back to label 1.
-	def label(n):
-		return bytes([0xFF, 0xFC, n])
-	def imm(v):
-		return struct.pack("<H", v)
-	def sj(t):
-		return t.encode("cp932")
 	code = (label(40) + bytes([0x19]) + imm(1712) + imm(1) + bytes([0xFC, 43, 0x02, 0xFC, 41])
 		+ bytes([0x1A]) + imm(0xF7) + imm(4) + imm(0) + bytes([0xFC, 40, 0x01, 0xFC, 44])
 		+ label(43) + bytes([0x02, 0xFC, 42]) + label(44) + bytes([0x18]) + imm(3) + imm(0) + bytes([0x18]) + imm(0) + imm(0)
@@ -142,6 +155,23 @@ def talk_script():
 	return code + first + again
 
 
+def shop_script():
+	# Placeholder story data, the SHOP's and the EXCHANGE's talks. Label 60 (event 25): scr_hensu[287]
+	# = 2 (shop_menu_make sells items, not weapons), message 61, the event ends at label 44 (talk_script).
+	# Message 61 asks 買う/売る/やめる; its answers open shop 0 by \G(G=1,P=n) (msg_game_set: 277 = 1,
+	# 317 = n, shop_menu_make(n, 0)): 1 buys, 2 sells. Label 65 (event 32) the same with message 66:
+	# 7 exchanges medals (scr_hensu 255/1233) for items (item_guild_shop_tbl), 8 trades items for them.
+	def ask(n, text, opts, nums):
+		return (label(n) + sj(text) + b"\\K" + b"\x00".join(sj("\\P%s\\P" % o) for o in opts) + b"\\U"
+			+ b"".join(b"\\%d\x00\\G(G=1,P=%d)\\E" % (4000 + i, m) for i, m in enumerate(nums))
+			+ b"\\4002\x00" + sj("またどうぞ。") + b"\\E")
+	end = bytes([0x01, 0xFC, 44])
+	return (label(60) + bytes([0x18]) + imm(287) + imm(2) + bytes([0x02, 0xFC, 61]) + end
+		+ label(65) + bytes([0x18]) + imm(287) + imm(2) + bytes([0x02, 0xFC, 66]) + end
+		+ ask(61, "いらっしゃいませ。", ("買う", "売る", "やめる"), (1, 2))
+		+ ask(66, "交換所です。", ("交換", "換金", "やめる"), (7, 8)))
+
+
 def step_script():
 	# Placeholder story data, the step-on event. Labels 50-55: the map event lists, one block each
 	# (16-bit words, a row closed by 0xA5A5, a block by a label), kinds 0-3 empty rows, kind 4 (the map
@@ -150,10 +180,6 @@ def step_script():
 	# *F and *H codes) walks the TALKER (character 3) one cell left when it closes and sets flag 1713
 	# and variable 3101 (7) there; then the movement script at label 59 walks the player one cell right. scr_hensu[278] = 0
 	# sets the event's done flag, then the event ends and the script goes back to label 1.
-	def label(n):
-		return bytes([0xFF, 0xFC, n])
-	def imm(v):
-		return struct.pack("<H", v)
 	rows = b"".join(label(50 + k) + imm(0xA5A5) for k in range(4)) + label(54) + imm(STEP_EVE) + imm(20) + imm(0xA5A5)
 	code = (label(58) + bytes([0x16, 0xFC, 57]) + imm(10000 + STEP_EVE) + bytes([0x22, 0xFC, 59])
 		+ bytes([0x18]) + imm(278) + imm(0) + bytes([0x18]) + imm(3) + imm(0) + bytes([0x18]) + imm(0) + imm(0)

@@ -118,6 +118,22 @@ public class FieldJobTests
 		Assert.Equal(3, app.scr_hensu[291]);
 	}
 
+	// Past the opening the map script allows the message history: during the second message of a
+	// talk, Left Shift opens it over the message with the lines shown so far, and back closes it.
+	[Fact]
+	public void The_message_history_opens_during_a_talk()
+	{
+		Host host = NewGameToField();
+		gameSystem.GameLib app = host.App;
+		foreach (string line in new[] { "tap 570 350", "frames 100", "tap 100 580", "frames 60", "tap 480 320", "frames 120", "press LeftShift", "frames 30" }) host.Run(line);
+		Assert.Equal(1, app.rireki_disp_flg);
+		Assert.Contains("124,28 どうぞ。", host.Screen());
+		host.Run("back");
+		host.Run("frames 30");
+		Assert.Equal(0, app.rireki_disp_flg);
+		Assert.Contains("また会ったね。", host.Screen());
+	}
+
 	// The map's step-on event on cell (3, 4) (placeholder story data, map event 1 of area 20): the
 	// player walks onto it and its map message shows; a tap closes it, the message's move path walks
 	// the map's character (slot 3) one cell left and sets flag 1713 and variable 3101, a movement
