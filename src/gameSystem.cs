@@ -30,7 +30,7 @@ public partial class gameSystem
 	private int	player_move_flg;
 	private string[][]	prologue2_str						= {};
 	private int[][][]	prologue_img_tbl						= {new int[][] {}};	// placeholder: no prologue pictures
-	private string[]	prologue_str							= {};
+	private string[]	prologue_str							= {"これはプロローグの仮の文章です。", "本来の物語はまだありません。", "冒険が始まります。"};	// placeholder: the prologue's lines unknown
 	private string[]	shokai_msg_str						= { "ごあいさつ", "タップで次へ進みます。" };
 	private short[]	title_new_ptn						= {};
 	private string	ver_str;

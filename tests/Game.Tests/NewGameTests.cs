@@ -6,8 +6,9 @@ using Xunit;
 public class NewGameTests
 {
 	// The name entry the map script opens for the leader on the field's first frame, as in newgame.txt:
-	// や three times (ゆ), か three times (き), ら twice, 削除 twice, 決定 twice, はい.
-	static readonly string[] NameEntry = {
+	// 削除 twice (the default name ア deleted), や three times (ゆ), か three times (き), ら twice, 削除 twice,
+	// 決定 twice, はい.
+	static readonly string[] NameEntry = { "tap 107 467", "frames 5", "tap 107 467", "frames 30",
 		"tap 479 357", "frames 5", "tap 479 357", "frames 5", "tap 479 357", "frames 30",
 		"tap 479 137", "frames 5", "tap 479 137", "frames 5", "tap 479 137", "frames 30",
 		"tap 641 357", "frames 5", "tap 641 357", "frames 30", "tap 107 467", "frames 5", "tap 107 467", "frames 30",
@@ -22,7 +23,7 @@ public class NewGameTests
 		foreach (string line in new[] { "tap 243 421", "frames 5", "tap 243 421", "frames 30" }) host.Run(line);
 		Assert.Equal(43, host.App.gamPha);
 		host.Run("frames 500");
-		host.Run("frames 60");
+		host.Run("frames 210");
 		Assert.Contains("名前を決めてください", host.Screen());
 		foreach (string line in NameEntry) host.Run(line);
 		return host;
