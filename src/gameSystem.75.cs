@@ -387,6 +387,7 @@ public partial class gameSystem
 		app.sp_up_item_use2 = false;
 		app.gold_up_item_use = false;
 		app.gold_up_item_use2 = false;
+		app.get_exp_late = app.get_gold_late = app.get_exp_late2 = app.get_gold_late2 = 1;
 		app.taihou_hit_per = 6553500;
 		for (int i = 0; i < app.pre_action_chk_tbl.Length; i++)
 		{

@@ -19,8 +19,8 @@ public partial class gameSystem
 	private float[][][]	btl_chr_pos_dat_sub = { new float[][] { new float[] {3f, 0f, 0f, 0f, 270f, 0f} } };	// placeholder: a party of one; x, y, z, rotation x, y, z
 	private float[][][]	btl_riku_pos_dat_sub = { new float[][] { new float[] {3f, 0f, 0f, 0f, 270f, 0f} } };	// placeholder: as btl_chr_pos_dat_sub
 	private bool	cam_shake_flg;
-	private int[]	ply_next_lv							= {10, 10};	// placeholder: levels 0-1 only
-	private int[]	ply_next_lv2							= {};
+	private int[]	ply_next_lv							= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(10, 98));	// placeholder: 10 EXP a level for levels 0-97
+	private int[]	ply_next_lv2							= {10};	// placeholder: the row read on reaching level 98, the cap
 	private short[]	ply_next_skill_lv = {};
 	public float	req_efe_delay;
 	private float	req_efe_size;

@@ -4,7 +4,7 @@ public partial class gameSystem {
 	private int[][]	equ_up_stat_tbl						= { new int[8], new int[8] };	// placeholder: weapons 100 (the map script's) and 101 (forged from it) add no percentages
 	private int[]	lvup_par_tbl							= {100};	// placeholder: rank 0 = 100%
 	private int[]	map_monster_lv_tbl					= {};
-	private int[][]	stat_tbl								= {new int[]{100, 10, 10, 10, 10, 10}, new int[]{100, 10, 10, 10, 10, 10}};	// placeholder: levels 0-1 only
+	private int[][]	stat_tbl								= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 99), lv => new int[] {90 + lv * 10, 9 + lv, 9 + lv, 9 + lv, 9 + lv, 9 + lv}));	// placeholder: levels 0-98, level 1 at 100 HP and 10 for the rest, 10 HP and 1 more a level
 	/// <summary>
 	/// Copies one map cell from the cell sheet into map_write_texture at (x, y) through the _id
 	/// variant of the buffer writer. Any idx at or above SYS_KEY_BUTTON_ON draws nothing.
