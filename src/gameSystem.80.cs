@@ -11,11 +11,11 @@ public partial class gameSystem
 	private int[,]	btl_bgm_bos_tbl						= new int[0,0];
 	private sbyte[][]	btl_mon_tag_thk_tbl					= { new sbyte[] {100, 6} };	// placeholder: target row 0: always a random front member
 	private int[]	btl_ptn_start						= {0};	// placeholder: character 0 only
-	private int[,,]	emy_nanido_per_tbl					= { { {100, 100, 100, 100, 100, 100, 100, 100}, {100, 100, 100, 100, 100, 100, 100, 100} } };	// placeholder: monster kind 0, difficulties 0-1, all 100%
-	private int[]	game_lv_def_late						= {100, 100};	// placeholder: difficulties 0-1 at 100%
-	private int[]	game_lv_late							= {100, 100};	// placeholder: difficulties 0-1 at 100%
-	private int[]	game_lv_spd_late						= {100, 100};	// placeholder: difficulties 0-1 at 100%
-	private int[]	slv_late								= {100, 100};	// placeholder: difficulties 0-1 at 100%
+	private int[,,]	emy_nanido_per_tbl					= { { {100, 100, 100, 100, 100, 100, 100, 100}, {100, 100, 100, 100, 100, 100, 100, 100}, {100, 100, 100, 100, 100, 100, 100, 100} } };	// placeholder: monster kind 0, difficulties 0-2 (2: じっくり), all 100%
+	private int[]	game_lv_def_late						= {100, 100, 100};	// placeholder: difficulties 0-2 (2: じっくり) at 100%
+	private int[]	game_lv_late							= {100, 100, 100};	// placeholder: difficulties 0-2 (2: じっくり) at 100%
+	private int[]	game_lv_spd_late						= {100, 100, 100};	// placeholder: difficulties 0-2 (2: じっくり) at 100%
+	private int[]	slv_late								= {100, 100, 100};	// placeholder: difficulties 0-2 (2: じっくり) at 100%
 	private int[]	taihou_str_tbl						= {1, 1};	// placeholder: cannon levels 0-1
     void pha_btl_ini2(GameLib app)
     {

@@ -29,4 +29,16 @@ public class RewardJobTests
 		Assert.Equal(8, Sint(host, 746));
 		Assert.Equal(121, (int)G.Call(host.Game, "sint_get2", app, app.scr_hensu, 402, 1123));
 	}
+
+	// New Game in the じっくり mode (difficulty 2) loads the first map and reaches its field.
+	[Fact]
+	public void The_jikkuri_mode_reaches_the_field()
+	{
+		Host host = StartTests.BootToTitle();
+		foreach (string line in new[] { "tap 447 431", "frames 5", "tap 447 431", "frames 30", "tap 690 421", "frames 5", "tap 690 421", "frames 30" }) host.Run(line);
+		Assert.Equal(2, host.App.scr_flg[140]);
+		host.Run("frames 710");
+		Assert.Equal(13, host.App.gamPha);
+		Assert.Contains("名前を決めてください", host.Screen());
+	}
 }
