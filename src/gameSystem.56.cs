@@ -5,7 +5,7 @@ public partial class gameSystem
 {
 	private int[][]	map_item_max_tbl						= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 21), i => i == 20 ? new int[] {1} : new int[0]));	// placeholder: one chest in area 20 place 0 (the map script's); no chests elsewhere
 	private string[][]	quest_setumei_tbl					= {new string[] {"このクエストの説明は未作成です。"}};	// placeholder: quest 0 (the map script's), its lines unknown
-	private string[]	rireki_str_tbl						= {"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", ""};	// placeholder: the names of the 16 records (menu_rireki_draw's rireki_ctrl_tbl) are unknown
+	private string[]	rireki_str_tbl						= {"歩いた歩数", "倒した敵の数", "記録３", "スキルを使った回数", "記録５", "与えたダメージ", "受けたダメージ", "最大コンボ", "オーバーキル", "使ったゴールド", "使ったメダル", "記録１２", "強化した回数", "転生させた回数", "収穫した回数", "開けた宝箱"};	// placeholder: the names of the 16 records (menu_rireki_draw's rireki_ctrl_tbl), guessed from what adds to each counter; 記録３, ５ and １２ (counters 1085, 1075, 1049) have no writer
 	private int[]	takara_sousuu_minus_chk				= {};
 	//menu_quest_draw=================
 	private void menu_quest_draw(GameLib app)
