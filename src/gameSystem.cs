@@ -9,7 +9,7 @@ public partial class gameSystem
 	// Placeholder wording and address for the first-start screens (analytics question, intro); the real ones are unknown.
 	private string	analytics_privacy_url = "https://example.invalid/privacy";
 	private string[]	analytics_qes_msg_str				= { "利用状況を送信しますか？", "送信する内容は下記をご覧ください。" };
-	private string[]	analytics_qes_str					= { "送信する", "送信しない" };
+	private string[]	analytics_qes_str					= { "送信しない", "送信する" };
 	private int	back_draw_cnt;
 	private int	coroutine_make_flg;
 	private int	coroutine_pha;
