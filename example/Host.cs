@@ -57,6 +57,28 @@ public class Host
 		Player.Tick();
 	}
 
+	// The connected pad's axes and buttons, named as in the project's input settings.
+	const string Pad = "Amazon_";
+
+	// Holds the pad's left stick at (x, y) (-1..1, up positive) for N frames, then lets it go.
+	public void Stick(float x, float y, int frames)
+	{
+		Player.SetAxis(Pad + "LeftStickX", x);
+		Player.SetAxis(Pad + "LeftStickY", y);
+		Player.Tick(Math.Max(1, frames));
+		Player.SetAxis(Pad + "LeftStickX", 0);
+		Player.SetAxis(Pad + "LeftStickY", 0);
+		Player.Tick();
+	}
+
+	public void Button(string name, int frames)
+	{
+		Player.SetButton(Pad + name, true);
+		Player.Tick(Math.Max(1, frames));
+		Player.SetButton(Pad + name, false);
+		Player.Tick();
+	}
+
 	// The phase, then each text run of the last frame: "x,y text", with its colour when not white
 	// (a highlighted entry is drawn yellow).
 	public string Screen()
@@ -88,6 +110,9 @@ public class Host
 			Key(key, w[0] == "hold" && w.Length > 2 ? int.Parse(w[2]) : 1);
 			return true;
 		case "back": Key(KeyCode.Escape, 1); return true;
+		case "pad": Player.SetJoystickNames("pad"); return true;
+		case "stick": Stick(float.Parse(w[1]), float.Parse(w[2]), w.Length > 3 ? int.Parse(w[3]) : 1); return true;
+		case "button": Button(w[1], w.Length > 2 ? int.Parse(w[2]) : 1); return true;
 		case "screen": output.WriteLine(Screen()); return true;
 		}
 		return false;

@@ -1,5 +1,6 @@
 // Starts the game on the Unity stand-in and runs typed commands (from a file or standard input):
 //   frames N | tap X Y | drag X1 Y1 X2 Y2 | press KEY | hold KEY N | back | screen
+//   pad (connect a game pad) | stick X Y N (its left stick) | button NAME N (its buttons)
 using System;
 using System.IO;
 

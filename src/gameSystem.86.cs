@@ -40,7 +40,7 @@ public partial class gameSystem
 	private Vector3	now_act_ply_pos2;
 	private string	now_ply_motion_name2;
 	private int	req_efe_idx2;
-	private int	search_fixpi;
+	private int	search_fixpi = 0x3243;	// fixed-point π, as _atan2's fix_pi
 	private int[]	sin90_tbl							= {};
 //-------------------------------------------------------------------------//
 // アイテム画像用TBXスクリプト.
