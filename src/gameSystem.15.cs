@@ -1,7 +1,7 @@
 public partial class gameSystem
 {
-	private int[]	item_type_tbl						= {1};	// placeholder: the item_dat_tbl[..][0] mask of each type is unknown (row 0 for the first equipment slot)
-	private int[]	soubi_type_tbl						= {0};	// placeholder: the item type of each equipment slot is unknown (row 0, the first slot)
+	private int[]	item_type_tbl						= {1, 2};	// placeholder: the item_dat_tbl[..][0] mask of each type is unknown (rows 0 and 1 for the weapon and armour slots)
+	private int[]	soubi_type_tbl						= {0, 1};	// placeholder: the item type of each equipment slot is unknown (rows 0 and 1, the weapon and armour slots)
 	private int[]	stat_darw_icon_tbl					= {};
 	private int[]	stat_darw_list						= {};
 	private int[]	world_map_img_tbl					= {};

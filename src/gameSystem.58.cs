@@ -5,7 +5,7 @@ using Object = UnityEngine.Object;
 
 public partial class gameSystem
 {
-	private long[]	key_def_tbl							= {};
+	private long[]	key_def_tbl							= { _KEY_DIR_0, _KEY_DIR_1, _KEY_DIR_2, _KEY_DIR_3, _KEY_DIR_4 };	// entry i: the joy bit of key 14+i (get_sc_key_idx gives i back), the five rows item_list_ctrl's callers read
 	private int[]	drag_btn_height						= new int[3];
 	private int[]	drag_key_area_ofy					= new int[3];
 	private int[]	dram_roll_height						= new int[3];
