@@ -71,6 +71,7 @@ public class Host
 		Player.Tick();
 	}
 
+	// Holds the pad button of that name (A, B, X, Y, R, L, ...) for N frames, then lets it go.
 	public void Button(string name, int frames)
 	{
 		Player.SetButton(Pad + name, true);
