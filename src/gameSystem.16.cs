@@ -15,12 +15,12 @@ public partial class gameSystem
 	private const int	SYSTEM_FONT_SIZE = KEY_DIR_10;	// the code fixes no other size for its list
 	private enum eWorldPointTbl { eWORLD_IDX = 2, eCOLOR, eDISP }	// world_point_tbl columns after the point's x and y
 	private int	keyitem_dat_max;
-	private int[][]	map_floor_tbl						= {};
+	private int[][]	map_floor_tbl						= {new int[] {1}};	// placeholder: place 1 is numbered as floor 1 (its one scroll rectangle)
 	private int[][]	map_jump_pos_tbl						= {};
 	private int[][]	map_mon_png_tbl						= {new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}};	// placeholder: no field monster sheets (areas 0-20)
 	private short[][]	map_monster_group_tbl				= {new short[] {0}};	// placeholder: map monster group 0 fights monster_group_tbl row 0
 	private int[][]	map_pos_tbl							= {};
-	private string[]	map_str								= new string[42] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };	// placeholder: the map names are unknown (index scr_hensu[260]; an empty save slot shows [41])
+	private string[]	map_str								= new string[42] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "最初のマップ", "次のマップ", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };	// placeholder: the map names are unknown (index scr_hensu[260]; an empty save slot shows [41]); rows 20 and 21 name the two placeholder maps
 	private string[]	mini_map_str							= {};
 	private int[]	point_col_tb							= {};
 	private string[]	seisoku_point_name					= {};

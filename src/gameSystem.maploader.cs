@@ -73,6 +73,10 @@ public partial class gameSystem
 			gctrl_v2_scr_data_set(app, 0, app.plyIdx, 0, 0, app.map_put_size_x, app.map_put_size_y,
 				app.map_put_size_x * app.map_cel_size, app.map_put_size_y * app.map_cel_size);
 			gctrl_v2_scr_stop_set(app, 0, app.scr_min_x, app.scr_min_y, app.scr_max_x, app.scr_max_y);
+			// The map's name (scr_hensu[260]) shows on entering it, with a floor for a numbered
+			// place; not when it is the name already shown or a message warp cancelled it.
+			map_name_floor_chk(app, place);
+			map_name_chk(app, app.scr_hensu[260]);
 			game_map_show_init(app);
 			app.map_rewrite_flg = 1;
 			// A tap made on an earlier screen must not become a walk target in this map.

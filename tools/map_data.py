@@ -6,7 +6,8 @@ a character to talk to and a step-on event, and starts a battle after STEPS step
 project root: python3 tools/map_data.py"""
 import os, struct
 
-W, H = 10, 8
+W, H = 30, 20		# placeholder: larger than the 960x640 screen (16 x 10.7 cells), so the view scrolls
+ROOM = (10, 8)		# the first room, at the top left: its own scroll rectangle keeps it centred on the screen
 START = (4, 3)		# player's cell
 DOWN = 3
 STEPS = 10		# steps walked before the encounter
@@ -20,24 +21,36 @@ STEP = (3, 4)		# a step-on event (an unseen type 2 character), off the walks of 
 STEP_EVE = 1		# its map event number (table kind 4; done flag scr_flg[230 + STEP_EVE])
 SHOP = (7, 5)		# a shopkeeper (image 1, buy and sell), off the walks of the examples
 EXCHANGE = (8, 4)	# an exchange counter (image 1), off the walks of the examples
+# Placeholder cells of the added part (outside the room), and the second map (area 20 place 1).
+DOOR = ((9, 3), (10, 3))	# a gap in the room's right wall and the cell beyond: in-map warps (kind 4) to each other
+STAIR = (12, 4)		# a stair chip (3, attribute 23): the one cell from which the raised cells are stepped onto
+HIGH = ((11, 5), (12, 5), (11, 6), (12, 6))	# raised cells, height 2
+WARP = (13, 3)		# the warp to the second map
+MAP1, MAP2 = 20 << 2, 20 << 2 | 1	# map codes (area << 2 | place)
+NAME1, NAME2 = 20, 21	# their names (map_str rows, scr_hensu[260])
+W2, H2 = 12, 9		# the second map: a room
+WARP2 = (1, 4)		# its warp back to the first map
+ARRIVE = ((2, 4), (12, 3))	# where each warp puts the player: on the second map, back on the first
+WARP_EVE = 5		# the event type of a warp (placeholder): its handler runs op 0x21
 
 
 def layout():
 	cells = []
 	for y in range(H):
 		for x in range(W):
-			cells.append(1 if x in (0, W - 1) or y in (0, H - 1) else 2 if (x, y) == DMG else 0)
+			cells.append(1 if x in (0, W - 1) or y in (0, H - 1) or room_wall(x, y) else 2 if (x, y) == DMG else added_chip(x, y))
 	return struct.pack("<HH", W, H) + b"".join(struct.pack("<H", c) for c in cells)
 
 
 def heights():
-	# Two cells a byte, high nibble first; every cell height 1.
-	return bytes([W, H]) + bytes([0x11] * ((W * H + 1) // 2))
+	# Two cells a byte, high nibble first; every cell height 1 but the raised cells (HIGH).
+	return pack_heights(W, H, HIGH)
 
 
 def stops():
-	# One scroll rectangle: the whole map (min x, min y, max x, max y in cells).
-	return bytes([1]) + struct.pack("<HHHH", 0, 0, W, H)
+	# Two scroll rectangles (min x, min y, max x, max y in cells; the first holding the player wins):
+	# the room, smaller than the screen (so centred, as before the map grew), then the whole map.
+	return bytes([2]) + struct.pack("<HHHH", 0, 0, ROOM[0], ROOM[1]) + struct.pack("<HHHH", 0, 0, W, H)
 
 
 def encounters():
@@ -48,8 +61,9 @@ def encounters():
 
 
 def chip_attributes():
-	# 123 header bytes, then one attribute code per chip: 0 floor, 20 wall, 0 the damage floor.
-	return bytes(123) + bytes([0, 20, 0])
+	# 123 header bytes, then one attribute code per chip: 0 floor, 20 wall, 0 the damage floor, 23
+	# the stair (toti_kaidan_chk: a one-level step up from it, or down onto it, is allowed).
+	return bytes(123) + bytes([0, 20, 0, 23])
 
 
 # Script bytes: a label (0xFF 0xFC n), a 16-bit word, Shift-JIS text.
@@ -91,7 +105,7 @@ def script():
 	# 58; after STEPS steps (the step count 1097-1098 that encounter_chk adds to) an encounter: the
 	# count is cleared and message 6 asks for the battle; the gift; then jump to label 1.
 	loop = (label(1) + bytes([0x00, 0x1A]) + imm(0xF7) + imm(3) + imm(13) + bytes([0xFC, 0x07])
-		+ talk + bytes([0x1A]) + imm(0xF7) + imm(3) + imm(22) + bytes([0xFC, 58])
+		+ talk + warp_check() + bytes([0x1A]) + imm(0xF7) + imm(3) + imm(22) + bytes([0xFC, 58])
 		+ bytes([0x1A]) + imm(0xF7) + imm(3) + imm(25) + bytes([0xFC, 60]) + bytes([0x1A]) + imm(0xF7) + imm(3) + imm(32) + bytes([0xFC, 65])
 		+ bytes([0x1A]) + imm(0xFB) + imm(1097) + imm(STEPS) + bytes([0xFC, 0x05])
 		+ bytes([0x01, 0xFC, 0x01])
@@ -111,7 +125,7 @@ def script():
 	step = bytes([0xFF, 1, DOWN, 0x20, STEP[0], STEP[1], 0, 1, 1, 0, 0, 0, 0, 0, 1, 0])
 	shop = bytes([0xFF, 1, DOWN, 0x00, SHOP[0], SHOP[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
 	exchange = bytes([0xFF, 1, DOWN, 0x00, EXCHANGE[0], EXCHANGE[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
-	chr_tbl = label(2) + player + exit_chr + chest_chr + talker + step + shop + exchange + bytes([0xFE])
+	chr_tbl = label(2) + player + exit_chr + chest_chr + talker + step + shop + exchange + warp_chrs(WARP, ARRIVE[0], 0, MAP2, NAME2) + bytes([0xFE])
 	eve_tbl_adr = chr_tbl_adr + len(chr_tbl)
 	# One block: talking to character 2 (the chest) is event 13, its content one of item kind 0
 	# offset 1 (item 1).
@@ -123,9 +137,11 @@ def script():
 	# Talking to the SHOP is event 25 and to the EXCHANGE event 32 (the types a shop opened outside a
 	# message sets on its exit, gameSystem.24.cs; shop_script()).
 	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 25, 0xED, (chr_tbl.find(shop) - 3) // 16, 0xFF, 32, 0xED, (chr_tbl.find(exchange) - 3) // 16, 0xFE])
+	# And touching the warp to the second map (its event character, after the EXCHANGE) is a warp event.
+	eve_tbl = eve_tbl[:-1] + warp_event((chr_tbl.find(exchange) - 3) // 16 + 1) + bytes([0xFE])
 	# Label 8 is a cell (the chest's item id); message 9 names the chest's content (*b0*).
 	chest_msg = label(8) + imm(0) + label(9) + b"*b0*" + "を手に入れた！".encode("cp932") + b"\\E"
-	body = loop + chest + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + chest_msg + talk_script() + shop_script()
+	body = loop + chest + chr_tbl + eve_tbl + battle_msg + label(31) + b"\\G(G=4,P=0)\\E" + chest_msg + talk_script() + shop_script() + warp_script()
 	# The map events: op 0x2E 0 builds the event lists from label 50 (make_eve_field_map_tbl), and
 	# scr_hensu[306] is where the map messages (\10000+event) are searched from: label 57.
 	msg_adr = head_len + len(body) + step_script().find(label(57)) + 3
@@ -188,14 +204,88 @@ def step_script():
 	return rows + label(55) + label(56) + code + msg + label(59) + bytes([0x00, 0x80])
 
 
+def room_wall(x, y):
+	# The room's right and bottom walls (its left and top are the map's), but for the door.
+	return (x == ROOM[0] - 1 and y < ROOM[1] or y == ROOM[1] - 1 and x < ROOM[0]) and (x, y) != DOOR[0]
+
+
+def added_chip(x, y):
+	# Floor (chip 0) in the added part but the placeholder cells.
+	return 3 if (x, y) == STAIR else 0
+
+
+def pack_heights(w, h, high):
+	# Two cells a byte, high nibble first, over the whole grid: height 2 on the cells given, else 1.
+	cells = [2 if (x, y) in high else 1 for y in range(h) for x in range(w)] + [1]
+	return bytes([w, h]) + bytes(cells[i] << 4 | cells[i + 1] for i in range(0, w * h, 2))
+
+
+def door_warps():
+	# The in-map warps (kind 4, 11 bytes each: x, y, facing, width, height, floor height, dest x,
+	# dest y, unused, dest width, dest height): each door cell leads to the other, and the player
+	# arrives one cell on in the warp's facing (flag 8, gctrl_worp_hit_chk).
+	(ax, ay), (bx, by) = DOOR
+	return bytes([2, ax, ay, 0, 1, 1, 1, bx, by, 0, 1, 1, bx, by, 2, 1, 1, 1, ax, ay, 0, 1, 1])
+
+
+def warp_chrs(cell, dest, muki, map_code, name):
+	# The warp's event character (type 13, move 0: worp_chr_idx, which a touched warp becomes) and
+	# the warp record (header E4, +3 0xD0): on touching the cell, x, y (cells), facing and map code go
+	# to makParDat; +14 is the map name + 1 (scr_hensu[260] after the warp).
+	return (bytes([0xFF, 1, DOWN, 0xD0, cell[0], cell[1], 0, 1, 1, 0, 0, 0, 0, 0, 1, 0])
+		+ bytes([0xE4, 0, muki, 0xD0, cell[0], cell[1], 1, 1, dest[0], dest[1], muki, map_code, 0, 0, name + 1, 0]))
+
+
+def warp_check():
+	# In a script's main loop: a warp event (scr_hensu[3]) goes to label 70.
+	return bytes([0x1A]) + imm(0xF7) + imm(3) + imm(WARP_EVE) + bytes([0xFC, 70])
+
+
+def warp_script():
+	# Label 70: the warp event ends (scr_hensu[3], scr_hensu[0], scr_flg[36]) and op 0x21 (99: no
+	# quick save) warps to the touched warp's makParDat; the map is loaded from the next frame.
+	return (label(70) + bytes([0x18]) + imm(3) + imm(0) + bytes([0x18]) + imm(0) + imm(0) + bytes([0x17]) + imm(36) + imm(0)
+		+ bytes([0x21]) + imm(99) + bytes([0x00, 0x01, 0xFC, 1]))
+
+
+def warp_event(slot):
+	# An event table block: touching character slot (the warp's event character) is event WARP_EVE.
+	return bytes([0xFF, WARP_EVE, 0xED, slot])
+
+
+def layout2():
+	cells = [1 if x in (0, W2 - 1) or y in (0, H2 - 1) else 0 for y in range(H2) for x in range(W2)]
+	return struct.pack("<HH", W2, H2) + b"".join(struct.pack("<H", c) for c in cells)
+
+
+def script2():
+	# Placeholder story data, the second map's script: label 0 sets the character and event table
+	# addresses and builds the characters (the player, the warp back); label 1 is the main loop.
+	chr_tbl = (label(2) + bytes([0xFF, 1, DOWN, 0x00, ARRIVE[0][0], ARRIVE[0][1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+		+ warp_chrs(WARP2, ARRIVE[1], 2, MAP1, NAME1) + bytes([0xFE]))
+	eve_tbl = label(3) + warp_event(1) + bytes([0xFE])
+	loop = label(1) + bytes([0x00]) + warp_check() + bytes([0x01, 0xFC, 1]) + warp_script()
+	head_len = 3 + 5 + 5 + 3
+	chr_adr = head_len + len(loop) + 3
+	head = label(0) + bytes([0x18]) + imm(1) + imm(chr_adr) + bytes([0x18]) + imm(15) + imm(chr_adr + len(chr_tbl) - 3 + 3) + bytes([0x06, 0xFC, 2])
+	assert len(head) == head_len
+	return head + loop + chr_tbl + eve_tbl + label(4) + bytes(3)
+
+
 FILES = {
 	"m20_0_lay": layout,
 	"m20_0_hgt": heights,
 	"m20_0_stp": stops,
-	"m20_0_wrp": lambda: bytes([0]),
+	"m20_0_wrp": door_warps,
 	"m20_0_emy": encounters,
 	"map_chip_atr": chip_attributes,
 	"scr_20_0": script,
+	"m20_1_lay": layout2,
+	"m20_1_hgt": lambda: pack_heights(W2, H2, ()),
+	"m20_1_stp": lambda: bytes([1]) + struct.pack("<HHHH", 0, 0, W2, H2),
+	"m20_1_wrp": lambda: bytes([0]),
+	"m20_1_emy": lambda: bytes([W2, H2]) + bytes([0xFF] * (W2 * H2)),
+	"scr_20_1": script2,
 }
 
 

@@ -6,14 +6,15 @@ public class FieldJobTests
 	static Host NewGameToField() => NewGameTests.NewGameToField();
 
 	// The first map's exit marker (a type 12 character on cell (8, 1)) is marked on the minimap
-	// as an exit (kind 2) when the map's characters are built (the map's chest follows it).
+	// as an exit (kind 2) when the map's characters are built (the map's chest follows it, then the
+	// two cells of the room's door, marked as warps).
 	[Fact]
 	public void The_minimap_marks_the_exit_of_the_first_map()
 	{
 		Host host = NewGameToField();
 		Assert.Equal(13, host.App.gamPha);
 		Assert.Equal(20 << 2, G.Get<int>(host.Game, "mini_map_point_map"));
-		Assert.Equal(2, G.Get<int>(host.Game, "mini_map_point_cnt"));
+		Assert.Equal(4, G.Get<int>(host.Game, "mini_map_point_cnt"));
 		int[,] mark = G.Get<int[,]>(host.Game, "mini_map_point");
 		Assert.Equal(new[] { 8 * 60, 1 * 60, 60, 60, 2 }, new[] { mark[0, 0], mark[0, 1], mark[0, 2], mark[0, 3], mark[0, 4] });
 	}
