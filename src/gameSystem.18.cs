@@ -13,7 +13,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int[][]	KyukaTbl								= {new int[] {-1, 0}};	// placeholder: no ice floor in group 0
+	private int[][]	KyukaTbl								= {new int[] {4, 0}};	// placeholder: chip 4 of group 0's sheet is ice (layer 0)
 	private int[][]	chr_soubi_wep_tbl					= { new int[] {1} };	// placeholder: character 0 equips weapon type 1 (sword)
 	// 氷床移動チェック
 	void ice_yuka_mov_chk_sub(GameLib app,int cidx,int midx)  {

@@ -1,9 +1,11 @@
 #!/usr/bin/env python3
 """Writes the first map's data files into src/Data (formats: shared/reference/data.md sections 3-4):
 area 20 place 0, a 10x8 room of floor (chip 0) walled by chip 1 with one damage floor cell (chip 2),
-one height, one scroll rectangle, no warps, and a script that makes the player, a treasure chest,
-a character to talk to and a step-on event, and starts a battle after STEPS steps. Run from the
-project root: python3 tools/map_data.py"""
+its own scroll rectangle, and a script that makes the player, a treasure chest, a character to talk
+to and a step-on event, and starts a battle after STEPS steps; the map around the room (W x H, past
+the screen) reached by a door of in-map warps, with raised cells, a stair, an ice cell and a warp
+to the second map (area 20 place 1, a room with a warp back; its files and script scr_20_1). Run
+from the project root: python3 tools/map_data.py"""
 import os, struct
 
 W, H = 30, 20		# placeholder: larger than the 960x640 screen (16 x 10.7 cells), so the view scrolls
@@ -32,6 +34,7 @@ W2, H2 = 12, 9		# the second map: a room
 WARP2 = (1, 4)		# its warp back to the first map
 ARRIVE = ((2, 4), (12, 3))	# where each warp puts the player: on the second map, back on the first
 WARP_EVE = 5		# the event type of a warp (placeholder): its handler runs op 0x21
+ICE = (12, 2)		# an ice floor chip (4, KyukaTbl): a step onto it slides on a cell
 
 
 def layout():
@@ -62,8 +65,9 @@ def encounters():
 
 def chip_attributes():
 	# 123 header bytes, then one attribute code per chip: 0 floor, 20 wall, 0 the damage floor, 23
-	# the stair (toti_kaidan_chk: a one-level step up from it, or down onto it, is allowed).
-	return bytes(123) + bytes([0, 20, 0, 23])
+	# the stair (toti_kaidan_chk: a one-level step up from it, or down onto it, is allowed), 0 the
+	# ice (a floor; KyukaTbl names its chip).
+	return bytes(123) + bytes([0, 20, 0, 23, 0])
 
 
 # Script bytes: a label (0xFF 0xFC n), a 16-bit word, Shift-JIS text.
@@ -211,7 +215,7 @@ def room_wall(x, y):
 
 def added_chip(x, y):
 	# Floor (chip 0) in the added part but the placeholder cells.
-	return 3 if (x, y) == STAIR else 0
+	return 3 if (x, y) == STAIR else 4 if (x, y) == ICE else 0
 
 
 def pack_heights(w, h, high):

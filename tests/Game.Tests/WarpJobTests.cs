@@ -1,0 +1,63 @@
+using Xunit;
+
+public class WarpJobTests
+{
+	// Holds a key for a cell's walk; when the map script's step-count battle has begun, the auto
+	// command wins it and the result screen is tapped away (as example/warp.txt does).
+	static void Step(Host host, string key)
+	{
+		host.Run("hold " + key + " 4");
+		host.Run("frames 120");
+		if (host.App.gamPha == 34)
+		{
+			foreach (string line in new[] { "tap 18 380", "frames 200", "tap 480 320", "frames 60" }) host.Run(line);
+		}
+		Assert.Equal(13, host.App.gamPha);
+	}
+
+	// From the start cell (4, 3) right through the room's door (9, 3) to (11, 3) outside the room.
+	static Host ThroughTheDoor()
+	{
+		Host host = NewGameTests.NewGameToField();
+		for (int i = 0; i < 5; i++) Step(host, "RightArrow");
+		Assert.Equal(new[] { 11 * 60, 3 * 60 }, new int[] { host.App.gchr_x[host.App.plyIdx], host.App.gchr_y[host.App.plyIdx] });
+		return host;
+	}
+
+	// Outside the room the view is bounded by the whole map (30x20 cells) and follows the player;
+	// the warp on (13, 3) loads the second map (area 20 place 1) with the player on (2, 4) and its
+	// name shown; its warp on (1, 4) brings the player back to (12, 3) with the first map's name.
+	[Fact]
+	public void A_warp_leads_to_the_second_map_and_its_warp_back()
+	{
+		Host host = ThroughTheDoor();
+		gameSystem.GameLib app = host.App;
+		Assert.Equal(30 * 60, app.scr_max_x);
+		int scr = app.scr_x;
+		Step(host, "RightArrow");
+		Assert.True(app.scr_x > scr);
+		host.Run("hold RightArrow 4");
+		host.Run("frames 30");
+		Assert.Equal(new[] { 20, 1, 21 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.scr_hensu[260] });
+		host.Run("frames 30");
+		Assert.Contains("次のマップ１階", host.Screen());
+		host.Run("hold LeftArrow 8");
+		host.Run("frames 60");
+		Assert.Equal(new[] { 20, 0, 20 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.scr_hensu[260] });
+		Assert.Equal(new[] { 12 * 60, 3 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
+		Assert.Contains("最初のマップ", host.Screen());
+	}
+
+	// The ice cell (12, 2): walking up onto it from (12, 3), the player slides on to (12, 1).
+	[Fact]
+	public void The_ice_slides_the_player_a_cell_on()
+	{
+		Host host = ThroughTheDoor();
+		gameSystem.GameLib app = host.App;
+		Step(host, "RightArrow");
+		Assert.Equal(12 * 60, app.gchr_x[app.plyIdx]);
+		host.Run("hold UpArrow 4");
+		host.Run("frames 30");
+		Assert.Equal(new[] { 12 * 60, 1 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
+	}
+}
