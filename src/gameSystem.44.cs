@@ -14,8 +14,8 @@ using System;
 public partial class gameSystem {
 	private string[]	bos_war_item_name_tbl				= {};
 	private short[][]	bos_war_item_stat_tbl				= {};
-	private int[][]	fall_area_tbl						= {};
-	private int[][]	fall_worp_tbl						= {};
+	private int[][]	fall_area_tbl						= {new int[] {-1, 0, 0, 0, 0, 0}};	// placeholder: no pit leads elsewhere (the end row only)
+	private int[][]	fall_worp_tbl						= {new int[] {0}};	// placeholder: the end row's fallback, no warp: a fall puts the player back where it came in
 
 /* Speed Max Check
 

@@ -41,7 +41,7 @@ public partial class gameSystem
 	private string	now_ply_motion_name2;
 	private int	req_efe_idx2;
 	private int	search_fixpi;
-	private int[]	sin90_tbl							= {};
+	private int[]	sin90_tbl							= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 91), i => (int)System.Math.Round(System.Math.Sin(i * System.Math.PI / 180) * 65536)));	// the sine of 0 to 90 degrees, 1.0 = 65536 (mulFX)
 //-------------------------------------------------------------------------//
 // アイテム画像用TBXスクリプト.
 	private ItemTbxPicChangeTbl getClassItemTbxPicChangeTbl( GameLib app, int num )

@@ -35,6 +35,7 @@ WARP2 = (1, 4)		# its warp back to the first map
 ARRIVE = ((2, 4), (12, 3))	# where each warp puts the player: on the second map, back on the first
 WARP_EVE = 5		# the event type of a warp (placeholder): its handler runs op 0x21
 ICE = (12, 2)		# an ice floor chip (4, KyukaTbl): a step onto it slides on a cell
+HOLE = (12, 1)		# a hole chip (5, attribute 3), past the ice: a walk stops short of it, a slide falls in
 
 
 def layout():
@@ -66,8 +67,10 @@ def encounters():
 def chip_attributes():
 	# 123 header bytes, then one attribute code per chip: 0 floor, 20 wall, 0 the damage floor, 23
 	# the stair (toti_kaidan_chk: a one-level step up from it, or down onto it, is allowed), 0 the
-	# ice (a floor; KyukaTbl names its chip).
-	return bytes(123) + bytes([0, 20, 0, 23, 0])
+	# ice (a floor; KyukaTbl names its chip), 3 the hole and 21 a hole's edge (placed nowhere:
+	# map_fal_chk's range runs from group 21's last chip to group 3's, and without one it would
+	# start at the floor chip before the hole).
+	return bytes(123) + bytes([0, 20, 0, 23, 0, 3, 21])
 
 
 # Script bytes: a label (0xFF 0xFC n), a 16-bit word, Shift-JIS text.
@@ -215,7 +218,7 @@ def room_wall(x, y):
 
 def added_chip(x, y):
 	# Floor (chip 0) in the added part but the placeholder cells.
-	return 3 if (x, y) == STAIR else 4 if (x, y) == ICE else 0
+	return 3 if (x, y) == STAIR else 4 if (x, y) == ICE else 5 if (x, y) == HOLE else 0
 
 
 def pack_heights(w, h, high):

@@ -48,16 +48,21 @@ public class WarpJobTests
 		Assert.Contains("最初のマップ", host.Screen());
 	}
 
-	// The ice cell (12, 2): walking up onto it from (12, 3), the player slides on to (12, 1).
+	// The ice cell (12, 2): walking up onto it from (12, 3), the player slides on onto the hole
+	// (12, 1) and falls: with no pit row for it (fall_area_tbl), the player is put back on the cell
+	// it came into the map on, (4, 3), in the room, and steps up from it.
 	[Fact]
-	public void The_ice_slides_the_player_a_cell_on()
+	public void The_ice_slides_the_player_into_the_hole_and_the_fall_puts_it_back_in_the_room()
 	{
 		Host host = ThroughTheDoor();
 		gameSystem.GameLib app = host.App;
 		Step(host, "RightArrow");
 		Assert.Equal(12 * 60, app.gchr_x[app.plyIdx]);
 		host.Run("hold UpArrow 4");
+		host.Run("frames 10");
+		Assert.Equal(new[] { 12 * 60, 1 * 60 }, new int[] { app.gchr_x[app.plyIdx] / 60 * 60, app.gchr_y[app.plyIdx] / 60 * 60 });
 		host.Run("frames 30");
-		Assert.Equal(new[] { 12 * 60, 1 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
+		Assert.Equal(new[] { 4 * 60, 2 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
+		Assert.Equal(10 * 60, app.scr_max_x);
 	}
 }
