@@ -264,6 +264,8 @@ public partial class gameSystem : MonoBehaviour
 		{
 			btl_chr_img_init(app);
 			btl_voi_all_release();
+			// The battle's effect requests end with it, or the field's messages wait on them.
+			effect_req_cnt_reset();
 			app.gamPha = 71;
 			app.genCnt = 5;
 			if (app.scr_hensu[0x13d] == 250)
