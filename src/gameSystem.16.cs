@@ -17,9 +17,9 @@ public partial class gameSystem
 	private int	keyitem_dat_max;
 	private int[][]	map_floor_tbl						= {};
 	private int[][]	map_jump_pos_tbl						= {};
-	private int[][]	map_mon_png_tbl						= {new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}};	// placeholder: no field monster sheets (areas 0-20)
+	private int[][]	map_mon_png_tbl						= {new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}, new int[] {-1}};	// placeholder: no field monster sheets (areas 0-29)
 	private short[][]	map_monster_group_tbl				= {new short[] {0}};	// placeholder: map monster group 0 fights monster_group_tbl row 0
-	private int[][]	map_pos_tbl							= {};
+	private int[][]	map_pos_tbl							= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new int[] {0, 0}, 29));	// placeholder: the world map cell (0, 0) for map names 1-29 (the arena's exit warps to name 20)
 	private string[]	map_str								= new string[42] { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };	// placeholder: the map names are unknown (index scr_hensu[260]; an empty save slot shows [41])
 	private string[]	mini_map_str							= {};
 	private int[]	point_col_tb							= {};

@@ -14,7 +14,7 @@ public partial class gameSystem {
 	private string[]	chr_name_tbl							= {"", "", "", "", ""};	// placeholder: default names unknown
 	private short[][]	ini_ply_data							= {new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}, new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}, new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}, new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}, new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}, new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}, new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}, new short[]{1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1}};	// placeholder: level 1, nothing equipped or held
 	private short[][]	ini_zoku_data						= {new short[]{0, 0, 0, 0, 0}, new short[]{0, 0, 0, 0, 0}, new short[]{0, 0, 0, 0, 0}, new short[]{0, 0, 0, 0, 0}, new short[]{0, 0, 0, 0, 0}, new short[]{0, 0, 0, 0, 0}, new short[]{0, 0, 0, 0, 0}, new short[]{0, 0, 0, 0, 0}};	// placeholder
-	private string[]	quest_name_tbl						= {"クエスト１"};	// placeholder: quest 0 (the map script's), its name unknown
+	private string[]	quest_name_tbl						= {"クエスト１", "クエスト２"};	// placeholder: quests 0 and 1 (the map script's), their names unknown
 
 	/// <summary>
 	/// Prepares a game whose data is already in scr_flg/scr_hensu; qflg true skips recording the

@@ -9,7 +9,7 @@ public partial class gameSystem {
 	private int[]	kumo2_col_tbl						= {};
 	private int[,,]	kumo2_ctrl_tbl						= new int[0,0,0];
 	private int	pack_name;
-	private int[][]	top_obj_make_area_tbl				= {new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}};	// placeholder: no weather objects (areas 1-20)
+	private int[][]	top_obj_make_area_tbl				= {new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}, new int[] {0}};	// placeholder: no weather objects (areas 1-29)
 	private int[,]	top_obj_make_tbl						= new int[0,0];
 	private int[,]	world_snow_area_tbl					= new int[0,0];
 	private int	zoom_normal_flg;

@@ -3,7 +3,7 @@ public partial class gameSystem
 	private int[][]	face_pos_tbl							= {};
 	private int[]	face_ptn_ofs_tbl						= {};
 	private bool	kakin_point_henkou;
-	private string[][]	map_ptn_file_tbl						= {new string[] {"m20_0_lay", "m20_0_emy", "", "m20_0_stp", "m20_0_wrp", "", "", "m20_0_hgt"}};	// placeholder: area 20 place 0; kinds 2, 5, 6 have no reader
+	private string[][]	map_ptn_file_tbl						= {new string[] {"m20_0_lay", "m20_0_emy", "", "m20_0_stp", "m20_0_wrp", "", "", "m20_0_hgt"}, new string[] {"m29_0_lay", "m29_0_emy", "", "m29_0_stp", "m29_0_wrp", "", "", "m29_0_hgt"}};	// placeholder: area 20 place 0, area 29 place 0 (the arena); kinds 2, 5, 6 have no reader
 	private int[][]	map_zoom_limit_tbl					= {};
 	private int[]	title_bg_spd_tbl						= { 65535, 98302, 131070 };
 	private int[]	title_bg_y_tbl						= { 40, 100, 160, 220 };

@@ -3,7 +3,7 @@ using System;
 
 public partial class gameSystem
 {
-	private short[][][]	btl_guild_tbl						= {};
+	private short[][][]	btl_guild_tbl						= { new short[][] { new short[] {0, 0} }, new short[][] { new short[] {0, 0, 0} } };	// placeholder: the monster groups of the arena's courses 0 and 1, a list for every five battles (get_toubijyou_group), group 0 the only one
 	private string[]	eng_icade_opt_btn_str				= { "X", "-", "-", "R", "Y", "A", "L", "B" };	// placeholder: the pad key of buttons 4-11 (icade_key_code_tbl)
 	private string[]	eng_icade_opt_str					= { "iCade", "OK", "Cancel" };	// placeholder
 	private string[]	icade_opt_btn_str					= { "X", "-", "-", "R", "Y", "A", "L", "B" };	// placeholder: the pad key of buttons 4-11 (icade_key_code_tbl)
@@ -11,7 +11,7 @@ public partial class gameSystem
 	private string[]	icade_opt_str						= { "iCade", "決定", "キャンセル" };	// placeholder
 	private sbyte[]	icade_opt_syssave_idx				= { 101, 102, 103, 0 };	// placeholder: sys_save slot of each row, ended by 0
 	private sbyte[]	icade_opt_typ_tbl					= { 0, 1, 1 };	// placeholder: 0 OFF/ON, 1 a button
-	private int[]	tougijyou_btl_cnt_tbl				= {};
+	private int[]	tougijyou_btl_cnt_tbl				= {2, 3};	// placeholder: the battles of the arena's courses 0 and 1
 	private double[,]	ueki_syuukaku_time					= new double[0,0];
 	// Opens the iCade button setup on its first row: icade_config_ctrl puts the cursor on
 	// selOption on its first frame, since _selNum is -1 then, and no button swap is pending.

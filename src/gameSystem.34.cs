@@ -15,11 +15,11 @@ public partial class gameSystem
 	private int[][]	kakusi_yuka_tbl						= {new int[] {-1, -1}};	// placeholder: no hidden floor in group 0
 	private int	kumo_stop;
 	private int[][][][]	map_ani_ofs_tbl						= {new int[][][] {new int[][] {new int[] {-1}}, new int[][] {new int[] {-1}}, new int[][] {new int[] {-1}}}};	// placeholder: no animated chips in group 0
-	private string[][]	map_atr_file_table					= {null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new string[] {"map_chip_atr", "map_chip", "map_chip_up"}};	// placeholder: only row 20 (area 20) is used
+	private string[][]	map_atr_file_table					= {null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new string[] {"map_chip_atr", "map_chip", "map_chip_up"}, null, null, null, null, null, null, null, null, new string[] {"map_chip_atr", "map_chip", "map_chip_up"}};	// placeholder: only rows 20 (area 20) and 29 (the arena, the same chips) are used
 	private int[][]	map_file_chg_tbl						= {new int[] {-1, 0}};	// no remapped maps
 	private int[]	map_kabuse_start_tbl					= {0};	// placeholder: every overlay chip drawn above the characters
 	private int[]	map_null_parts_idx_tbl				= {0};	// placeholder: chip 0 for empty cells
-	private short[][]	map_over_ptn_tbl						= {null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new short[] {}};	// placeholder: area 20 has no out-of-area chips
+	private short[][]	map_over_ptn_tbl						= {null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new short[] {}, null, null, null, null, null, null, null, null, new short[] {}};	// placeholder: areas 20 and 29 have no out-of-area chips
 	private int[]	worp_data_get_tbl					= {0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10};	// placeholder: byte j to column j
     /// <summary>
     /// Reads the scroll-limit rectangles (data kind 3) for a map and place into app.scr_stop. Each

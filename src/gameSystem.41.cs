@@ -11,7 +11,7 @@ using UnityEngine;
 
 public partial class gameSystem {
 	private int[][]	flo_thk_tbl							= {};
-	private int[][]	map_flo_max_tbl						= {null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new int[] {0}};	// placeholder: no moving floors in area 20
+	private int[][]	map_flo_max_tbl						= {null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new int[] {0}, null, null, null, null, null, null, null, null, new int[] {0}};	// placeholder: no moving floors in areas 20 and 29
 
 	//================================================================
 	//	投げモードでのヒットチェック

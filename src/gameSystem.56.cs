@@ -4,7 +4,7 @@ using System;
 public partial class gameSystem
 {
 	private int[][]	map_item_max_tbl						= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 21), i => i == 20 ? new int[] {1} : new int[0]));	// placeholder: one chest in area 20 place 0 (the map script's); no chests elsewhere
-	private string[][]	quest_setumei_tbl					= {new string[] {"このクエストの説明は未作成です。"}};	// placeholder: quest 0 (the map script's), its lines unknown
+	private string[][]	quest_setumei_tbl					= {new string[] {"このクエストの説明は未作成です。"}, new string[] {"このクエストの説明は未作成です。"}};	// placeholder: quests 0 and 1 (the map script's), their lines unknown
 	private string[]	rireki_str_tbl						= {"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", ""};	// placeholder: the names of the 16 records (menu_rireki_draw's rireki_ctrl_tbl) are unknown
 	private int[]	takara_sousuu_minus_chk				= {};
 	//menu_quest_draw=================

@@ -32,8 +32,8 @@ public partial class gameSystem
 	private short[]	btbg16_ptn							= {};
 	private short[]	btbg17_ptn							= {};
 	private short[]	btbg18_ptn							= {};
-	private int[][]	btl_btbg_chg_tbl						= {};
-	private int[]	btl_btbg_tbl							= {};
+	private int[][]	btl_btbg_chg_tbl						= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new int[] {-1}, 29));	// placeholder: no area changes its background by place (areas 1-29)
+	private int[]	btl_btbg_tbl							= new int[29];	// placeholder: background 0 for the battles of areas 1-29 that name no fixed one (the arena's)
 	private int[]	chk_ani_name_tbl_idx_list			= {};
 	private float[][]	monster_pos_hosei					= { new float[] {0f, 0f, 0f} };	// placeholder: image 0, no correction
 	private int[]	cobj_ani_type						= new int[65];	// one per GSYS.cobj_data_obj slot

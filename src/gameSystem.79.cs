@@ -15,7 +15,7 @@ using System.Security.Cryptography;
 public partial class gameSystem
 {
 	private int[][]	bt_map_kousei_dat_sub				= { new int[] {0} };	// placeholder: background 0, layout 0 only
-	private int[][]	bt_map_kousei_dat_sub2				= {};
+	private int[][]	bt_map_kousei_dat_sub2				= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new int[] {0}, 29));	// placeholder: layout 0 for the backgrounds of areas 1-29
 	private float[][][]	btl_chr_pos_dat_sub = { new float[][] { new float[] {3f, 0f, 0f, 0f, 270f, 0f} } };	// placeholder: a party of one; x, y, z, rotation x, y, z
 	private float[][][]	btl_riku_pos_dat_sub = { new float[][] { new float[] {3f, 0f, 0f, 0f, 270f, 0f} } };	// placeholder: as btl_chr_pos_dat_sub
 	private bool	cam_shake_flg;

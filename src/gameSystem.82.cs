@@ -5,7 +5,7 @@ public partial class gameSystem {
 	public const int	KEY_DIR_ALL = 55;
 	private short[][]	bt_map_kousei_dat					= { new short[] {0} };	// placeholder: layout 0, no background layers
 	private string[]	skill_name_tbl						= {};
-	private string[]	tougijyou_level_tbl					= {};
+	private string[]	tougijyou_level_tbl					= {"初級", "中級"};	// placeholder: the arena's course names (the map script's choices)
 	private string[]	zoku_name_tbl						= {};
 	private void btl_draw_result(gameSystem.GameLib app) {
 		int chrNo = 0;

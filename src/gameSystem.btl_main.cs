@@ -919,7 +919,8 @@ public partial class gameSystem
 		else if (tap)
 		{
 			snd_req_sub(app, KEY_DIR_9, 1);
-			if (app.scr_flg[142] == 2)
+			// The arena asks for the next battle until its course's battles are fought.
+			if (app.scr_flg[142] == 2 && app.tougijyou_btl_cnt < tougijyou_btl_cnt_tbl[app.scr_hensu[KEY_DIR_14]])
 			{
 				app.tougijyou_next_flg = 1;
 				app.selAsk = 0;

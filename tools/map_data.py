@@ -73,8 +73,8 @@ def script():
 	# Items and Equipment (main_menu_lock_chk: 24), three of the healing item 1 and the weapon 100
 	# (op 0x24: item_chk(id, 1) with the count); label 10 is past them.
 	gift = (bytes([0x1A]) + imm(0xFB) + imm(20) + imm(24) + bytes([0xFC, 10]) + op_hensu(20, 24)
-		+ bytes([0x24]) + imm(1) + imm(1) + imm(3) + bytes([0x24]) + imm(100) + imm(1) + imm(1) + label(10))
-	quest = bytes([0x17]) + imm(400) + imm(1)		# placeholder story data: quest 0 received (scr_flg[400 + quest])
+		+ bytes([0x24]) + imm(1) + imm(1) + imm(3) + bytes([0x24]) + imm(100) + imm(1) + imm(1) + quest_step() + label(10))
+	quest = bytes([0x19]) + imm(401) + imm(1) + bytes([0xFC, 11]) + bytes([0x17]) + imm(400) + imm(1) + label(11)		# placeholder story data: quest 0 received (scr_flg[400 + quest]) unless quest 1 is (quest_step)
 	# Name entry for character 0, once (placeholder flag 1711 marks it asked): message 31, \G(G=4,P=0)
 	# (msg_game_set: 277 = 4, the name screen; 317 = the character); label 30 is past it.
 	name = bytes([0x19]) + imm(1711) + imm(1) + bytes([0xFC, 30, 0x17]) + imm(1711) + imm(1) + bytes([0x02, 0xFC, 31]) + label(30)
@@ -188,6 +188,72 @@ def step_script():
 	return rows + label(55) + label(56) + code + msg + label(59) + bytes([0x00, 0x80])
 
 
+def quest_step():
+	# Placeholder story step (its place in the story is a guess): after the first battle, with the
+	# gift, quest 0 is solved (2) and quest 1 received (1), so the current quest (scr_hensu[765],
+	# get_now_quest) is 1 and a save made from then on is accepted for the arena (gameSystem.47.cs).
+	return bytes([0x17]) + imm(400) + imm(2) + bytes([0x17]) + imm(401) + imm(1)
+
+
+# Area 29 (the arena), place 0: a 12x18 room of floor walled by chip 1 (placeholder).
+ARENA_W, ARENA_H = 12, 18
+ARENA_START = (9, 16)	# the cell the field menu's warp and the arena's load put the player on (540, 960)
+ARENA_CLERK = (9, 12)	# the arena's clerk (image 1): its talk asks for a course
+ARENA_EXIT = (7, 16)	# the exit's keeper (image 1): its talk takes the party back where it came from
+COURSES = ("初級", "中級")	# placeholder course names (tougijyou_level_tbl rows 0 and 1)
+
+
+def arena_layout():
+	cells = [1 if x in (0, ARENA_W - 1) or y in (0, ARENA_H - 1) else 0 for y in range(ARENA_H) for x in range(ARENA_W)]
+	return struct.pack("<HH", ARENA_W, ARENA_H) + b"".join(struct.pack("<H", c) for c in cells)
+
+
+def arena_heights():
+	return bytes([ARENA_W, ARENA_H]) + bytes([0x11] * ((ARENA_W * ARENA_H + 1) // 2))
+
+
+def arena_stops():
+	return bytes([1]) + struct.pack("<HHHH", 0, 0, ARENA_W, ARENA_H)
+
+
+def arena_script():
+	# Placeholder story data, the arena. Label 0 sets the character and event tables and builds the
+	# characters; label 1 is the frame loop, a talk (type 4) goes to label 40. There the exit's keeper
+	# (character 2) goes to label 45; the clerk asks for a course (message 41): やめる (answer 2) ends
+	# the talk, a course is copied from the answer (scr_hensu[4], through the cell of label 46) into
+	# scr_hensu[28], scr_flg[142] = 2 marks the arena's battles and \G(G=11) (message 42) starts them
+	# (msg_game_ctrl: tougijyou_group_init, get_toubijyou_group). Label 44 ends the event. The course
+	# is a message choice: the arena menu \G(G=5) has its setup in msg_game_ctrl but nothing runs it.
+	def op_hensu(h, v):
+		return bytes([0x18]) + struct.pack("<HH", h, v)
+	end = label(44) + op_hensu(3, 0) + op_hensu(0, 0) + bytes([0x17]) + imm(36) + imm(0) + bytes([0x01, 0xFC, 1])
+	# The exit: scr_flg[66] makes the warp (%t) of message 47 return to the place kept in scr_hensu
+	# 1227-1232 (gameSystem__code_drawString.cs), which the warp and the load both set. The event
+	# type is cleared first, as the new map's script start (scr_init) clears only scr_flg[36] and
+	# scr_hensu[0].
+	leave = label(45) + bytes([0x17]) + imm(66) + imm(1) + op_hensu(3, 0) + bytes([0x02, 0xFC, 47, 0x01, 0xFC, 44])
+	talk = (label(40) + bytes([0x1A]) + imm(0xF7) + imm(10) + imm(2) + bytes([0xFC, 45, 0x02, 0xFC, 41])
+		+ bytes([0x1A]) + imm(0xF7) + imm(4) + imm(2) + bytes([0xFC, 44, 0x1C, 0xFC, 46]) + imm(4)
+		+ bytes([0x18]) + imm(28) + bytes([0xFC, 46, 0x17]) + imm(142) + imm(2) + bytes([0x02, 0xFC, 42]) + end + leave)
+	loop = label(1) + bytes([0x00, 0x1A]) + imm(0xF7) + imm(3) + imm(4) + bytes([0xFC, 40, 0x01, 0xFC, 1])
+	head_len = 3 + 5 + 5 + 3
+	chr_tbl_adr = head_len + len(loop) + len(talk) + 3
+	player = bytes([0xFF, 1, 1, 0x00, ARENA_START[0], ARENA_START[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+	clerk = bytes([0xFF, 1, 3, 0x00, ARENA_CLERK[0], ARENA_CLERK[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+	keeper = bytes([0xFF, 1, 3, 0x00, ARENA_EXIT[0], ARENA_EXIT[1], 0, 1, 1, 0, 0, 0, 0, 0, 0, 0])
+	chr_tbl = label(2) + player + clerk + keeper + bytes([0xFE])
+	eve_tbl_adr = chr_tbl_adr + len(chr_tbl)
+	# Talking to the clerk (character 1) or the keeper (character 2) is event 4.
+	eve_tbl = label(3) + bytes([0xFF, 4, 0xED, 1, 0xFF, 4, 0xED, 2, 0xFE])
+	ask = (label(41) + sj("闘技場へようこそ。コースは？") + b"\\K" + b"\x00".join(sj("\\P%s\\P" % c) for c in COURSES + ("やめる",)) + b"\\U"
+		+ b"".join(b"\\%d\x00" % (4000 + i) + sj("%sコース、開始！" % c) + b"\\E" for i, c in enumerate(COURSES))
+		+ b"\\4002\x00" + sj("またどうぞ。") + b"\\E")
+	msgs = ask + label(42) + b"\\G(G=11)\\E" + label(46) + imm(0) + label(47) + b"%t()" + sj("入口へ戻ります。") + b"\\E"
+	head = label(0) + op_hensu(1, chr_tbl_adr) + op_hensu(15, eve_tbl_adr) + bytes([0x06, 0xFC, 0x02])
+	assert len(head) == head_len
+	return head + loop + talk + chr_tbl + eve_tbl + msgs + label(4) + bytes(3)
+
+
 FILES = {
 	"m20_0_lay": layout,
 	"m20_0_hgt": heights,
@@ -196,6 +262,12 @@ FILES = {
 	"m20_0_emy": encounters,
 	"map_chip_atr": chip_attributes,
 	"scr_20_0": script,
+	"m29_0_lay": arena_layout,
+	"m29_0_hgt": arena_heights,
+	"m29_0_stp": arena_stops,
+	"m29_0_wrp": lambda: bytes([0]),
+	"m29_0_emy": lambda: bytes([ARENA_W, ARENA_H]) + bytes([0xFF] * (ARENA_W * ARENA_H)),
+	"scr_29_0": arena_script,
 }
 
 

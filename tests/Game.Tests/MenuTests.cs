@@ -136,7 +136,7 @@ public class MenuTests
 
 	// The first battle (as battle.txt: ten steps, attack, the result screen) and back in the field,
 	// where the map script has unlocked Items and Equipment and given the healing item and the weapon.
-	static Host AfterFirstBattle()
+	internal static Host AfterFirstBattle()
 	{
 		Host host = NewGameToField();
 		gameSystem.GameLib app = host.App;
