@@ -2,8 +2,8 @@ public partial class gameSystem
 {
 	private int[]	item_type_tbl						= {1};	// placeholder: the item_dat_tbl[..][0] mask of each type is unknown (row 0 for the first equipment slot)
 	private int[]	soubi_type_tbl						= {0};	// placeholder: the item type of each equipment slot is unknown (row 0, the first slot)
-	private int[]	stat_darw_icon_tbl					= {};
-	private int[]	stat_darw_list						= {};
+	private int[]	stat_darw_icon_tbl					= {110, 111, 112};	// placeholder: the icons of the ailments below are unknown (taken beside the status icons 113-116)
+	private int[]	stat_darw_list						= {512, 1024, 2048};	// placeholder: only the three ailments rand_ijyou_set gives in its pool of three (status 9, 10, 11)
 	private int[]	world_map_img_tbl					= {};
     private void ply_stat_one_draw(gameSystem.GameLib app, int x, int y, int party_idx, int mode, int act_flg)
     {

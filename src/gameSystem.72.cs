@@ -24,13 +24,22 @@ public partial class gameSystem {
 	/// </summary>
 	private short[][] btl_mon_tap_aera_ofs_tbl = { new short[5] };	// placeholder: image 0, no offsets
 	
-	private short[][] skill_data_tbl = { new short[14] };	// placeholder: one skill row (0), columns 0-13 read
+	// Columns as the code reads them: 0 MP cost, 2 type (below 10 on foes, 10 heals allies), 3 range
+	// (0 one target), 4 charge effect (10 none: it goes off at once), 7 power (% of the damage, or the
+	// heal's base), 8 effect code (-1 none), 11 its parameter (code 100: rand_ijyou_set's pool, 1 for
+	// statuses 1024 and 2048, which cost turns, and 512). Columns 1, 5, 6, 9, 10, 12 and 13 stay 0,
+	// their meaning for these rows unknown.
+	private short[][] skill_data_tbl = { new short[14],	// placeholder: one skill row (0), columns 0-13 read
+		new short[] {4, 0, 0, 0, 10, 0, 0, 100, -1, 0, 0, 0, 0, 0},	// placeholder: 1, damage on one enemy
+		new short[] {2, 0, 10, 0, 10, 0, 0, 30, -1, 0, 0, 0, 0, 0},	// placeholder: 2, heals one party member
+		new short[] {2, 0, 0, 0, 10, 0, 0, 1, 100, 0, 0, 1, 0, 0},	// placeholder: 3, an ailment on one enemy, little damage
+		new short[] {0, 0, 0, 0, 10, 0, 0, 0, 38, 0, 0, 25, 0, 0} };	// placeholder: 4, the monster's own skill: code 38 takes column 11's 25% of the target's HP
 	
 	
 	
 	private SHARED_DATA shared_data;
 	
-	private short[] skl_hatudou_motion_type;
+	private short[] skl_hatudou_motion_type = { 0, 0, 0, 0, 0 };	// placeholder: skills 0-4; both branches of btl_skl_motion_reset pick the same motion
 	
 	/// <summary>
 	/// Flat pairs of skill number and model, read two entries at a time.

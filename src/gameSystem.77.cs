@@ -26,7 +26,7 @@ public partial class gameSystem {
 	private short[][]	monster_dat_tbl2						= { new short[] {0, 0, 100, 1, 0, 0} };	// placeholder: monster 0: image 0, size type 0, scale 100%, level 1
 	private short[][]	monster_group_tbl					= { new short[] {0, 0, 0, 0, 1, 1, -1, -1} };	// placeholder: group 0, one monster 0
 	private string[]	monster_name_tbl						= {"MON00"};	// placeholder: monster 0
-	private short[][]	monster_skill_tbl					= {};
+	private short[][]	monster_skill_tbl					= { new short[] {4, -120, -120, -120, -120} };	// placeholder: skill table 0: skill 4, the other four slots empty (-120)
 	private short[][]	monster_stat_tbl						= { new short[] {10, 0, 56, 5, 1, 5, 12, 3, 2} };	// placeholder: level 1 bases (HP, SP, atk, def, mat, mdef, agi, exp, gold)
 	private int[][]	ran_dam_draw_wait					= {};
 	private int[][]	ran_efe_draw_tbl						= {};

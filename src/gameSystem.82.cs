@@ -4,7 +4,7 @@ public partial class gameSystem {
 	public const int	KEY_DIR_27							= 41;
 	public const int	KEY_DIR_ALL = 55;
 	private short[][]	bt_map_kousei_dat					= { new short[] {0} };	// placeholder: layout 0, no background layers
-	private string[]	skill_name_tbl						= {};
+	private string[]	skill_name_tbl						= {"", "攻撃の術", "回復の術", "異常の術", "MON00の技"};	// placeholder: skills 0-4
 	private string[]	tougijyou_level_tbl					= {};
 	private string[]	zoku_name_tbl						= {};
 	private void btl_draw_result(gameSystem.GameLib app) {

@@ -1,5 +1,5 @@
 public partial class gameSystem{
-	private short[][]	btl_mon_thk_tbl						= { new short[] {0, 0, 0, 0, 0, 0, 0, -1} };	// placeholder: think 0: target row 0, always action 0
+	private short[][]	btl_mon_thk_tbl						= { new short[] {0, 11, 2, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, -1} };	// placeholder: think 0: target row 0, action 1 on its second turn, else action 0
 	private int[]	hanten_emy_model_tbl					= {};
 	private int[][]	soubi_kouka_tbl						= {};
 	private int[]	un_learning_skl_list					= {};

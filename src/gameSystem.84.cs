@@ -15,7 +15,7 @@ using System.Xml.Serialization;
 using System;
 
 public partial class gameSystem {
-	private int[][]	btl_mon_act_tbl						= { new int[] {100, 0} };	// placeholder: action 0: always attack
+	private int[][]	btl_mon_act_tbl						= { new int[] {100, 0}, new int[] {100, 3} };	// placeholder: action 0: always attack; 1: the skill in slot 0
     
 //	モンスターの行動を決める処理
     void emy_action_chk(GameLib app, int act_idx, int mode)

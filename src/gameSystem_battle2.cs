@@ -16,7 +16,7 @@ public partial class gameSystem
 	private short[]	item_heal_mp_add_tbl					= {};
 	private short[]	item_skill_gage_add_tbl				= {};
 	private int[]	non_jaaku_mon_tbl					= {};
-	private int[]	result_kmame_chishiki				= {};
+	private int[]	result_kmame_chishiki				= {0, 0};	// placeholder: one entry (two values, read nowhere) for the sixth result's draw
 	private int[]	result_mame_chishiki					= {};
 	private int[]	slot_param_mode_rnd_tbl				= {};
 	#region [行動ゲージのリザルト初期設定関数]

@@ -206,17 +206,29 @@ public class MenuTests
 		Assert.NotEqual(x, app.gchr_x[app.plyIdx]);
 	}
 
-	// Skills (slot 6) lists the skills the shown member can use (use_skill_list_set): none learned.
+	// Skills (slot 6) lists the skills the shown member can use (use_skill_list_set): the leader's
+	// three. The healing one (tapped twice, then the member) heals the member hurt on the damage floor
+	// and costs its MP.
 	[Fact]
 	public void Skills_lists_the_members_skills()
 	{
 		Host host = AfterFirstBattle();
 		gameSystem.GameLib app = host.App;
+		int Para(int n) => (int)G.Call(host.Game, "chr_para_get", app, 0, n);
+		host.Run("tap 450 410");
+		host.Run("frames 60");
+		Assert.Equal(95, Para(6));
 		Do(host, "press Menu", "tap 18 277");
 		Assert.Equal(6, app.selMnu);
 		Assert.Equal(32 | 16, app.mnuFlg);
-		Assert.Equal(0, app.have_item_list_max);
-		Assert.Contains("使えるスキルがありません。", host.Screen());
+		Assert.Equal(new short[] { 1, 2, 3 }, app.have_item_list[..3]);
+		Assert.Equal(3, app.have_item_list_max);
+		Assert.Contains("回復の術", host.Screen());
+		Do(host, "tap 542 226", "tap 542 226");
+		Assert.Contains("だれに使いますか？", host.Screen());
+		Do(host, "tap 480 374");
+		Assert.Equal(110, Para(6));
+		Assert.Equal(10 - 2, Para(7));
 	}
 
 	// Custom (slot 5): weapon forging, the member, the sword to forge from (its table entry makes it
