@@ -10,7 +10,7 @@ using UnityEngine;
 
 public partial class gameSystem {
 	private float[,]	btl_atk_snd_req_tbl					= { {0f, -1f} };	// placeholder: character 0: the hit at the attack clip's start, no second hit
-	private string[]	c_ani_name							= {};
+	private string[]	c_ani_name							= {"a00", "a01"};	// placeholder: mode 0: the idle loop and its follow-up (anime_name_tbl 0 and 1, motion_chg_chk 0 and 1)
 	private int[]	heel_item_tbl						= {};
 	private int[]	heel_skill_tbl						= {};
 	private int[]	ijyou_tbl							= {};

@@ -892,6 +892,9 @@ public partial class gameSystem
         // follows the weapon type. The delay is atk_btl_wait + 10 + wait_ofs.
         if (use_idx < app.btl_ply_max)
         { //味方
+            // A party member's model is the slot of its character number.
+            now_act_ply_obj_idx = (byte)(0 + app.scr_hensu[269 + use_idx]);
+            now_act_ply_obj = GSYS.cobj_data_obj[0 + app.scr_hensu[269 + use_idx]];
             wpn = get_wep_type(app, app.scr_hensu[269 + use_idx], 0);
             if ((app.btl_chr_flg2[use_idx] & 0x40000000) != 0)
             {
@@ -935,6 +938,13 @@ public partial class gameSystem
                 efe_idx = effect_request(104, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2]
                         , tag_idx, offset2 + btl_mon_atk_efe_dat[app.btl_chr_img_no[use_idx] * 2 + 1], btl_efe_size_get(app, tag_idx - 1), tag_pos_vec_get(app, use_idx), tag_pos_vec_get(app, tag_idx - 1));
             }
+        }
+        // The actor's place and size as the effect scripts (chr_mov, chr_scale) start from them.
+        if (now_act_ply_obj != null)
+        {
+            now_act_ply_pos = now_act_ply_obj.transform.position;
+            now_act_ply_scale = now_act_ply_obj.transform.localScale;
+            now_ply_motion_name = GSYS.cobj_ply_motion_name[now_act_ply_obj_idx];
         }
         return efe_idx;
     }

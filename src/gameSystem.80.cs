@@ -949,6 +949,9 @@ public partial class gameSystem
         app._up = new Vector3(0, 1.0f, 0);
 
         set_3d_camera(app, 0, 0, 0, 0);
+        // The battle's default camera, which the effects' camera scripts go back to.
+        def_cam_pos = _cam;
+        def_cam_rot = _rot;
 
         app.btl_start_mov = true;
 

@@ -701,6 +701,8 @@ private void draw3d_camera2( Vector3 cam, Quaternion rot, Vector3 up,float fov )
 	gcam.GetComponent<Camera>().transform.rotation = rot;
 	gcam.GetComponent<Camera>().fieldOfView = fov; //透視投影の場合の視野角
 	this.cam_aspect_chk();
+	// The battle's 3D camera, kept for the effects' camera scripts.
+	gcam_kp = gcam;
 }
 private void draw3d_camera( Vector3 cam, Vector3 look, Vector3 up ){
 	gcam.GetComponent<Camera>().transform.position = cam;
