@@ -17,6 +17,7 @@ public class Host
 		GameObject cam = new GameObject();
 		cam.name = "Main Camera";
 		cam.AddComponent<Camera>();
+		cam.AddComponent<clear>();
 		GameObject particle = new GameObject();
 		particle.name = "Particle2";
 		particle.AddComponent<ParticleScript2>();
@@ -71,6 +72,29 @@ public class Host
 		return s;
 	}
 
+	// The battle's 3D view, which the screen's text does not show: the acting character's model
+	// (position, facing, scale) and the 3D camera (position, facing, field of view).
+	public string Scene()
+	{
+		GameObject a = Game.now_act_ply_obj;
+		GameObject c = Game.gcam_kp;
+		string s = "actor " + (a == null ? "none" : a.name + " at " + Vec(a.transform.position) + " facing " + Facing(a.transform) + " scale " + Vec(a.transform.localScale)) + "\n";
+		return s + "camera " + (c == null ? "none" : "at " + Vec(c.transform.position) + " facing " + Facing(c.transform) + " fov " + c.GetComponent<Camera>().fieldOfView.ToString("0.#")) + "\n";
+	}
+
+	public static string Vec(Vector3 v) => string.Format("({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z);
+
+	// The direction the object's forward axis (z) points to.
+	public static string Facing(Transform t)
+	{
+		GameObject probe = new GameObject();
+		probe.transform.rotation = t.rotation;
+		probe.transform.Translate(new Vector3(0, 0, 1), Space.Self);
+		string f = Vec(probe.transform.position);
+		UnityEngine.Object.Destroy(probe);
+		return f;
+	}
+
 	// Runs one command line; false when it is not understood.
 	public bool Run(string line)
 	{
@@ -89,6 +113,7 @@ public class Host
 			return true;
 		case "back": Key(KeyCode.Escape, 1); return true;
 		case "screen": output.WriteLine(Screen()); return true;
+		case "scene": output.WriteLine(Scene()); return true;
 		}
 		return false;
 	}
