@@ -7,7 +7,7 @@ public class RewardJobTests
 	// The first map's script battle won as levelup.txt wins it: three cells right and back, the
 	// attack on the enemy, one tap on the result screen.
 	static readonly string[] Win = { "tap 630 290", "frames 60", "tap 450 290", "frames 180", "tap 900 450", "frames 10",
-		"tap 788 462", "frames 10", "tap 788 462", "frames 300", "tap 480 320", "frames 200" };
+		"tap 788 462", "frames 10", "tap 788 462", "frames 300", "tap 480 320", "frames 150" };
 
 	// A win adds the monster's 3 EXP and 2 gold; at 10 EXP a level the fourth raises the leader's
 	// level (scr_hensu[738]), the rest carried to NEXT, and the level's stats (max HP 110 → 121).
