@@ -17,7 +17,8 @@ public partial class gameSystem
 	private int	cobweb_ctrl_cnt;
 	private COBWEB_TCB	cobweb_mag_lock;
 	private short[]	cobweb_yure_tbl						= {};
-	private COBWEB_CTRL[]	cobweb_ctrl_work						= {};	// no code builds webs (cobweb_ctrl_cnt is never set), so it holds none
+	private COBWEB_CTRL[]	cobweb_ctrl_work						= {};	// the map load builds the map's webs from cobweb_tbl (map_load_cobweb_make)
+	private COBWEB_TBL[]	cobweb_tbl							= { new COBWEB_TBL(new COBWEB_DAT[] { new COBWEB_DAT(0, 1, 11 * 60, 2 * 60, 60, 60, 1) }, 20 << 2) };	// placeholder: a web on cell (11, 2) of area 20 place 0 (pixels; typ 0 on a floor of height 1, ini 1 spun from the start, ptntyp 1 slows a walk)
 	private GCHR_PTN_CTRL[]	gchr_ptn_ctrl_work					= { new GCHR_PTN_CTRL { num = -1 } };	// gchr_ptn_ctrl_idx_get scans one control; num -1 = none
 	private long[][]	spc_key_buff							= new long[8][];
 	private int	spc_key_ed;

@@ -1,6 +1,6 @@
 public partial class gameSystem
 {
-	private int[]	chr_ptn								= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(System.Linq.Enumerable.Repeat(new int[] {0, 0, 60, 60, 0, 0}, 130), p => p));	// placeholder: patterns 0-129 each one 60x60 cell (the field enemies' marks draw 124, 128, 129)
+	private int[]	chr_ptn								= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(System.Linq.Enumerable.Repeat(new int[] {0, 0, 60, 60, 0, 0}, 290), p => p));	// placeholder: patterns 0-129 each one 60x60 cell (the field enemies' marks draw 124, 128, 129), rows up to the web's 433 (cobweb_draw, four a pattern)
 	private short[][]	tbx_hensu_idx_tbl					= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 21), i => i == 20 ? new short[] {3000} : new short[0]));	// placeholder: area 20's opened-chest bits in scr_hensu[3000] (a word the code uses for nothing else); no chests elsewhere
 	// orig method signature: gchr_Chara(gameSystem.GameLib parm1, int parm2, short parm3, short parm4, sbyte parm5, sbyte parm6, sbyte parm7, sbyte parm8, short parm9, short parm10, short parm11, short parm12, short parm13, sbyte parm14, sbyte parm15, sbyte parm16, short parm17, sbyte parm18)
 	private void gchr_Chara(GameLib app, int num, short x, short y, sbyte image_num, sbyte muki, sbyte char_type, sbyte move_type, short char_hp, short char_str, short char_def1, short char_def2, short char_spd, sbyte char_think, sbyte char_dam, sbyte char_alp, short char_eve, sbyte char_ang)

@@ -44,6 +44,7 @@ public partial class gameSystem
 			app.plaNum = place;
 			// The map code that warps compare with worpMap: area << 2 | place.
 			app.mapNum = (short)(((area & 0x3f) << 2) | place);
+			map_load_cobweb_make(app);
 			map_load_step = 2;
 			break;
 		case 2:
@@ -203,6 +204,41 @@ public partial class gameSystem
 				app.emy_pos_work_tbl[p][app.emy_pos_work_idx_cnt[p] * 2 + 1] = (sbyte)y;
 				app.emy_pos_work_idx_cnt[p]++;
 				app.map_emy_flg = 1;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Builds the map's webs (the cobweb_tbl row of its map code; none without one) into
+	/// cobweb_ctrl_work: each web a pixel rectangle over a grid of 60-pixel cells, act 1, whose
+	/// pattern (ptn_mem) cobweb_ptn_make chooses, first alone and then from the neighbours; a web
+	/// spun from the start (ini) shows it (ptn), else ptn is -1 until a character spins it.
+	/// </summary>
+	private void map_load_cobweb_make(GameLib app)
+	{
+		cobweb_ctrl_cnt = 0;
+		foreach (COBWEB_TBL tbl in cobweb_tbl)
+		{
+			if (tbl.mapNum != app.mapNum)
+			{
+				continue;
+			}
+			cobweb_ctrl_work = new COBWEB_CTRL[tbl.adr.Length];
+			foreach (COBWEB_DAT d in tbl.adr)
+			{
+				COBWEB_CTRL c = new COBWEB_CTRL { typ = d.typ, ini = d.ini, ptntyp = d.ptntyp, posX = d.posX, posY = d.posY, sizX = d.sizX, sizY = d.sizY,
+					mapX = (short)(d.posX / 60), mapY = (short)(d.posY / 60), cntX = (short)(d.sizX / 60), cntY = (short)(d.sizY / 60) };
+				c.tcb = new COBWEB_TCB[c.cntX * c.cntY];
+				for (int step = 0; step < 2; step++)
+				{
+					for (int i = 0; i < c.tcb.Length; i++)
+					{
+						c.tcb[i] = c.tcb[i] ?? new COBWEB_TCB { act = 1, par = 100 };
+						c.tcb[i].ptn_mem = (sbyte)cobweb_ptn_make(app, c, (short)(c.mapX + i % c.cntX), (short)(c.mapY + i / c.cntX), step);
+						c.tcb[i].ptn = (c.ini != 0) ? c.tcb[i].ptn_mem : (sbyte)-1;
+					}
+				}
+				cobweb_ctrl_work[cobweb_ctrl_cnt++] = c;
 			}
 		}
 	}

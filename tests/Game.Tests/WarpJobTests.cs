@@ -65,4 +65,17 @@ public class WarpJobTests
 		Assert.Equal(new[] { 4 * 60, 2 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
 		Assert.Equal(10 * 60, app.scr_max_x);
 	}
+
+	// The web on (11, 2) (a placeholder cobweb_tbl row): a key held four frames walks a whole cell
+	// (as onto the web from (11, 3)), but while the player's feet are in the web (cobweb_speed_down_chk)
+	// a third of it: the walk on up out of it goes 20 pixels.
+	[Fact]
+	public void The_web_slows_the_player_walking_out_of_it()
+	{
+		Host host = ThroughTheDoor();
+		gameSystem.GameLib app = host.App;
+		Step(host, "UpArrow");
+		host.Run("hold UpArrow 4");
+		Assert.Equal(2 * 60 - 20, app.gchr_y[app.plyIdx]);
+	}
 }
