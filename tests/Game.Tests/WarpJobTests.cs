@@ -27,6 +27,8 @@ public class WarpJobTests
 	// Outside the room the view is bounded by the whole map (30x20 cells) and follows the player;
 	// the warp on (13, 3) loads the second map (area 20 place 1) with the player on (2, 4) and its
 	// name shown; its warp on (1, 4) brings the player back to (12, 3) with the first map's name.
+	// A save made on the second map (System → Save, data 1), loaded by the title's ロードゲーム (its
+	// first tap ends the title's logo wait, the second selects it, the third opens), resumes there.
 	[Fact]
 	public void A_warp_leads_to_the_second_map_and_its_warp_back()
 	{
@@ -41,11 +43,15 @@ public class WarpJobTests
 		Assert.Equal(new[] { 20, 1, 21 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.scr_hensu[260] });
 		host.Run("frames 30");
 		Assert.Contains("次のマップ１階", host.Screen());
+		foreach (string line in new[] { "press Menu", "frames 30", "tap 338 277", "frames 30", "tap 98 189", "frames 30", "tap 480 460", "frames 30", "tap 660 363", "frames 90", "back", "frames 30", "back", "frames 30", "back", "frames 30" }) host.Run(line);
 		host.Run("hold LeftArrow 8");
 		host.Run("frames 60");
 		Assert.Equal(new[] { 20, 0, 20 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.scr_hensu[260] });
 		Assert.Equal(new[] { 12 * 60, 3 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
 		Assert.Contains("最初のマップ", host.Screen());
+		foreach (string line in new[] { "frames 240", "tap 18 380", "frames 200", "tap 480 320", "frames 60", "back", "frames 30", "tap 636 352", "frames 5", "tap 636 352", "frames 120", "tap 762 431", "frames 5", "tap 762 431", "frames 5", "tap 762 431", "frames 60", "tap 98 189", "frames 30", "tap 480 460", "frames 30", "tap 660 363", "frames 30" }) host.Run(line);
+		Assert.Equal(new[] { 20, 1, 21 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.scr_hensu[260] });
+		Assert.Contains("次のマップ１階", host.Screen());
 	}
 
 	// The ice cell (12, 2): walking up onto it from (12, 3), the player slides on onto the hole
