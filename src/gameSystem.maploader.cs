@@ -57,6 +57,8 @@ public partial class gameSystem
 		case 3:
 			gchr_init(app);
 			gctrl_gchr_init(app);
+			// Both clear every warp: the map's own are made again (a move inside the map skips step 1).
+			app.map_worp_make_flg = 0;
 			sp_chr_init(app);
 			// No boss-fight power-up carries into a map (nothing else starts it at -1).
 			bos_war_item_init(app);
