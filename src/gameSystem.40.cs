@@ -11,7 +11,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int[][]	chr_ver_chk_tbl						= {};
+	private int[][]	chr_ver_chk_tbl						= {new int[] {-1, 1, 2, -1}, new int[] {1, -1, -1, 0}, new int[] {2, -1, -1, 3}, new int[] {-1, 0, 3, -1}};	// placeholder: [corner][corner] (0 top left, 1 top right, 2 bottom left, 3 bottom right): two corners of one edge snap to that edge's cell (0 right, 1 top, 2 left, 3 bottom), others not (-1)
 	private int[][]	jmp_chk_hosei_tbl					= {};
 	private int[][]	move_point_tbl						= {new int[] {1, 3}, new int[] {0, 1}, new int[] {0, 2}, new int[] {2, 3}, new int[] {0, 1, 3}, new int[] {1, 0, 2}, new int[] {0, 2, 3}, new int[] {1, 3, 2}};	// leading corners (0 top left, 1 top right, 2 bottom left, 3 bottom right) per direction (right, up, left, down, then diagonals as muki_pos_get2 moves them), the leading one in the middle
 	private int	warp_chk_flg;
