@@ -1423,8 +1423,9 @@ public partial class gameSystem
                                         // character msg_num[0] when it is not already. The map
                                         // stop and scroll base are taken at that character's
                                         // position, the resulting scr and mini_scr positions are
-                                        // stored for the target, then v2_scr_stop_set applies the
-                                        // scroll limits.
+                                        // stored for the target, then gctrl_v2_scr_stop_set stores
+                                        // the scroll limits (as the map load does: the room is
+                                        // centred by its scroll, not by map_stop_err_ofx).
                                         target = 0;
                                         if (app.msg_num_cnt >= 2)
                                         {
@@ -1440,7 +1441,7 @@ public partial class gameSystem
                                             app.v2_mini_scr_x[target] = app.mini_scr_x;
                                             app.v2_mini_scr_y[target] = app.mini_scr_y;
                                             app.scr_hensu[291 + target] = (short)idx;
-                                            v2_scr_stop_set(app, 0, app.scr_min_x, app.scr_min_y, app.scr_max_x, app.scr_max_y);
+                                            gctrl_v2_scr_stop_set(app, 0, app.scr_min_x, app.scr_min_y, app.scr_max_x, app.scr_max_y);
                                         }
                                     }
                                     else if (app.msg_cmd_str == "LSET")
