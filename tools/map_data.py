@@ -24,7 +24,7 @@ STEP_EVE = 1		# its map event number (table kind 4; done flag scr_flg[230 + STEP
 SHOP = (7, 5)		# a shopkeeper (image 1, buy and sell), off the walks of the examples
 EXCHANGE = (8, 4)	# an exchange counter (image 1), off the walks of the examples
 # Placeholder cells of the added part (outside the room), and the second map (area 20 place 1).
-DOOR = ((9, 3), (10, 3))	# a gap in the room's right wall and the cell beyond: in-map warps (kind 4) to each other
+DOOR = ((8, 3), (10, 3))	# the cells each side of the gap (9, 3) in the room's right wall: in-map warps (kind 4) to each other, a cell apart so that neither's rectangle, grown by 15 pixels in gctrl_worp_hit_chk, reaches the other's cell
 STAIR = (12, 4)		# a stair chip (3, attribute 23): the one cell from which the raised cells are stepped onto
 HIGH = ((11, 5), (12, 5), (11, 6), (12, 6))	# raised cells, height 2
 WARP = (13, 3)		# the warp to the second map
@@ -212,8 +212,8 @@ def step_script():
 
 
 def room_wall(x, y):
-	# The room's right and bottom walls (its left and top are the map's), but for the door.
-	return (x == ROOM[0] - 1 and y < ROOM[1] or y == ROOM[1] - 1 and x < ROOM[0]) and (x, y) != DOOR[0]
+	# The room's right and bottom walls (its left and top are the map's), but for the door's gap.
+	return (x == ROOM[0] - 1 and y < ROOM[1] or y == ROOM[1] - 1 and x < ROOM[0]) and (x, y) != (ROOM[0] - 1, DOOR[0][1])
 
 
 def added_chip(x, y):
