@@ -94,7 +94,8 @@ public class FieldJobTests
 	// talks (event 4). Its first message sets flag 1712 and adds 1 to variable 3100 by its control
 	// codes and asks a question; いいえ (the script reads the answer) ends the talk. After a step away,
 	// a second talk shows the second message by the flag, which adds 1 again and points the view at
-	// the character (%c(VCHAR=3), through map_stop_set).
+	// the character (%c(VCHAR=3), through map_stop_set), the room still drawn where taps land (no
+	// map_stop_err_ofx).
 	[Fact]
 	public void Talking_to_the_character_sets_its_flag_and_variable()
 	{
@@ -117,6 +118,7 @@ public class FieldJobTests
 		Assert.Contains("また会ったね。", host.Screen());
 		Assert.Equal(2, app.scr_hensu[3100]);
 		Assert.Equal(3, app.scr_hensu[291]);
+		Assert.Equal(0, app.map_stop_err_ofx);
 	}
 
 	// Past the opening the map script allows the message history: during the second message of a

@@ -2,11 +2,15 @@ using Xunit;
 
 public class WarpJobTests
 {
-	// Holds a key for a cell's walk; when the map script's step-count battle has begun, the auto
-	// command wins it and the result screen is tapped away (as example/warp.txt does).
-	static void Step(Host host, string key)
+	// Holds a key for a cell's walk.
+	static void Step(Host host, string key) => Walk(host, "hold " + key + " 4");
+
+	// Runs a walk's command (a held key or a tap) and 120 frames; when the map script's step-count
+	// battle has begun, the auto command wins it and the result screen is tapped away (as
+	// example/warp.txt does).
+	static void Walk(Host host, string command)
 	{
-		host.Run("hold " + key + " 4");
+		host.Run(command);
 		host.Run("frames 120");
 		if (host.App.gamPha == 34)
 		{
@@ -15,13 +19,32 @@ public class WarpJobTests
 		Assert.Equal(13, host.App.gamPha);
 	}
 
-	// From the start cell (4, 3) right through the room's door (9, 3) to (11, 3) outside the room.
+	static int[] Cell(Host host) => new int[] { host.App.gchr_x[host.App.plyIdx], host.App.gchr_y[host.App.plyIdx] };
+
+	// From the start cell (4, 3) right through the room's door (its in-map warp on (8, 3)) to (11, 3)
+	// outside the room, back by the left key (the warp on (10, 3)) onto (7, 3) and out again.
 	static Host ThroughTheDoor()
 	{
 		Host host = NewGameTests.NewGameToField();
-		for (int i = 0; i < 5; i++) Step(host, "RightArrow");
-		Assert.Equal(new[] { 11 * 60, 3 * 60 }, new int[] { host.App.gchr_x[host.App.plyIdx], host.App.gchr_y[host.App.plyIdx] });
+		for (int i = 0; i < 4; i++) Step(host, "RightArrow");
+		Assert.Equal(new[] { 11 * 60, 3 * 60 }, Cell(host));
+		Step(host, "LeftArrow");
+		Assert.Equal(new[] { 7 * 60, 3 * 60 }, Cell(host));
+		Step(host, "RightArrow");
+		Assert.Equal(new[] { 11 * 60, 3 * 60 }, Cell(host));
 		return host;
+	}
+
+	// A tap on the door's gap (9, 3) walks the player into the door and through it; from (11, 3), a
+	// tap on the gap, drawn at (360, 210) by the view that follows the player, takes it back to (7, 3).
+	[Fact]
+	public void A_tap_on_the_door_takes_the_player_through_it_from_either_side()
+	{
+		Host host = NewGameTests.NewGameToField();
+		Walk(host, "tap 750 290");
+		Assert.Equal(new[] { 11 * 60, 3 * 60 }, Cell(host));
+		Walk(host, "tap 360 210");
+		Assert.Equal(new[] { 7 * 60, 3 * 60 }, Cell(host));
 	}
 
 	// Outside the room the view is bounded by the whole map (30x20 cells) and follows the player;
@@ -49,14 +72,21 @@ public class WarpJobTests
 		Assert.Equal(new[] { 20, 0, 20 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.scr_hensu[260] });
 		Assert.Equal(new[] { 12 * 60, 3 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
 		Assert.Contains("最初のマップ", host.Screen());
-		foreach (string line in new[] { "frames 240", "tap 18 380", "frames 200", "tap 480 320", "frames 60", "back", "frames 30", "tap 636 352", "frames 5", "tap 636 352", "frames 120", "tap 762 431", "frames 5", "tap 762 431", "frames 5", "tap 762 431", "frames 60", "tap 98 189", "frames 30", "tap 480 460", "frames 30", "tap 660 363", "frames 30" }) host.Run(line);
+		// The map script's battle comes at once. Then up onto the ice: the fall puts the player back on
+		// (12, 3), the cell it came into the map on, where the view takes the whole map's scroll
+		// rectangle again and the player steps a cell on (down, the script's facing).
+		foreach (string line in new[] { "frames 240", "tap 18 380", "frames 200", "tap 480 320", "frames 60", "hold UpArrow 4", "frames 90" }) host.Run(line);
+		Assert.Equal(new[] { 12 * 60, 4 * 60 }, Cell(host));
+		Assert.Equal(30 * 60, app.scr_max_x);
+		foreach (string line in new[] { "back", "frames 30", "tap 636 352", "frames 5", "tap 636 352", "frames 120", "tap 762 431", "frames 5", "tap 762 431", "frames 5", "tap 762 431", "frames 60", "tap 98 189", "frames 30", "tap 480 460", "frames 30", "tap 660 363", "frames 30" }) host.Run(line);
 		Assert.Equal(new[] { 20, 1, 21 }, new int[] { app.scr_hensu[299], app.scr_hensu[300], app.scr_hensu[260] });
 		Assert.Contains("次のマップ１階", host.Screen());
 	}
 
 	// The ice cell (12, 2): walking up onto it from (12, 3), the player slides on onto the hole
 	// (12, 1) and falls: with no pit row for it (fall_area_tbl), the player is put back on the cell
-	// it came into the map on, (4, 3), in the room, and steps up from it.
+	// it came into the map on, (4, 3), in the room, and steps up from it. The fall reloads the map's
+	// characters; the door's warps are made again and take the player out of the room.
 	[Fact]
 	public void The_ice_slides_the_player_into_the_hole_and_the_fall_puts_it_back_in_the_room()
 	{
@@ -70,18 +100,32 @@ public class WarpJobTests
 		host.Run("frames 30");
 		Assert.Equal(new[] { 4 * 60, 2 * 60 }, new int[] { app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] });
 		Assert.Equal(10 * 60, app.scr_max_x);
+		foreach (string key in new[] { "DownArrow", "RightArrow", "RightArrow", "RightArrow", "RightArrow" }) Step(host, key);
+		Assert.Equal(new[] { 11 * 60, 3 * 60 }, Cell(host));
 	}
 
 	// The web on (11, 2) (a placeholder cobweb_tbl row): a key held four frames walks a whole cell
 	// (as onto the web from (11, 3)), but while the player's feet are in the web (cobweb_speed_down_chk)
 	// a third of it: the walk on up out of it goes 20 pixels.
 	[Fact]
-	public void The_web_slows_the_player_walking_out_of_it()
+	public void The_web_slows_the_player_walking_out_of_it_and_a_tap_on_the_hole_beyond_takes_it_in()
 	{
 		Host host = ThroughTheDoor();
 		gameSystem.GameLib app = host.App;
 		Step(host, "UpArrow");
 		host.Run("hold UpArrow 4");
 		Assert.Equal(2 * 60 - 20, app.gchr_y[app.plyIdx]);
+		// On up to (11, 1), then right: the walk stops short of the hole (12, 1), two corners of the
+		// player's box on it. A tap on the hole (the second: the first brings the step-count battle)
+		// takes the player into it (talk_chk reads chr_ver_chk_tbl): the fall puts it back in the room on
+		// (4, 3), and it steps a cell on.
+		host.Run("hold UpArrow 8");
+		Step(host, "RightArrow");
+		Assert.Equal(new[] { 12 * 60 - 45, 60 }, Cell(host));
+		Walk(host, "tap 525 90");
+		host.Run("tap 525 90");
+		host.Run("frames 120");
+		Assert.Equal(new[] { 5 * 60, 3 * 60 }, Cell(host));
+		Assert.Equal(10 * 60, app.scr_max_x);
 	}
 }
