@@ -784,7 +784,7 @@ public partial class gameSystem
 		// Old, object, current and spawn positions all receive the same snapped value as a short.
 		app.gchr_old_x[ num ] = app.gchr_object_x[ num ] = app.gchr_x[ num ] = app.gchr_make_x[ num ] = (short)x;
 		app.gchr_old_y[ num ] = app.gchr_object_y[ num ] = app.gchr_y[ num ] = app.gchr_make_y[ num ] = (short)y;
-		// chara_worp picked the view's scroll rectangle at the first place; pick it again here.
+		// chara_worp picked the view's scroll rectangle at the first place; a move to worpPosX/Y needs it again.
 		if( num == app.scr_hensu[ 3701 ] ) {
 			gctrl_char_view_change( app, num );
 		}
