@@ -330,6 +330,11 @@ public partial class gameSystem
 		}
 		if (living_chr_get(app, 1) == 0)
 		{
+			// the last action's damage: no next actor's btl_data_ini takes it into the record
+			if (app.keep_act_chr_idx < app.btl_ply_max && app.btl_high_total_dam2 < app.btl_total_dam2)
+			{
+				app.btl_high_total_dam2 = app.btl_total_dam2;
+			}
 			app.btl_end_flg = app.result_start_flg = true;
 			btl_msg_log_clear(app);
 			get_skill_tbl_clear(app);
@@ -406,6 +411,7 @@ public partial class gameSystem
 	void btl_emy_act_set(GameLib app)
 	{
 		app.startbtlaniTime = 0;
+		btl_target_reset(app);
 		emy_action_chk(app, app.btl_act_que_tbl[0], 0);
 		if (app.btl_pha == 4 && app.btl_effect == 20)
 		{
