@@ -29,8 +29,8 @@ public partial class gameSystem {
 	private short[][]	monster_skill_tbl					= { new short[] {4, -120, -120, -120, -120} };	// placeholder: skill table 0: skill 4, the other four slots empty (-120)
 	private short[][]	monster_stat_tbl						= { new short[] {10, 0, 56, 5, 1, 5, 12, 3, 2} };	// placeholder: level 1 bases (HP, SP, atk, def, mat, mdef, agi, exp, gold)
 	private int[][]	ran_dam_draw_wait					= {};
-	private int[][]	ran_efe_draw_tbl						= {};
-	private int[][]	ran_end_efe_draw_tbl					= {};
+	private int[][]	ran_efe_draw_tbl						= { new int[] {1, 104, 0, 1}, new int[] {2, 104, 0, 1}, new int[] {3, 104, 0, 1}, new int[] {4, 104, 0, 1} };	// placeholder: skills 1-4 (the three skills, the monster's) play the attack's effect 104, no wait offset, mode 1 (frames)
+	private int[][]	ran_end_efe_draw_tbl					= { new int[] {1, 101, 0, 1}, new int[] {2, 101, 0, 1}, new int[] {3, 101, 0, 1}, new int[] {4, 101, 0, 1} };	// placeholder: skills 1-4 end with the hit's effect 101 on their last hit
 
     /// <summary>
     /// 技演出のリクエスト
@@ -38,16 +38,24 @@ public partial class gameSystem {
     /// <param name="app">App.</param>
     private void skl_ran_efe_req(GameLib app, int wait, int tag, int atk_num, int max_atk_num) {
 
+        // The actor at the head of the action queue; its position and the target's are passed
+        // as the two vectors of every effect request below. Its model, place, size and clip, which
+        // the effect scripts read, are set as btl_nor_atk_efe_set does for the attack.
+        int idx = app.btl_act_que_tbl[0];
+        now_act_ply_obj_idx = (byte)(idx < app.btl_ply_max ? app.scr_hensu[269 + idx] : 9 + idx - app.btl_ply_max);
+        now_act_ply_obj = GSYS.cobj_data_obj[now_act_ply_obj_idx];
+        if (now_act_ply_obj != null) {
+            now_act_ply_pos = now_act_ply_obj.transform.position;
+            now_act_ply_scale = now_act_ply_obj.transform.localScale;
+            now_ply_motion_name = GSYS.cobj_ply_motion_name[now_act_ply_obj_idx];
+        }
+
         // Effects are requested only when auto battle is off and sys_save[KEY_DIR_8] is 1;
-        // otherwise the method does nothing and effect_set_flg is left as it was.
+        // otherwise no effect is requested and effect_set_flg is left as it was.
         if (!app.btl_auto_flg && (app.sys_save[KEY_DIR_8]) == 1) {
 
             int i, max;
             float x;
-
-            // The actor at the head of the action queue; its position and the target's are passed
-            // as the two vectors of every effect request below.
-            int idx = app.btl_act_que_tbl[0];
 
             // Scale stays 1.0 for skill indices 108 to 172 and is replaced by btl_efe_size_get for
             // all others.
