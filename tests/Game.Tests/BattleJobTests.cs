@@ -105,18 +105,22 @@ public class BattleJobTests
 		return host;
 	}
 
-	// The monster's gauge starts further from its turn than the party member's; defending lets it
-	// fill: it attacks the party member (btl_effect 20), and the hit, halved by the guard, is taken
-	// when the action ends.
+	// The monster's gauge starts further from its turn than the party member's; defending, after
+	// 回復の術 on the member (Skill, right-hand column fourth), lets it fill: it attacks the party
+	// member (btl_effect 20), the skill's target gone from the table, and its one hit, halved by the
+	// guard, is taken when the action ends.
 	[Fact]
 	public void The_monster_attacks_on_its_turn_and_its_damage_is_taken()
 	{
 		Host host = InBattle();
 		gameSystem.GameLib app = host.App;
+		foreach (string line in new[] { "tap 900 366", "frames 30", "tap 542 226", "frames 10", "tap 542 226", "frames 10", "tap 890 509" }) host.Run(line);
+		FramesUntil(host, -1, 600, () => app.btl_pha == 2 && app.skillIdxSta == 0);
 		for (int i = 0; i < 5 && app.btl_pha == 2; i++) Defend(host, true);
 		Assert.Equal(4, app.btl_pha);
 		Assert.Equal(20, app.btl_effect);
 		Assert.Equal(0, app.Attack_Target);
+		Assert.Equal(1, app.tag_set_idx_max);
 		int hp = app.btl_chr_hp[0];
 		FramesUntil(host, -1, 300, () => app.btl_pha == 2);
 		Assert.Equal(2, app.btl_pha);
@@ -259,6 +263,8 @@ public class BattleJobTests
 			FramesUntil(host, -1, 600, () => app.btl_pha == 19);
 			// Record 1103 (damage dealt) takes the one hit once, not on every frame it is shown.
 			Assert.Equal(app.btl_damage_max, app.scr_hensu[1103]);
+			// The result's 1行動最大与ダメージ: the one action's damage.
+			Assert.Equal(app.btl_damage_max, app.btl_high_total_dam2);
 			for (int i = 0; i < 10 && app.gamPha == 34; i++)
 			{
 				host.Run("tap 480 320");
