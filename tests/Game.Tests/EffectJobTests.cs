@@ -92,4 +92,23 @@ public class EffectJobTests
 		foreach (string line in new[] { "tap 480 320", "frames 60", "tap 480 320", "frames 120" }) host.Run(line);
 		Assert.Equal(13, app.gamPha);
 	}
+
+	// 攻撃の術 (Skill, right-hand column fourth; the enemy) in the visible enemy's battle, with the
+	// battle effects setting on (sys_save[22], which the options' full reset sets): its table effect
+	// (104) takes the acting party member to the monster and swells it as the attack does, and the
+	// enemy's end that follows plays its clip.
+	[Fact]
+	public void A_skill_plays_its_effect_with_the_acting_member()
+	{
+		Host host = NewGameTests.NewGameToField();
+		gameSystem.GameLib app = host.App;
+		app.sys_save[22] = 1;
+		host.Run("tap 450 170");
+		for (int i = 0; i < 600 && !(app.gamPha == 34 && app.btl_pha == 2); i++) host.Run("frames 1");
+		foreach (string line in new[] { "frames 5", "tap 900 366", "frames 30", "tap 200 226", "frames 10", "tap 200 226", "frames 10", "tap 788 462", "frames 10", "tap 788 462" }) host.Run(line);
+		Seen ply = Watch(host, () => app.btl_pha == 19);
+		Assert.Equal(19, app.btl_pha);
+		Assert.Equal("cha00(Clone)", ply.actor.name);
+		Assert.True(ply.moved && ply.swelled && ply.clip);
+	}
 }
