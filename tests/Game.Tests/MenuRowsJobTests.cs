@@ -1,7 +1,7 @@
 using Xunit;
 
 // Field menu paths that read the question and label rows: formation and tactics (slot 7),
-// Equipment's 最強装備, and System → タイトルに戻る.
+// Equipment's 最強装備, System → Options' デフォルトに戻す and System → タイトルに戻る.
 public class MenuRowsJobTests
 {
 	static void Do(Host host, params string[] lines)
@@ -41,6 +41,21 @@ public class MenuRowsJobTests
 		Assert.Equal(100, app.scr_hensu[514]);
 		Do(host, "tap 480 320");
 		Assert.Equal(32 | 16, app.mnuFlg);
+	}
+
+	// System → Options: デフォルトに戻す's 実行 (a tap selects, a second asks its question, row 8),
+	// はい sets the volumes back to BGM 40 and effects 60, and the rows show them.
+	[Fact]
+	public void Options_back_to_defaults_asks_and_sets_the_volumes()
+	{
+		Host host = NewGameTests.NewGameToField();
+		gameSystem.GameLib app = host.App;
+		Do(host, "press Menu", "tap 338 277", "tap 578 219", "tap 660 461", "tap 660 461");
+		Assert.Contains("音量を初期値に戻しますか？", host.Screen());
+		Do(host, "tap 636 352");
+		Assert.Equal(new sbyte[] { 40, 60 }, new[] { app.sys_save[2], app.sys_save[26] });
+		Assert.Contains("902,244 ４０", host.Screen());
+		Assert.Contains("902,346 ６０", host.Screen());
 	}
 
 	// System (slot 8) → タイトルに戻る (its fifth entry), はい: the title menu.
