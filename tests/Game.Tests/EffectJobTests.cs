@@ -94,7 +94,7 @@ public class EffectJobTests
 	}
 
 	// 攻撃の術 (Skill, right-hand column fourth; the enemy) in the visible enemy's battle, with the
-	// battle effects setting on (sys_save[22], which the options' full reset sets): its table effect
+	// battle effects setting on (Options' last page, its second row: sys_save[22]): its table effect
 	// (104) takes the acting party member to the monster and swells it as the attack does, and the
 	// enemy's end that follows plays its clip.
 	[Fact]
@@ -102,7 +102,8 @@ public class EffectJobTests
 	{
 		Host host = NewGameTests.NewGameToField();
 		gameSystem.GameLib app = host.App;
-		app.sys_save[22] = 1;
+		foreach (string line in new[] { "press Menu", "tap 338 277", "tap 578 219", "tap 920 320", "tap 920 320", "tap 653 308", "tap 653 308", "back", "back", "back" }) { host.Run(line); host.Run("frames 30"); }
+		Assert.Equal(1, app.sys_save[22]);
 		host.Run("tap 450 170");
 		for (int i = 0; i < 600 && !(app.gamPha == 34 && app.btl_pha == 2); i++) host.Run("frames 1");
 		foreach (string line in new[] { "frames 5", "tap 900 366", "frames 30", "tap 200 226", "frames 10", "tap 200 226", "frames 10", "tap 788 462", "frames 10", "tap 788 462" }) host.Run(line);
