@@ -12,7 +12,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int[][]	ply_act_ach_tbl						= {};
+	private int[][]	ply_act_ach_tbl						= {new int[] {-6, -3, 0, 3, 6}, new int[] {-6, -3, -1, 1, 3, 6}, new int[] {-6, -3, -1, 0, 1, 3, 6}, new int[] {-6, -4, -2, -1, 1, 2, 4, 6}};	// placeholder: [row by ply_act_ach_max 4-7][step] the hop's vertical offset per call, up then down
 	/// <summary>
 	/// Advances character num's current action by one step. It returns 1 when num is skipped and 2
 	/// when the landing spot starts a script event; otherwise it returns 0. When a throw or hop

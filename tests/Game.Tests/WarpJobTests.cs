@@ -83,6 +83,26 @@ public class WarpJobTests
 		Assert.Contains("次のマップ１階", host.Screen());
 	}
 
+	// The raised cells (11-12, 5-6, height 2): from the stair (12, 4) the player steps down onto (12, 5);
+	// the right key off their side hops it down onto (13, 5) (ply_act_go's hop by ply_act_ach_tbl), and it
+	// walks on (the step count cleared before each step, so no battle on the way).
+	[Fact]
+	public void The_player_steps_onto_the_raised_cells_from_the_stair_and_hops_off_their_side()
+	{
+		Host host = ThroughTheDoor();
+		void StepOn(string key)
+		{
+			host.App.scr_hensu[1097] = 0;
+			Step(host, key);
+		}
+		foreach (string key in new[] { "RightArrow", "DownArrow", "DownArrow" }) StepOn(key);
+		Assert.Equal(new[] { 12 * 60, 5 * 60 }, Cell(host));
+		StepOn("RightArrow");
+		Assert.Equal(new[] { 13 * 60, 5 * 60 }, Cell(host));
+		StepOn("RightArrow");
+		Assert.Equal(new[] { 14 * 60, 5 * 60 }, Cell(host));
+	}
+
 	// The ice cell (12, 2): walking up onto it from (12, 3), the player slides on onto the hole
 	// (12, 1) and falls: with no pit row for it (fall_area_tbl), the player is put back on the cell
 	// it came into the map on, (4, 3), in the room, and steps up from it. The fall reloads the map's
