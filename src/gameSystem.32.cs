@@ -610,7 +610,10 @@ public partial class gameSystem
 			else
 			{
 				// An enemy emy_pop_kill took off comes back once its count has run out and a cell is free (nothing called emy_repop).
+				// emy_pos_data_set borrows scr_hensu[317] and leaves it -1: a battle asked for keeps its group.
+				short btl_group = app.scr_hensu[317];
 				emy_repop(app, i);
+				app.scr_hensu[317] = btl_group;
 			}
 		}
 	}

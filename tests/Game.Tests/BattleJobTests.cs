@@ -18,17 +18,23 @@ public class BattleJobTests
 	// and back leads through the battle setup (32, 49, 33, 52, 75, 76, 77) into the battle, 34, where
 	// the attack command and a target start the attack. Its effects play out and end, the hit kills
 	// the enemy, and after the result screen the battle goes back to the field (47, 37, 71, 13).
+	// The map's visible enemy (slot 0), taken off as when beaten, comes back between the script's
+	// message asking for the battle (scr_hensu[317] = 0) and the battle's start, which keeps group 0.
 	[Fact]
 	public void An_encounter_on_the_first_map_starts_a_battle_and_the_attack_command_attacks()
 	{
 		Host host = NewGameToField();
 		gameSystem.GameLib app = host.App;
 		Assert.Equal(13, app.gamPha);
+		G.Call(host.Game, "emy_pop_kill", app, 0);
 		host.Run("tap 630 290");
 		host.Run("frames 60");
 		Assert.Equal(13, app.gamPha);
 		host.Run("tap 450 290");
+		FramesUntil(host, -1, 300, () => app.scr_hensu[317] == 0);
+		app.emy_repop_time[0] = 1;
 		FramesUntil(host, 34, 300);
+		Assert.Equal(1, app.emy_active[0]);
 		Assert.Equal(34, app.gamPha);
 		Assert.Equal(0, app.scr_hensu[317]);
 		// One party member and one enemy.
