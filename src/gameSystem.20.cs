@@ -309,6 +309,10 @@ public partial class gameSystem{
 				                                app.plyIdx,
 				                                app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx],
 				                                app.gchr_move_muki[app.plyIdx], 0); // 話しかけ改め
+				// A warp under the player is not held back: the event came before the step that would have taken it, so the next step does.
+				if (app.bk_talk_id == app.worp_chr_idx) {
+					app.bk_talk_id= -1;
+				}
 				//voice
 				app.scr_voice_req_flg= 0;
 				app.scr_tbox_msg_flg= 0;

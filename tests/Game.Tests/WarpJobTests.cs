@@ -35,6 +35,33 @@ public class WarpJobTests
 		return host;
 	}
 
+	// A tap walks the player to (7, 3) (the step count cleared first, so no battle on the way). The map
+	// script's step-count battle (its count, scr_hensu[1097], set to come three key frames on) stops
+	// the player at x 465, inside the door's warp on (8, 3), before that warp is taken. After it, the
+	// right key takes the player through the door to (11, 3); back on (7, 3), after the same battle the
+	// left key walks it back into the room.
+	[Fact]
+	public void After_a_battle_in_the_door_the_next_step_takes_it_through_or_back()
+	{
+		Host host = NewGameTests.NewGameToField();
+		void BattleInTheDoor()
+		{
+			Assert.Equal(new[] { 7 * 60, 3 * 60 }, Cell(host));
+			host.App.scr_hensu[1097] = 8;
+			Walk(host, "hold RightArrow 4");
+			Assert.Equal(new[] { 465, 3 * 60 }, Cell(host));
+		}
+		host.App.scr_hensu[1097] = 0;
+		Walk(host, "tap 630 290");
+		BattleInTheDoor();
+		Step(host, "RightArrow");
+		Assert.Equal(new[] { 11 * 60, 3 * 60 }, Cell(host));
+		Step(host, "LeftArrow");
+		BattleInTheDoor();
+		Step(host, "LeftArrow");
+		Assert.Equal(new[] { 405, 3 * 60 }, Cell(host));
+	}
+
 	// A tap on the door's gap (9, 3) walks the player into the door and through it; from (11, 3), a
 	// tap on the gap, drawn at (360, 210) by the view that follows the player, takes it back to (7, 3).
 	[Fact]
