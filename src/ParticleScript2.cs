@@ -199,7 +199,8 @@ public class ParticleScript2 : MonoBehaviour {
 		//基の情報の追加を行っている
 		
 		//プレハブオブジェクトの作成
-		GameObject obj = (GameObject)GameObject.Instantiate( Resources.Load( fname ) );
+		Object res = Resources.Load( fname );
+		GameObject obj = ( res != null ) ? (GameObject)GameObject.Instantiate( res ) : null;
 		
 		// Static props play silently; vol is reused below for SeWait and for every AudioSource.
 		if( mo_flg == false ) vol = 0.0f;
