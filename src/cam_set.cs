@@ -174,7 +174,7 @@ public class cam_set : MonoBehaviour
 							Glb.Wk.game_system.field_of_view = c_dat[i].camFov;
 							now_cam_obj.GetComponent<Camera>().fieldOfView = Glb.Wk.game_system.field_of_view;
 						}
-						if(kp_fov != now_fov){
+						else if(kp_fov != now_fov){
 							Glb.Wk.game_system.field_of_view = kp_fov;
 						}
 						end_flg[i] = true;
