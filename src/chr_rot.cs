@@ -74,7 +74,7 @@ public class chr_rot : MonoBehaviour {
 						}
 						fset_flg[i] = true;
 					}
-					time = (act_time - r_dat[i].wait) / r_dat[i].time;
+					time = (r_dat[i].time == 0) ? 1 : (act_time - r_dat[i].wait) / r_dat[i].time;
 					if(time >= 1){
 						time = 1;
 						kp_act_obj.transform.rotation = kp_qua;
