@@ -968,6 +968,7 @@ public partial class gameSystem{
 									} else if( get_max == 68 ) {
 										// スキル値ダウン
 										if( app.scr_hensu[800 + i] > 0 ){
+											app.scr_hensu[800 + i] = 0 ;
 											app.cptDrw |= 0x02 ;
 											snd_req_sub( app, KEY_DIR_17, 1 ) ;
 											get_hp = 1 ;
