@@ -25,8 +25,8 @@ public partial class gameSystem
         int wep_idx = -1;
         int cnt;
         int flg_base;
-        // item_no keeps the number as passed, while num may be replaced below and rebased into a
-        // flag offset.
+        // item_no holds the item number, taken again below if num is replaced, while num may be
+        // rebased into a flag offset.
         int item_no = num;
         int j;
         int result = 1;
@@ -43,6 +43,7 @@ public partial class gameSystem
             if (num == 0)
             {
                 num = app.scr_hensu[302];
+                item_no = num;
                 app.scr_hensu[302] = 0;
             }
         }
@@ -567,7 +568,7 @@ public partial class gameSystem
                         _fillRect(ox + val, i * KEY_DIR_6 + KEY_DIR_SC_UP, KEY_DIR_10, 3);
                         _fillRect(ox + val, i * KEY_DIR_6 + KEY_DIR_1, KEY_DIR_2, 3);
                         _fillRect(ox + val, i * KEY_DIR_6 + KEY_DIR_4, 8, 2);
-                        _fillRect((int)app.efe_draw_slide_x[i], ox + i * KEY_DIR_6, 8 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] / KEY_DIR_18, KEY_DIR_6);
+                        _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, 8 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] / KEY_DIR_18, KEY_DIR_6);
                         i++;
                     }
                     break;
@@ -684,7 +685,7 @@ public partial class gameSystem
                     // Each border thickness is its efe_para_fix rate times the frame count,
                     // divided by 4096f. The rectangles are drawn top, bottom, left, right.
                     _fillRect(ox, oy, width, (int)(app.efe_para_fix[0] * val / 4096f));
-                    _fillRect(ox, height - i, width, i);
+                    _fillRect(ox, oy + height - i, width, i);
                     _fillRect(ox, oy, (int)(app.efe_para_fix[2] * val / 4096f), height);
                     _fillRect(ox + (width - len), oy, len, height);
                     break;
@@ -779,15 +780,15 @@ public partial class gameSystem
                     {
                         if (i < KEY_DIR_2)
                         {
-                            _fillRect((int)app.efe_draw_slide_x[i], ox + i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
-                            _fillRect((int)app.efe_draw_slide_x[i], ox + i * KEY_DIR_6 + 7, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect((int)app.efe_draw_slide_x[i], ox + i * KEY_DIR_6 + 14, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 7, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 14, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
                         }
                         else
                         {
-                            _fillRect((int)app.efe_draw_slide_x[i], ox + i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
-                            _fillRect((int)app.efe_draw_slide_x[i], ox + i * KEY_DIR_6 + 6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect((int)app.efe_draw_slide_x[i], ox + i * KEY_DIR_6 + KEY_DIR_SC_DN, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + KEY_DIR_SC_DN, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
                         }
                         i += 2;
                     }
