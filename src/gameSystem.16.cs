@@ -105,7 +105,10 @@ public partial class gameSystem
 			}
 			else
 			{
-				drawString_sub(app, seisoku_point_name[app.monster_dat_tbl[0][5]], 480, 65, 9);
+				if (app.monster_dat_tbl[0][5] != -1)
+				{
+					drawString_sub(app, seisoku_point_name[app.monster_dat_tbl[0][5]], 480, 65, 9);
+				}
 			}
 		}
 		__setColor(app, 0xf1e1c7);//色をセット
