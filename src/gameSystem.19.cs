@@ -393,7 +393,7 @@ public partial class gameSystem
                         {
                             int num7 = (int)get_byte_code(app, idx + 3);
                             num7 >>= 4;
-                            if (num13 != 0 || num7 == 13)
+                            if (num13 == 0 || num7 == 13)
                             {
                                 switch (num7)
                                 {
@@ -872,6 +872,7 @@ public partial class gameSystem
 			{
 				num2 = 1;
 				int num1 = 0;
+				n_data.Length = 0;
 				// Collects digits (48..57) after the marker; num2 ends at the first non-digit.
 				do
 				{
