@@ -232,7 +232,7 @@ public partial class gameSystem
 	private int getScrSelWakuW()
 	{
 		// 最高値は籠の左端
-		int width = screen_width;
+		int width = screen_width - screen_ofx - getScrSelWakuX();
 		
 		// 1
 		if(workSetumeiWinCtrl!=null && workSetumeiWinCtrl.Length>=2)
