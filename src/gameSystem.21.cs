@@ -649,7 +649,7 @@ public partial class gameSystem
 							if ( touch_flg || n != 0 || ( app.joyTrg & _KEY_DIR_SELECT ) != 0 || ( app.kaiwa_sel_flg != 0 && app.kaiwa_time >= ( 60 * 4 + 30 ) ) ) {
 								bool sel_hold = false;
 								// A key confirm in plate states 0 to 2 only plays the sound, and
-								// for a direct key or select it starts the cool-down. sel_hold
+								// for a direct key, select or a timed choice it starts the cool-down. sel_hold
 								// keeps the choice open until the cool-down gives n 2 and the
 								// commit runs.
 								if ( n != 2 && ( ! touch_flg ) ) {
@@ -659,7 +659,7 @@ public partial class gameSystem
 										} else {
 											snd_req_sub( app , KEY_DIR_9 , 1 );
 										}
-										if ( n != 0 || ( app.joyTrg & _KEY_DIR_SELECT ) != 0 ) {
+										if ( n != 0 || ( app.joyTrg & _KEY_DIR_SELECT ) != 0 || app.kaiwa_sel_flg != 0 ) {
 											app.scr_msg_sel_wait = KEY_DIR_1;
 										}
 										sel_hold = true;
@@ -923,7 +923,9 @@ public partial class gameSystem
 								s2 = 0;	// 不正な値は 0 にしておく
 							}
 						}
-						app.scr_hensu[ s1 ] = (short)s2;
+						if ( s1 >= 0 ) {
+							app.scr_hensu[ s1 ] = (short)s2;
+						}
 						// Variable 278 runs the event check: 0 resets 275 to 9999 and sets the map
 						// event's flag if allowed, 1 runs the full check, 2 reruns the stored
 						// event.
