@@ -43,7 +43,7 @@ public partial class gameSystem
 			}
 			// With rmax 1 the only possible draw is 0, so excluding 0 would loop forever; -1 can
 			// never be drawn.
-			if (rmax == 1 && rnot == 0) {
+			if (rmax == 1 && (rnot == 0 || rnot == -2)) {
 				rnot = -1;
 			}
 			// -2 means "exclude the value already stored". For a flag, the sbyte cast and the 0xFF
