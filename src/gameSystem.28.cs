@@ -791,6 +791,7 @@ public partial class gameSystem
                                 // Category 1 copies gatya_seed_item_tbl into blocks of 7 slots:
                                 // each row i of block k fills one block, have_item_list_max counts
                                 // the blocks, and ofs moves to the start of the next block.
+                                ofs = 0;
                                 for (k = 0; k < gatya_seed_item_tbl[app.selOpt].Length; k++)
                                 {
                                     point = 0;
