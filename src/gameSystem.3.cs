@@ -352,7 +352,7 @@ public partial class gameSystem {
 		for (int x = sx; x < ey; x++) {
 			int px32 = offy;
 			for (int y = sy; y < ey2; y++) {
-				if ((app.map_ex_data[x][y] & 63) != 255) {
+				if ((app.map_ex_data[x][y] & 255) != 255) {
 					// The low 6 bits of an overlay cell pick a pattern numbered from 1299 upward.
 					// For example, a value of 5 gives pattern 1304, whose four all_ptn entries
 					// start at 5216.
@@ -434,7 +434,7 @@ public partial class gameSystem {
 					ox = app.scr_ofs_x - (app.scr_x % app.map_cel_size) + app.map_write_ofx + app.map_stop_err_ofx;
 					oy = app.scr_ofs_y - (app.scr_y % app.map_cel_size) + app.map_write_ofy;
 					if (ox > 0) {
-						_fillRect(0, oy, ox, 240);
+						_fillRect(0, oy, ox, 640);
 					}
 				}
 			}
