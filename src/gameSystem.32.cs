@@ -328,7 +328,7 @@ public partial class gameSystem
 			g = srnd(app) % app.shop_price_list[kind_base];
 			g += kind_base * 100;
 			ret = app.shop_buy_num_list[g];
-			for (l = g; l < app.shop_price_list[kind_base] - 1; l++)
+			for (l = g; l < kind_base * 100 + app.shop_price_list[kind_base] - 1; l++)
 			{
 				app.shop_buy_num_list[l] = app.shop_buy_num_list[l + 1];
 			}
