@@ -901,7 +901,7 @@ public partial class gameSystem
                             {
                                 dist_x *= -1;
                             }
-                            app.scr_x = (int)((app.scr_x + dist_x) + app.add_scr_y_work);
+                            app.scr_x = (int)((app.scr_x + dist_x) + app.add_scr_x_work);
                         }
                         if (((dist_y + app.add_scr_y_work)) <= step_max)
                         {
