@@ -117,9 +117,9 @@ public partial class gameSystem {
         short	new_x, new_y;
         short	msc;
         short	chk_rx, chk_ry, chk_cx, chk_cy, chk_nx, chk_ny;
-        // Keeps the caller's code unchanged, because code itself is later replaced by the previous
-        // move or folded from a diagonal to a horizontal facing. The original value still indexes
-        // nuru_chk_tbl and feeds the hit tests.
+        // Keeps the direction code apart from code, because code is later folded from a diagonal
+        // to a horizontal facing; a negative code is first resolved to the previous move. This
+        // value indexes nuru_chk_tbl and feeds the hit tests.
         sbyte	msc_ori = code;
         sbyte	bnd_muki;
         int		adx = 0;
@@ -152,6 +152,7 @@ public partial class gameSystem {
                 speed = 0;
             }
             code = app.gchr_old_move[num]; 
+            msc_ori = code;
         }
         app.gchr_spd[num] = (short)speed;
         app.gchr_move_muki[num] = (sbyte)(code & 0x0F);
