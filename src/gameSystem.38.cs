@@ -118,7 +118,7 @@ public partial class gameSystem
                 md = speed * 65536;
             }
 
-            if (app.chg_key_flg == 0 && !((app.ply_efe_num >= 3 || app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0))
+            if (app.chg_key_flg == 0 && !((app.ply_efe_num >= 3 && app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0))
             {
                 // When both axes still have distance left, the step is multiplied by 49152 and
                 // divided by _KEY_DIR_2 in 64 bits, since the 65536-scaled step times 49152 can
