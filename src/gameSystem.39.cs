@@ -47,8 +47,8 @@ public partial class gameSystem
 			posIdx = 0;
 		}
 		endFlg = 0;
-		// Each branch treats a count above 40 as finished, so an action that never reaches its
-		// target still ends. The count is raised even when one of the checks below then skips num.
+		// Every branch but walk actions 2 and 3 treats a count above 40 as finished, so an action
+		// that never reaches its target still ends. The count is raised even when one of the checks below then skips num.
 		app.ply_act_time_out++;
 		// Only characters above 2 are frozen by bit 0x10; character 2 still moves.
 		if ((num > 2) && ((app.scr_hensu [3700] & 0x10) != 0)) {
@@ -111,9 +111,9 @@ public partial class gameSystem
 				if (footY < app.ply_act_mov_pos [posIdx + 1] - 8 || footY > app.ply_act_mov_pos [posIdx + 1] + 8) {
 					app.gchr_y [num] = app.gchr_object_y [num] += (short)(app.gchr_spd_y [num] / 32);
 					if (app.gchr_spd_y [num] / 32 == 0) {
-						// A vertical speed below 32 sets gchr_y from half the height, unlike the
-						// snap above, which uses the full height minus one.
-						app.gchr_y [num] = (short)(app.ply_act_mov_pos [posIdx + 1] - app.gchr_atr_size_y [num] / 2);
+						// A vertical speed below 32 sets gchr_y from the full height minus one,
+						// like the snap above.
+						app.gchr_y [num] = (short)(app.ply_act_mov_pos [posIdx + 1] - (app.gchr_atr_size_y [num] - 1));
 					}
 					if (num < 2) {
 						app.ply_fmov_y [num] = (app.gchr_y [num] << 16);
