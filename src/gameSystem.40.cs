@@ -362,7 +362,7 @@ int talk_chk_sub(GameLib app,int num,short x,short y,sbyte vec,int mode,int not_
             app.worp_ret = -1;
             // Mode 0, or a tile with bit 0x2000 set, uses gctrl_chr_idx_search. Other modes use
             // chr_hit_chk_sub with not_chk as the excluded index.
-            if(mode == 0 || (app.map_data[mapX][mapY] & 0xfff & 0x2000) != 0)
+            if(mode == 0 || (app.map_data[mapX][mapY] & 0x2000) != 0)
             {
                 // Bit 7 is passed together with the saved button bit and the mode.
                 hit = gctrl_chr_idx_search(app,num,(short)datX,(short)datY,(1<<7) | saveHit | mode);	// 自分以外
@@ -391,7 +391,7 @@ int talk_chk_sub(GameLib app,int num,short x,short y,sbyte vec,int mode,int not_
                         }
                     }
                 }
-            }else if((hit = chr_hit_chk_sub(app, num, (short)datX, (short)datY, 0, 0, not_chk)) > 0)
+            }else if((hit = chr_hit_chk_sub(app, num, (short)datX, (short)datY, 0, 0, not_chk)) >= 0)
             {
                 // Same recording as above, for characters found by chr_hit_chk_sub.
                 check = 1;
