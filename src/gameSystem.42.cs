@@ -283,11 +283,11 @@ public partial class gameSystem
       {
         if (app.gchr_y[k] < app.sikake_chk_y[i])
         {
-          app.gchr_y[k] = app.gchr_object_y[k]++;
+          app.gchr_y[k] = ++app.gchr_object_y[k];
         }
         else
         {
-          app.gchr_y[k] = app.gchr_object_y[k]--;
+          app.gchr_y[k] = --app.gchr_object_y[k];
         }
       }
     }
