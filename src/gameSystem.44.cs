@@ -156,6 +156,7 @@ public partial class gameSystem {
 			// and already reports true.
 			if(soubi_status_chk(app, app.plyIdx, 53248) == 0) {
 				spike_time = 0;
+				app.spike_time = spike_time;
 			} else {
 					spike_time--;
 					app.spike_time = spike_time;
@@ -783,19 +784,19 @@ public partial class gameSystem {
 				app.scr_flg[17] = 0;
 			}
 
-			for(num = (app.eveChrCnt - 1);num >= 0;num--) {
+			for(int i = (app.eveChrCnt - 1);i >= 0;i--) {
 
 				// Type-1 characters with flag bit 1 go back to where they were made, unless
 				// scr_flg[15] is set.
-				if((app.gchr_char_type[num] == 1) && (app.scr_flg[15] == 0) && ((app.gchr_flg[num] & 0x0001) != 0)) {
-					app.gchr_x[num] = app.gchr_object_x[num] = app.gchr_make_x[num];
-					app.gchr_y[num] = app.gchr_object_y[num] = app.gchr_make_y[num];
-					chr_height_set(app, num);
+				if((app.gchr_char_type[i] == 1) && (app.scr_flg[15] == 0) && ((app.gchr_flg[i] & 0x0001) != 0)) {
+					app.gchr_x[i] = app.gchr_object_x[i] = app.gchr_make_x[i];
+					app.gchr_y[i] = app.gchr_object_y[i] = app.gchr_make_y[i];
+					chr_height_set(app, i);
 				}
 			}
 
-			for(num = 0;num < 1;num++) {
-				app.tama_flg[num] = 0;
+			for(int i = 0;i < 1;i++) {
+				app.tama_flg[i] = 0;
 			}
 		}
 
