@@ -1130,7 +1130,10 @@ public partial class gameSystem {
                         for (i_cnt4 = 0; i_cnt4 < max_work.GetLength(0); i_cnt4++) {
                             // Each pair goes into the first slot that holds the same item with a
                             // lower count, or else into the first empty (-1) slot, so a slot keeps
-                            // the highest count seen for it.
+                            // the highest count seen for it. A slot that already holds the item with
+                            // an equal or higher count ends the search.
+                            if (max_work[i_cnt4, 0] == gatya_seed_item_tbl[mode][i_cnt][i_cnt2][i_cnt3]
+                            && max_work[i_cnt4, 1] >= gatya_seed_item_tbl[mode][i_cnt][i_cnt2][i_cnt3 + 1]) break;
                             if (max_work[i_cnt4, 0] == gatya_seed_item_tbl[mode][i_cnt][i_cnt2][i_cnt3]
                             && max_work[i_cnt4, 1] < gatya_seed_item_tbl[mode][i_cnt][i_cnt2][i_cnt3 + 1]
                             || (max_work[i_cnt4, 0] != gatya_seed_item_tbl[mode][i_cnt][i_cnt2][i_cnt3]
