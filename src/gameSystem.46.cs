@@ -677,7 +677,7 @@ public partial class gameSystem
                             {
                                 if (para.Length <= 1)
                                 {
-                                    destinationArray[2] = (short) ((this.wep_fast_kouka_tbl[item_no - 100][(i * 2) + 1] & 0xff) << 8);
+                                    destinationArray[2 + i] = (short) ((this.wep_fast_kouka_tbl[item_no - 100][(i * 2) + 1] & 0xff) << 8);
                                     if ((i % 2) == 0)
                                     {
                                         destinationArray[6 + (i / 2)] |= (short) ((this.wep_fast_kouka_tbl[item_no - 100][i * 2] & 0xff) << 8);
