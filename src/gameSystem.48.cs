@@ -157,6 +157,7 @@ public partial class gameSystem
 							app.selUse = 0;
 							this.key_pos_chg(app.selEqu, app.genCnt);
 							this.key_pos_save(app, app.selEqu, app.genCnt);
+							app.menu_title = "オプション";
 						}
 						else
 						{
