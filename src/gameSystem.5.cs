@@ -389,7 +389,7 @@ public partial class gameSystem
 			{
 				break;
 			}
-			if ((tbx_hensu_idx_tbl[map_num][word] & (1 << bit)) != 0)
+			if ((app.scr_hensu[tbx_hensu_idx_tbl[map_num][word]] & (1 << bit)) != 0)
 			{
 				count++;
 			}

@@ -64,7 +64,8 @@ public class FieldJobTests
 	// The map's chest (image 62, character 2, on cell (1, 3)) is marked closed (kind 3) on the
 	// minimap. A tap walks the player next to it and opens it: its item (1, 回復薬) is given, it
 	// shows opened (image 63, its mark kind -1), a tap closes the message, its bit (the area's first
-	// chest) is set and the opened-chest count goes up; a second tap opens nothing.
+	// chest) is set, the area counts it opened and the opened-chest count goes up; a second tap opens
+	// nothing.
 	[Fact]
 	public void The_chest_gives_its_item_once()
 	{
@@ -82,6 +83,7 @@ public class FieldJobTests
 		Assert.DoesNotContain("回復薬を手に入れた！", host.Screen());
 		Assert.Equal(-1, mark[1, 4]);
 		Assert.Equal(1, app.scr_hensu[G.Get<short[][]>(host.Game, "tbx_hensu_idx_tbl")[20][0]] & 1);
+		Assert.Equal(1, G.Call(host.Game, "tbx_open_num_get", app, 20));
 		Assert.Equal(1, app.scr_hensu[1105]);
 		host.Run("tap 270 290");
 		host.Run("frames 90");
