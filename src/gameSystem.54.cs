@@ -108,7 +108,11 @@ public partial class gameSystem{
 				app.selGrp = idx;
 				app.itemIdx = 0;
 				app.itemIdxSta = 0;
-				if(app.selSys != 0){
+				if(app.selSys == 0){
+					use_zoku_set(app, app.scr_hensu[269 + app.show_chr], 1);
+					use_skill_list_set(app, 0, app.scr_hensu[269 + app.show_chr], 4);
+				}
+				else{
 					menu_stat_skill_ace_list_set(app);
 				}
 			}
