@@ -1073,6 +1073,7 @@ public partial class gameSystem{
 						app.selSys = 0;
 						app.selGrp = 0;
 						app.selOpt = 0;
+						app.menu_title = "MENU";
 					}
 				}
 				else{
@@ -1089,8 +1090,8 @@ public partial class gameSystem{
 					shared_data.sys_window_flg |= 32;
 					menu_bup_sub_img_del( app );
 					kill_menu();
+					app.menu_title = "MENU";
 				}
-				app.menu_title = "MENU";
 			}
 		}
 		else{
