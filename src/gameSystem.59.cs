@@ -466,7 +466,7 @@ public partial class gameSystem {
 							drawString_sub(app, draw_str_tbl[data_no], draw_x + 60, draw_y + 38, 8);
 						}
 					} else if (draw_type == 20) {
-						data_no2 = draw_idx_sta + j;
+						data_no2 = jump_comp;
 						if (app.selOptSta == 0) {
 							choice_disable = -1;
 						} else {
