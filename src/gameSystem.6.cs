@@ -369,7 +369,7 @@ public partial class gameSystem
         // per-tick countdown.
         for (i = 0; i < 180; i++)
         {	//mode=100はいじらない
-            if (app.gchr_fuk_mode[i] == (sbyte)mode || mode == -1)
+            if ((app.gchr_fuk_mode[i] == (sbyte)mode && mode != 100) || mode == -1)
             {
                 app.gchr_fuk[i] = -1;
                 app.gchr_fuk_move_cnt[i] = 0;
