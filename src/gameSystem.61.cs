@@ -466,7 +466,7 @@ public partial class gameSystem {
     private void area_data_del(GameLib app, int idx) {
         int a;
 
-        for (a = 0; a < 4; a++) {
+        for (a = 0; a < 9; a++) {
             if (app.area_emy_idx_tbl[a] == idx || idx == -1) {
                 app.area_emy_idx_tbl[a] = -1;
             }

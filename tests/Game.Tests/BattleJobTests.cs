@@ -57,10 +57,11 @@ public class BattleJobTests
 		Assert.Equal(0x20, app.btl_pha);
 		Assert.Equal(34, app.gamPha);
 		// The effect ends and gives its count back, so the action ends (5) and the damage lands: the
-		// weak enemy dies of the one hit.
+		// weak enemy dies of the one hit and leaves its area.
 		FramesUntil(host, -1, 300, () => app.btl_pha == 5);
 		Assert.Equal(5, app.btl_pha);
 		Assert.Equal(0, app.btl_chr_hp[app.btl_ply_max]);
+		Assert.Equal(-1, app.area_emy_idx_tbl[9 - 5]);
 		// Victory: the result screen (19).
 		FramesUntil(host, -1, 300, () => app.btl_pha == 19);
 		Assert.Equal(19, app.btl_pha);
