@@ -109,9 +109,9 @@ public partial class gameSystem {
 			for(a = 0; a < app.btl_ply_max; a++){
 				if(app.btl_chr_alpha[a] != 0){
 					if((app.btl_chr_flg[a] & 0x80000) == 0){
-						g3d_col_set_chr(app, app.btl_act_que_tbl[0], app.btl_chr_col[app.btl_act_que_tbl[0],0], app.btl_chr_col[app.btl_act_que_tbl[0],1], 1f, 1f, 0);
+						g3d_col_set_chr(app, a, app.btl_chr_col[a,0], app.btl_chr_col[a,1], 1f, 1f, 0);
 					}else{
-						g3d_col_set_chr(app, app.btl_act_que_tbl[0], app.btl_chr_col[app.btl_act_que_tbl[0],0], app.btl_chr_col[app.btl_act_que_tbl[0],1], 0f, 1f, 0);
+						g3d_col_set_chr(app, a, app.btl_chr_col[a,0], app.btl_chr_col[a,1], 0f, 1f, 0);
 					}
 					if((app.btl_chr_flg[a] & 0x1000000) == 0){			// 連携効果中じゃない
 						btl_chr_pos_reset(app, a, 1, app.btl_chr_pos[a] * -0.35f, app.btl_chr_scale[a,0], app.btl_chr_scale[a,1], app.btl_chr_scale[a,2]);
@@ -513,7 +513,7 @@ public partial class gameSystem {
 					if(GSYS.cobj_data_obj[0+c] != null){
 						GSYS.cobj_data_obj[0+c].GetComponent<Animation>().playAutomatically = false;
 						for(b = 0; b < KEY_DIR_8; b++){		// 初期のアニメーション設定＆レイヤー設定
-							GSYS.cobj_data_obj[0+c].GetComponent<Animation>()[anime_name_tbl[b]].layer = anime_layer_tbl[b+c];
+							GSYS.cobj_data_obj[0+c].GetComponent<Animation>()[anime_name_tbl[b]].layer = anime_layer_tbl[b];
 						}
 					}
 					// 参加してない行動部は削除
