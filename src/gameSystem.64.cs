@@ -248,11 +248,11 @@ void auto_brain_set(GameLib app, int chr_idx) {
 		m++;
 	}
 	// Tries enemy area slots from 5 upward until area_emy_idx_get returns something other than -1;
-	// once slot 9 has been tried, tag becomes btl_ply_max instead.
+	// if slot 9 also gives -1, tag becomes btl_ply_max instead.
 	do {
 		tag = (short)area_emy_idx_get(app, no);
 		no++;
-		if(no > 9) {
+		if(no > 9 && tag == -1) {
 			no = 5;
 			tag = app.btl_ply_max;
 			break;
