@@ -264,6 +264,7 @@ public partial class gameSystem
 						// whole max SP on channel 1.
 						revival_set(app, idx, 100);
 						dam_draw_req(app, idx, app.btl_chr_sp_max[idx], 1, KEY_DIR_6, 8);
+						app.btl_pha = KEY_DIR_18;
 					}
 					else
 					{
