@@ -427,7 +427,7 @@ public partial class gameSystem
                 else
                     kill_counter_num = 110;
 
-                if (app.btl_chr_lv_ave > app.btl_emy_lv[idx - app.btl_ply_max])
+                if (app.btl_chr_lv_ave > app.btl_emy_lv[idx - app.btl_ply_max] + emy_mst_lv_diff_num)
                 {
                     kill_counter_num -= (10 * (app.btl_chr_lv_ave - (app.btl_emy_lv[idx - app.btl_ply_max] + emy_mst_lv_diff_num)));
                     if (kill_counter_num < 50)
@@ -658,7 +658,7 @@ public partial class gameSystem
                                     {
                                         item_num++;
                                         if (item_num > 606)
-                                            item_num = item_num - 606 + 603;
+                                            item_num = item_num - 607 + 603;
                                     }
                                 }
                                 else if (item_num == 603 || item_num == 604 || item_num == 605 || item_num == 606)
