@@ -329,9 +329,9 @@ public partial class gameSystem {
 					app.btl_act_chr_idx = app.Attack_Target;
 					app.btl_com_dat = 1;
 					app.moji_time = 6;
-					// Range 1 hits every enemy, range 0 the enemies whose (area - 5) % 4 matches
+					// Range 1 hits every enemy, range 0 the enemies whose (area - 5) % 3 matches
 					// the actor's, range 2 the enemies sharing the actor's btl_chr_pos, and
-					// anything else only the actor. Example: areas 5 and 9 both give 0. The loops
+					// anything else only the actor. Example: areas 5 and 8 both give 0. The loops
 					// only cover enemy slots.
 					if( atk_hani_chg_soubi_chk(app,idx,1) != 0 ) {
 						for( v=app.btl_ply_max; v<app.btl_chr_max; v++ ) {
@@ -344,7 +344,7 @@ public partial class gameSystem {
 					} else if( atk_hani_chg_soubi_chk(app,idx,0) != 0 ) {
 						for( v=app.btl_ply_max; v<app.btl_chr_max; v++ ) {
 							app.nor_atk_hit_flg[v] = false;
-							if( ((app.btl_chr_area[app.btl_act_que_tbl[0]] - 5) % 4 == (app.btl_chr_area[v] - 5) % 4) && zen_tag_chk(app,v) != 0 ) {
+							if( ((app.btl_chr_area[app.btl_act_que_tbl[0]] - 5) % 3 == (app.btl_chr_area[v] - 5) % 3) && zen_tag_chk(app,v) != 0 ) {
 								atk_hit_chk(app,idx,v,1);
 								app.nor_atk_hit_flg[v] = app.attack_hit_flg;
 							}
