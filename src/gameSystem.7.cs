@@ -851,7 +851,7 @@ public partial class gameSystem
 											app.gchr_old_move[app.pshChr] = code;
 											app.gchr_object_x[app.pshChr] = nextX;
 											app.gchr_object_y[app.pshChr] = nextY;
-											set_hit_atr(app, app.gchr_object_x[app.pshChr], app.gchr_object_y[app.pshChr], app.gchr_atr_size_x[num], app.gchr_atr_size_y[num], true);
+											set_hit_atr(app, app.gchr_object_x[app.pshChr], app.gchr_object_y[app.pshChr], app.gchr_atr_size_x[app.pshChr], app.gchr_atr_size_y[app.pshChr], true);
 										}
 									}
 								}
