@@ -731,7 +731,7 @@ public partial class gameSystem
                 i_num++;
                 if ((i_num % 4) == 0)
                 {
-                    icon_kazu_dam -= 3;
+                    icon_kazu_dam -= 4;
                 }
             }
             if ((app.btl_chr_flg3[idx] & 2048) != 0)
@@ -784,7 +784,7 @@ public partial class gameSystem
                 }
                 else if (icon_kazu_dam < 4 && idx >= app.btl_ply_max && y_c == 0)
                 {
-                    draw_ptn_sub(app, 111, x + 6 - icon_kazu_dam * KEY_DIR_SC_DN + i_num % 4 * kankaku_2 - 4, y - 1 + i_num / 3 * 25, 68, 68, 0);
+                    draw_ptn_sub(app, 111, x + 6 - icon_kazu_dam * KEY_DIR_SC_DN + i_num % 4 * kankaku_2 - 4, y - 1 + i_num / 4 * 25, 68, 68, 0);
                     draw_kazu_img_sub(app, app.btl_stat_chk_max_cnt[idx][KEY_DIR_2] - app.btl_chr_stat_counter[idx][KEY_DIR_2], 1, x - icon_kazu_dam * KEY_DIR_SC_DN + i_num % 4 * kankaku_2 + KEY_DIR_11 - 4,
                         y - 1 + i_num / 4 * 25 + 3, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0, 1, KEY_DIR_2);
                 }
