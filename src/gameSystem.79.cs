@@ -74,7 +74,7 @@ public partial class gameSystem
                         app.q_selAsk = 1;
                         // Removes the confirm and shortcut bits from this frame's trigger input
                         // after the choice is taken.
-                        app.joyTrg &= ~(1024L + 16384L + 32768L);
+                        app.joyTrg &= ~(1024L + 16384L + 32768L + 65536L);
                         app.not_flip_cnt = 2;
                     }
                 }
@@ -765,7 +765,7 @@ public partial class gameSystem
             {
                 chr_btl_animation_all_stop(app, cnt, -1);
                 GSYS.cobj_data_obj[cnt].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
-                GSYS.cobj_data_obj[cnt].transform.position.Set(0f, 0f, 0f);
+                GSYS.cobj_data_obj[cnt].transform.position = new Vector3(0f, 0f, 0f);
                 g3d_del_req(GSYS.cobj_data_obj[cnt]);
                 GSYS.cobj_data_obj[cnt].GetComponent<Animation>().cullingType = AnimationCullingType.BasedOnRenderers;
             }
