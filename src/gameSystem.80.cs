@@ -810,6 +810,7 @@ public partial class gameSystem
             else if (app.fuiuchi_flg)
             {
                 rnd = sensei_per + 1;
+                fuiuti_per = 2;
             }
         }
 
