@@ -306,7 +306,7 @@ int living_emy_chk(gameSystem.GameLib app, int emy_no)
 						ev_idx=ret;
 						cnt=0;
 						for(j=0;j<ply_max;j++){
-							if(app.scr_hensu[269+j]!=chnum && app.btl_chr_hp[ret] <= 0)cnt++;
+							if(app.scr_hensu[269+j]!=chnum && app.btl_chr_hp[j] <= 0)cnt++;
 						}
 						if(cnt==ply_max-1 ){
 							if(ev_idx==10){if(i+ply_max==act_idx)flg=1;}
