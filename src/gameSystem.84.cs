@@ -818,7 +818,7 @@ public partial class gameSystem {
 	
 	
 	/// <summary>
-	/// Previews enemy chr_idx's choice, then restores the fields it saved. These are held in old_db
+	/// Previews enemy chr_idx's choice, then restores the fields it saved. These are mostly held in old_db
 	/// (sbyte), old_dw (short), old_dd (int) and old_db2 (bool), and come back from the same slots.
 	/// Any field emy_action_chk starts writing must be saved and restored here as well.
 	/// </summary>
@@ -877,12 +877,16 @@ public partial class gameSystem {
 		old_dd[5] = app.skillIdxSta;
 		old_dd[6] = app.btl_com_dat;
 		old_dd[7] = app.btl_chr_flg[app.btl_act_que_tbl[0]];
+		old_dd[8] = app.btlemyTime;
 		
 		// The turn counter is advanced so kinds 2 and 11 see the coming turn. For example, turn 3
 		// previews as turn 4, which fires kind 2 with num 2.
 		app.btl_chr_turn[app.btl_act_que_tbl[0]] += 1;
 		
 		int num, per, hyos;
+		int ev_chr = -1, ev_row = 0;
+		bool ev_chk_old = false;
+		sbyte ev_cnt_old = 0;
 		// If the returned enemy index differs from btl_emy_max, keep_ev_no becomes that row's
 		// start, 1 + row*6, and keep_ev_no/6 recovers the row (19/6 = 3).
 		sbyte[] monEvThkTbl = emy_think_chk(app, app.btl_ply_max, app.btl_emy_max, app.btl_act_que_tbl[0]-app.btl_ply_max, app.btl_act_que_tbl[0]);
@@ -892,8 +896,10 @@ public partial class gameSystem {
 		if(per != app.btl_emy_max) {
 			app.keep_ev_no = (sbyte)(1+num*6);
 			app.keep_ev_chr = (sbyte)per;
-			old_db2[2] = app.btl_mon_ev_chk[app.keep_ev_chr][app.keep_ev_no/6];
-			old_db[4] = (sbyte)app.btl_mon_ev_cnt[app.keep_ev_chr][app.keep_ev_no/6];
+			ev_chr = app.keep_ev_chr;
+			ev_row = app.keep_ev_no/6;
+			ev_chk_old = app.btl_mon_ev_chk[ev_chr][ev_row];
+			ev_cnt_old = app.btl_mon_ev_cnt[ev_chr][ev_row];
 			emy_event_chk(app, app.keep_ev_chr, app.keep_ev_no, 1);
 		}
 
@@ -940,6 +946,10 @@ public partial class gameSystem {
 
 		// The restore mirrors the save slot by slot. The queue head comes back last because every
 		// indexed restore above relies on it.
+		if(ev_chr >= 0) {
+			app.btl_mon_ev_chk[ev_chr][ev_row] = ev_chk_old;
+			app.btl_mon_ev_cnt[ev_chr][ev_row] = ev_cnt_old;
+		}
 		app.keep_ev_no						= old_db[0];
 		app.keep_ev_chr						= old_db[1];
 		app.btlaniTime						= old_db[2];
@@ -983,6 +993,7 @@ public partial class gameSystem {
 		app.skillIdxSta						= old_dd[5];
 		app.btl_com_dat						= old_dd[6];
 		app.btl_chr_flg[app.btl_act_que_tbl[0]] = old_dd[7];
+		app.btlemyTime						= old_dd[8];
 		
 		app.btl_act_que_tbl[0] = old_dw[0];
 		
