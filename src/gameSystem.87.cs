@@ -269,7 +269,7 @@ public partial class gameSystem
         if (mode == 0)
         {
             app.soft_label[0] = msg;
-            for (int i = 0; i < 42; i++)
+            for (int i = 0; i < gameSystem.sftKeyTbl.Length; i++)
             {
                 if (msg == gameSystem.sftKeyTbl[i])
                 {
@@ -280,7 +280,7 @@ public partial class gameSystem
             return;
         }
         app.soft_label[1] = msg;
-        for (int j = 0; j < 42; j++)
+        for (int j = 0; j < gameSystem.sftKeyTbl.Length; j++)
         {
             if (msg == gameSystem.sftKeyTbl[j])
             {
