@@ -217,7 +217,7 @@ public partial class gameSystem{
 		}
 		if(app.scr_flg[KEY_DIR_SC_DN] != 0){
 			if(x + sx > app.scr_x - ofs - 60
-			&& x < app.view_x + ofs + app.scr_put_dot_size_x + 60
+			&& x < app.scr_x + ofs + app.scr_put_dot_size_x + 60
 			&& y + sy > app.scr_y - ofs - 60
 			&& y < app.scr_y + ofs + app.scr_put_dot_size_y + 60){
 				return true;
