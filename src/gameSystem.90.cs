@@ -112,10 +112,10 @@ void draw_dynamic_str_tex( int tno, float x, float y, float sx, float sy, Color 
 	vert = cinfo.vert;
 	rot = cinfo.flipped;
 	
-	// The glyph's vertical offset is scaled by sx, not sy. (x, y) to (x2, y2) spans the glyph's
+	// The glyph's vertical offset is scaled by sy. (x, y) to (x2, y2) spans the glyph's
 	// vert rectangle from the pen position.
 	x += vert.x * sx;
-	y -= vert.y * sx;
+	y -= vert.y * sy;
 	
 	float	x2 = x + vert.width*sx;
 	float	y2 = y - vert.height*sy;
@@ -653,7 +653,7 @@ private Vector3 shake_cam_chk( Vector3 cam_vec ){
 		if ( ktm == 0 ) {
 			cam_vec.y += 0.01f;
 			cam_vec.x += 0.01f;
-		} else if ( ktm == 1 ) {
+		} else if ( ktm == 2 ) {
 			cam_vec.x -= 0.01f;
 			cam_vec.y -= 0.01f;
 		}
