@@ -132,6 +132,7 @@ public partial class gameSystem
 				if(ana<0)ana*=-1;
 				ana*=100;
 				if( (ana>=20) && (l2r2_flg & (1<<no))==0 ){
+					l2r2_flg|=(1<<no);
 					return true;
 				}
 				return false;
