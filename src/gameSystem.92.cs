@@ -68,6 +68,7 @@ public partial class gameSystem {
 		_katamuki_key_work.mv_degx = _katamuki_key_work.mv_degy = _katamuki_key_work.mv_degz = 0;
 
 		_katamuki_key_work._katamuki_key = 0;
+		_katamuki_key_work._key_asobix = asobix;
 		_katamuki_key_work._key_asobiy = asobiy;
 
 		_katamuki_key_work._katamuki_key_pos.x = _katamuki_key_work._katamuki_key_pos.y = _katamuki_key_work._katamuki_key_pos.z = 9999.0f;
@@ -115,7 +116,7 @@ public partial class gameSystem {
 	    
 	    assume_y1 = (int)( diff_z1 * Mathf.Sqrt( tmp_x1 * tmp_x1 + tmp_z1 * tmp_z1 ) );
 
-	    degxyz[0] 	= (short)( line_rad_get( 0, 0, tmp_x1, assume_y1 * 180 ) / PI );
+	    degxyz[0] 	= (short)( line_rad_get( 0, 0, tmp_x1, assume_y1 ) * 180 / PI );
 
 	    // 360度化
 	    degxyz[0] += 180;
