@@ -857,18 +857,20 @@ public partial class gameSystem {
 
 		y2 = y1 + sy;
 		// The band height a is sy / dankai, and at least 1. Each band is filled with one colour
-		// interpolated by n / (sy - 1), where n is the band's offset from the top. With sy 100,
-		// dankai 10 and red going from 0 to 255, the band at n 10 gets 255*10/99 = 25.
+		// interpolated by n / dy, where n is the band's offset from the top and dy is sy - 1, at
+		// least 1. With sy 100, dankai 10 and red going from 0 to 255, the band at n 10 gets
+		// 255*10/99 = 25.
 		a = sy / dankai;
 		if (a < 1) a = 1;
+		dy = (sy > 1) ? sy - 1 : 1;
 		int n = 0;
-		for (; y1 < y2 - a; y1 += a) {
+		for (; y1 < y2; y1 += a) {
 
-			r = r1 + (r2 - r1) * n / (sy - 1);
-			g = g1 + (g2 - g1) * n / (sy - 1);
-			b = b1 + (b2 - b1) * n / (sy - 1);
+			r = r1 + (r2 - r1) * n / dy;
+			g = g1 + (g2 - g1) * n / dy;
+			b = b1 + (b2 - b1) * n / dy;
 			__setColor(app, (r<< KEY_DIR_2) + (g << 8) + b);
-			_fillRect(x1, y1, sx, a);
+			_fillRect(x1, y1, sx, System.Math.Min(a, y2 - y1));
 			n += a;
 		}
 	}
