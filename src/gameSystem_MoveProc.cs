@@ -338,7 +338,7 @@ public partial class gameSystem : MonoBehaviour
 					}
 				}else
 				if(l != -1 && app.gchr_x[num] == app.gchr_object_x[num] && app.gchr_y[num] == app.gchr_object_y[num] && 
-					app.gchr_old_z[num] != 0 && app.gchr_add_pru_cnt[num] == 0 && app.gchr_rot_add[num] == 0)
+					app.gchr_old_z[num] == 0 && app.gchr_add_pru_cnt[num] == 0 && app.gchr_rot_add[num] == 0)
 				{
 					p = 1;
 				}
