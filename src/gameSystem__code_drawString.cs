@@ -2965,6 +2965,9 @@ public partial class gameSystem
                                                         app.str_num_idx += 4;
                                                         loopFlg = 1;
                                                         break;
+                                                    default:
+                                                        parsing = seeking = false;
+                                                        break;
                                                 }
                                             }
                                             else
