@@ -78,7 +78,7 @@ public class motion : MonoBehaviour {
 						// This game_system call receives the object index and clip name before
 						// playback changes.
 						Glb.Wk.game_system.btl_animation_obj_chg_sub(kp_act_obj_idx,mot);
-						// Choice of playback: fade_time 0 plays at once, a negative speed rewinds,
+						// Choice of playback: fade_time 0 plays at once, a negative speed rewinds and plays,
 						// returning to the original clip blends it to full weight, and any other
 						// clip cross-fades over fade_time.
 						if(mo_dat[i].fade_time == 0){
@@ -86,6 +86,7 @@ public class motion : MonoBehaviour {
 						}
 						else if(mo_dat[i].ply_spd < 0){
 							kp_act_obj.GetComponent<Animation>().Rewind( mot );
+							kp_act_obj.GetComponent<Animation>().Play( mot );
 						}
 						else if(mot == kp_motion_name){
 							kp_act_obj.GetComponent<Animation>().Blend( mot , 1 , mo_dat[i].fade_time);	//FadeInは途中から再生したら繋がらない
