@@ -63,7 +63,7 @@ public class col_set : MonoBehaviour
 			if(c_set[i].wait <= act_time && end_flg[i] == false){
 				// For example, wait 1, time 0.5 and act_time 1.25 give 0.5. Unlike the other
 				// scripts, wait is not shifted by a global delay.
-				time = (act_time - c_set[i].wait) / c_set[i].time;
+				time = (c_set[i].time == 0) ? 1 : (act_time - c_set[i].wait) / c_set[i].time;
 				if(time >= 1){
 					time = 1;
 					end_flg[i] = true;
