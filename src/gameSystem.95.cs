@@ -379,8 +379,8 @@ public partial class gameSystem
 	    icade_cur_snd_ok = 1;
 	    icade_cur_loop_typ = 0;
 	    icase_joy_act_clr();
-	    // 99999 acts as a sentinel for "input this call". It is not counted down; once input stops
-	    // it drops to 98 on the next call.
+	    // 99999 marks a pad or keys in use and is not counted down; only a touch (sys_key_button_on
+	    // caps it at 2) lets it run out.
 	    if (icade_joy_mem != 0) icade_btn_on_cnt = 99999;
 	    else if (icade_btn_on_cnt > 0 && icade_btn_on_cnt != 99999) icade_btn_on_cnt--;
 	    if (zoom_down_flg != 0 || zoom_up_flg != 0)

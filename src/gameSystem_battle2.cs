@@ -143,7 +143,7 @@ public partial class gameSystem
 		if( app.btl_item_use_cnt > 4)app.btl_item_use_cnt = 4;
 		
 		// scr_flg[720+item id] holds the held count. When it reaches zero for an id below 100,
-		// have_item_list is rebuilt.
+		// the owned-item order (scr_hensu[1237..]) is rebuilt; have_item_list stays as it is.
 		app.scr_flg[720+app.have_item_list[i_idx]]--;
 		if( app.scr_flg[720+app.have_item_list[i_idx]] == 0 && app.have_item_list[i_idx] < 100 )have_item_list_reset(app);
 		app.btl_chr_flg[app.btl_act_que_tbl[0]] |= (1<<28);

@@ -485,8 +485,8 @@ public partial class gameSystem {
                                     }
                                 } else if ((app.joyCnt & 192L) != 0) {		//set yes or no to choice explanation
                                     snd_req_sub(app, KEY_DIR_8, 1);
-                                    // The test is on joyCnt, which holds the keys that are down,
-                                    // so the answer flips on every frame those bits stay set.
+                                    // The test is on joyCnt, key_proc's repeat mask: the answer flips
+                                    // on the press and, while the key is held, every 4 frames after 8.
                                     app.selAsk = (app.selAsk+1) & 1;
                                 }
                             } else {
