@@ -13,7 +13,7 @@ using System.Collections.Generic;
 
 public class GSys
 {
-	const int OBJ_MAX = 65;	// slots up to 64 are used (deleteGameObjectRec(64), 76.cs)
+	const int OBJ_MAX = 65;	// slots up to 64 are used (deleteGameObjectRec(64), gameSystem.btl_chr_img_que.cs)
 
 	public GameObject[] cobj_data_obj = new GameObject[OBJ_MAX];
 	// The prefab each slot was made from.

@@ -17,7 +17,7 @@ public static class Glb
 	public static class Def
 	{
 		// Values of the blend field of req_flg (mask 0x0f0, dblend = field >> 4): normal is 0 and
-		// additive is KEY_DIR_2 (16). drawLine stores the value as it comes (88.cs:639), so it must
+		// additive is KEY_DIR_2 (16). drawLine stores the value as it comes (gameSystem.image_load_shapes.cs:639), so it must
 		// already be the field value.
 		public const int SPR_BLEND_NORMAL = 0;
 		public const int SPR_BLEND_ADD = 16;

@@ -161,7 +161,7 @@ public partial class gameSystem
 	/// Reads the encounter layer into map_emy_data: bytes 0 and 1 the width and height, then one
 	/// signed byte a cell, row-major, -1 for none. It is taken as data kind 1: GameLib declares the
 	/// per-cell layers no reader fills as map_emy_data, map_ex_data, map_ex2_data, map_ex_data_hit
-	/// (gameSystem.98.cs), and in that order they fall on the kinds without a reader, 1, 2, 5, 6.
+	/// (gameSystem.game_lib.cs), and in that order they fall on the kinds without a reader, 1, 2, 5, 6.
 	/// </summary>
 	private void map_load_emy_get(GameLib app, int area, int place)
 	{

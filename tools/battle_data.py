@@ -18,9 +18,9 @@ def set1_022():
 
 
 # Placeholder prefabs of the effects the first battle plays: 104, the normal attack
-# (get_btl_atk_efe_no while sys_save[22] is not 1), 101, the hit (68.cs), 102, the mark of a
-# critical hit (btl_damage_get's request of kind 3, 68.cs), 7, the enemy's death (66.cs), and 11,
-# 12 and 13, the ailments rand_ijyou_set gives (006.cs). Each is an object whose efe_end ends
+# (get_btl_atk_efe_no while sys_save[22] is not 1), 101, the hit (gameSystem.btl_dam_draw.cs), 102, the mark of a
+# critical hit (btl_damage_get's request of kind 3, gameSystem.btl_dam_draw.cs), 7, the enemy's death (gameSystem.btl_death.cs), and 11,
+# 12 and 13, the ailments rand_ijyou_set gives (gameSystem.btl_stat_change_target.cs). Each is an object whose efe_end ends
 # it after one second and gives back its count in req_efe_idx.
 EFE = [7, 11, 12, 13, 101, 102, 104]
 
@@ -79,9 +79,9 @@ def efe_prefab(no):
 
 
 # Placeholder models the first battle loads (GSys.fbx_data_read): the party member cha/cha00
-# (gameSystem.63.cs), the monster mon/mon00 (64.cs) and the shadow cha/S (63.cs, 76.cs). Each is a
+# (gameSystem.btl_fbx_load.cs), the monster mon/mon00 (gameSystem.btl_auto_brain.cs) and the shadow cha/S (gameSystem.btl_fbx_load.cs, gameSystem.btl_chr_img_que.cs). Each is a
 # blank object with the Animation the battle plays its clips on: the clip names of anime_name_tbl
-# (62.cs) and emy_anime_name_tbl (76.cs), the first the default; their lengths are unknown, so the
+# (gameSystem.btl_chr_anim.cs) and emy_anime_name_tbl (gameSystem.btl_chr_img_que.cs), the first the default; their lengths are unknown, so the
 # stand-in's default serves.
 MODELS = {"cha/cha00": ["a%02d" % i for i in range(22)], "cha/S": [], "mon/mon00": ["e%d" % i for i in range(7)]}
 

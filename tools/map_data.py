@@ -142,7 +142,7 @@ def script():
 	# And stepping on the STEP character is event 22, a map message (eve_msg_go_chk, step_script()).
 	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 22, 0xED, (chr_tbl.find(step) - 3) // 16, 0xFE])
 	# Talking to the SHOP is event 25 and to the EXCHANGE event 32 (the types a shop opened outside a
-	# message sets on its exit, gameSystem.24.cs; shop_script()).
+	# message sets on its exit, gameSystem.shop_select_ctrl.cs; shop_script()).
 	eve_tbl = eve_tbl[:-1] + bytes([0xFF, 25, 0xED, (chr_tbl.find(shop) - 3) // 16, 0xFF, 32, 0xED, (chr_tbl.find(exchange) - 3) // 16, 0xFE])
 	# And touching the warp to the second map (its event character, after the EXCHANGE) is a warp event.
 	eve_tbl = eve_tbl[:-1] + warp_event((chr_tbl.find(exchange) - 3) // 16 + 1) + bytes([0xFE])
@@ -282,7 +282,7 @@ def script2():
 def quest_step():
 	# Placeholder story step (its place in the story is a guess): after the first battle, with the
 	# gift, quest 0 is solved (2) and quest 1 received (1), so the current quest (scr_hensu[765],
-	# get_now_quest) is 1 and a save made from then on is accepted for the arena (gameSystem.47.cs).
+	# get_now_quest) is 1 and a save made from then on is accepted for the arena (gameSystem.menu_load_save.cs).
 	return bytes([0x17]) + imm(400) + imm(2) + bytes([0x17]) + imm(401) + imm(1)
 
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Touch keys and the held-key repeat (gameSystem.91/92.cs), and the menu cursor (gameSystem.13.cs).
+// Touch keys and the held-key repeat (gameSystem.sys_key_touch.cs and gameSystem.katamuki_key_ctrl.cs), and the menu cursor (gameSystem.menu_ctrl.cs).
 public class InputTests
 {
 	const int Key = 15;	// a title menu key (ヘルプ)

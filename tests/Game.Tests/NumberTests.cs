@@ -1,7 +1,7 @@
 using Xunit;
 
-// Number helpers: full-width numbers (gameSystem.4.cs), headings and speeds (gameSystem.35.cs),
-// play record counters (gameSystem.18.cs), Shift-JIS script text (gameSystem.88.cs).
+// Number helpers: full-width numbers (gameSystem.num_draw_save_words.cs), headings and speeds (gameSystem.gctrl_view_minimap.cs),
+// play record counters (gameSystem.scr_init_ice_floor.cs), Shift-JIS script text (gameSystem.image_load_shapes.cs).
 public class NumberTests
 {
 	[Fact]

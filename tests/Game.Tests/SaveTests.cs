@@ -43,7 +43,7 @@ static class G
 	public static void Set(object o, string name, object value) => o.GetType().GetField(name, All).SetValue(o, value);
 }
 
-// Save records (gameSystem.87.cs): the files under the save folder that slots, options and points use.
+// Save records (gameSystem.spr_req_records.cs): the files under the save folder that slots, options and points use.
 public class SaveTests
 {
 	[Fact]

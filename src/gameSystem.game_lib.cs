@@ -6,7 +6,7 @@ public partial class gameSystem
 {
 public partial class GameLib{
 	public short	Attack_Target;
-	public enum MnuFlag : long { WorldMap = 0x100000 }	// the bit the item menu sets to show the world map (49.cs:258, 531)
+	public enum MnuFlag : long { WorldMap = 0x100000 }	// the bit the item menu sets to show the world map (gameSystem.menu_item.cs:258, 531)
 	public Vector3	_up;
 	public bool	act_chr_flg;
 	public short	act_chr_idx;

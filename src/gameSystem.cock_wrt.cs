@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.Rendering;
 
 public partial class gameSystem {
-	public const int	KEY_DIR_MAX = 56;	// enemy shadows are model slots 56+e (76.cs:35-46, 79.cs:286)
+	public const int	KEY_DIR_MAX = 56;	// enemy shadows are model slots 56+e (gameSystem.btl_chr_img_que.cs:35-46, gameSystem.btl_retry_exp.cs:286)
 	public const int	SYS_KEY_BUTTON_MOVE_END = 1024;	// next bit after SYS_KEY_BUTTON_ON 256 and _OFF 512
 	private static short[,]	kakin_item_para						= new short[0,0];
 	private string[][]	pre_response_tbl						= {};

@@ -14,7 +14,7 @@ using System.Security.Cryptography ;
 public partial class gameSystem {
 	private int[]	image_file_size						= {};
 	private int[]	monster_image_size					= {};
-	private long[]	sc_key_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(14, 25), k => 1L << k));	// entry i: the joy bit of key 14+i (tap_key_get counts keys from 14; the option rows' keys 16+k come back as index 2+k), for keys 14..38, the widest mask the code passes (gameSystem.26.cs:490)
+	private long[]	sc_key_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(14, 25), k => 1L << k));	// entry i: the joy bit of key 14+i (tap_key_get counts keys from 14; the option rows' keys 16+k come back as index 2+k), for keys 14..38, the widest mask the code passes (gameSystem.name_input_ctrl.cs:490)
 	private short[]	st_bup00_ptn							= {};
 	private short[]	st_bup01_ptn							= {};
 	private short[]	st_bup02_ptn							= {};

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 #if (UNITY_IOS)
 #endif
 public partial class gameSystem {
-	private const int	E_DIR_4DIR = 607;	// sector widths of the 4096-step circle, as dim_key_move_ctrl splits it (95.cs)
+	private const int	E_DIR_4DIR = 607;	// sector widths of the 4096-step circle, as dim_key_move_ctrl splits it (gameSystem.dim_key_move.cs)
 	private const int	E_DIR_8DIR = 417;
 	private const float	PI = (float)System.Math.PI;
 	private KATAMUKI_KEY	_katamuki_key_work;
