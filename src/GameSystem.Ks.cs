@@ -38,7 +38,7 @@ public partial class gameSystem
         {			
             // The stored index is the item number plus 0x4000, and the table's column 11 for that
             // item supplies the effect value.
-            app.itemDspIdx[num] = (short)( 0x4000 + (int)item );
+            app.itemDspIdx[num] = (short)( 0x4000 + item );
             app.itemDspCnt[num] = 127;		//消えない
             app.itemDspEfe[num] = bos_war_item_stat_tbl[item][11];//装備品同様の統一した確率で使用
             // Tile coordinates become pixels by multiplying by 16, and the base position starts
@@ -75,7 +75,7 @@ public partial class gameSystem
             {
                 // Row 1 of hako_nose_chr holds character indices, and only the low 8 bits are
                 // used.
-                j = ( (int)app.hako_nose_chr[1][i] ) & 0xff;
+                j = ( app.hako_nose_chr[1][i] ) & 0xff;
                 // Only characters with flag bit 0 set that are not ply_act_num are checked with
                 // talk_chk at their own position and facing; any other character counts as a
                 // failure.
@@ -122,13 +122,13 @@ public partial class gameSystem
             if( i == app.hako_nose_cnt )
             {
                 if( ret1 != 0 )
-                    ret = (short)2;
+                    ret = 2;
                 else
-                    ret = (short)1;
+                    ret = 1;
             }
         }
         else
-            ret = (short)-1;
+            ret = -1;
         return ret;
     }
 
@@ -181,7 +181,7 @@ public partial class gameSystem
             int j;
             // j is copied before any clearing, so the y test below still runs after the x test has
             // already cleared the request.
-            j = (int)app.scr_eve_move_suikomi_eve;
+            j = app.scr_eve_move_suikomi_eve;
             
             if( app.gchr_atr_size_x[j] == 60 &&
                 app.wk_move_pos_x[pcnt] != app.gchr_x[j] )
@@ -204,7 +204,7 @@ public partial class gameSystem
 
     private short monster_status_get( GameLib app , int statIdx , int typ )
     {
-        short	ret = (short)0;
+        short	ret = 0;
 
 
         return ret;
@@ -318,10 +318,10 @@ public partial class gameSystem
         // Emptying the queue is done by setting start and end equal; spc_key_chk and spc_key_info
         // treat st == ed as empty.
         spc_key_st = spc_key_ed = 0;							//接続処理｢まとめ」のためのキュー
-        app.ply_spd_chg[0] = app.ply_spd_chg[1] = (short)0;		//主人公の移動速度
+        app.ply_spd_chg[0] = app.ply_spd_chg[1] = 0;		//主人公の移動速度
 
-        app.chr_ptn_lock[0] = app.chr_ptn_lock[1] = (long)0;	//入力キーの固定
-        app.suberi_key[0] = app.suberi_key[1] = (long)0;		//移動速度固定
+        app.chr_ptn_lock[0] = app.chr_ptn_lock[1] = 0;	//入力キーの固定
+        app.suberi_key[0] = app.suberi_key[1] = 0;		//移動速度固定
     }
 
     /// <summary>
@@ -333,7 +333,7 @@ public partial class gameSystem
         int	st;
         int	ed;
         long ret;
-        ret = (long)-1;						//接続するキー
+        ret = -1;						//接続するキー
         st = spc_key_st;
         ed = spc_key_ed;
         if( st != ed )
@@ -346,12 +346,12 @@ public partial class gameSystem
                 spc_key_buff[st][1]--;				//時間を減らす
                 if( spc_key_buff[st][1] <= 0 )		//保存時間が経過した場合
                 {
-                    spc_key_buff[st][1] = (long)0;
+                    spc_key_buff[st][1] = 0;
                     st++;									//次のキュー
                     if( st >= 8 ) st = 0;					//ラウンドする
                     // -2 replaces the key on the draining call, so the caller can tell that the
                     // buffered input has just run out.
-                    if( st == ed ) ret = (long)-2;			//次は未保存
+                    if( st == ed ) ret = -2;			//次は未保存
                 }
             }
         }
@@ -369,7 +369,7 @@ public partial class gameSystem
         int	st;
         int	ed;
         long ret;
-        ret = (long)-1;						//接続するキー
+        ret = -1;						//接続するキー
         st = spc_key_st;
         ed = spc_key_ed;
         if( st != ed )
@@ -407,9 +407,9 @@ public partial class gameSystem
             || ( app.chr_mov_flg != 0 && app.chr_mov_num == app.plyIdx )	//移動中は停止
             )
         {
-            app.chr_ptn_lock[0] = app.chr_ptn_lock[1] = (long)0;	//入力キーの固定
-            app.ply_spd_chg[0] = app.ply_spd_chg[1] = (short)0;		//主人公の移動速度
-            app.suberi_key[0] = app.suberi_key[1] = (long)0;		//移動速度固定
+            app.chr_ptn_lock[0] = app.chr_ptn_lock[1] = 0;	//入力キーの固定
+            app.ply_spd_chg[0] = app.ply_spd_chg[1] = 0;		//主人公の移動速度
+            app.suberi_key[0] = app.suberi_key[1] = 0;		//移動速度固定
             spc_key_st = spc_key_ed = 0;
             return;
         }
@@ -436,7 +436,7 @@ public partial class gameSystem
                     spc_key_buff[st][1] = 2;
                 spc_key_buff[st][1]--;					//時間を減らす
                 if( spc_key_buff[st][1] <= 0 )			//時間经过していても1フレ保持
-                    spc_key_buff[st][1] = (long)1;
+                    spc_key_buff[st][1] = 1;
             }
             
             // Base speed is 60/cel_move_cnt; with cel_move_cnt 6 that gives 10, doubled to 20 when
@@ -489,7 +489,7 @@ public partial class gameSystem
                         // step, kept at 1 or more.
                         spc_key_buff[st][1] -= 60/(60/cel_move_cnt)/2;//時間を減らす
                         if( spc_key_buff[st][1] <= 0 )			//時間经过していても1フレ保持
-                            spc_key_buff[st][1] = (long)1;
+                            spc_key_buff[st][1] = 1;
                     }
                     
                     // Counts repeated presses of the same new key; a different key resets the
@@ -516,7 +516,7 @@ public partial class gameSystem
                 } else {						//移動キーに変化無し
                     // Holding the same direction releases the key lock and adds one step of hold
                     // time, so movement keeps sliding.
-                    app.chr_ptn_lock[0] = app.chr_ptn_lock[1] = (long)0;	//入力キーの固定解除
+                    app.chr_ptn_lock[0] = app.chr_ptn_lock[1] = 0;	//入力キーの固定解除
                     
                     spc_key_buff[st][1] += 60/(60/cel_move_cnt);	//スペース分　キー保存時間を延長し滑らかに移動
                     
@@ -546,15 +546,15 @@ public partial class gameSystem
         // cnt are written into slot 0.
         if( no != 0 )								//全リセットと同じ
         {
-            app.chr_ptn_lock_wait[0] = (short)-1;
-            app.chr_ptn_lock_wait[1] = (short)-1;
-            app.ply_spd_chg[0] = app.ply_spd_chg[1] = (short)0;		//主人公の移動速度
+            app.chr_ptn_lock_wait[0] = -1;
+            app.chr_ptn_lock_wait[1] = -1;
+            app.ply_spd_chg[0] = app.ply_spd_chg[1] = 0;		//主人公の移動速度
 
             spc_key_st = spc_key_ed = 0;
             ed = 0;
             spc_key_buff[ed][3] = spc_key_buff[ed][0] = key;
             spc_key_buff[ed][1] = cnt;
-            spc_key_buff[ed][2] = (long)0;
+            spc_key_buff[ed][2] = 0;
             // The vector columns of slot 0 are read before being rewritten, so the accumulated
             // vector carries over from one new entry to the next.
             long[] wk = new long[2];
@@ -644,7 +644,7 @@ public partial class gameSystem
 
             COBWEB_CTRL[] p = cobweb_ctrl_work;
             
-            for( i = 0 ; i < (int)cobweb_ctrl_cnt ; i++ ) {
+            for( i = 0 ; i < cobweb_ctrl_cnt ; i++ ) {
                 if( x >= (int)p[i].posX && x < (int)(p[i].posX + p[i].sizX) &&
                     y >= (int)p[i].posY && y < (int)(p[i].posY + p[i].sizY	) )
                 {
@@ -670,7 +670,7 @@ public partial class gameSystem
         if( cobweb_ctrl_cnt > 0 )
         {
             wp = cobweb_ctrl_work;
-            for( i = 0 ; i < (int)cobweb_ctrl_cnt ; i++ ) {
+            for( i = 0 ; i < cobweb_ctrl_cnt ; i++ ) {
                 if( x >= (int)(wp[i].posX) && x < (int)(wp[i].posX + wp[i].sizX) &&
                     y >= (int)(wp[i].posY) && y < (int)(wp[i].posY + wp[i].sizY	) )
                 {
@@ -828,7 +828,7 @@ public partial class gameSystem
                 short	x,y,sx2,sy2;
                 short	i;
 
-                for( i = 0 ; i < (int)cobweb_ctrl_cnt ; i++ ) {
+                for( i = 0 ; i < cobweb_ctrl_cnt ; i++ ) {
                     sx = (short)( p[i].posX + p[i].sizX );
                     sy = (short)( p[i].posY + p[i].sizY );
             
@@ -877,9 +877,9 @@ public partial class gameSystem
                                         short ax1;
                                         short ay1;
 
-                                        pzoomx = (short)0;
-                                        pzoomy = (short)0;
-                                        pzoom = (short)100;
+                                        pzoomx = 0;
+                                        pzoomy = 0;
+                                        pzoom = 100;
                                         if( p_t.act == 2 )
                                         {
                                             // A cell with act 2 is drawn at par percent with
@@ -922,7 +922,7 @@ public partial class gameSystem
                                             pzoomx = 0;
                                             
                                             draw_chr_sub( app , 7 , 
-                                                ( ax+pzoomy ) , ( ay+pzoomx ) , 433 , sy2 , 100 , (int)pzoom );
+                                                ( ax+pzoomy ) , ( ay+pzoomx ) , 433 , sy2 , 100 , pzoom );
                                         }
                                         else
                                         {
@@ -935,8 +935,8 @@ public partial class gameSystem
                                             pzoomy /= 2;
                                             pzoomx /= 2;
 
-                                            draw_chr_sub( app , (int)chr_ptn_idx_tbl[zzz][1] , 
-                                                ( ax+pzoomy ) , ( ay+pzoomx ) , (int)ax1 , sy2 , (short)100 , (int)pzoom );
+                                            draw_chr_sub( app , chr_ptn_idx_tbl[zzz][1] , 
+                                                ( ax+pzoomy ) , ( ay+pzoomx ) , ax1 , sy2 , 100 , pzoom );
                                         }
                                     }
                                 }
@@ -962,7 +962,7 @@ public partial class gameSystem
         COBWEB_TCB	p_ts;
         COBWEB_TCB	p_tn;
 
-        short	ret = (short)-1;
+        short	ret = -1;
         
         short	tcbx = (short)( mx - _p_wctrl.mapX );
         short	tcby = (short)( my - _p_wctrl.mapY );
@@ -1230,7 +1230,7 @@ public partial class gameSystem
         param[4] = _p_cut[ptn*6+4];
         param[5] = _p_cut[ptn*6+5];
     
-        draw_chr_cut( app , (int)img , x , y , 
+        draw_chr_cut( app , img , x , y , 
             param[0] , param[1] ,  
             param[2] , param[3] , param[4] , param[5]  ,
             pri , alpha , zoom );
@@ -1279,7 +1279,7 @@ public partial class gameSystem
         {
             // The table ends with -1 in column 0; column 1 indexes mini_map_png_size_tbl, and
             // columns 2 and 3 give the stored position.
-            for( int j = 0 ; mini_map_png_data_tbl[j][0] != (short)-1 ; j++ ) 
+            for( int j = 0 ; mini_map_png_data_tbl[j][0] != -1 ; j++ ) 
             {
                 if( mini_map_png_data_tbl[j][0] == (short)mapNum ) 
                 {
@@ -1291,7 +1291,7 @@ public partial class gameSystem
                     app.mini_map_png_w = (short)( ( Iget_image_width( shared_data.all_img[1] ) ) << 0 );
                     app.mini_map_png_h = (short)( ( Iget_image_height( shared_data.all_img[1] ) ) << 0 );
                     app.mini_map_png_siz = mini_map_png_size_tbl[i];
-                    app.mini_map_png_act = (short)1;
+                    app.mini_map_png_act = 1;
                     break;
                 }
             }
@@ -1303,7 +1303,7 @@ public partial class gameSystem
     /// </summary>
     private void mini_map_png_clr( GameLib app )
     {
-        app.mini_map_png_act = (short)0;
+        app.mini_map_png_act = 0;
         Iimage_free( 1 );
     }
 
@@ -1337,11 +1337,11 @@ public partial class gameSystem
     {
         // The object position from scr_hensu[3708..3710] is set whether or not an image map is
         // found.
-        mini_map_png_set( app , (int)app.mapNum );
+        mini_map_png_set( app , app.mapNum );
         mini_map_obj_pos_set( app , 
-            (int)app.scr_hensu[3708] , 
-            (int)app.scr_hensu[3709] , 
-            (int)app.scr_hensu[3710] );
+            app.scr_hensu[3708] , 
+            app.scr_hensu[3709] , 
+            app.scr_hensu[3710] );
 
         // With an image map, the tile zoom and size below are not needed.
         if( app.mini_map_png_act != 0 )
@@ -1388,12 +1388,12 @@ public partial class gameSystem
             int	putw , puth;
             int	zw , zh;
             
-            putw = (int)app.mini_map_put_w;
-            puth = (int)app.mini_map_put_h;
+            putw = app.mini_map_put_w;
+            puth = app.mini_map_put_h;
 
             // Pixel size is tiles*60/zoom: 20 tiles at zoom 3 give 400 pixels.
-            zw = putw * 60 / (int)app.mini_map_zoom;
-            zh = puth * 60 / (int)app.mini_map_zoom;
+            zw = putw * 60 / app.mini_map_zoom;
+            zh = puth * 60 / app.mini_map_zoom;
 
             // Centres the tile map on a 960×640 area; a width of 400 gives x = 280.
             x = ( 960-zw ) / 2;

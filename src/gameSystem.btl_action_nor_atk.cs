@@ -92,7 +92,7 @@ partial class gameSystem
 			}
 			// The stop point moves left by 1 plus a width-scaled term: width 200 gives 200*105/100
 			// = 210, and 210/200 = 1.05, so x falls by 2.05.
-			tag_pos.x -= 1f + app.btl_chr_width[(int) app.btl_tag_set_tbl[0]] * 105 / 100 / 200f;
+			tag_pos.x -= 1f + app.btl_chr_width[app.btl_tag_set_tbl[0]] * 105 / 100 / 200f;
 			if (app.scr_hensu[317] == 999) {
 				tag_pos.y += 2f;
 			}
@@ -136,7 +136,7 @@ partial class gameSystem
 				// atk_hit_chk leaves its result in app.attack_hit_flg, which is copied at once
 				// into the target's own nor_atk_hit_flg slot before the next target overwrites it.
 				atk_hit_chk(app, act_chr_idx, app.btl_tag_set_tbl[i], 0);
-				app.nor_atk_hit_flg[(int) app.btl_tag_set_tbl[i]] = app.attack_hit_flg;
+				app.nor_atk_hit_flg[app.btl_tag_set_tbl[i]] = app.attack_hit_flg;
 				if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[KEY_DIR_8] == 1 && !app.btl_auto_flg) {
 					// The target is passed 1-based, and the last argument is 0 or -7 according to
 					// the condition.
@@ -212,7 +212,7 @@ partial class gameSystem
 	{
 		int ret = 1;
 		if (app.selBtl == 2) {
-			if ((item_effect_no_tbl[(int) app.have_item_list[app.itemIdx]][2] & 1075511808) != 0) {
+			if ((item_effect_no_tbl[app.have_item_list[app.itemIdx]][2] & 1075511808) != 0) {
 				ret = 0;
 			}
 		}
@@ -266,10 +266,10 @@ partial class gameSystem
 		app.itemIdxSta = 0;
 		app.nor_atk_num = 1;
 		int i;
-		if ((app.btl_chr_flg[(int) app.btl_act_que_tbl[0]] & 4) == 0) {
+		if ((app.btl_chr_flg[app.btl_act_que_tbl[0]] & 4) == 0) {
 			// The turn count does not rise during a combo or for turn_through_chr.
 			if (!app.bcombo_ply_flg && app.turn_through_chr != app.btl_act_que_tbl[0]) {
-				app.btl_chr_turn[(int) app.btl_act_que_tbl[0]]++;
+				app.btl_chr_turn[app.btl_act_que_tbl[0]]++;
 				if (app.btl_act_que_tbl[0] >= app.btl_ply_max) {
 					if (app.btl_act_que_tbl[0] == app.btl_ply_max + 999) {
 						i = app.btl_ply_max;
@@ -296,8 +296,8 @@ partial class gameSystem
 						tr_gauge_add(app, 1, app.btl_act_que_tbl[0]);
 					}
 					// The charged flag is kept only when pre_guard_set is 2.
-					if (app.btl_chr_pre_guard_set[(int) app.btl_act_que_tbl[0]] != 2) {
-						app.btl_chr_charged_flg[(int) app.btl_act_que_tbl[0]] = 0;
+					if (app.btl_chr_pre_guard_set[app.btl_act_que_tbl[0]] != 2) {
+						app.btl_chr_charged_flg[app.btl_act_que_tbl[0]] = 0;
 					}
 				}
 				app.btl_all_trun++;

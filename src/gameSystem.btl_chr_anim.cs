@@ -120,7 +120,7 @@ public partial class gameSystem
 					{
 						if (c < app.btl_ply_max )
 						{
-							chr_idx = (int)app.scr_hensu[269 + c];
+							chr_idx = app.scr_hensu[269 + c];
 						}
 						else
 						{
@@ -138,11 +138,11 @@ public partial class gameSystem
 					// step is smaller than the last. With T=4 the progress is 0, 0.375, 0.6875 and
 					// 0.9375 on counters 0 to 3, then the snap below. Lerp clamps any value above
 					// 1.
-					cnt_f = 1.0f / (float)app.btl_chr_rotate_req[a, 1];
+					cnt_f = 1.0f / app.btl_chr_rotate_req[a, 1];
 					set_time = 0.0f;
 					for (b = 0;b < app.btl_chr_rotate_req[a, 3] ;b ++ )
 					{
-						set_time += cnt_f * 1.5f - cnt_f * (float)b / (float)app.btl_chr_rotate_req[a, 1];
+						set_time += cnt_f * 1.5f - cnt_f * b / app.btl_chr_rotate_req[a, 1];
 					}
 
 					rotation = Quaternion.Lerp( app.btl_chr_rotate_reqf[a, 1],app.btl_chr_rotate_reqf[a, 0],set_time );
@@ -235,16 +235,16 @@ public partial class gameSystem
 
 					// a1 is the change in scale per frame. For example, start 100, target 150 and
 					// length 5 give 0.1 per frame, so counter 2 adds 0.2 to the base x and y.
-					float a1 = (float)(app.btl_chr_scale_req[a, 4] - app.btl_chr_scale_req[a, 5]) / (float)app.btl_chr_scale_req[a, 1] / 100.0f;
+					float a1 = (float)(app.btl_chr_scale_req[a, 4] - app.btl_chr_scale_req[a, 5]) / app.btl_chr_scale_req[a, 1] / 100.0f;
 					float a2 = a1 * app.btl_chr_scale_req[a, 3];
 					// On completion, the gap between the target and the base x is added to both
 					// base x and y, so x reaches the target exactly. y moves by the same amount
 					// and keeps its own offset from x.
 					if (app.btl_chr_scale_req[a, 3] >= app.btl_chr_scale_req[a, 1] )
 					{
-						a2 = (float)app.btl_chr_scale_req[a, 4] / 100.0f - app.btl_chr_scale[b, 0];
-						app.btl_chr_scale[b, (int)0] += a2;
-						app.btl_chr_scale[b, (int)1] += a2;
+						a2 = app.btl_chr_scale_req[a, 4] / 100.0f - app.btl_chr_scale[b, 0];
+						app.btl_chr_scale[b, 0] += a2;
+						app.btl_chr_scale[b, 1] += a2;
 						a2 = 0.0f;
 						app.btl_chr_scale_req[a, 0] = -1;
 						app.btl_chr_scale_req[a, 1] = -1;
@@ -258,7 +258,7 @@ public partial class gameSystem
 						app.btl_chr_scale_req[a, 3] ++;
 					}
 
-					M_postScale( chr_idx,app.btl_chr_scale[b, (int)0] + a2,app.btl_chr_scale[b, (int)1] + a2,app.btl_chr_scale[b, (int)2] );
+					M_postScale( chr_idx,app.btl_chr_scale[b, 0] + a2,app.btl_chr_scale[b, 1] + a2,app.btl_chr_scale[b, 2] );
 				}
 				else
 				{
@@ -288,11 +288,11 @@ public partial class gameSystem
 				app.btl_chr_scale_req2f[a, 0] = new Vector3( scale_x,scale_y,scale_z );
 				if (app.btl_chr_vector[idx] == 0 )
 				{
-					app.btl_chr_scale_req2f[a, 1] = new Vector3( app.btl_chr_scale[idx, (int)0],app.btl_chr_scale[idx, (int)1],app.btl_chr_scale[idx, (int)2] );
+					app.btl_chr_scale_req2f[a, 1] = new Vector3( app.btl_chr_scale[idx, 0],app.btl_chr_scale[idx, 1],app.btl_chr_scale[idx, 2] );
 				}
 				else
 				{
-					app.btl_chr_scale_req2f[a, 1] = new Vector3( app.btl_chr_scale[idx, (int)0] * -1.0f,app.btl_chr_scale[idx, (int)1],app.btl_chr_scale[idx, (int)2] );
+					app.btl_chr_scale_req2f[a, 1] = new Vector3( app.btl_chr_scale[idx, 0] * -1.0f,app.btl_chr_scale[idx, 1],app.btl_chr_scale[idx, 2] );
 				}
 
 				app.chr_move_flg = true;
@@ -327,11 +327,11 @@ public partial class gameSystem
 						chr_idx = 9 + c - app.btl_ply_max;
 					}
 
-					float a1 = 1.0f / (float)app.btl_chr_scale_req2[a, 1];
+					float a1 = 1.0f / app.btl_chr_scale_req2[a, 1];
 					float a2 = 0.0f;
 					for (b = 0;b < app.btl_chr_scale_req2[a, 3] ;b ++ )
 					{
-						a2 += a1 * 1.5f - a1 * (float)b / (float)app.btl_chr_scale_req2[a, 1];
+						a2 += a1 * 1.5f - a1 * b / app.btl_chr_scale_req2[a, 1];
 					}
 
 					Vector3 pos = Vector3.Lerp( app.btl_chr_scale_req2f[a, 1],app.btl_chr_scale_req2f[a, 0],a2 );
@@ -339,8 +339,8 @@ public partial class gameSystem
 					// Re-mirroring by facing is then left to later code such as btl_chr_pos_reset.
 					if (app.btl_chr_scale_req2[a, 3] >= app.btl_chr_scale_req2[a, 1] )
 					{
-						app.btl_chr_scale[c, (int)0] = absf(app.btl_chr_scale_req2f[a, 0].x);
-						app.btl_chr_scale[c, (int)1] = app.btl_chr_scale_req2f[a, 0].y;
+						app.btl_chr_scale[c, 0] = absf(app.btl_chr_scale_req2f[a, 0].x);
+						app.btl_chr_scale[c, 1] = app.btl_chr_scale_req2f[a, 0].y;
 						a2 = 0.0f;
 						app.btl_chr_scale_req2[a, 0] = -1;
 						app.btl_chr_scale_req2[a, 1] = -1;
@@ -354,7 +354,7 @@ public partial class gameSystem
 						app.btl_chr_scale_req2[a, 3] ++;
 					}
 
-					M_postScale( chr_idx,pos.x,pos.y,app.btl_chr_scale[c, (int)2] );
+					M_postScale( chr_idx,pos.x,pos.y,app.btl_chr_scale[c, 2] );
 				}
 				else
 				{
@@ -372,7 +372,7 @@ public partial class gameSystem
 	/// </summary>
 	private float emy_pos_get(GameLib app,int emy_idx,int area,int pos )
 	{
-		return this.emy_pos_get_sub( app, emy_idx, area, pos, (int)app.monster_dat_tbl[emy_idx - app.btl_ply_max][1] );
+		return this.emy_pos_get_sub( app, emy_idx, area, pos, app.monster_dat_tbl[emy_idx - app.btl_ply_max][1] );
 	}
 	/// <summary>
 	/// Returns coordinate pos, read from btl_mon_pos_dat for an area. Size codes 1, 4, 2 and 8 read
@@ -402,7 +402,7 @@ public partial class gameSystem
 		// Only the first three coordinates get the per-image correction from monster_pos_hosei.
 		if (pos < 3 )
 		{
-			ret += this.monster_pos_hosei[(int)app.btl_chr_img_no[emy_idx]][pos];
+			ret += this.monster_pos_hosei[app.btl_chr_img_no[emy_idx]][pos];
 		}
 
 		return ret;
@@ -453,7 +453,7 @@ public partial class gameSystem
 			for (;a < app.btl_chr_max ;a ++ )
 			{
 				// Enemy spots are looked up with btl_chr_area minus 5 as the area index.
-				M_postTranslate2( 9 + a - app.btl_ply_max,this.emy_pos_get( app, a, (int)app.btl_chr_area[a] - 5, 0 ),this.emy_pos_get( app, a, (int)app.btl_chr_area[a] - 5, 1 ) - 60.0f,this.emy_pos_get( app, a, (int)app.btl_chr_area[a] - 5, 2 ) + app.btl_chr_pos_ofsz[a] );
+				M_postTranslate2( 9 + a - app.btl_ply_max,this.emy_pos_get( app, a, app.btl_chr_area[a] - 5, 0 ),this.emy_pos_get( app, a, app.btl_chr_area[a] - 5, 1 ) - 60.0f,this.emy_pos_get( app, a, app.btl_chr_area[a] - 5, 2 ) + app.btl_chr_pos_ofsz[a] );
 			}
 
 		}
@@ -478,7 +478,7 @@ public partial class gameSystem
 		a = app.btl_ply_max;
 		for (;a < app.btl_chr_max ;a ++ )
 		{
-			M_postTranslate2( 9 + a - app.btl_ply_max,this.emy_pos_get( app, a, (int)app.btl_chr_area[a] - 5, 0 ),this.emy_pos_get( app, a, (int)app.btl_chr_area[a] - 5, 1 ),this.emy_pos_get( app, a, (int)app.btl_chr_area[a] - 5, 2 ) + app.btl_chr_pos_ofsz[a] );
+			M_postTranslate2( 9 + a - app.btl_ply_max,this.emy_pos_get( app, a, app.btl_chr_area[a] - 5, 0 ),this.emy_pos_get( app, a, app.btl_chr_area[a] - 5, 1 ),this.emy_pos_get( app, a, app.btl_chr_area[a] - 5, 2 ) + app.btl_chr_pos_ofsz[a] );
 		}
 
 	}
@@ -576,7 +576,7 @@ public partial class gameSystem
 	private int btl_map_num_set(GameLib app,int map_num)
 	{
 		int a, b;
-		int ret = (int)btl_btbg_tbl[map_num];
+		int ret = btl_btbg_tbl[map_num];
 		int d;
 		int e = 9999;
 		if (btl_btbg_chg_tbl[map_num][0] >= 0 )
@@ -587,7 +587,7 @@ public partial class gameSystem
 				// Finds the first scroll-stop rectangle holding the player. Its left and top edges
 				// count as inside and its right and bottom edges do not. If none matches, e stays
 				// 9999 and the default is returned.
-				if (app.gchr_x[(int)app.plyIdx] >= app.scr_stop[a][0] && app.gchr_x[(int)app.plyIdx] < app.scr_stop[a][2] && app.gchr_y[(int)app.plyIdx] >= app.scr_stop[a][1] && app.gchr_y[(int)app.plyIdx] < app.scr_stop[a][3] )
+				if (app.gchr_x[app.plyIdx] >= app.scr_stop[a][0] && app.gchr_x[app.plyIdx] < app.scr_stop[a][2] && app.gchr_y[app.plyIdx] >= app.scr_stop[a][1] && app.gchr_y[app.plyIdx] < app.scr_stop[a][3] )
 				{
 					e = a;
 					break;
@@ -617,7 +617,7 @@ public partial class gameSystem
 
 					if (b == -1 )
 					{
-						ret = (int)d;
+						ret = d;
 						break;
 					}
 
@@ -697,7 +697,7 @@ public partial class gameSystem
 		for (int a = 0; a < app.btl_ply_max; a ++ )
 		{
 			int b;
-			int c = (int)app.scr_hensu[269 + a];
+			int c = app.scr_hensu[269 + a];
 			if ((app.btl_chr_flg[a] & 4 ) == 0 && app.btl_chr_hp[a] > 0 && this.cobj_ani_type[c] > 0 )
 			{
 				int d = 0;
@@ -709,9 +709,9 @@ public partial class gameSystem
 						// d counts every listed clip that differs from the remembered one, whether
 						// it was playing or not. Any such entry therefore also triggers the replay
 						// below.
-						if (GSYS.cobj_data_obj[c] != null && this.motion_chg_chk( app, a, (int)this.chk_ani_name_tbl_idx_list[b] ) != (int)this.cobj_ani_type[c] )
+						if (GSYS.cobj_data_obj[c] != null && this.motion_chg_chk( app, a, this.chk_ani_name_tbl_idx_list[b] ) != this.cobj_ani_type[c] )
 						{
-							GSYS.cobj_data_obj[c].GetComponent<Animation>().Stop( this.anime_name_tbl[this.motion_chg_chk( app, a, (int)this.chk_ani_name_tbl_idx_list[b] )] );
+							GSYS.cobj_data_obj[c].GetComponent<Animation>().Stop( this.anime_name_tbl[this.motion_chg_chk( app, a, this.chk_ani_name_tbl_idx_list[b] )] );
 							d ++;
 						}
 
@@ -720,9 +720,9 @@ public partial class gameSystem
 				}
 				// The remembered clip is started with a plain Play when something was stopped or
 				// it is no longer playing.
-				if (d != 0 || GSYS.cobj_data_obj[c] != null && GSYS.cobj_data_obj[c].GetComponent<Animation>().IsPlaying( this.anime_name_tbl[(int)this.cobj_ani_type[c]] ) == false )
+				if (d != 0 || GSYS.cobj_data_obj[c] != null && GSYS.cobj_data_obj[c].GetComponent<Animation>().IsPlaying( this.anime_name_tbl[this.cobj_ani_type[c]] ) == false )
 				{
-					this.btl_obj_animation_req( c, this.anime_name_tbl[(int)this.cobj_ani_type[c]], 0.0f, 0 );
+					this.btl_obj_animation_req( c, this.anime_name_tbl[this.cobj_ani_type[c]], 0.0f, 0 );
 				}
 
 			}
@@ -757,7 +757,7 @@ public partial class gameSystem
 				}
 				else
 				{
-					this.obj_ani_end_set( app, (int)app.chr_ani_end_req[a, 1], this.anime_name_tbl[(int)app.chr_ani_end_req[a, 0]] );
+					this.obj_ani_end_set( app, app.chr_ani_end_req[a, 1], this.anime_name_tbl[app.chr_ani_end_req[a, 0]] );
 					app.chr_ani_end_req[a, 0] = -1;
 					app.chr_ani_end_req[a, 1] = app.chr_ani_end_req[a, 2] = 0;
 				}

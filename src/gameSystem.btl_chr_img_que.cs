@@ -11,26 +11,26 @@ public partial class gameSystem : MonoBehaviour
 	{
 		if((app.btl_chr_flg2[idx] & (1<<27)) != 0)
 		{
-			int pal = btl_kachin_tex_chg_emy_chk(app, app.btl_chr_img_no[(int)idx], app.btl_chr_col_no[idx]);
+			int pal = btl_kachin_tex_chg_emy_chk(app, app.btl_chr_img_no[idx], app.btl_chr_col_no[idx]);
 			if(pal != 0)
-			btl_mon_fbx_road(app, app.btl_chr_img_no[(int)idx], pal, idx - app.btl_ply_max, area - 5);
+			btl_mon_fbx_road(app, app.btl_chr_img_no[idx], pal, idx - app.btl_ply_max, area - 5);
 			else
-			btl_mon_fbx_road(app, app.btl_chr_img_no[(int)idx], 13, idx - app.btl_ply_max, area - 5);
+			btl_mon_fbx_road(app, app.btl_chr_img_no[idx], 13, idx - app.btl_ply_max, area - 5);
 		}
 		else if((app.btl_chr_flg2[idx] & (1<<22)) != 0)
 		{
-			if(btl_boss_tex_chg_emy_chk(app, app.btl_chr_img_no[(int)idx], app.btl_chr_col_no[idx]) != 0)
+			if(btl_boss_tex_chg_emy_chk(app, app.btl_chr_img_no[idx], app.btl_chr_col_no[idx]) != 0)
 			{
 				app.btl_chr_col[idx,0] = 1;
 				app.btl_chr_col[idx,1] = 1;
 				app.btl_chr_col[idx,2] = 1;
-				btl_mon_fbx_road(app, app.btl_chr_img_no[(int)idx], 14, idx - app.btl_ply_max, area - 5);
+				btl_mon_fbx_road(app, app.btl_chr_img_no[idx], 14, idx - app.btl_ply_max, area - 5);
 			}
 			else
-			btl_mon_fbx_road(app, app.btl_chr_img_no[(int)idx], app.btl_chr_col_no[idx], idx - app.btl_ply_max, area - 5);
+			btl_mon_fbx_road(app, app.btl_chr_img_no[idx], app.btl_chr_col_no[idx], idx - app.btl_ply_max, area - 5);
 		}
 		else
-		btl_mon_fbx_road(app, app.btl_chr_img_no[(int)idx], app.btl_chr_col_no[idx], idx - app.btl_ply_max, area - 5);
+		btl_mon_fbx_road(app, app.btl_chr_img_no[idx], app.btl_chr_col_no[idx], idx - app.btl_ply_max, area - 5);
 		
 		if(app.scr_hensu[317]!=999 && app.scr_hensu[317]!=999 && app.scr_hensu[317]!=999 )
 		{
@@ -40,12 +40,12 @@ public partial class gameSystem : MonoBehaviour
 				GSYS.obj_parent_set((int)(9 + (idx - app.btl_ply_max)), (int)(56 + (idx - app.btl_ply_max)),"shadow");
 			}
 		}
-		else if(app.btl_chr_img_no[(int)idx] == 12)
+		else if(app.btl_chr_img_no[idx] == 12)
 		{				
 			GSYS.fbx_data_read((int)(56 + (idx - app.btl_ply_max)), "mon/shadow0");
 			GSYS.obj_parent_set((int)(9 + (idx - app.btl_ply_max)), (int)(56 + (idx - app.btl_ply_max)),"shadow");
 		}
-		else if(app.btl_chr_img_no[(int)idx] == 13)
+		else if(app.btl_chr_img_no[idx] == 13)
 		{				
 			GSYS.fbx_data_read((int)(56 + (idx - app.btl_ply_max)), "mon/shadow1");
 			GSYS.obj_parent_set((int)(9 + (idx - app.btl_ply_max)), (int)(56 + (idx - app.btl_ply_max)),"shadow");
@@ -301,7 +301,7 @@ public partial class gameSystem : MonoBehaviour
 		
 		flg = targ = -1;
 		
-		int no = app.scr_hensu[269 + (int)app.btl_act_que_tbl[0]];
+		int no = app.scr_hensu[269 + app.btl_act_que_tbl[0]];
 		
 		if(app.scr_hensu[514 + app.scr_hensu[269 + app.btl_act_que_tbl[0]]] >= 100)
 		{
@@ -330,7 +330,7 @@ public partial class gameSystem : MonoBehaviour
 			
 		app.btl_pha = (byte)(4);
 		
-		app.btl_chr_flg[(int)app.btl_act_que_tbl[0]] |= 2;
+		app.btl_chr_flg[app.btl_act_que_tbl[0]] |= 2;
 		ply_charge(app, app.btl_act_que_tbl[0], 2);
 	}
 	
@@ -338,9 +338,9 @@ public partial class gameSystem : MonoBehaviour
 	{
 		app.btl_com_dat = (byte)(2);
 		app.k_skl_idx = app.have_item_list[s_idx];
-		app.skillIdxSta = (int)app.have_item_list[s_idx];
-		app.btl_chr_flg[(int)app.btl_act_que_tbl[0]] |= 4;
-		app.btl_chr_skill[(int)app.btl_act_que_tbl[0]] = (short)app.k_skl_idx;
+		app.skillIdxSta = app.have_item_list[s_idx];
+		app.btl_chr_flg[app.btl_act_que_tbl[0]] |= 4;
+		app.btl_chr_skill[app.btl_act_que_tbl[0]] = (short)app.k_skl_idx;
 		
 		app.btl_moji_flg |= 2048;
 		
@@ -348,13 +348,13 @@ public partial class gameSystem : MonoBehaviour
 		
 		app.moji_time = 11;
 		
-		app.btl_chr_skill_tag[(int)app.btl_act_que_tbl[0]] = (sbyte)tag;
+		app.btl_chr_skill_tag[app.btl_act_que_tbl[0]] = (sbyte)tag;
 		
 		app.btl_effect = (byte)(24);
 		app.btl_pha = (byte)(4);
 		
 		int i;
-		i = app.scr_hensu[269 + (int)app.btl_act_que_tbl[0]];
+		i = app.scr_hensu[269 + app.btl_act_que_tbl[0]];
 		
 		////////////////////////attack オブジェクト生成　エフェクトが　ｗａｉｔ　と　無い　ときは生成しないように
 		if(skill_data_tbl[app.skillIdxSta][4] - 10 != 0)	//エフェクトがる場合
@@ -381,7 +381,7 @@ public partial class gameSystem : MonoBehaviour
 			&& item_dat_tbl[app.scr_hensu[1238 + i]][2] >= efe_min && item_dat_tbl[app.scr_hensu[1238 + i]][2] <= efe_max
 			)
 			{
-				app.have_item_list[app.have_item_list_max++] = (short)app.scr_hensu[1238 + i];
+				app.have_item_list[app.have_item_list_max++] = app.scr_hensu[1238 + i];
 			}
 		}
 	}
@@ -431,12 +431,12 @@ public partial class gameSystem : MonoBehaviour
 		
 		if(app.turn_through_chr != -1)//ターン貫通時のみ、ユニット位置記憶入れ替え
 		{
-			j = (int)app.btl_act_que_tbl[0];
-			app.btl_act_que_tbl[0] = (short)app.turn_through_chr;
+			j = app.btl_act_que_tbl[0];
+			app.btl_act_que_tbl[0] = app.turn_through_chr;
 		}
 		else if(app.active_copy_chr != -1)
 		{
-			j = (int)app.btl_act_que_tbl[0];
+			j = app.btl_act_que_tbl[0];
 			app.btl_act_que_tbl[0] = (short)app.active_copy_chr;
 		}
 		else
@@ -447,18 +447,18 @@ public partial class gameSystem : MonoBehaviour
 		height = app.btl_chr_max - 1;
 		while(height >= 0)
 		{
-			if(app.btl_act_que_tbl[height] < app.btl_chr_max && app.btl_chr_hp[(int)app.btl_act_que_tbl[height]] > 0)
+			if(app.btl_act_que_tbl[height] < app.btl_chr_max && app.btl_chr_hp[app.btl_act_que_tbl[height]] > 0)
 			{
-				dat = (478 + screen_ofx - 44)*app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[height]]/max;
+				dat = (478 + screen_ofx - 44)*app.btl_act_que_time_cnt[app.btl_act_que_tbl[height]]/max;
 				
 				if(dat > 478 + screen_ofx - 44)
 				dat = 478 + screen_ofx - 44;
 				
 				if(app.btl_act_que_tbl[height] < app.btl_ply_max)
 				{
-					draw_ptn(app, texd[app.scr_hensu[269 + (int)app.btl_act_que_tbl[height]]], stx + dat + 5, sty + 4);
+					draw_ptn(app, texd[app.scr_hensu[269 + app.btl_act_que_tbl[height]]], stx + dat + 5, sty + 4);
 					
-					if(((app.btl_chr_flg[(int)app.btl_act_que_tbl[height]]) & 4) != 0)
+					if(((app.btl_chr_flg[app.btl_act_que_tbl[height]]) & 4) != 0)
 					{
 						if(height != 0)
 						draw_ptn(app, 151, stx + dat + 4, sty + 3);
@@ -475,14 +475,14 @@ public partial class gameSystem : MonoBehaviour
 					draw_ptn(app, 149, stx + dat + 5, sty + 4 + 30 + 15);
 					
 					if(app.btl_emy_no[ app.btl_act_que_tbl[height] - app.btl_ply_max ] >= 999 && app.btl_emy_no[ app.btl_act_que_tbl[height] - app.btl_ply_max ] < 1005 
-						&& app.btl_chr_agl[(int)app.btl_act_que_tbl[height]] != 0)
-					draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[height]]]+1, stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
+						&& app.btl_chr_agl[app.btl_act_que_tbl[height]] != 0)
+					draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.btl_act_que_tbl[height]]]+1, stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
 					else if((app.monster_dat_tbl[app.btl_act_que_tbl[height] - app.btl_ply_max][21]&8)!=0)
 					draw_ptn_sub(app, 168, stx + dat + 5 + 10, sty + 4 + 30 + 2 + 15, mon_n, mon_n, 0);
 					else
-					draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[height]]], stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
+					draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.btl_act_que_tbl[height]]], stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
 					
-					if(((app.btl_chr_flg[(int)app.btl_act_que_tbl[height]]) & 4) != 0)
+					if(((app.btl_chr_flg[app.btl_act_que_tbl[height]]) & 4) != 0)
 					{
 						if(height != 0)
 						draw_ptn(app, 151, stx + dat + 4, sty + 3 + 30 + 15);
@@ -497,7 +497,7 @@ public partial class gameSystem : MonoBehaviour
 			app.btl_act_que_tbl[0] = (short)j;
 		}
 		
-		if(app.btl_pha == 2 && app.com_set_selUse != -1 && ((app.btl_chr_flg[(int)app.btl_act_que_tbl[0]] & 4) == 0))//敵選択の予備　てんめつ
+		if(app.btl_pha == 2 && app.com_set_selUse != -1 && ((app.btl_chr_flg[app.btl_act_que_tbl[0]] & 4) == 0))//敵選択の予備　てんめつ
 		{
 			dat = (478 + screen_ofx - 44)*app.btl_act_que_time_cnt[app.com_set_selUse + app.btl_ply_max]/max;
 
@@ -515,9 +515,9 @@ public partial class gameSystem : MonoBehaviour
 			
 			if(app.btl_emy_no[ app.com_set_selUse ] >= 999 && app.btl_emy_no[ app.com_set_selUse ] < 1005 
 				&& app.btl_chr_agl[app.com_set_selUse + app.btl_ply_max] != 0)
-			draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.com_set_selUse + app.btl_ply_max]]+1, stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
+			draw_ptn_sub(app, mon_icon_tbl[app.btl_chr_img_no[app.com_set_selUse + app.btl_ply_max]]+1, stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
 			else
-			draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.com_set_selUse + app.btl_ply_max]], stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
+			draw_ptn_sub(app, mon_icon_tbl[app.btl_chr_img_no[app.com_set_selUse + app.btl_ply_max]], stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
 			
 			if((app.sysTim % 12) < 6)
 			draw_ptn(app, 152, stx + dat + 4, sty + 3 + 30 + 15);
@@ -527,12 +527,12 @@ public partial class gameSystem : MonoBehaviour
 		{
 			if(app.turn_through_chr != -1)//ターン貫通時のみ、ユニット位置記憶入れ替え
 			{
-				j = (int)app.btl_act_que_tbl[0];
-				app.btl_act_que_tbl[0] = (short)app.turn_through_chr;
+				j = app.btl_act_que_tbl[0];
+				app.btl_act_que_tbl[0] = app.turn_through_chr;
 			}
 			else if(app.active_copy_chr != -1)
 			{
-				j = (int)app.btl_act_que_tbl[0];
+				j = app.btl_act_que_tbl[0];
 				app.btl_act_que_tbl[0] = (short)app.active_copy_chr;
 			}
 			
@@ -549,14 +549,14 @@ public partial class gameSystem : MonoBehaviour
 					
 					if(i < 4000)
 					{
-						dat = (478 + screen_ofx - 44)*app.btl_act_que_time_cnt[(int)app.btl_act_que_tbl[height]]/max;
+						dat = (478 + screen_ofx - 44)*app.btl_act_que_time_cnt[app.btl_act_que_tbl[height]]/max;
 						
 						if(dat > 478 + screen_ofx - 44)
 						dat = 478 + screen_ofx - 44;
 						
 						if(app.btl_act_que_tbl[height] < app.btl_ply_max)
 						{
-							draw_ptn(app, texd[app.scr_hensu[269 + (int)app.btl_act_que_tbl[height]]], stx + dat + 5, sty + 4);
+							draw_ptn(app, texd[app.scr_hensu[269 + app.btl_act_que_tbl[height]]], stx + dat + 5, sty + 4);
 							
 							if((app.sysTim % 12) < 6)
 							draw_ptn(app, 152, stx + dat + 4, sty + 3);
@@ -572,12 +572,12 @@ public partial class gameSystem : MonoBehaviour
 							draw_ptn(app, 149, stx + dat + 5, sty + 4 + 30 + 15);
 							
 							if(app.btl_emy_no[ app.btl_act_que_tbl[height] - app.btl_ply_max ] >= 999 && app.btl_emy_no[ app.btl_act_que_tbl[height] - app.btl_ply_max ] < 1005 
-								&& app.btl_chr_agl[(int)app.btl_act_que_tbl[height]] != 0)
-							draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[height]]]+1, stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
+								&& app.btl_chr_agl[app.btl_act_que_tbl[height]] != 0)
+							draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.btl_act_que_tbl[height]]]+1, stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
 							else if((app.monster_dat_tbl[app.btl_act_que_tbl[height] - app.btl_ply_max][21]&8)!=0)
 							draw_ptn_sub(app, 168, stx + dat + 5 + 10, sty + 4 + 30 + 2 + 15, mon_n, mon_n, 0);
 							else
-							draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[(int)app.btl_act_que_tbl[height]]], stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
+							draw_ptn_sub(app, mon_icon_tbl[(int)app.btl_chr_img_no[app.btl_act_que_tbl[height]]], stx + dat + 5 + 6, sty + 5 + 30 + 2 + 15, mon_n, mon_n, 0);
 							
 							if((app.sysTim % 12) < 6)
 							draw_ptn(app, 152, stx + dat + 4, sty + 3 + 30 + 15);

@@ -518,8 +518,8 @@ public partial class gameSystem{
                     j = menu_bup_start_tbl[app.scr_hensu[269 + touch_j]];
                     // The btl_com_dat == 3 test comes first in each clause, so
                     // have_item_list[itemIdx] is read only when an item is in use.
-                    if ((app.btl_com_dat == 3 && item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 30) ||
-                        (app.btl_com_dat == 3 && item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 31) ||
+                    if ((app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 30) ||
+                        (app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 31) ||
                         (app.btl_com_dat != 3 && skill_data_tbl[skill_idx][8] == 22))
                     {
                         // With item effects 30 or 31, or a skill of type 22, only fallen
@@ -529,8 +529,8 @@ public partial class gameSystem{
                             k = KEY_DIR_ANA_ALL;
                         }
                     }
-                    else if ((app.btl_com_dat == 3 && item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 42) ||
-                             (app.btl_com_dat == 3 && item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 76))
+                    else if ((app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 42) ||
+                             (app.btl_com_dat == 3 && item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 76))
                     {
                         // Item effects 42 and 76 exclude only boosted characters, so fallen ones
                         // stay selectable.

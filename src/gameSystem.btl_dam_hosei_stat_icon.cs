@@ -403,7 +403,7 @@ public partial class gameSystem
         {
             if (target_idx < app.btl_ply_max)
             {
-                dam_buf = dam_buf * buturi_dam_bairitu[(int)app.scr_hensu[269 + target_idx]] / 100;
+                dam_buf = dam_buf * buturi_dam_bairitu[app.scr_hensu[269 + target_idx]] / 100;
             }
             else if ((app.monster_dat_tbl[target_idx - app.btl_ply_max][KEY_DIR_7] & 0x2000) != 0)
             {
@@ -418,7 +418,7 @@ public partial class gameSystem
         {
             if (target_idx < app.btl_ply_max)
             {
-                dam_buf = dam_buf * mahou_dam_bairitu[(int)app.scr_hensu[269 + target_idx]] / 100;
+                dam_buf = dam_buf * mahou_dam_bairitu[app.scr_hensu[269 + target_idx]] / 100;
             }
         }
 

@@ -275,7 +275,7 @@ public partial class gameSystem
         int num5;
         int num6 = 0;
 
-        num5 = app.btl_chr_str[use_idx] + app.btl_chr_atk2[use_idx] + this.hinshi_param_get(app, use_idx, (int)app.btl_chr_str2[use_idx]);
+        num5 = app.btl_chr_str[use_idx] + app.btl_chr_atk2[use_idx] + this.hinshi_param_get(app, use_idx, app.btl_chr_str2[use_idx]);
         // For commands 9 and 2 with a skill index of 173 or more, the caller's mode is replaced: 1
         // when skill column 9 is 118, column 12 is -9 or the command is 2, otherwise 0.
         if (app.btl_com_dat == 9 || app.btl_com_dat == 2)
@@ -283,7 +283,7 @@ public partial class gameSystem
             if (app.skillIdxSta >= 173)
             {
                 mode = 0;
-                if (this.skill_data_tbl[app.skillIdxSta][9] == 118 || (int)this.skill_data_tbl[app.skillIdxSta][12] == -9 || app.btl_com_dat == 2)
+                if (this.skill_data_tbl[app.skillIdxSta][9] == 118 || this.skill_data_tbl[app.skillIdxSta][12] == -9 || app.btl_com_dat == 2)
                 {
                     mode = 1;
                 }
@@ -295,7 +295,7 @@ public partial class gameSystem
             // leaves the formula: effect 48 on command 1 or skill kind 79 returns a fixed value,
             // and a non-critical hit does 0 with 70% chance (also clearing attack_hit_flg), else
             // 1.
-            if ((int)app.btl_chr_def[target_idx] <= -1 && this.soubi_kouka_chk(app, use_idx, 112) == 0)
+            if (app.btl_chr_def[target_idx] <= -1 && this.soubi_kouka_chk(app, use_idx, 112) == 0)
             {
                 if (app.btl_com_dat == 1)
                 {
@@ -307,7 +307,7 @@ public partial class gameSystem
                 }
                 if (this.skill_data_tbl[app.skillIdxSta][8] == 79)
                 {
-                    num4 = (int)this.skill_data_tbl[app.skillIdxSta][7];
+                    num4 = this.skill_data_tbl[app.skillIdxSta][7];
                     return num4;
                 }
                 if ((app.other_flg & 256u) == 0u && !app.renkei_atk_clr_flg[use_idx] && !app.nor_atk_cri_flg[target_idx] && !app.atk_critical_flg)
@@ -351,8 +351,8 @@ public partial class gameSystem
         // 200, halved to 100 for a party target with flag bit 1.
         if (this.skill_data_tbl[app.skillIdxSta][8] == 38 && (app.btl_esc_flg || target_idx < app.btl_ply_max))
         {
-            num6 = (int)this.skill_data_tbl[app.skillIdxSta][11];
-            int num7 = (int)app.btl_chr_hp_write[target_idx];
+            num6 = this.skill_data_tbl[app.skillIdxSta][11];
+            int num7 = app.btl_chr_hp_write[target_idx];
             num6 = num7 * num6 / 100;
             num6 = this.damage_counter_stop(app, num6, 0);
             if ((app.btl_chr_flg[target_idx] & 1) != 0 && target_idx < app.btl_ply_max)
@@ -363,7 +363,7 @@ public partial class gameSystem
         }
         if (this.skill_data_tbl[app.skillIdxSta][8] == 51)
         {
-            return (int)app.btl_chr_hp_write[use_idx];
+            return app.btl_chr_hp_write[use_idx];
         }
         // Fixed damage of 9999 when skill column 11 is 0, otherwise 99999; dam_limit_flg is set
         // first.
@@ -379,7 +379,7 @@ public partial class gameSystem
         // Skill kind 70 succeeds with column 11 percent chance and returns btl_chr_hp_write - 1
         // (500 gives 499). A success on a target that fails the side check falls through to the
         // normal formula.
-        if (this.skill_data_tbl[app.skillIdxSta][8] == 70 && (int)(srnd(app) % 100) < (int)this.skill_data_tbl[app.skillIdxSta][11])
+        if (this.skill_data_tbl[app.skillIdxSta][8] == 70 && (int)(srnd(app) % 100) < this.skill_data_tbl[app.skillIdxSta][11])
         {
             if (app.btl_esc_flg || target_idx < app.btl_ply_max)
             {
@@ -411,13 +411,13 @@ public partial class gameSystem
                 // is neither 1 nor 3. Position 1 removes a quarter and position 2 a third, once
                 // for the attacker and once for the target. Example: 120 from position 2 gives 80,
                 // and a target in position 1 makes it 60.
-                if ((int)app.scr_hensu[514 + num7] < 0 || ((app.btl_chr_flg2[use_idx] & 1073741824) == 0 && this.item_dat_tbl[(int)app.scr_hensu[514 + num7]][1] != 1 && this.item_dat_tbl[(int)app.scr_hensu[514 + num7]][1] != 3))
+                if (app.scr_hensu[514 + num7] < 0 || ((app.btl_chr_flg2[use_idx] & 1073741824) == 0 && this.item_dat_tbl[app.scr_hensu[514 + num7]][1] != 1 && this.item_dat_tbl[app.scr_hensu[514 + num7]][1] != 3))
                 {
-                    if ((int)app.btl_chr_pos[use_idx] == 1)
+                    if (app.btl_chr_pos[use_idx] == 1)
                     {
                         num4 -= num4 / 4;
                     }
-                    else if ((int)app.btl_chr_pos[use_idx] == 2)
+                    else if (app.btl_chr_pos[use_idx] == 2)
                     {
                         num4 -= num4 / 3;
                     }
@@ -427,11 +427,11 @@ public partial class gameSystem
                     {
                         num4 -= num4 >> 2;
                     }
-                    if ((int)app.btl_chr_pos[target_idx] == 2)
+                    if (app.btl_chr_pos[target_idx] == 2)
                     {
                         num4 -= num4 / 3;
                     }
-                    else if ((int)app.btl_chr_pos[target_idx] == 1)
+                    else if (app.btl_chr_pos[target_idx] == 1)
                     {
                         num4 -= num4 / 4;
                     }
@@ -446,19 +446,19 @@ public partial class gameSystem
             else
             {
                 // Enemy attackers always get the position and flag reductions, with no item check.
-                if ((int)app.btl_chr_pos[use_idx] == 2)
+                if (app.btl_chr_pos[use_idx] == 2)
                 {
                     num4 -= num4 / 3;
                 }
-                else if ((int)app.btl_chr_pos[use_idx] == 1)
+                else if (app.btl_chr_pos[use_idx] == 1)
                 {
                     num4 -= num4 / 4;
                 }
-                if ((int)app.btl_chr_pos[target_idx] == 2)
+                if (app.btl_chr_pos[target_idx] == 2)
                 {
                     num4 -= num4 / 3;
                 }
-                else if ((int)app.btl_chr_pos[target_idx] == 1)
+                else if (app.btl_chr_pos[target_idx] == 1)
                 {
                     num4 -= num4 / 4;
                 }
@@ -470,7 +470,7 @@ public partial class gameSystem
         }
         if (app.btl_com_dat == 9 || app.btl_com_dat == 2 || mode != 0)
         {
-            num4 = this.zoku_hosei_chk(app, use_idx, target_idx, num4, (int)this.skill_data_tbl[app.skillIdxSta][1]);
+            num4 = this.zoku_hosei_chk(app, use_idx, target_idx, num4, this.skill_data_tbl[app.skillIdxSta][1]);
         }
         // Critical damage is raised by half, then varied: 100 becomes 150, num4 / 10 is 15, and
         // srnd % 31 - 15 adds -15..+15 for 135..165.
@@ -481,7 +481,7 @@ public partial class gameSystem
             num4 += num6;
             // The extra damage display request is skipped for the listed values of skill columns 3
             // and 2.
-            if ((int)this.skill_data_tbl[app.skillIdxSta][3] != 13 && (int)this.skill_data_tbl[app.skillIdxSta][3] != 15 && (int)this.skill_data_tbl[app.skillIdxSta][3] != 11 && (int)this.skill_data_tbl[app.skillIdxSta][3] != 8 && (int)this.skill_data_tbl[app.skillIdxSta][3] != 6 && (int)this.skill_data_tbl[app.skillIdxSta][2] != 2 && (int)this.skill_data_tbl[app.skillIdxSta][2] != 1)
+            if (this.skill_data_tbl[app.skillIdxSta][3] != 13 && this.skill_data_tbl[app.skillIdxSta][3] != 15 && this.skill_data_tbl[app.skillIdxSta][3] != 11 && this.skill_data_tbl[app.skillIdxSta][3] != 8 && this.skill_data_tbl[app.skillIdxSta][3] != 6 && this.skill_data_tbl[app.skillIdxSta][2] != 2 && this.skill_data_tbl[app.skillIdxSta][2] != 1)
             {
                 this.dam_draw_req(app, target_idx, 0, 3, 4, 0);
             }
@@ -564,9 +564,9 @@ public partial class gameSystem
                         renkei_cnt++;
                         app.battle_efe_idx = (short)this.btl_nor_atk_efe_set(app, i, tag + 1, ani_time);
                     }
-                    this.btl_animation_req2(app, (int)app.scr_hensu[269 + i], 11, 0, 0, ani_time);
-                    this.btl_animation_req2(app, (int)app.scr_hensu[269 + i], 12, 0, 0, ani_time + 3);
-                    this.btl_animation_req2(app, (int)app.scr_hensu[269 + i], 0, 0, 0, ani_time + 10);
+                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 11, 0, 0, ani_time);
+                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 12, 0, 0, ani_time + 3);
+                    this.btl_animation_req2(app, app.scr_hensu[269 + i], 0, 0, 0, ani_time + 10);
                     count++;
                     ani_time += 6;
                 }
@@ -581,16 +581,16 @@ public partial class gameSystem
         // atk_hit_chk then skips the critical gauge gain.
         if (count != 0)
         {
-            app.btl_chr_flg[(int)app.btl_act_que_tbl[0]] &= -3;
-            app.btl_chr_flg2[(int)app.btl_act_que_tbl[0]] |= 524288;
-            app.renkei_atk_clr_flg[(int)app.btl_act_que_tbl[0]] = false;
+            app.btl_chr_flg[app.btl_act_que_tbl[0]] &= -3;
+            app.btl_chr_flg2[app.btl_act_que_tbl[0]] |= 524288;
+            app.renkei_atk_clr_flg[app.btl_act_que_tbl[0]] = false;
             if ((app.other_flg & 256) != 0)
             {
-                app.renkei_atk_clr_flg[(int)app.btl_act_que_tbl[0]] = true;
+                app.renkei_atk_clr_flg[app.btl_act_que_tbl[0]] = true;
             }
             if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] == 1 && !app.btl_auto_flg)
             {
-                app.battle_efe_idx = (short)this.btl_nor_atk_efe_set(app, (int)app.btl_act_que_tbl[0], tag + 1, 0);
+                app.battle_efe_idx = (short)this.btl_nor_atk_efe_set(app, app.btl_act_que_tbl[0], tag + 1, 0);
             }
             app.other_flg &= -257;
         }
@@ -757,7 +757,7 @@ public partial class gameSystem
             {
                 for (; i < j; i++)
                 {
-                    if (app.btl_chr_hp[i] > 0 && (app.btl_chr_flg[i] & 16777216) == 0 && (int)app.btl_chr_pos[i] != 2 && (int)app.btl_chr_pos[i] != 1)
+                    if (app.btl_chr_hp[i] > 0 && (app.btl_chr_flg[i] & 16777216) == 0 && app.btl_chr_pos[i] != 2 && app.btl_chr_pos[i] != 1)
                     {
                         break;
                     }
@@ -877,15 +877,15 @@ public partial class gameSystem
         {
             app.btl_moji_flg |= 4;
             app.btl_act_que_tbl[0] = 0;
-            this.que_tbl_fset(app, 0, 0, (int)app.btl_ply_max);
-            app.btl_act_que_tbl[(int)app.btl_ply_max] = app.btl_ply_max;
-            this.que_tbl_fset(app, (int)app.btl_ply_max, (int)app.btl_ply_max, (int)app.btl_emy_max);
+            this.que_tbl_fset(app, 0, 0, app.btl_ply_max);
+            app.btl_act_que_tbl[app.btl_ply_max] = app.btl_ply_max;
+            this.que_tbl_fset(app, app.btl_ply_max, app.btl_ply_max, app.btl_emy_max);
             this.act_time_ini(app, 2, 0);
             // Enemies whose btl_emy_no is not 999 get vector 1 and a negated x scale, skipped
             // entirely when scr_hensu[317] is 999.
             if (app.scr_hensu[317] != 999 && app.scr_hensu[317] != 999)
             {
-                num = (int)app.btl_ply_max;
+                num = app.btl_ply_max;
                 while (num < app.btl_chr_max)
                 {
                     if (app.btl_emy_no[num - app.btl_ply_max] != 999)
@@ -900,10 +900,10 @@ public partial class gameSystem
         else if (mode == 2)
         {
             app.btl_moji_flg |= 8;
-            app.btl_act_que_tbl[0] = (short)app.btl_ply_max;
-            this.que_tbl_fset(app, 0, (int)app.btl_ply_max, (int)app.btl_emy_max);
-            app.btl_act_que_tbl[(int)app.btl_emy_max] = 0;
-            this.que_tbl_fset(app, (int)app.btl_emy_max, 0, (int)app.btl_ply_max);
+            app.btl_act_que_tbl[0] = app.btl_ply_max;
+            this.que_tbl_fset(app, 0, app.btl_ply_max, app.btl_emy_max);
+            app.btl_act_que_tbl[app.btl_emy_max] = 0;
+            this.que_tbl_fset(app, app.btl_emy_max, 0, app.btl_ply_max);
             num = 0;
             while (num < app.btl_ply_max)
             {
@@ -922,11 +922,11 @@ public partial class gameSystem
                 // others with 1.495.
                 if (app.scr_hensu[269 + num] == 2)
                 {
-                    this.btl_chr_pos_reset(app, num, 0, (float)app.btl_chr_pos[num] * -0.35f, 2.4f, 2.4f, 2.4f);
+                    this.btl_chr_pos_reset(app, num, 0, app.btl_chr_pos[num] * -0.35f, 2.4f, 2.4f, 2.4f);
                 }
                 else
                 {
-                    this.btl_chr_pos_reset(app, num, 0, (float)app.btl_chr_pos[num] * -0.35f, 1.495f, 1.495f, 1.495f);
+                    this.btl_chr_pos_reset(app, num, 0, app.btl_chr_pos[num] * -0.35f, 1.495f, 1.495f, 1.495f);
                 }
                 this.M_postScale(0 + app.scr_hensu[269 + num], app.btl_chr_scale[num, 0] * -1f, app.btl_chr_scale[num, 1], app.btl_chr_scale[num, 2]);
                 num++;
@@ -938,7 +938,7 @@ public partial class gameSystem
             app.btlaniTime = 0;
             app.moji_time = 0;
             app.btl_act_que_tbl[0] = 0;
-            this.que_tbl_fset(app, 0, 0, (int)app.btl_chr_max);
+            this.que_tbl_fset(app, 0, 0, app.btl_chr_max);
             this.act_time_ini(app, 0, 1);
             this.act_time_ini(app, 1, 1);
         }
@@ -956,8 +956,8 @@ public partial class gameSystem
             int j;
             for (j = i - 1; j >= 0; j--)
             {
-                int num = (int)app.btl_chr_agl[(int)app.btl_act_que_tbl[j + str_idx]];
-                int num2 = (int)app.btl_chr_agl[i + min_idx];
+                int num = (int)app.btl_chr_agl[app.btl_act_que_tbl[j + str_idx]];
+                int num2 = app.btl_chr_agl[i + min_idx];
                 if (num < num2)
                 {
                     // The slot index reduces to j + 1, moving entry j one slot right. Example:

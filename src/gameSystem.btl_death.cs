@@ -453,8 +453,8 @@ public partial class gameSystem
                     o = o * 300 / 100;
                 }
 
-                n = (n * emy_nanido_per_tbl[app.monster_dat_tbl[idx - app.btl_ply_max][0] >= 0 ? app.monster_dat_tbl[idx - app.btl_ply_max][0] & 0x00ff : -1, (int)app.scr_flg[140], 6]) / 100;
-                o = (o * emy_nanido_per_tbl[app.monster_dat_tbl[idx - app.btl_ply_max][0] >= 0 ? app.monster_dat_tbl[idx - app.btl_ply_max][0] & 0x00ff : -1, (int)app.scr_flg[140], 7]) / 100;
+                n = (n * emy_nanido_per_tbl[app.monster_dat_tbl[idx - app.btl_ply_max][0] >= 0 ? app.monster_dat_tbl[idx - app.btl_ply_max][0] & 0x00ff : -1, app.scr_flg[140], 6]) / 100;
+                o = (o * emy_nanido_per_tbl[app.monster_dat_tbl[idx - app.btl_ply_max][0] >= 0 ? app.monster_dat_tbl[idx - app.btl_ply_max][0] & 0x00ff : -1, app.scr_flg[140], 7]) / 100;
 
                 if ((app.btl_chr_flg2[idx] & 134217728) != 0)
                 {

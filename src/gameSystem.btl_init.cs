@@ -691,15 +691,15 @@ public partial class gameSystem
 			app.btl_chr_width[num] = 120;
 			app.btl_chr_height[num] = 175;
 			app.btl_chr_pos_ofsz[num] = 0f;
-			if (this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 1)
+			if (this.btl_mon_model_size[app.btl_chr_img_no[num]] == 1)
 			{
 				area += 9;
 			}
-			else if (this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 4 || this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 6 || this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 2 || this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 3)
+			else if (this.btl_mon_model_size[app.btl_chr_img_no[num]] == 4 || this.btl_mon_model_size[app.btl_chr_img_no[num]] == 6 || this.btl_mon_model_size[app.btl_chr_img_no[num]] == 2 || this.btl_mon_model_size[app.btl_chr_img_no[num]] == 3)
 			{
 				area += 18;
 			}
-			else if (this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 8)
+			else if (this.btl_mon_model_size[app.btl_chr_img_no[num]] == 8)
 			{
 				area += 36;
 			}
@@ -717,15 +717,15 @@ public partial class gameSystem
 		if (chr_flg == 0)
 		{
 			app.btl_chr_down_x[num] = this.btl_chr_cen_pos_tbl[area][0];
-			app.btl_chr_down_y[num] = (short)((int)this.btl_chr_cen_pos_tbl[area][1] + ((int)app.btl_chr_height[num] >> 1));
+			app.btl_chr_down_y[num] = (short)(this.btl_chr_cen_pos_tbl[area][1] + (app.btl_chr_height[num] >> 1));
 			app.btl_chr_cen_x[num] = this.btl_chr_cen_pos_tbl[area][0];
 			app.btl_chr_cen_y[num] = this.btl_chr_cen_pos_tbl[area][1];
 		}
 		else if (chr_flg == 1)
 		{
 			app.btl_chr_down_x[num] = this.btl_chr_cen_pos_tbl[area][0];
-			app.btl_chr_down_y[num] = (short)((int)this.btl_chr_cen_pos_tbl[area][1] + ((int)app.btl_chr_height[num] >> 1) * this.emy_draw_rate_get(app, num) / 100);
-			app.btl_chr_top_y[num] = (short)((int)this.btl_chr_cen_pos_tbl[area][1] - ((int)app.btl_chr_height[num] >> 1) * this.emy_draw_rate_get(app, num) / 100);
+			app.btl_chr_down_y[num] = (short)(this.btl_chr_cen_pos_tbl[area][1] + (app.btl_chr_height[num] >> 1) * this.emy_draw_rate_get(app, num) / 100);
+			app.btl_chr_top_y[num] = (short)(this.btl_chr_cen_pos_tbl[area][1] - (app.btl_chr_height[num] >> 1) * this.emy_draw_rate_get(app, num) / 100);
 			app.btl_chr_cen_x[num] = this.btl_chr_cen_pos_tbl[area][0];
 			app.btl_chr_cen_y[num] = this.btl_chr_cen_pos_tbl[area][1];
 		}
@@ -742,8 +742,8 @@ public partial class gameSystem
 		int num2 = 0;
 		while (i < num)
 		{
-			int num3 = (this.boss_tex_chg_monster[i] >= 0) ? ((int)this.boss_tex_chg_monster[i] & 255) : -1;
-			int num4 = (int)this.boss_tex_chg_monster[i] >> 8 & 255;
+			int num3 = (this.boss_tex_chg_monster[i] >= 0) ? (this.boss_tex_chg_monster[i] & 255) : -1;
+			int num4 = this.boss_tex_chg_monster[i] >> 8 & 255;
 			if (num3 == img_no && num4 == col_no)
 			{
 				num2 = 1;
@@ -761,11 +761,11 @@ public partial class gameSystem
 		int result = 0;
 		while (i < num)
 		{
-			int num2 = (this.kachin_tex_chg_monster[i * 2] >= 0) ? ((int)this.kachin_tex_chg_monster[i * 2] & 255) : -1;
-			int num3 = (int)this.kachin_tex_chg_monster[i * 2] >> 8 & 255;
+			int num2 = (this.kachin_tex_chg_monster[i * 2] >= 0) ? (this.kachin_tex_chg_monster[i * 2] & 255) : -1;
+			int num3 = this.kachin_tex_chg_monster[i * 2] >> 8 & 255;
 			if (num2 == img_no && num3 == col_no)
 			{
-				result = (int)this.kachin_tex_chg_monster[i * 2 + 1];
+				result = this.kachin_tex_chg_monster[i * 2 + 1];
 				break;
 			}
 			i++;

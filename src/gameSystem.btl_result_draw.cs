@@ -61,7 +61,7 @@ public partial class gameSystem {
 			drawString_sub(app, "ＭＡＸＨＩＴ", 796, 11, 8);
 			drawString_sub(app, "ＨＩＴ", 868, KEY_DIR_24, 8);
 			set_font_type2(KEY_DIR_16);
-			drawString_sub(app, "どこでもバトル\u3000コース：" + tougijyou_level_tbl[(int)app.scr_hensu[KEY_DIR_14]] + "\u3000" + get_str_large_numL(app, app.tougijyou_btl_cnt, 1) + "戦目", KEY_DIR_ALL, KEY_DIR_7, 8);
+			drawString_sub(app, "どこでもバトル\u3000コース：" + tougijyou_level_tbl[app.scr_hensu[KEY_DIR_14]] + "\u3000" + get_str_large_numL(app, app.tougijyou_btl_cnt, 1) + "戦目", KEY_DIR_ALL, KEY_DIR_7, 8);
 			set_font_type2(KEY_DIR_6);
 			draw_kazu_str_sub(app, app.skl_combo_draw_num_max, 1, 848, KEY_DIR_27, 1, 8, KEY_DIR_2);
 		}
@@ -118,7 +118,7 @@ public partial class gameSystem {
 				j = 0;
 				while (j < statCnt) {
 					if ((app.btl_chr_stat[idx] & 17920 & stat_darw_list[j]) != 0) {
-						draw_ptn_sub(app, (int)stat_darw_icon_tbl[j], baseX + 637 - work * KEY_DIR_SC_DN + iconCnt * KEY_DIR_12 - KEY_DIR_ANA_ALL, baseY + 66 - KEY_DIR_SC_UP, 80, 80, 0);
+						draw_ptn_sub(app, stat_darw_icon_tbl[j], baseX + 637 - work * KEY_DIR_SC_DN + iconCnt * KEY_DIR_12 - KEY_DIR_ANA_ALL, baseY + 66 - KEY_DIR_SC_UP, 80, 80, 0);
 						iconCnt++;
 					}
 					j++;
@@ -170,9 +170,9 @@ public partial class gameSystem {
 				if ((app.btl_chr_flg[idx] & SYS_KEY_BUTTON_MOVE_END) != 0) {
 					skillText = string.Empty;
 					if (app.lvup_ani[0][idx] >= 8) {
-						skillText = string.Format("{0}を習得！", skill_name_tbl[app.btl_get_skill[idx][(int)app.get_skill_tbl_idx[idx]] - 1]);
+						skillText = string.Format("{0}を習得！", skill_name_tbl[app.btl_get_skill[idx][app.get_skill_tbl_idx[idx]] - 1]);
 						window_draw(app, baseX - KEY_DIR_ANA_ALL + 442, baseY + 62, 478, KEY_DIR_ANA_ALL, 1, 4, 100);
-						draw_ptn_sub2(app, get_skill_icon(app.btl_get_skill[idx][(int)app.get_skill_tbl_idx[idx]] - 1), baseX - KEY_DIR_ANA_ALL + 442 + KEY_DIR_26 + KEY_DIR_27 - KEY_DIR_ASTER, baseY + 62 + 14 - 8, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+						draw_ptn_sub2(app, get_skill_icon(app.btl_get_skill[idx][app.get_skill_tbl_idx[idx]] - 1), baseX - KEY_DIR_ANA_ALL + 442 + KEY_DIR_26 + KEY_DIR_27 - KEY_DIR_ASTER, baseY + 62 + 14 - 8, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 						__setColor(app, 16776960);
 						drawString_sub(app, skillText, baseX - KEY_DIR_ANA_ALL + 442 + KEY_DIR_26 + KEY_DIR_27, baseY + 62 + 14, 0);
 					}
@@ -199,7 +199,7 @@ public partial class gameSystem {
 						bskill_master_chk(app, idx, 0);
 						lvup_dat_set(app, chrNo, 1);
 						app.btl_chr_hp[idx] = app.btl_chr_hp_max[idx] = app.btl_chr_hp_write[idx] = sint_get2(app, app.scr_hensu, 394 + chrNo, 1115 + chrNo);
-						short spMax = (short)app.scr_hensu[410 + chrNo];
+						short spMax = app.scr_hensu[410 + chrNo];
 						app.btl_chr_sp_write[idx] = spMax;
 						app.btl_chr_sp[idx] = app.btl_chr_sp_max[idx] = spMax;
 					}
@@ -215,16 +215,16 @@ public partial class gameSystem {
 				if (app.btl_chr_hp[idx] > 0 && chrNo != 1) {
 					baseX = 70;
 					baseY = 77 + idx * 115;
-					if ((short)app.scr_hensu[864 + chrNo * 4] != -1) {
+					if (app.scr_hensu[864 + chrNo * 4] != -1) {
 						zokuTbl[0] = app.scr_hensu[864 + chrNo * 4];
 					}
-					if ((short)app.scr_hensu[865 + chrNo * 4] != -1) {
+					if (app.scr_hensu[865 + chrNo * 4] != -1) {
 						zokuTbl[1] = app.scr_hensu[865 + chrNo * 4];
 					}
-					if ((short)app.scr_hensu[866 + chrNo * 4] != -1) {
+					if (app.scr_hensu[866 + chrNo * 4] != -1) {
 						zokuTbl[2] = app.scr_hensu[866 + chrNo * 4];
 					}
-					if ((short)app.scr_hensu[867 + chrNo * 4] != -1) {
+					if (app.scr_hensu[867 + chrNo * 4] != -1) {
 						zokuTbl[3] = app.scr_hensu[867 + chrNo * 4];
 					}
 					rankOfsY = 0;
@@ -304,10 +304,10 @@ public partial class gameSystem {
 					baseY = 77 + idx * 115;
 					setClipPush();
 					setClip(baseX, baseY, 860, KEY_ALL_WORK_IDX);
-					if (app.btl_get_skill[idx][(int)app.get_skill_tbl_idx[idx]] != -1 && app.lvup_ani[0][idx] < 8) {
-						skillText = string.Format("{0}を習得！", skill_name_tbl[app.btl_get_skill[idx][(int)app.get_skill_tbl_idx[idx]] - 1]);
+					if (app.btl_get_skill[idx][app.get_skill_tbl_idx[idx]] != -1 && app.lvup_ani[0][idx] < 8) {
+						skillText = string.Format("{0}を習得！", skill_name_tbl[app.btl_get_skill[idx][app.get_skill_tbl_idx[idx]] - 1]);
 						window_draw(app, baseX + 442 - 100, baseY + 62 - KEY_DIR_SHARP + app.lvup_ani[0][idx] * 6, 478, KEY_DIR_ANA_ALL, 1, 4, 100);
-						draw_ptn_sub2(app, get_skill_icon(app.btl_get_skill[idx][(int)app.get_skill_tbl_idx[idx]] - 1), baseX + 442 + KEY_DIR_26 + KEY_DIR_27 - KEY_DIR_ASTER - 100, baseY + 62 + 14 - KEY_DIR_SHARP + app.lvup_ani[0][idx] * 6 - 8, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+						draw_ptn_sub2(app, get_skill_icon(app.btl_get_skill[idx][app.get_skill_tbl_idx[idx]] - 1), baseX + 442 + KEY_DIR_26 + KEY_DIR_27 - KEY_DIR_ASTER - 100, baseY + 62 + 14 - KEY_DIR_SHARP + app.lvup_ani[0][idx] * 6 - 8, KEY_DIR_ALL, KEY_DIR_ALL, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 						__setColor(app, 16776960);
 						drawString_sub(app, skillText, baseX + 442 + KEY_DIR_26 + KEY_DIR_27 - 100, baseY + 62 + 14 - KEY_DIR_SHARP + app.lvup_ani[0][idx] * 6, 0);
 					}
@@ -327,7 +327,7 @@ public partial class gameSystem {
 		if ((app.result_phase & 2) != 0 && app.get_item_cnt > 0) {
 			itemRows = 0;
 			itemOfsY = KEY_DIR_26;
-			if (app.battle_efe_idx == -1 || shared_data.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1) {
+			if (app.battle_efe_idx == -1 || shared_data.efe_buff_data_efe_no[app.battle_efe_idx] == -1) {
 				if (app.get_item_cnt > 7) {
 					itemOfsY = -120;
 				}
@@ -350,13 +350,13 @@ public partial class gameSystem {
 					idx = 0;
 					while (idx < app.get_item_cnt) {
 						if (app.getItem[idx] < 100 || app.getItem[idx] >= 354) {
-							itemName = item_nam_tbl[(int)app.getItem[idx]];
+							itemName = item_nam_tbl[app.getItem[idx]];
 						}
 						else if (app.getWepSetIdx[idx] >= 0) {
 							itemName = get_have_wep_name_code(app, app.getWepSetIdx[idx], 0);
 						}
 						else {
-							itemName = item_nam_tbl[(int)app.getItem[idx]] + " は持ちきれない";
+							itemName = item_nam_tbl[app.getItem[idx]] + " は持ちきれない";
 						}
 						if (app.getItem[idx] < 100 || app.getItem[idx] >= 354) {
 							drawStringCenter(itemName, 480, 290 + (itemRow << 5) + itemOfsY);
@@ -408,35 +408,35 @@ public partial class gameSystem {
 			}
 		}
 		int baseOfs = 0;
-		for (int layer = 0; layer < (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][0]; layer++) {
-			int frameCnt = Math.Abs(bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10]);
-			if ((mode == 0 && bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10] >= 0) || (mode == 1 && bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10] < 0)) {
+		for (int layer = 0; layer < bt_map_kousei_dat[app.btbg_kousei_tbl_idx][0]; layer++) {
+			int frameCnt = Math.Abs(bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10]);
+			if ((mode == 0 && bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10] >= 0) || (mode == 1 && bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10] < 0)) {
 				int posX;
 				int posY;
-				if ((int)app.btbg_act_koma[layer] >= frameCnt - 1) {
-					posX = (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 4];
-					posY = (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 5];
+				if (app.btbg_act_koma[layer] >= frameCnt - 1) {
+					posX = bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 4];
+					posY = bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 5];
 				}
 				else {
-					float stepX = (float)((int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 4] - (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 2]) / (float)frameCnt;
-					float stepY = (float)((int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 5] - (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 3]) / (float)frameCnt;
-					posX = (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 2] + (int)(stepX * (float)((int)app.btbg_act_koma[layer]));
-					posY = (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 3] + (int)(stepY * (float)((int)app.btbg_act_koma[layer]));
+					float stepX = (float)(bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 4] - bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 2]) / frameCnt;
+					float stepY = (float)(bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 5] - bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 3]) / frameCnt;
+					posX = bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 2] + (int)(stepX * (float)((int)app.btbg_act_koma[layer]));
+					posY = bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 3] + (int)(stepY * (float)((int)app.btbg_act_koma[layer]));
 				}
 				int ptnNo = 0;
-				if ((int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 8] == 0) {
-					ptnNo = (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 1];
+				if (bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 8] == 0) {
+					ptnNo = bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 1];
 				}
 				else {
-					ptnNo = (int)(bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 1] + app.btbg_act_koma[layer] / bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 8] % bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 7]);
+					ptnNo = (int)(bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 1] + app.btbg_act_koma[layer] / bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 8] % bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 7]);
 				}
-				for (int rep = 0; rep < (int)bt_map_kousei_dat[(int)app.btbg_kousei_tbl_idx][1 + layer * 10 + 6]; rep++) {
-					SprReqSub(shared_data.all_img[(int)app.all_idx[ptnNo]], posX + ofs_x + (int)shared_data.btl_scr_ofs_x - baseOfs + rep * (int)app.all_ptn[ptnNo * 4 + 2], posY, (int)app.all_ptn[ptnNo * 4], (int)app.all_ptn[ptnNo * 4 + 1], (int)app.all_ptn[ptnNo * 4 + 2], (int)app.all_ptn[ptnNo * 4 + 3], 0, 0, 100, 100, 0, -1, 0, 100, ab_col);
+				for (int rep = 0; rep < bt_map_kousei_dat[app.btbg_kousei_tbl_idx][1 + layer * 10 + 6]; rep++) {
+					SprReqSub(shared_data.all_img[app.all_idx[ptnNo]], posX + ofs_x + (int)shared_data.btl_scr_ofs_x - baseOfs + rep * app.all_ptn[ptnNo * 4 + 2], posY, app.all_ptn[ptnNo * 4], app.all_ptn[ptnNo * 4 + 1], app.all_ptn[ptnNo * 4 + 2], app.all_ptn[ptnNo * 4 + 3], 0, 0, 100, 100, 0, -1, 0, 100, ab_col);
 				}
 			}
 			if (mode == 1) {
 				app.btbg_act_koma[layer] += 1;
-				if ((int)app.btbg_act_koma[layer] >= frameCnt) {
+				if (app.btbg_act_koma[layer] >= frameCnt) {
 					app.btbg_act_koma[layer] = 0;
 				}
 			}
@@ -444,51 +444,51 @@ public partial class gameSystem {
 	}
 
 	private void def_action_set(gameSystem.GameLib app) {
-		int chrNo = (int)app.scr_hensu[269 + (int)app.btl_act_que_tbl[0]];
-		app.btl_chr_flg[(int)app.btl_act_que_tbl[0]] |= 1;
+		int chrNo = (int)app.scr_hensu[269 + app.btl_act_que_tbl[0]];
+		app.btl_chr_flg[app.btl_act_que_tbl[0]] |= 1;
 		btl_animation_req(chrNo, 3, 0f, 0);
 		int msgOfs = 0;
 		bool effectOn = false;
-		if ((int)app.btl_chr_add_str[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11) {
-			int kouka = soubi_kouka_chk(app, (int)app.btl_act_que_tbl[0], KEY_DIR_17);
+		if ((int)app.btl_chr_add_str[app.btl_act_que_tbl[0]] != KEY_DIR_11) {
+			int kouka = soubi_kouka_chk(app, app.btl_act_que_tbl[0], KEY_DIR_17);
 			if (kouka != 0) {
-				para_chg_dat_set(app, (int)app.btl_act_que_tbl[0], kouka, 0, 1, 5, 8, KEY_DIR_SC_UP, KEY_DIR_11, 1);
+				para_chg_dat_set(app, app.btl_act_que_tbl[0], kouka, 0, 1, 5, 8, KEY_DIR_SC_UP, KEY_DIR_11, 1);
 				effectOn = true;
 				msgOfs += 6;
 			}
 		}
-		if ((int)app.btl_chr_add_def[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11) {
-			int kouka = soubi_kouka_chk(app, (int)app.btl_act_que_tbl[0], KEY_DIR_18);
+		if ((int)app.btl_chr_add_def[app.btl_act_que_tbl[0]] != KEY_DIR_11) {
+			int kouka = soubi_kouka_chk(app, app.btl_act_que_tbl[0], KEY_DIR_18);
 			if (kouka != 0) {
-				para_chg_dat_set(app, (int)app.btl_act_que_tbl[0], kouka, msgOfs, 2, 5, 8, KEY_DIR_SC_DN, KEY_DIR_11, 1);
+				para_chg_dat_set(app, app.btl_act_que_tbl[0], kouka, msgOfs, 2, 5, 8, KEY_DIR_SC_DN, KEY_DIR_11, 1);
 				effectOn = true;
 				msgOfs += 6;
 			}
 		}
-		if ((int)app.btl_chr_add_mnd[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11) {
-			int kouka = soubi_kouka_chk(app, (int)app.btl_act_que_tbl[0], KEY_DIR_19);
+		if ((int)app.btl_chr_add_mnd[app.btl_act_que_tbl[0]] != KEY_DIR_11) {
+			int kouka = soubi_kouka_chk(app, app.btl_act_que_tbl[0], KEY_DIR_19);
 			if (kouka != 0) {
-				para_chg_dat_set(app, (int)app.btl_act_que_tbl[0], kouka, msgOfs, 3, 5, 8, 14, KEY_DIR_11, 1);
+				para_chg_dat_set(app, app.btl_act_que_tbl[0], kouka, msgOfs, 3, 5, 8, 14, KEY_DIR_11, 1);
 				effectOn = true;
 				msgOfs += 6;
 			}
 		}
-		if ((int)app.btl_chr_add_agl[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11) {
-			int kouka = soubi_kouka_chk(app, (int)app.btl_act_que_tbl[0], KEY_DIR_20);
+		if ((int)app.btl_chr_add_agl[app.btl_act_que_tbl[0]] != KEY_DIR_11) {
+			int kouka = soubi_kouka_chk(app, app.btl_act_que_tbl[0], KEY_DIR_20);
 			if (kouka != 0) {
-				para_chg_dat_set(app, (int)app.btl_act_que_tbl[0], kouka, msgOfs, 0, 5, 8, 11, KEY_DIR_11, 1);
+				para_chg_dat_set(app, app.btl_act_que_tbl[0], kouka, msgOfs, 0, 5, 8, 11, KEY_DIR_11, 1);
 				effectOn = true;
 			}
 		}
-		if ((int)app.btl_chr_add_agl[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11 || (int)app.btl_chr_add_str[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11 || (int)app.btl_chr_add_def[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11 || (int)app.btl_chr_add_mnd[(int)app.btl_act_que_tbl[0]] != KEY_DIR_11) {
-			int kouka = soubi_kouka_chk(app, (int)app.btl_act_que_tbl[0], KEY_DIR_21);
+		if ((int)app.btl_chr_add_agl[app.btl_act_que_tbl[0]] != KEY_DIR_11 || (int)app.btl_chr_add_str[app.btl_act_que_tbl[0]] != KEY_DIR_11 || (int)app.btl_chr_add_def[app.btl_act_que_tbl[0]] != KEY_DIR_11 || (int)app.btl_chr_add_mnd[app.btl_act_que_tbl[0]] != KEY_DIR_11) {
+			int kouka = soubi_kouka_chk(app, app.btl_act_que_tbl[0], KEY_DIR_21);
 			if (kouka != 0) {
-				para_all_up_set(app, (int)app.btl_act_que_tbl[0], kouka, 0);
+				para_all_up_set(app, app.btl_act_que_tbl[0], kouka, 0);
 				effectOn = true;
 			}
 		}
 		if (effectOn) {
-			item_kouka_msg_set(app, (int)app.kouka_hatudou_soubi, 1);
+			item_kouka_msg_set(app, app.kouka_hatudou_soubi, 1);
 		}
 		app.not_flip_cnt = 2;
 	}
@@ -504,7 +504,7 @@ public partial class gameSystem {
 			}
 			else {
 				if (skill_data_tbl[skl_dat][2] != 2 && skill_data_tbl[skl_dat][2] != 4) {
-					if ((skill_data_tbl[skl_dat][2] == 9 || skill_data_tbl[skl_dat][2] == 11) && (int)skill_data_tbl[skl_dat][1] == 0) {
+					if ((skill_data_tbl[skl_dat][2] == 9 || skill_data_tbl[skl_dat][2] == 11) && skill_data_tbl[skl_dat][1] == 0) {
 						result = 9;
 					}
 					else {
@@ -570,7 +570,7 @@ public partial class gameSystem {
 			KEY_DIR_27
 		};
 		for (int cnt = noRepeatTbl.Length, i = 0; i < cnt; i++) {
-			if (skill_data_tbl[skill_no][8] == (int)noRepeatTbl[i] || skill_data_tbl[skill_no][9] == (int)noRepeatTbl[i]) {
+			if (skill_data_tbl[skill_no][8] == noRepeatTbl[i] || skill_data_tbl[skill_no][9] == noRepeatTbl[i]) {
 				result = 0;
 				break;
 			}

@@ -238,7 +238,7 @@ public partial class gameSystem
                     if (sint_get(app, app.kakin_hensu, 0) + app.btl_shouhi_agp_num < KEY_DIR_ANA_ALL || app.llboss_death_flg) 
                     {
                         if (i == app.selAsk)
-                            drawType &= ~(int)4;
+                            drawType &= ~4;
                         __setColor(app, (0x80<<16) + (0x80<<8) + 0x80); 
                     }
                 }

@@ -523,17 +523,17 @@ public partial class gameSystem
                 atk_per = emy_nanido;
                 hp_per = emy_nanido;
 
-                hp_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, (int)app.scr_flg[140], 0];
+                hp_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, app.scr_flg[140], 0];
 
-                atk_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, (int)app.scr_flg[140], 1];
+                atk_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, app.scr_flg[140], 1];
 
-                def_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, (int)app.scr_flg[140], 2];
+                def_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, app.scr_flg[140], 2];
 
-                mat_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, (int)app.scr_flg[140], 3];
+                mat_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, app.scr_flg[140], 3];
 
-                mdef_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, (int)app.scr_flg[140], 4];
+                mdef_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, app.scr_flg[140], 4];
 
-                agi_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, (int)app.scr_flg[140], 5];
+                agi_per = emy_nanido_per_tbl[app.monster_dat_tbl[idx][0] >= 0 ? app.monster_dat_tbl[idx][0] & 0xff : -1, app.scr_flg[140], 5];
 
                 sp_late = sp_late * game_lv_late[(int)(app.scr_flg[140])] / 100;
 
@@ -757,7 +757,7 @@ public partial class gameSystem
 
         que_tbl_fset(app, 0, 0, (app.btl_chr_max));
 
-        app.btl_act_stn_time = (short)((app.btl_chr_agl[(int)app.btl_act_que_tbl[0]] + app.btl_chr_agl[(int)app.btl_act_que_tbl[(app.btl_chr_max - 1)]]) / 2);
+        app.btl_act_stn_time = (short)((app.btl_chr_agl[app.btl_act_que_tbl[0]] + app.btl_chr_agl[(int)app.btl_act_que_tbl[(app.btl_chr_max - 1)]]) / 2);
 
         for (cnt = 0; cnt < (app.btl_chr_max); cnt += 1)
         {

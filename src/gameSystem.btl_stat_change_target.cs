@@ -28,7 +28,7 @@ public partial class gameSystem {
 		// -10 and it is a party member with scr_hensu[269 + idx] zero; or it has bit 524288 and
 		// the skill has one of the listed column 2 or column 3 values. For skill indices below 173
 		// with the listed column 3 types, the actor is also excluded unless column 2 is 11.
-		if(((((app.btl_chr_hp[idx] > 0) && (((app.kibako_open_flg == false) || (app.kibako_idx != idx)) && (skill_data_tbl[app.skillIdxSta][8] != KEY_DIR_8))) || (((app.btl_chr_hp[idx] <= 0) && (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_8)) || (skill_data_tbl[app.skillIdxSta][8] == 92) || ((app.btl_com_dat == 3) && ((item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == KEY_DIR_28) || (item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 76)))))) && ((skill_data_tbl[app.skillIdxSta][11] != -6) || (idx != app.btl_act_que_tbl[0])) && ((app.btl_chr_flg[idx] & 16777216) == 0) && ((skill_data_tbl[app.skillIdxSta][12] != -10) || (idx >= app.btl_ply_max) || (app.scr_hensu[269 + idx] != 0)) && (((app.btl_chr_flg[idx] & 524288) == 0) || ((skill_data_tbl[app.skillIdxSta][2] != 11) && (skill_data_tbl[app.skillIdxSta][2] != 10) && (skill_data_tbl[app.skillIdxSta][3] != 14) && (skill_data_tbl[app.skillIdxSta][3] != KEY_DIR_1))) && ((app.skillIdxSta < 173) ? (((skill_data_tbl[app.skillIdxSta][3] == KEY_DIR_SC_DN) || (skill_data_tbl[app.skillIdxSta][3] == 11) || (skill_data_tbl[app.skillIdxSta][3] == 8) || (skill_data_tbl[app.skillIdxSta][3] == 6) || ((skill_data_tbl[app.skillIdxSta][2] == 2) && (skill_data_tbl[app.skillIdxSta][3] == KEY_DIR_SC_UP)) || ((skill_data_tbl[app.skillIdxSta][2] == 1) && (skill_data_tbl[app.skillIdxSta][3] == KEY_DIR_SC_UP))) ? ((skill_data_tbl[app.skillIdxSta][2] == 11) || (idx != app.btl_act_que_tbl[0])) : true) : true))
+		if(((((app.btl_chr_hp[idx] > 0) && (((app.kibako_open_flg == false) || (app.kibako_idx != idx)) && (skill_data_tbl[app.skillIdxSta][8] != KEY_DIR_8))) || (((app.btl_chr_hp[idx] <= 0) && (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_8)) || (skill_data_tbl[app.skillIdxSta][8] == 92) || ((app.btl_com_dat == 3) && ((item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_28) || (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 76)))))) && ((skill_data_tbl[app.skillIdxSta][11] != -6) || (idx != app.btl_act_que_tbl[0])) && ((app.btl_chr_flg[idx] & 16777216) == 0) && ((skill_data_tbl[app.skillIdxSta][12] != -10) || (idx >= app.btl_ply_max) || (app.scr_hensu[269 + idx] != 0)) && (((app.btl_chr_flg[idx] & 524288) == 0) || ((skill_data_tbl[app.skillIdxSta][2] != 11) && (skill_data_tbl[app.skillIdxSta][2] != 10) && (skill_data_tbl[app.skillIdxSta][3] != 14) && (skill_data_tbl[app.skillIdxSta][3] != KEY_DIR_1))) && ((app.skillIdxSta < 173) ? (((skill_data_tbl[app.skillIdxSta][3] == KEY_DIR_SC_DN) || (skill_data_tbl[app.skillIdxSta][3] == 11) || (skill_data_tbl[app.skillIdxSta][3] == 8) || (skill_data_tbl[app.skillIdxSta][3] == 6) || ((skill_data_tbl[app.skillIdxSta][2] == 2) && (skill_data_tbl[app.skillIdxSta][3] == KEY_DIR_SC_UP)) || ((skill_data_tbl[app.skillIdxSta][2] == 1) && (skill_data_tbl[app.skillIdxSta][3] == KEY_DIR_SC_UP))) ? ((skill_data_tbl[app.skillIdxSta][2] == 11) || (idx != app.btl_act_que_tbl[0])) : true) : true))
 		{
 			ret = 1;
 		}
@@ -932,7 +932,7 @@ public partial class gameSystem {
 						{
 							if(app.btl_com_dat == 3)
 							{
-								if((item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == KEY_DIR_28) || (item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 76))
+								if((item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_28) || (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 76))
 								{
 									app.selUse = (sbyte)i;
 									break;
@@ -943,7 +943,7 @@ public partial class gameSystem {
 							// 524288. Other actions take the first living member, and target types
 							// 4, 5 and 6 also require pos 0. Members with any of the bits 17301504
 							// are skipped.
-							if(((app.btl_com_dat == 3) && ((item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == KEY_DIR_16) || (item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == KEY_DIR_17))) || (((app.btl_com_dat == 2) || (app.btl_com_dat == 10)) && (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_8)))
+							if(((app.btl_com_dat == 3) && ((item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_16) || (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_17))) || (((app.btl_com_dat == 2) || (app.btl_com_dat == 10)) && (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_8)))
 							{
 								if((app.btl_chr_hp[i] <= 0) && ((app.btl_chr_flg[i] & 524288) == 0))
 								{
@@ -995,11 +995,11 @@ public partial class gameSystem {
 			// everything else expands through skl_target_set by target type.
 			if(app.btl_com_dat == 3)
 			{
-				if((item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == KEY_DIR_28) || (item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == 76))
+				if((item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_28) || (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 76))
 				{
 					btl_target_set(app, app.selUse);
 
-				}else if(((app.btl_com_dat == 3) && ((item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == KEY_DIR_16) || (item_dat_tbl[(int)app.have_item_list[app.itemIdx]][2] == KEY_DIR_17))) || (((app.btl_com_dat == 2) || (app.btl_com_dat == 10)) && (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_8)))
+				}else if(((app.btl_com_dat == 3) && ((item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_16) || (item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_17))) || (((app.btl_com_dat == 2) || (app.btl_com_dat == 10)) && (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_8)))
 				{
 					btl_target_set(app, app.selUse);
 				}else
@@ -1094,7 +1094,7 @@ public partial class gameSystem {
 
 		if(app.btl_com_dat == 3)
 		{
-			skl_target_set(app, app.selUse, item_effect_no_tbl[(int)app.have_item_list[app.itemIdx]][1]);
+			skl_target_set(app, app.selUse, item_effect_no_tbl[app.have_item_list[app.itemIdx]][1]);
 			tag_area_draw_sub(app);
 		}else{
 			skl_target_set(app, app.selUse, skill_data_tbl[app.skillIdxSta][3]);
@@ -1121,14 +1121,14 @@ public partial class gameSystem {
 			{
 				if(app.btl_chr_size[i] != 2)
 				{
-					if((item_effect_no_tbl[(int)app.have_item_list[app.itemIdx]][1] >= 4) && (item_effect_no_tbl[(int)app.have_item_list[app.itemIdx]][1] <= 6) && (app.btl_chr_pos[i] != 0))
+					if((item_effect_no_tbl[app.have_item_list[app.itemIdx]][1] >= 4) && (item_effect_no_tbl[app.have_item_list[app.itemIdx]][1] <= 6) && (app.btl_chr_pos[i] != 0))
 					{
 						g3d_col_set_chr(app, i, app.btl_chr_col[i, 0] * 0.5f, app.btl_chr_col[i, 1] * 0.5f, app.btl_chr_col[i, 2] * 0.5f, app.btl_chr_alpha_now[i], 0);
 					}
 				}
 			}
 
-			skl_target_set(app, app.selUse + app.btl_ply_max, item_effect_no_tbl[(int)app.have_item_list[app.itemIdx]][1]);
+			skl_target_set(app, app.selUse + app.btl_ply_max, item_effect_no_tbl[app.have_item_list[app.itemIdx]][1]);
 		}else{
 			for(i=app.btl_ply_max;i<app.btl_chr_max;i++)
 			{

@@ -55,9 +55,9 @@ public partial class gameSystem {
 			// the end, so these two calls must stay paired.
 			set_draw_ofs(0f, 0f);
 		}
-		if (((app.btl_pha == 7 || app.btl_pha == KEY_DIR_9) || app.btl_pha == 2) || (((app.btl_pha == 6 && skill_data_tbl[(int) app.skillIdxSta][11] != -2) && skill_data_tbl[(int) app.skillIdxSta][3] != 2) || ((app.btl_pha == 4 && (app.btl_moji_flg & 2048) != 0)))) {
-			int x = pos_x_get(app, idx, (int) app.btl_chr_down_x[idx]);
-			int y = pos_y_get(app, idx, (int) app.btl_chr_down_y[idx]);
+		if (((app.btl_pha == 7 || app.btl_pha == KEY_DIR_9) || app.btl_pha == 2) || (((app.btl_pha == 6 && skill_data_tbl[app.skillIdxSta][11] != -2) && skill_data_tbl[app.skillIdxSta][3] != 2) || ((app.btl_pha == 4 && (app.btl_moji_flg & 2048) != 0)))) {
+			int x = pos_x_get(app, idx, app.btl_chr_down_x[idx]);
+			int y = pos_y_get(app, idx, app.btl_chr_down_y[idx]);
 			// Set whenever the phase test passes, including phase 4, where no marker is drawn.
 			app.Attack_Target = (sbyte) idx;
 			if (((app.btl_pha == 7 || app.btl_pha == KEY_DIR_9) || app.btl_pha == 6) || app.btl_pha == 2) {
@@ -73,18 +73,18 @@ public partial class gameSystem {
 				else {
 					// Left edge of the enemy: with foot x 200, width 80, rate 100 and offset 0, x
 					// is 200 - 40 = 160.
-					x = (((app.btl_chr_down_x[idx] - ((app.btl_chr_width[idx] >> 1) * emy_draw_rate_get(app, idx)) / 100) + btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][0]));
-					y = (((((app.btl_chr_down_y[idx] - (app.btl_chr_height[idx] * emy_draw_rate_get(app, idx)) / 100) + btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][1]) + KEY_DIR_6)));
-					int x_size = (btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][2]);
+					x = (((app.btl_chr_down_x[idx] - ((app.btl_chr_width[idx] >> 1) * emy_draw_rate_get(app, idx)) / 100) + btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][0]));
+					y = (((((app.btl_chr_down_y[idx] - (app.btl_chr_height[idx] * emy_draw_rate_get(app, idx)) / 100) + btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][1]) + KEY_DIR_6)));
+					int x_size = (btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][2]);
 					if (app.btl_chr_scale[idx, 0] <= 1.5f) {
 						y -= (int) (app.btl_chr_pos_ofsz[idx] * 90f);
 						num = app.btl_chr_width[idx] + x_size;
 					}
 					else {
 						if ((app.btl_chr_flg2[idx] & (1 << 22)) != 0) {
-							y += (btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][4]);
+							y += (btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][4]);
 						}
-						if (((app.big_emy_flg && (app.monster_dat_tbl[idx - app.btl_ply_max][(int) KEY_DIR_7] & (1 << 12)) != 0))) {
+						if (((app.big_emy_flg && (app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_7] & (1 << 12)) != 0))) {
 							y -= (KEY_DIR_26);
 						}
 						// Above scale 1.5, shifts left by half the growth: scale 2.0 and width 80
@@ -113,7 +113,7 @@ public partial class gameSystem {
 			g3d_col_set_chr(app, idx, app.btl_chr_col[idx, 0] * param, app.btl_chr_col[idx, 1] * param, app.btl_chr_col[idx, 2] * param, app.btl_chr_alpha_now[idx], 0);
 		}
 		if (idx < app.btl_ply_max) {
-			set_draw_ofs((float) this.screen_ofx, (float) this.screen_ofy);
+			set_draw_ofs(this.screen_ofx, this.screen_ofy);
 		}
 	}
 
@@ -141,19 +141,19 @@ public partial class gameSystem {
 	private void emy_hp_bar_draw(GameLib app, int idx)
 	{
 		// Same anchor as tag_area_draw, but with btl_scr_ofs_x added and no 90-pixel lift.
-		int offset_x = app.btl_chr_down_x[idx] - ((app.btl_chr_width[idx] >> 1) * emy_draw_rate_get(app, idx)) / 100 + this.shared_data.btl_scr_ofs_x + btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][0];
-		int offset_y = ((app.btl_chr_down_y[idx] - (app.btl_chr_height[idx] * emy_draw_rate_get(app, idx)) / 100 + btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][1]) + KEY_DIR_6);
+		int offset_x = app.btl_chr_down_x[idx] - ((app.btl_chr_width[idx] >> 1) * emy_draw_rate_get(app, idx)) / 100 + this.shared_data.btl_scr_ofs_x + btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][0];
+		int offset_y = ((app.btl_chr_down_y[idx] - (app.btl_chr_height[idx] * emy_draw_rate_get(app, idx)) / 100 + btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][1]) + KEY_DIR_6);
 		int x_size;
-		int num3 = btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][2];
+		int num3 = btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][2];
 		if (app.btl_chr_scale[idx, 0] <= 1.5f) {
 			offset_y -= (int) (app.btl_chr_pos_ofsz[idx] * 90f);
 			x_size = app.btl_chr_width[idx] + num3;
 		}
 		else {
 			if ((app.btl_chr_flg2[idx] & (1 << 22)) != 0) {
-				offset_y += (btl_mon_tap_aera_ofs_tbl[(int) app.btl_chr_img_no[idx]][4]);
+				offset_y += (btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][4]);
 			}
-			if (((app.big_emy_flg && (app.monster_dat_tbl[idx - app.btl_ply_max][(int) KEY_DIR_7] & (1 << 12)) != 0))) {
+			if (((app.big_emy_flg && (app.monster_dat_tbl[idx - app.btl_ply_max][KEY_DIR_7] & (1 << 12)) != 0))) {
 				offset_y -= (KEY_DIR_26);
 			}
 			offset_x -= (int) (((app.btl_chr_scale[idx, 0] - 1.5f) * app.btl_chr_width[idx]) / 2);
@@ -166,10 +166,10 @@ public partial class gameSystem {
 		}
 		// With either flag set and bcombo_ply_flg false, the gauge shows 0 of max.
 		if ((((app.btl_chr_flg2[idx] & (1 << 21)) != 0) || ((app.btl_chr_flg[idx] & (1 << 17)) != 0)) && !app.bcombo_ply_flg) {
-			this.stat_emy_hp_draw(app, 0, app.btl_chr_hp_max[idx], (int) app.btl_mst_zoku[idx - app.btl_ply_max], offset_x, offset_y, idx);
+			this.stat_emy_hp_draw(app, 0, app.btl_chr_hp_max[idx], app.btl_mst_zoku[idx - app.btl_ply_max], offset_x, offset_y, idx);
 		}
 		else {
-			this.stat_emy_hp_draw(app, app.btl_chr_hp_write[idx], app.btl_chr_hp_max[idx], (int) app.btl_mst_zoku[idx - app.btl_ply_max], offset_x, offset_y, idx);
+			this.stat_emy_hp_draw(app, app.btl_chr_hp_write[idx], app.btl_chr_hp_max[idx], app.btl_mst_zoku[idx - app.btl_ply_max], offset_x, offset_y, idx);
 		}
 		// Status marks go 65 pixels right and 13 down from the gauge point.
 		btl_stat_ptn_draw(app, idx, offset_x + 65, offset_y + KEY_DIR_SC_DN, app.btl_chr_stat[idx]);
@@ -179,16 +179,16 @@ public partial class gameSystem {
 	{
 		// Runs only when the first queued actor is a player and bit 4 of other_flg is clear.
 		if (((app.btl_act_que_tbl[0] < app.btl_ply_max) && ((app.other_flg & KEY_DIR_2) == 0))) {
-			if (this.skl_hatudou_motion_type [(int) app.skillIdxSta] == 0) {
+			if (this.skl_hatudou_motion_type [app.skillIdxSta] == 0) {
 				// Both motion-type branches apply the same test: motion 7 when any status bit in
 				// the mask is set or HP is below a fifth of max. With max 100, HP 19 gives motion
 				// 7 and HP 20 does not; with max 9 the limit is 1, so only HP 0 qualifies.
-				if (((app.btl_chr_stat [(int) app.btl_act_que_tbl [0]] & 48896) != 0) || ((app.btl_chr_hp_write [(int) app.btl_act_que_tbl [0]]) < ((app.btl_chr_hp_max [(int) app.btl_act_que_tbl [0]]) / 5))) {
+				if (((app.btl_chr_stat [app.btl_act_que_tbl [0]] & 48896) != 0) || ((app.btl_chr_hp_write [app.btl_act_que_tbl [0]]) < ((app.btl_chr_hp_max [app.btl_act_que_tbl [0]]) / 5))) {
 					btl_animation_req (app.scr_hensu [269 + app.btl_act_que_tbl [0]], 7, 0f, 0);
 				} else {
 					btl_animation_req(app.scr_hensu [269 + app.btl_act_que_tbl [0]], this.motion_chg_chk (app, app.btl_act_que_tbl [0], 0), 0f, 0);
 				}
-			} else if (((app.btl_chr_stat [(int) app.btl_act_que_tbl [0]] & 48896) != 0) || ((app.btl_chr_hp_write [(int) app.btl_act_que_tbl [0]]) < ((app.btl_chr_hp_max [(int) app.btl_act_que_tbl [0]]) / 5))) {
+			} else if (((app.btl_chr_stat [app.btl_act_que_tbl [0]] & 48896) != 0) || ((app.btl_chr_hp_write [app.btl_act_que_tbl [0]]) < ((app.btl_chr_hp_max [app.btl_act_que_tbl [0]]) / 5))) {
 				btl_animation_req (app.scr_hensu [269 + app.btl_act_que_tbl [0]], 7, 0f, 0);
 			} else {
 				btl_animation_req (app.scr_hensu [269 + app.btl_act_que_tbl [0]], this.motion_chg_chk (app, app.btl_act_que_tbl [0], 0), 0f, 0);

@@ -40,7 +40,7 @@ public partial class gameSystem {
 
 		//チェック向きによる検索方向の決定
 		if( flg == 0 ){
-			sta = (int)app.eveChrCnt - 1;
+			sta = app.eveChrCnt - 1;
 			end = 0;
 			fw = -1;
 			// top records the first index visited; the later test top == 1 lets a scan that begins
@@ -49,7 +49,7 @@ public partial class gameSystem {
 		}
 		else{
 			sta = 0;
-			end = (int)app.eveChrCnt - 1;
+			end = app.eveChrCnt - 1;
 			fw = 1;
 			top = end;
 		}
@@ -217,7 +217,7 @@ public partial class gameSystem {
 
 		// Scans downward, so the highest overlapping index wins, and the loop leaves a at -1 when
 		// none overlaps.
-		for( a = (int)app.eveChrCnt - 1; a >= 0; a-- )
+		for( a = app.eveChrCnt - 1; a >= 0; a-- )
 		{
 			if( a == num || a == app.ply_act_num 	|| a == app.ply_sub_num || app.gchr_char_type[a] == 14 ){
 				continue;
@@ -253,7 +253,7 @@ public partial class gameSystem {
 		chk_y = y + 60;
 
 		// Both boxes here are a fixed 60 by 60, whatever the attribute sizes.
-		for (b = (int)app.eveChrCnt - 1; b >= 0; b--) {
+		for (b = app.eveChrCnt - 1; b >= 0; b--) {
 			if (b == num || b == app.ply_act_num
 				|| b == app.ply_sub_num || app.gchr_char_type [b] == 14) {
 				continue;
@@ -316,7 +316,7 @@ public partial class gameSystem {
 		chk_x = x + 60;
 		chk_y = y + 60;
 
-		for( a = (int)app.eveChrCnt - 1; a >= 0; a-- )
+		for( a = app.eveChrCnt - 1; a >= 0; a-- )
 		{
 			if( a == num || a == app.ply_act_num || a == app.ply_sub_num || app.gchr_char_type[a] == 14 ){
 				continue;
@@ -508,7 +508,7 @@ public partial class gameSystem {
 			dis_y = app.gchr_y[num] + app.gchr_atr_size_y[num];
 		}
 
-		for( a = (int)app.eveChrCnt - 1; a >= 0; a-- )
+		for( a = app.eveChrCnt - 1; a >= 0; a-- )
 		{
 			// Only live characters with move type 5 are candidates; the result is the first one
 			// found from the highest index down.

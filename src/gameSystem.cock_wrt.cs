@@ -464,13 +464,13 @@ public partial class gameSystem {
 									cl=4;
 									__setColor(app,0xffff00);
 								}
-								draw_win_cur_area(app,sel_btn_pos_tbl[1,0]+cnt*sel_btn_pos_tbl[1,2],335,(int) sel_btn_pos_tbl[1,1],70,kei,cl,100,14+cnt);
+								draw_win_cur_area(app,sel_btn_pos_tbl[1,0]+cnt*sel_btn_pos_tbl[1,2],335,sel_btn_pos_tbl[1,1],70,kei,cl,100,14+cnt);
 								if(app.shop_mode==1) {
 									drawString_sub(app,menu_sel_ans_str_tbl[KEY_DIR_5][cnt],
-										sel_btn_pos_tbl[1,0]+cnt*sel_btn_pos_tbl[1,2]+(int) sel_btn_pos_tbl[1,1]/2,359,9);
+										sel_btn_pos_tbl[1,0]+cnt*sel_btn_pos_tbl[1,2]+sel_btn_pos_tbl[1,1]/2,359,9);
 								} else {
 									drawString_sub(app,menu_sel_ans_str_tbl[KEY_DIR_6][cnt],
-										sel_btn_pos_tbl[1,0]+cnt*sel_btn_pos_tbl[1,2]+(int) sel_btn_pos_tbl[1,1]/2,359,9);
+										sel_btn_pos_tbl[1,0]+cnt*sel_btn_pos_tbl[1,2]+sel_btn_pos_tbl[1,1]/2,359,9);
 								}
 							}
 						} else {

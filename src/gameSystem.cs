@@ -131,7 +131,7 @@ public partial class gameSystem
 						{
 							use_ok = 1;
 						}
-						else if (app.scr_hensu[410 + app.use_item_chr] >= ace_shouhi_sp_get(app, btl_narabi_idx_get(app, app.use_item_chr), skill_data_tbl[(int)app.use_item_num][0], app.use_item_num))
+						else if (app.scr_hensu[410 + app.use_item_chr] >= ace_shouhi_sp_get(app, btl_narabi_idx_get(app, app.use_item_chr), skill_data_tbl[app.use_item_num][0], app.use_item_num))
 						{
 							use_ok = 1;
 							if (app.item_use_mode == 6)
@@ -162,7 +162,7 @@ public partial class gameSystem
 			else if (app.get_res_mode != 0)
 			{
 				shared_data.sys_window_flg = KEY_DIR_18;
-				switch (get_res_mode_tbl[app.get_res_mode - 1][(int)app.get_res_mode_idx])
+				switch (get_res_mode_tbl[app.get_res_mode - 1][app.get_res_mode_idx])
 				{
 				case 1:
 					app.curTim = app.sysTim;
@@ -195,7 +195,7 @@ public partial class gameSystem
 					}
 					break;
 				}
-				if (get_res_mode_tbl[app.get_res_mode - 1][(int)app.get_res_mode_idx] != 4)
+				if (get_res_mode_tbl[app.get_res_mode - 1][app.get_res_mode_idx] != 4)
 				{
 					app.get_res_mode_idx++;
 				}
@@ -219,7 +219,7 @@ public partial class gameSystem
 						draw_now_loading(app, app.curTim, icade_col_par_get_sub(1, app.curTim));
 					}
 				}
-				if (get_res_mode_tbl[app.get_res_mode - 1][(int)app.get_res_mode_idx] == 4 && app.sysTim % 8 == app.curTim % 8)
+				if (get_res_mode_tbl[app.get_res_mode - 1][app.get_res_mode_idx] == 4 && app.sysTim % 8 == app.curTim % 8)
 				{
 					app.get_res_mode = 0;
 					app.get_res_mode_idx = 0;
@@ -329,7 +329,7 @@ public partial class gameSystem
 						{
 							data_idx_load(app, app.sys_save, 0, app.sys_save.Length);
 							snd_vol_chg(app);
-							key_pos_chg((((int)app.sys_save[201] & 0xFF) << 8) | ((int)app.sys_save[200] & 0xFF), (((int)app.sys_save[203] & 0xFF) << 8) | ((int)app.sys_save[202] & 0xFF));
+							key_pos_chg(((app.sys_save[201] & 0xFF) << 8) | (app.sys_save[200] & 0xFF), ((app.sys_save[203] & 0xFF) << 8) | (app.sys_save[202] & 0xFF));
 							long seed_x = (long)bdat_get(app, app.sys_save, 110, 4) & 0xFFFFFFFFL;
 							long seed_y = (long)bdat_get(app, app.sys_save, 114, 4) & 0xFFFFFFFFL;
 							long seed_z = (long)bdat_get(app, app.sys_save, 118, 4) & 0xFFFFFFFFL;
@@ -519,7 +519,7 @@ public partial class gameSystem
 						}
 						if (app.genCnt == 0)
 						{
-							tap_id = 14L + (long)sel;
+							tap_id = 14L + sel;
 						}
 						w = 684;
 						h = 60;
@@ -1077,7 +1077,7 @@ public partial class gameSystem
 					}
 					shared_data.enable_vol = 1;
 					app.ttl_btl_flg = false;
-					app.title_jump = (app.btl_jump = (sbyte)0);
+					app.title_jump = (app.btl_jump = 0);
 					app.kakin_jump_flg = 0;
 					app.sync_time = 90;
 					bgm_req(app, 0);
@@ -1504,10 +1504,10 @@ public partial class gameSystem
 						__setColor(app, 16777215);
 						if (app.pro_img_pha_idx < prologue_img_tbl[0].Length)
 						{
-							if (app.genCnt / 2 >= prologue_img_tbl[0][(int)app.pro_img_pha_idx][1])
+							if (app.genCnt / 2 >= prologue_img_tbl[0][app.pro_img_pha_idx][1])
 							{
 								app.pro_img_old_idx = app.pro_img_idx;
-								if (prologue_img_tbl[0][(int)app.pro_img_pha_idx][0] != -1)
+								if (prologue_img_tbl[0][app.pro_img_pha_idx][0] != -1)
 								{
 									app.pro_img_idx = app.pro_img_pha_idx;
 									app.pro_img_pha_idx++;
@@ -1520,30 +1520,30 @@ public partial class gameSystem
 							}
 							if (app.pro_img_old_idx >= 0 && app.pro_img_old_idx < KEY_DIR_1)
 							{
-								img_time = app.genCnt / 2 - prologue_img_tbl[0][(int)app.pro_img_old_idx][1];
-								if (img_time < prologue_img_tbl[0][(int)app.pro_img_old_idx][2])
+								img_time = app.genCnt / 2 - prologue_img_tbl[0][app.pro_img_old_idx][1];
+								if (img_time < prologue_img_tbl[0][app.pro_img_old_idx][2])
 								{
 									alpha = 100;
 									if (img_time < KEY_DIR_19)
 									{
 										alpha = img_time * 3;
 									}
-									else if (img_time > prologue_img_tbl[0][(int)app.pro_img_old_idx][2] - KEY_DIR_19)
+									else if (img_time > prologue_img_tbl[0][app.pro_img_old_idx][2] - KEY_DIR_19)
 									{
-										alpha -= (img_time - (prologue_img_tbl[0][(int)app.pro_img_old_idx][2] - KEY_DIR_19)) * 3;
+										alpha -= (img_time - (prologue_img_tbl[0][app.pro_img_old_idx][2] - KEY_DIR_19)) * 3;
 									}
 									if (alpha > 0)
 									{
-										if (prologue_img_tbl[0][(int)app.pro_img_old_idx][5] == 0)
+										if (prologue_img_tbl[0][app.pro_img_old_idx][5] == 0)
 										{
-											pos_x = prologue_img_tbl[0][(int)app.pro_img_old_idx][3] - 568;
-											pos_y = prologue_img_tbl[0][(int)app.pro_img_old_idx][4] - 384;
+											pos_x = prologue_img_tbl[0][app.pro_img_old_idx][3] - 568;
+											pos_y = prologue_img_tbl[0][app.pro_img_old_idx][4] - 384;
 											SprReqSubF(shared_data.all_img[60 + app.pro_img_old_idx], pos_x, pos_y, -1, -1, -1, -1, 0, 0, 1136f / (float)Iget_image_width(60 + app.pro_img_old_idx), 768f / (float)Iget_image_height(60 + app.pro_img_old_idx), 0, -1, 0, alpha, 100);
 										}
 										else
 										{
-											pos_x = prologue_img_tbl[0][(int)app.pro_img_old_idx][3] - Iget_image_width(60 + app.pro_img_old_idx) / 2;
-											pos_y = prologue_img_tbl[0][(int)app.pro_img_old_idx][4] - Iget_image_height(60 + app.pro_img_old_idx) / 2;
+											pos_x = prologue_img_tbl[0][app.pro_img_old_idx][3] - Iget_image_width(60 + app.pro_img_old_idx) / 2;
+											pos_y = prologue_img_tbl[0][app.pro_img_old_idx][4] - Iget_image_height(60 + app.pro_img_old_idx) / 2;
 											SprReqSub(shared_data.all_img[60 + app.pro_img_old_idx], pos_x, pos_y, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0, alpha, 100);
 										}
 									}
@@ -1551,30 +1551,30 @@ public partial class gameSystem
 							}
 							if (app.pro_img_idx >= 0 && app.pro_img_idx < KEY_DIR_1)
 							{
-								img_time = app.genCnt / 2 - prologue_img_tbl[0][(int)app.pro_img_idx][1];
-								if (img_time < prologue_img_tbl[0][(int)app.pro_img_idx][2])
+								img_time = app.genCnt / 2 - prologue_img_tbl[0][app.pro_img_idx][1];
+								if (img_time < prologue_img_tbl[0][app.pro_img_idx][2])
 								{
 									alpha = 100;
 									if (img_time < KEY_DIR_19)
 									{
 										alpha = img_time * 3;
 									}
-									else if (img_time > prologue_img_tbl[0][(int)app.pro_img_idx][2] - KEY_DIR_19)
+									else if (img_time > prologue_img_tbl[0][app.pro_img_idx][2] - KEY_DIR_19)
 									{
-										alpha -= (img_time - (prologue_img_tbl[0][(int)app.pro_img_idx][2] - KEY_DIR_19)) * 3;
+										alpha -= (img_time - (prologue_img_tbl[0][app.pro_img_idx][2] - KEY_DIR_19)) * 3;
 									}
 									if (alpha > 0)
 									{
-										if (prologue_img_tbl[0][(int)app.pro_img_idx][5] == 0)
+										if (prologue_img_tbl[0][app.pro_img_idx][5] == 0)
 										{
-											pos_x = prologue_img_tbl[0][(int)app.pro_img_idx][3] - 568;
-											pos_y = prologue_img_tbl[0][(int)app.pro_img_idx][4] - 384;
+											pos_x = prologue_img_tbl[0][app.pro_img_idx][3] - 568;
+											pos_y = prologue_img_tbl[0][app.pro_img_idx][4] - 384;
 											SprReqSubF(shared_data.all_img[60 + app.pro_img_idx], pos_x, pos_y, -1, -1, -1, -1, 0, 0, 1136f / (float)Iget_image_width(60 + app.pro_img_idx), 768f / (float)Iget_image_height(60 + app.pro_img_idx), 0, -1, 0, alpha, 100);
 										}
 										else
 										{
-											pos_x = prologue_img_tbl[0][(int)app.pro_img_idx][3] - Iget_image_width(60 + app.pro_img_idx) / 2;
-											pos_y = prologue_img_tbl[0][(int)app.pro_img_idx][4] - Iget_image_height(60 + app.pro_img_idx) / 2;
+											pos_x = prologue_img_tbl[0][app.pro_img_idx][3] - Iget_image_width(60 + app.pro_img_idx) / 2;
+											pos_y = prologue_img_tbl[0][app.pro_img_idx][4] - Iget_image_height(60 + app.pro_img_idx) / 2;
 											SprReqSub(shared_data.all_img[60 + app.pro_img_idx], pos_x, pos_y, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0, alpha, 100);
 										}
 									}
@@ -1583,30 +1583,30 @@ public partial class gameSystem
 						}
 						else if (app.pro_img_old_idx >= 0)
 						{
-							img_time = app.genCnt / 2 - prologue_img_tbl[0][(int)app.pro_img_old_idx][1];
-							if (img_time < prologue_img_tbl[0][(int)app.pro_img_old_idx][2])
+							img_time = app.genCnt / 2 - prologue_img_tbl[0][app.pro_img_old_idx][1];
+							if (img_time < prologue_img_tbl[0][app.pro_img_old_idx][2])
 							{
 								alpha = 100;
 								if (img_time < KEY_DIR_19)
 								{
 									alpha = img_time * 3;
 								}
-								else if (img_time > prologue_img_tbl[0][(int)app.pro_img_old_idx][2] - KEY_DIR_19)
+								else if (img_time > prologue_img_tbl[0][app.pro_img_old_idx][2] - KEY_DIR_19)
 								{
-									alpha -= (img_time - (prologue_img_tbl[0][(int)app.pro_img_old_idx][2] - KEY_DIR_19)) * 3;
+									alpha -= (img_time - (prologue_img_tbl[0][app.pro_img_old_idx][2] - KEY_DIR_19)) * 3;
 								}
 								if (alpha > 0)
 								{
-									if (prologue_img_tbl[0][(int)app.pro_img_old_idx][5] == 0)
+									if (prologue_img_tbl[0][app.pro_img_old_idx][5] == 0)
 									{
-										pos_x = prologue_img_tbl[0][(int)app.pro_img_old_idx][3] - 568;
-										pos_y = prologue_img_tbl[0][(int)app.pro_img_old_idx][4] - 384;
+										pos_x = prologue_img_tbl[0][app.pro_img_old_idx][3] - 568;
+										pos_y = prologue_img_tbl[0][app.pro_img_old_idx][4] - 384;
 										SprReqSubF(shared_data.all_img[60 + app.pro_img_old_idx], pos_x, pos_y, -1, -1, -1, -1, 0, 0, 1136f / (float)Iget_image_width(60 + app.pro_img_old_idx), 768f / (float)Iget_image_height(60 + app.pro_img_old_idx), 0, -1, 0, alpha, 100);
 									}
 									else
 									{
-										pos_x = prologue_img_tbl[0][(int)app.pro_img_old_idx][3] - Iget_image_width(60 + app.pro_img_old_idx) / 2;
-										pos_y = prologue_img_tbl[0][(int)app.pro_img_old_idx][4] - Iget_image_height(60 + app.pro_img_old_idx) / 2;
+										pos_x = prologue_img_tbl[0][app.pro_img_old_idx][3] - Iget_image_width(60 + app.pro_img_old_idx) / 2;
+										pos_y = prologue_img_tbl[0][app.pro_img_old_idx][4] - Iget_image_height(60 + app.pro_img_old_idx) / 2;
 										SprReqSub(shared_data.all_img[60 + app.pro_img_old_idx], pos_x, pos_y, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0, alpha, 100);
 									}
 								}
@@ -2120,7 +2120,7 @@ public partial class gameSystem
 							int bonus_idx = chk_flg_on_senmetu(app);
 							if (bonus_idx == 1)
 							{
-								chk_flg_rnd_senmetu(app, map_emy_bonus_tbl[(int)app.scr_hensu[299]].Length);
+								chk_flg_rnd_senmetu(app, map_emy_bonus_tbl[app.scr_hensu[299]].Length);
 								bonus_idx = chk_flg_on_senmetu(app);
 								if (bonus_idx == 0)
 								{
@@ -2131,14 +2131,14 @@ public partial class gameSystem
 							{
 								bonus_idx -= 100;
 								app.zenmetu_bonus_item_cnt = 0;
-								if (map_emy_bonus_tbl[(int)app.scr_hensu[299]].Length <= bonus_idx)
+								if (map_emy_bonus_tbl[app.scr_hensu[299]].Length <= bonus_idx)
 								{
-									bonus_idx = map_emy_bonus_tbl[(int)app.scr_hensu[299]].Length - 1;
+									bonus_idx = map_emy_bonus_tbl[app.scr_hensu[299]].Length - 1;
 								}
-								for (int i = 0; i < map_emy_bonus_tbl[(int)app.scr_hensu[299]][bonus_idx].Length; i++)
+								for (int i = 0; i < map_emy_bonus_tbl[app.scr_hensu[299]][bonus_idx].Length; i++)
 								{
-									item_chk(app, map_emy_bonus_tbl[(int)app.scr_hensu[299]][bonus_idx][i], 1);
-									app.zenmetu_bonus_item[(int)app.zenmetu_bonus_item_cnt] = map_emy_bonus_tbl[(int)app.scr_hensu[299]][bonus_idx][i];
+									item_chk(app, map_emy_bonus_tbl[app.scr_hensu[299]][bonus_idx][i], 1);
+									app.zenmetu_bonus_item[app.zenmetu_bonus_item_cnt] = map_emy_bonus_tbl[app.scr_hensu[299]][bonus_idx][i];
 									app.zenmetu_bonus_item_cnt++;
 								}
 								app.sftKeyChg = 0;
@@ -2196,7 +2196,7 @@ public partial class gameSystem
 					{
 						app.selOdr = 1;
 					}
-					if ((app.scr_hensu[299] <= 0 && app.scr_hensu[SYS_KEY_BUTTON_ON] != 0) || (app.scr_hensu[299] > 0 && (map_escape_tbl[(int)app.scr_hensu[260]][0] < 0 || app.scr_hensu[264] != 0)))
+					if ((app.scr_hensu[299] <= 0 && app.scr_hensu[SYS_KEY_BUTTON_ON] != 0) || (app.scr_hensu[299] > 0 && (map_escape_tbl[app.scr_hensu[260]][0] < 0 || app.scr_hensu[264] != 0)))
 					{
 						app.selOdr = -1;
 					}
@@ -2260,7 +2260,7 @@ public partial class gameSystem
 										{
 											if (this.map_bit_tbl[this.mini_map_town_point[world][town]][bit] >= 0 && sint_bit_get(app, app.scr_hensu, 312, 3, this.map_bit_tbl[this.mini_map_town_point[world][town]][bit] + 1) != 0)
 											{
-												app.shop_item_list[(int)app.mnuMax] = this.map_bit_tbl[this.mini_map_town_point[world][town]][bit];
+												app.shop_item_list[app.mnuMax] = this.map_bit_tbl[this.mini_map_town_point[world][town]][bit];
 												app.menu_one_page_data[app.mnuMax++] = this.map_str[(int)this.map_bit_tbl[this.mini_map_town_point[world][town]][bit] + 1];
 												break;
 											}
@@ -2408,19 +2408,19 @@ public partial class gameSystem
 								int pos_y;
 								int map_no;
 								int area_no = -1;
-								int muki = (int)app.gchr_muki[app.plyIdx];
-								if (this.map_escape_tbl[(int)app.scr_hensu[260]][0] == 9999)
+								int muki = app.gchr_muki[app.plyIdx];
+								if (this.map_escape_tbl[app.scr_hensu[260]][0] == 9999)
 								{
-									int ex_base = this.map_escape_tbl[(int)app.scr_hensu[260]][1];
+									int ex_base = this.map_escape_tbl[app.scr_hensu[260]][1];
 									int ex_idx;
-									for (ex_idx = 0; ex_idx < this.map_escape_tbl[(int)app.scr_hensu[260]][2]; ex_idx++)
+									for (ex_idx = 0; ex_idx < this.map_escape_tbl[app.scr_hensu[260]][2]; ex_idx++)
 									{
 										if (this.map_escape_ex_idx_tbl[ex_base + ex_idx] + 1 == app.scr_hensu[268])
 										{
 											break;
 										}
 									}
-									if (ex_idx < this.map_escape_tbl[(int)app.scr_hensu[260]][2])
+									if (ex_idx < this.map_escape_tbl[app.scr_hensu[260]][2])
 									{
 										map_no = this.map_escape_ex_tbl[ex_base + ex_idx][0] << 2;
 										pos_x = this.map_escape_ex_tbl[ex_base + ex_idx][1] * 60;
@@ -2439,12 +2439,12 @@ public partial class gameSystem
 								}
 								else
 								{
-									map_no = this.map_escape_tbl[(int)app.scr_hensu[260]][0] << 2;
-									pos_x = this.map_escape_tbl[(int)app.scr_hensu[260]][1] * 60;
-									pos_y = this.map_escape_tbl[(int)app.scr_hensu[260]][2] * 60;
-									if (this.map_escape_tbl[(int)app.scr_hensu[260]][3] >= 0)
+									map_no = this.map_escape_tbl[app.scr_hensu[260]][0] << 2;
+									pos_x = this.map_escape_tbl[app.scr_hensu[260]][1] * 60;
+									pos_y = this.map_escape_tbl[app.scr_hensu[260]][2] * 60;
+									if (this.map_escape_tbl[app.scr_hensu[260]][3] >= 0)
 									{
-										area_no = this.map_escape_tbl[(int)app.scr_hensu[260]][3];
+										area_no = this.map_escape_tbl[app.scr_hensu[260]][3];
 									}
 								}
 								if (pos_x >= 0)

@@ -103,7 +103,7 @@ public partial class gameSystem {
 					}
 					i++;
 				}
-				app.Attack_Target = (short)app.btl_act_que_tbl[i];
+				app.Attack_Target = app.btl_act_que_tbl[i];
 				
 			break;
 			case 6:		//位置が0のキャラからランダムに狙う
@@ -566,12 +566,12 @@ public partial class gameSystem {
 							// Field 11 equal to -6 aims at the first living enemy other than the
 							// actor, or falls back to a plain attack if there is none.
 							if (skill_data_tbl[app.skillIdxSta][3] == 2)	{
-								app.Attack_Target = (short)app.btl_act_que_tbl[0];
+								app.Attack_Target = app.btl_act_que_tbl[0];
 							}
 							else
 							{
 								if (skill_data_tbl[app.skillIdxSta][11] == -2)	{
-									app.Attack_Target = (short)app.btl_act_que_tbl[0];
+									app.Attack_Target = app.btl_act_que_tbl[0];
 								}
 								else
 								{
@@ -610,14 +610,14 @@ public partial class gameSystem {
 										// same only while btl_mst_max is below 4, and otherwise
 										// cancels with flag 2.
 										if (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_ASTER)	{
-											app.Attack_Target = (short)app.btl_act_que_tbl[0];
+											app.Attack_Target = app.btl_act_que_tbl[0];
 										}
 										else
 										{
 											if (skill_data_tbl[app.skillIdxSta][8] == KEY_DIR_31)	{
 												if (app.btl_mst_max < 4)
 												{
-													app.Attack_Target = (short)app.btl_act_que_tbl[0];
+													app.Attack_Target = app.btl_act_que_tbl[0];
 												}
 												else
 												{
@@ -833,7 +833,7 @@ public partial class gameSystem {
 		app.btl_act_que_tbl[0] = (short)chr_idx;
 		old_db[0] = app.keep_ev_no;
 		old_db[1] = app.keep_ev_chr;
-		old_db[2] = (sbyte)app.btlaniTime;
+		old_db[2] = app.btlaniTime;
 		old_db[3] = app.btl_chr_skill_tag[app.btl_act_que_tbl[0]];
 		old_db[4] = app.top_tag_idx;
 		old_db[5] = app.reflect_cnt;
@@ -846,15 +846,15 @@ public partial class gameSystem {
 		old_db[KEY_DIR_12] = (sbyte)app.skill_fore_use_flg[app.btl_act_que_tbl[0]-app.btl_ply_max];
 		old_db[KEY_DIR_13] = (sbyte)app.btl_mst_skl_tbl_no[app.btl_act_que_tbl[0]-app.btl_ply_max];
 		for(i = 0; i < 12; i++) {
-			old_db[KEY_DIR_14+i] = (sbyte)app.btl_ref_draw_time[i];
+			old_db[KEY_DIR_14+i] = app.btl_ref_draw_time[i];
 		}
 		
 		old_dw[1] = app.btl_chr_skill[app.btl_act_que_tbl[0]];
 		old_dw[2] = app.Attack_Target;
 		old_dw[3] = (short)app.other_flg;
 		old_dw[4] = (short)app.tag_set_idx_max;
-		old_dw[5] = (short)app.have_item_list_max;
-		old_dw[6] = (short)app.btl_eve_target;
+		old_dw[5] = app.have_item_list_max;
+		old_dw[6] = app.btl_eve_target;
 		old_dw[7] = (short)app.btl_chr_turn[app.btl_act_que_tbl[0]];
 		
 		old_db2[0] = app.btl_ranaway_flg;

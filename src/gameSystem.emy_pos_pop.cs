@@ -195,7 +195,7 @@ public partial class gameSystem
 
 	void use_seichouzai(GameLib app, int ueki_idx)
 	{
-		System.DateTime date = new System.DateTime((int)app.scr_hensu[3603 + ueki_idx], (int)app.scr_hensu[3606 + ueki_idx], (int)app.scr_hensu[3609 + ueki_idx], (int)app.scr_hensu[3612 + ueki_idx], (int)app.scr_hensu[3615 + ueki_idx], (int)app.scr_hensu[3618 + ueki_idx]);
+		System.DateTime date = new System.DateTime(app.scr_hensu[3603 + ueki_idx], app.scr_hensu[3606 + ueki_idx], app.scr_hensu[3609 + ueki_idx], app.scr_hensu[3612 + ueki_idx], app.scr_hensu[3615 + ueki_idx], app.scr_hensu[3618 + ueki_idx]);
 		date = date.AddDays(-1);
 		app.scr_hensu[3603 + ueki_idx] = (short)date.Year;
 		app.scr_hensu[3606 + ueki_idx] = (short)date.Month;
@@ -215,7 +215,7 @@ public partial class gameSystem
 		{
 			if (app.scr_hensu[3594 + n] > 0)
 			{
-				startDate = new System.DateTime((int)app.scr_hensu[3603 + n], (int)app.scr_hensu[3606 + n], (int)app.scr_hensu[3609 + n], (int)app.scr_hensu[3612 + n], (int)app.scr_hensu[3615 + n], (int)app.scr_hensu[3618 + n]);
+				startDate = new System.DateTime(app.scr_hensu[3603 + n], app.scr_hensu[3606 + n], app.scr_hensu[3609 + n], app.scr_hensu[3612 + n], app.scr_hensu[3615 + n], app.scr_hensu[3618 + n]);
 				span = nowDate - startDate;
 				if (span.TotalSeconds < 0)
 				{
@@ -229,7 +229,7 @@ public partial class gameSystem
 	{
 		int d = 0;
 		System.TimeSpan span;
-		System.DateTime startDate = new System.DateTime((int)app.scr_hensu[3603 + ueki_idx], (int)app.scr_hensu[3606 + ueki_idx], (int)app.scr_hensu[3609 + ueki_idx], (int)app.scr_hensu[3612 + ueki_idx], (int)app.scr_hensu[3615 + ueki_idx], (int)app.scr_hensu[3618 + ueki_idx]);
+		System.DateTime startDate = new System.DateTime(app.scr_hensu[3603 + ueki_idx], app.scr_hensu[3606 + ueki_idx], app.scr_hensu[3609 + ueki_idx], app.scr_hensu[3612 + ueki_idx], app.scr_hensu[3615 + ueki_idx], app.scr_hensu[3618 + ueki_idx]);
 		System.DateTime nowDate = System.DateTime.UtcNow;
 		span = nowDate - startDate;
 
@@ -372,10 +372,10 @@ public partial class gameSystem
 		x /= 60;
 		y /= 60;
 		int ret_flg = 0;
-		w = map_hit_get(app, 0, (int)x, (int)y, 1);
+		w = map_hit_get(app, 0, x, y, 1);
 		if (w >= app.atrWlk[1])
 		{
-			int hit_grp_no = (int)Glb.Wk.game_system.map_data_get(Glb.Wk.game_system.gameLibWork, (int)x, (int)y);
+			int hit_grp_no = (int)Glb.Wk.game_system.map_data_get(Glb.Wk.game_system.gameLibWork, x, y);
 			hit_grp_no = Glb.Wk.game_system.map_hit_grp_chk(Glb.Wk.game_system.gameLibWork, hit_grp_no);
 			if (hit_grp_no == -1)
 			{

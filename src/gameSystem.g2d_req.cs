@@ -802,10 +802,10 @@ public partial class gameSystem
 	private void set_vert(Vector3[] vert, float x0, float y0, float x1, float y1, float x2, float y2, float x3, float y3)
 	{
 		// z is the request number, so later requests sit nearer the camera at z 5000.
-		vert[0] = new Vector3(x0 + draw_ofx, y0 + draw_ofy, (float)req_cnt);
-		vert[1] = new Vector3(x1 + draw_ofx, y1 + draw_ofy, (float)req_cnt);
-		vert[2] = new Vector3(x2 + draw_ofx, y2 + draw_ofy, (float)req_cnt);
-		vert[3] = new Vector3(x3 + draw_ofx, y3 + draw_ofy, (float)req_cnt);
+		vert[0] = new Vector3(x0 + draw_ofx, y0 + draw_ofy, req_cnt);
+		vert[1] = new Vector3(x1 + draw_ofx, y1 + draw_ofy, req_cnt);
+		vert[2] = new Vector3(x2 + draw_ofx, y2 + draw_ofy, req_cnt);
+		vert[3] = new Vector3(x3 + draw_ofx, y3 + draw_ofy, req_cnt);
 	}
 
 	// 座標を回す
@@ -1213,7 +1213,7 @@ public partial class gameSystem
 
 	private void fillRect(int x, int y, int w, int h, int flg)
 	{
-		fillRect((float)x, (float)y, (float)w, (float)h, flg, req_col2, req_col2, req_col2, req_col2);
+		fillRect(x, y, w, h, flg, req_col2, req_col2, req_col2, req_col2);
 	}
 
 	private void __fillRect(int x, int y, int w, int h)
@@ -1225,7 +1225,7 @@ public partial class gameSystem
 	{
 		// Alpha here is a percent, 0 to 100.
 		Color col = new Color(req_col2.r, req_col2.g, req_col2.b, (float)alpha / 100);
-		fillRect((float)x, (float)y, (float)w, (float)h, 0, col, col, col, col);
+		fillRect(x, y, w, h, 0, col, col, col, col);
 	}
 
 	private void fillRect_halfRGB(int x, int y, int w, int h, int rgb, int alpha, int blend)
@@ -1241,7 +1241,7 @@ public partial class gameSystem
 			(float)alpha / 255);
 		int s_blend = 0;
 		if (blend == Glb.Def.SPR_BLEND_ADD) s_blend = KEY_DIR_2;
-		fillRect((float)x, (float)y, (float)w, (float)h, s_blend, col, col, col, col);
+		fillRect(x, y, w, h, s_blend, col, col, col, col);
 	}
 
 	private void fill_gradation(int x, int y, int w, int h, int rgb0, int rgb1, int alpha0, int alpha1, int blend, int vec)
@@ -1255,20 +1255,20 @@ public partial class gameSystem
 		// other value puts col0 on the left and col1 on the right.
 		if (vec == 0)
 		{
-			fillRect((float)x, (float)y, (float)w, (float)h, s_blend, col0, col0, col1, col1);
+			fillRect(x, y, w, h, s_blend, col0, col0, col1, col1);
 		} else {
-			fillRect((float)x, (float)y, (float)w, (float)h, s_blend, col0, col1, col1, col0);
+			fillRect(x, y, w, h, s_blend, col0, col1, col1, col0);
 		}
 	}
 
 	private void drawRect(int x, int y, int w, int h)
 	{
-		drawRect((float)x, (float)y, (float)w, (float)h, req_col2);
+		drawRect(x, y, w, h, req_col2);
 	}
 
 	private void drawLine(int x0, int y0, int x1, int y1)
 	{
-		drawLine((float)x0, (float)y0, (float)x1, (float)y1, req_col2);
+		drawLine(x0, y0, x1, y1, req_col2);
 	}
 
 	private void drawLineWidth(int x, int y, int w)

@@ -444,16 +444,16 @@ private void g3d_col_set_chr_sub( GameLib app, int chr_idx, float r,float g,floa
 		// with btl_ply_max 4 and no offset, chr_idx 6 maps to 11.
 		idx = 0 + app.scr_hensu[269+chr_idx];
 		if( ren_name == string.Empty ){
-			this.g3d_col_set( idx, new Color( this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][3]*a ) );
+			this.g3d_col_set( idx, new Color( this.btl_chr_amb_light_col_tbl[app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][3]*a ) );
 		}else{
-			this.g3d_col_set2( idx, new Color( this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][3]*a ), ren_name );
+			this.g3d_col_set2( idx, new Color( this.btl_chr_amb_light_col_tbl[app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][3]*a ), ren_name );
 		}
 	}else{
 		idx = 9 + chr_idx - app.btl_ply_max;
 		if( ren_name == string.Empty ){
-			this.g3d_col_set( idx, new Color( this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][3]*a ) );
+			this.g3d_col_set( idx, new Color( this.btl_chr_amb_light_col_tbl[app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][3]*a ) );
 		}else{
-			this.g3d_col_set2( idx, new Color( this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[(int)app.keep_btl_field][3]*a ), ren_name );
+			this.g3d_col_set2( idx, new Color( this.btl_chr_amb_light_col_tbl[app.keep_btl_field][0]*r,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][1]*g,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][2]*b,this.btl_chr_amb_light_col_tbl[app.keep_btl_field][3]*a ), ren_name );
 		}
 	}
 	// Without real shadows, the character's separate shadow object is set to white at 70% of the
@@ -670,7 +670,7 @@ private void cam_aspect_chk(){
 	// pixelWidth and pixelHeight measure the full screen. A 640x960 target on a 1080x1920 device
 	// gives 1.5 against about 1.778, so the height becomes about 0.844 with bars of 0.078 above
 	// and below.
-	float fixedAspect = (float)screen_height / (float)screen_width;
+	float fixedAspect = screen_height / (float)screen_width;
 	gcam.GetComponent<Camera>().rect = new Rect(0, 0, 1, 1);   // カメラのビューポートをリセット
 	float deviceAspect = (float)gcam.GetComponent<Camera>().pixelHeight / (float)gcam.GetComponent<Camera>().pixelWidth; // 現在のデバイスの画面サイズ w*h を計算
 	float scaleHeight, scaleWidth;

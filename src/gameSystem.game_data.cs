@@ -353,7 +353,7 @@ public partial class gameSystem {
 		// 味方キャラの初期化
 		for (i = 0; i < 8; i++)
 		{
-			app.scr_hensu[738 + i] = ini_ply_data[(int)i][0];		//キャラクター番号
+			app.scr_hensu[738 + i] = ini_ply_data[i][0];		//キャラクター番号
 			app.scr_hensu[514 + i] = -1;							//キャラクター特殊技
 			app.scr_hensu[522 + i] = -1;							//キャラクター格闘技
 			app.scr_hensu[530 + i] = -1;							//キャラクター職業技
@@ -362,27 +362,27 @@ public partial class gameSystem {
 			app.scr_hensu[1219 + i] = -1;							//サポートスキル値
 			// Each character has four consecutive weapon slots at 864 + i*4; character 2 uses
 			// 872–875.
-			app.scr_hensu[864 + i * 4] = ini_ply_data[(int)i][1];	//カスタム武器装着アイテムID（右武器）
-			app.scr_hensu[865 + i * 4] = ini_ply_data[(int)i][2];	//カスタム武器装着アイテムID（銃弾）
-			app.scr_hensu[866 + i * 4] = ini_ply_data[(int)i][3];	//カスタム武器装着アイテムID（左武器）
+			app.scr_hensu[864 + i * 4] = ini_ply_data[i][1];	//カスタム武器装着アイテムID（右武器）
+			app.scr_hensu[865 + i * 4] = ini_ply_data[i][2];	//カスタム武器装着アイテムID（銃弾）
+			app.scr_hensu[866 + i * 4] = ini_ply_data[i][3];	//カスタム武器装着アイテムID（左武器）
 			app.scr_hensu[867 + i * 4] = -1;						//カスタム武器装着アイテムID（左銃弾）
 			app.scr_hensu[538 + i] = 0;								//キャラクター宝箱行動決定力
 			app.scr_hensu[984 + i] = 0;								//武器熟練度
 			app.scr_hensu[992 + i] = 0;								//銃器熟練度
-			lvup_dat_set(app, (int)i, 2);							//ステータス設定
+			lvup_dat_set(app, i, 2);							//ステータス設定
 			// Assigned after lvup_dat_set, so 100 is the value left in these columns.
 			app.scr_hensu[792 + i] = 100;							//キャラHPMAX
 			app.scr_hensu[800 + i] = 100;							//キャラBPMAX
 			// Columns 4–7 of ini_ply_data are equipment slots 0–3, and a negative entry means
 			// nothing is equipped.
-			if (ini_ply_data[(int)i][4] >= 0)
-				item_soubi(app, 0, -1, i, ini_ply_data[(int)i][4], 0);		//アイテム装備
-			if (ini_ply_data[(int)i][5] >= 0)
-				item_soubi(app, 1, -1, i, ini_ply_data[(int)i][5], 0);		//アイテム装備
-			if (ini_ply_data[(int)i][6] >= 0)
-				item_soubi(app, 2, -1, i, ini_ply_data[(int)i][6], 0);		//アイテム装備
-			if (ini_ply_data[(int)i][7] >= 0)
-				item_soubi(app, 3, -1, i, ini_ply_data[(int)i][7], 0);		//アイテム装備
+			if (ini_ply_data[i][4] >= 0)
+				item_soubi(app, 0, -1, i, ini_ply_data[i][4], 0);		//アイテム装備
+			if (ini_ply_data[i][5] >= 0)
+				item_soubi(app, 1, -1, i, ini_ply_data[i][5], 0);		//アイテム装備
+			if (ini_ply_data[i][6] >= 0)
+				item_soubi(app, 2, -1, i, ini_ply_data[i][6], 0);		//アイテム装備
+			if (ini_ply_data[i][7] >= 0)
+				item_soubi(app, 3, -1, i, ini_ply_data[i][7], 0);		//アイテム装備
 	
 			// 持ち物
 			idx = 0;
@@ -390,16 +390,16 @@ public partial class gameSystem {
 			// 15-short block at 602 + i*15, for example 617–631 for character 1.
 			for (j = 8; j <= 16; j++)
 			{
-				if (ini_ply_data[(int)i][j] >= 0)
+				if (ini_ply_data[i][j] >= 0)
 				{
-					sint_bit_set(app, app.scr_hensu, 602 + i * 15, 15, ini_ply_data[(int)i][j] + 1, 1);
+					sint_bit_set(app, app.scr_hensu, 602 + i * 15, 15, ini_ply_data[i][j] + 1, 1);
 				}
 			}
 
-			ace_skill_reset(app, (int)i);
+			ace_skill_reset(app, i);
 			// Experience is split across 394+i and 1115+i; save_item_make reads it back with
 			// sint_get2 on the same pair.
-			sint_set2(app, app.scr_hensu, 394 + i, 1115 + i, chr_para_get(app, (int)i, 8));		//経験値
+			sint_set2(app, app.scr_hensu, 394 + i, 1115 + i, chr_para_get(app, i, 8));		//経験値
 			// save_item_make recomputes this same sum of 418, 554 and 730 for its slot summary, so
 			// both must add the same columns.
 			app.scr_hensu[410 + i] = (short)(app.scr_hensu[418 + i] + app.scr_hensu[554 + i] + app.scr_hensu[730 + i]);
@@ -408,7 +408,7 @@ public partial class gameSystem {
 			{
 				// Five 8-wide rows: element values from soubi_pos_tbl bases 896–928, and zeroed
 				// rows at 426, 434, 442, 450 and 458.
-				app.scr_hensu[soubi_pos_tbl[j] + i] = ini_zoku_data[(int)i][j];
+				app.scr_hensu[soubi_pos_tbl[j] + i] = ini_zoku_data[i][j];
 				app.scr_hensu[426 + i + j * 8] = 0;
 			}
 
@@ -674,7 +674,7 @@ public partial class gameSystem {
 
 		if (app.sav_tmp_dat[idx][0] != 0)
 		{
-			drawString_sub(app, map_str[(int)app.sav_tmp_dat[idx][1]], x, y + 98, 8 | 1);
+			drawString_sub(app, map_str[app.sav_tmp_dat[idx][1]], x, y + 98, 8 | 1);
 	
 			draw_ptn(app, 276, x + 364 - 23 + 96 - 180, y + 356 - 7);
 			__setColor(app, 0xffffff);
@@ -720,7 +720,7 @@ public partial class gameSystem {
 		}
 		else
 		{
-			drawString_sub(app, map_str[(int)app.sav_tmp_dat[idx][1]], x, y + 98, 8 | 1);
+			drawString_sub(app, map_str[app.sav_tmp_dat[idx][1]], x, y + 98, 8 | 1);
 			drawString_sub(app, "－－－－－－－－－－", x, y + 218, 9);
 			time_draw(app, x + 66, y + 302, 1, -1, -1, -1);
 		}

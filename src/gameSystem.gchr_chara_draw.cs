@@ -27,7 +27,7 @@ public partial class gameSystem
 			{
 				x = (short)app.worpPosX;
 				y = (short)app.worpPosY;
-				muki = (sbyte)app.worpMuki;
+				muki = app.worpMuki;
 			}
 			if (app.worpFlg == 2)
 			{
@@ -262,7 +262,7 @@ public partial class gameSystem
 			// A chest shows as opened only if item_idx is below 64, its offset is within the map's
 			// item count, and bit item_idx+1 of the map's save bits is set. Otherwise it keeps a
 			// closed picture, which may be replaced, and mini map marker 3.
-			if (item_idx < 64 && num - app.tboxIdx < item_cnt && sint_bit_get2(app, app.scr_hensu, tbx_hensu_idx_tbl[(int)app.scr_hensu[299]], item_idx + 1) != 0)
+			if (item_idx < 64 && num - app.tboxIdx < item_cnt && sint_bit_get2(app, app.scr_hensu, tbx_hensu_idx_tbl[app.scr_hensu[299]], item_idx + 1) != 0)
 			{
 				tbx_open_set(app, num);
 				mini_map_point_set(app, x, y, app.gchr_atr_size_x[num], app.gchr_atr_size_y[num], -1);

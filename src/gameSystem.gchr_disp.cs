@@ -19,7 +19,7 @@ public partial class gameSystem
     {
         int up, x, y, ptn, alpha, alpha2, ani, i, pat_num, px, py, pz;
         int flg = 0;
-        i = (int)app.gchr_image_num[num];
+        i = app.gchr_image_num[num];
         // Characters with the KEY_DIR_18 flag or image number 0 are skipped entirely.
         if ((app.gchr_flg[num] & KEY_DIR_18) == 0 && i != 0)
         {
@@ -206,7 +206,7 @@ public partial class gameSystem
                 ani = app.gchr_muki[num];
                 px = 0;
                 // A talk value other than -1 replaces the facing used for animation.
-                if (app.gchr_talk_flg[num] != -1) ani = (int)app.gchr_talk_flg[num];
+                if (app.gchr_talk_flg[num] != -1) ani = app.gchr_talk_flg[num];
                 // Flag 8388608 turns the character one step per draw, cycling facing 0, 1, 2, 3
                 // and back to 0.
                 if ((app.gchr_flg[num] & 8388608) != 0)

@@ -430,8 +430,8 @@ public partial class gameSystem
 						// and 2 end back where they began.
 						if (app.gchr_talk_flg[num] != -1)
 						{
-							app.gchr_rot_muki[num] = (sbyte)app.gchr_talk_flg[num];
-							app.gchr_muki[num] = (sbyte)app.gchr_talk_flg[num];
+							app.gchr_rot_muki[num] = app.gchr_talk_flg[num];
+							app.gchr_muki[num] = app.gchr_talk_flg[num];
 						}
 						else
 						{
@@ -839,7 +839,7 @@ public partial class gameSystem
 											// cel_move_cnt frames, and gchr_think reports its
 											// arrival through pshChr.
 											app.player_walk_end_flg |= 2;
-											app.gchr_old_move[num] = (sbyte)code;
+											app.gchr_old_move[num] = code;
 											app.gchr_object_x[num] = plyNextX;
 											app.gchr_object_y[num] = plyNextY;
 											set_hit_atr(app, app.gchr_object_x[num], app.gchr_object_y[num], app.gchr_atr_size_x[num], app.gchr_atr_size_y[num], true);
@@ -870,7 +870,7 @@ public partial class gameSystem
 				{
 					app.player_walk_end_flg |= 2;
 				}
-				app.gchr_old_move[num] = (sbyte)code;
+				app.gchr_old_move[num] = code;
 				app.gchr_object_x[num] = nextX;
 				app.gchr_object_y[num] = nextY;
 				// Types 2, 11 and 12 move without reserving their target tile.

@@ -70,7 +70,7 @@ public partial class gameSystem {
             }	
         } else{
             // gchr_z is stored as fixed point with 4096 per unit, so a z of 8192 compares as 2.0.
-            if ( app.gchr_image_num[num] == 109 && (float)app.gchr_z[num] / 4096f >= gameSystem.KEY_DIR_SHARP ) {
+            if ( app.gchr_image_num[num] == 109 && app.gchr_z[num] / 4096f >= gameSystem.KEY_DIR_SHARP ) {
                 //飛行船のみ
                 atop = true;
             }	

@@ -1362,7 +1362,7 @@ public partial class gameSystem
 				app.draw_fall_line = 0;
 				app.draw_fall_line_fall[0] = app.draw_fall_line_fall[1] = 0;
 				//---主人公がお手玉に連れて行かれた時の中の子供の床判定の変更
-				app.chr_eve_fal_siz = (short)-1;
+				app.chr_eve_fal_siz = -1;
 				//---子供が吸い込まれる時相棒の顔色を変更
 				app.inhala_dis = 100;
                 // Without bit 4096, num becomes ply_act_num and bit 5 (32) is set, with the

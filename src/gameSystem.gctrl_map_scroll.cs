@@ -52,7 +52,7 @@ public partial class gameSystem
                         app.scr_stop[i][j] = ((short)this.bdat_get(app, app.any_buff, ofs, 2));
                         // Example: a stored value of 20 becomes 1200. The set methods read the
                         // four values as min x, min y, exclusive max x and exclusive max y.
-                        app.scr_stop[i][j] = (short)((int)app.scr_stop[i][j] * 60);
+                        app.scr_stop[i][j] = (short)(app.scr_stop[i][j] * 60);
                         ofs += 2;
                         j++;
                     }
@@ -76,7 +76,7 @@ public partial class gameSystem
         i = 0;
         while (i < app.scr_stop_cnt)
         {
-            if (((((int)x >= app.scr_stop[i][0]) && ((int)x < app.scr_stop[i][2])) && ((int)y >= app.scr_stop[i][1])) && ((int)y < app.scr_stop[i][3]))
+            if ((((x >= app.scr_stop[i][0]) && (x < app.scr_stop[i][2])) && (y >= app.scr_stop[i][1])) && (y < app.scr_stop[i][3]))
             {
                 app.scr_stop_idx = i;
                 break;
@@ -96,7 +96,7 @@ public partial class gameSystem
         i = 0;
         while (i < app.scr_stop_cnt)
         {
-            if (((((int)x >= app.scr_stop[i][0]) && ((int)x < app.scr_stop[i][2])) && ((int)y >= app.scr_stop[i][1])) && ((int)y < app.scr_stop[i][3]))
+            if ((((x >= app.scr_stop[i][0]) && (x < app.scr_stop[i][2])) && (y >= app.scr_stop[i][1])) && (y < app.scr_stop[i][3]))
             {
                 app.scr_stop_idx = i;
                 app.scr_min_x = app.scr_stop[i][0];
@@ -112,8 +112,8 @@ public partial class gameSystem
         if (i >= app.scr_stop_cnt)
         {
             app.scr_min_x = app.scr_min_y = 0;
-            app.scr_max_x = (int)((int)app.map_size_x * 60);
-            app.scr_max_y = (int)((int)app.map_size_y * 60);
+            app.scr_max_x = (int)(app.map_size_x * 60);
+            app.scr_max_y = (int)(app.map_size_y * 60);
         }
     }
 
@@ -568,7 +568,7 @@ public partial class gameSystem
             else if (diff < 0)
             {
                 app.scr_now_x = app.view_x;
-                if (((app.scr_flg[0x3f] == 0) && (app.scr_now_x < ((int)app.scr_min_x))))
+                if (((app.scr_flg[0x3f] == 0) && (app.scr_now_x < (app.scr_min_x))))
                 {
                     app.scr_now_x = app.scr_min_x;
                 }
@@ -585,7 +585,7 @@ public partial class gameSystem
             else if (diff < 0)
             {
                 app.scr_now_y = app.view_y;
-                if (((app.scr_flg[0x3f] == 0) && (app.scr_now_y < ((int)app.scr_min_y))))
+                if (((app.scr_flg[0x3f] == 0) && (app.scr_now_y < (app.scr_min_y))))
                 {
                     app.scr_now_y = app.scr_min_y;
                 }
@@ -623,7 +623,7 @@ public partial class gameSystem
             }
             else if (app.scr_flg[0x3f] == 0)
             {
-                if (app.scr_now_x < ((int)app.scr_min_x))
+                if (app.scr_now_x < (app.scr_min_x))
                 {
                     app.scr_now_x = app.scr_min_x;
                 }
@@ -649,7 +649,7 @@ public partial class gameSystem
             }
             else if (app.scr_flg[0x3f] == 0)
             {
-                if (app.scr_now_y < ((int)app.scr_min_y))
+                if (app.scr_now_y < (app.scr_min_y))
                 {
                     app.scr_now_y = app.scr_min_y;
                 }
@@ -930,8 +930,8 @@ public partial class gameSystem
                 {
                     int sc;
                     sc = (app.efe_draw_st_time - app.efe_draw_time) % 6;
-                    shake_x = (int)this.shake_pos_tbl[sc][0];
-                    shake_y = (int)this.shake_pos_tbl[sc][1];
+                    shake_x = this.shake_pos_tbl[sc][0];
+                    shake_y = this.shake_pos_tbl[sc][1];
                     if (put_mode == 0)
                     {
                         this.__setColor(app, 0);
@@ -1135,7 +1135,7 @@ public partial class gameSystem
         {
             err_chip = map_stop_area_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]);
             i = 0;
-            int map_ptn = (int)app.scr_hensu[299];
+            int map_ptn = app.scr_hensu[299];
             short[] ptnArr = map_over_ptn_tbl[map_ptn];
             for (; i < ptnArr.Length; i += 2)
             {

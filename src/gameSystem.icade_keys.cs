@@ -565,7 +565,7 @@ public partial class gameSystem : MonoBehaviour
 
                 while (true)
                 {
-                    s_cnt = (int)idx_cnt_tbl[check_sel];
+                    s_cnt = idx_cnt_tbl[check_sel];
 
                     if (this.icade_opt_chg_num < (total_cnt + s_cnt))
                     {
@@ -576,7 +576,7 @@ public partial class gameSystem : MonoBehaviour
                     check_sel++;
                 }
 
-                cnt_num = (int)check_sel;
+                cnt_num = check_sel;
 
                 save_idx_num = (int)syssave_idx_tbl[(cnt_num)];
                 idx_dat = (int)this.gameLibWork.sys_save[(save_idx_num)];
@@ -772,7 +772,7 @@ public partial class gameSystem : MonoBehaviour
         {
             if (this.icade_button_type_now != -1)
             {
-                if ((bool)state == true)
+                if (state == true)
                 {
                     this.icade_button_type[(idx)] = (short)(this.icade_button_type[(idx)] | (short)(1 << this.icade_button_type_now));
                 }
@@ -785,7 +785,7 @@ public partial class gameSystem : MonoBehaviour
             if ((bool)this.icade_button_selected[(idx)] != state)
             {
                 this.icade_button_selected[(idx)] = state;
-                if ((bool)state == true && this.sys_key_flg == 0)
+                if (state == true && this.sys_key_flg == 0)
                 {
                     this.sys_key_flg = 1;
                     this.sys_key_wait = 8;

@@ -779,7 +779,7 @@ private void FontFree(int no)
 				byte b2 = (byte)buff[start + i + 1];
 				i++; key = (b << 8) | (b2);
 				if (uni.ContainsKey(key)) {
-					char value = (char)uni[key];
+					char value = uni[key];
 					sb.Append(value);
 				}
 				continue;
@@ -909,7 +909,7 @@ private void FontFree(int no)
 								if(app.gamPha == 7)
 								{//数値を直接設定するのNG
 									sys_key_work_init();
-									check_dem_key_csr_pos_set((int)app.selNum,-1);
+									check_dem_key_csr_pos_set(app.selNum,-1);
 								}
 							}
 						}
@@ -1232,8 +1232,8 @@ private void FontFree(int no)
         float scale = view_scale;
         float disp_w = Glb.Wk.main_camear.pixelWidth;
         float disp_h = Glb.Wk.main_camear.pixelHeight;
-		w = (int)screen_width;
-        h = (int)screen_height;
+		w = screen_width;
+        h = screen_height;
         scl_w = (int)Math.Round(w * scale);
         scl_h = (int)Math.Round(h * scale);
 

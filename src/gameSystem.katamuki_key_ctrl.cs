@@ -404,7 +404,7 @@ public partial class gameSystem {
 			asobix = _katamuki_key_work._key_asobix;
 			if( (this._katamuki_key_work._katamuki_key & 0x9) != 0 )
 			{
-				asobix = asobix * (int)700 / 100;
+				asobix = asobix * 700 / 100;
 			}
 			
 			if( abs_ofsy >= asobix ){
@@ -780,8 +780,8 @@ public partial class gameSystem {
 
         shared_data.analog_gage_y = shared_data.analog_gage_y_w[0];
 
-        gameLibWork.menu_return[0] = gameLibWork.menu_return[1] = (sbyte)0;
-        gameLibWork.menu_end[0] = gameLibWork.menu_end[1] = (sbyte)0;
+        gameLibWork.menu_return[0] = gameLibWork.menu_return[1] = 0;
+        gameLibWork.menu_end[0] = gameLibWork.menu_end[1] = 0;
 
         if (gameLibWork.soft_label[0] != null)
         {

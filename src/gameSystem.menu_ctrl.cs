@@ -269,7 +269,7 @@ public partial class gameSystem{
 													
 													if( sint_get2( app, app.scr_hensu, 394 + i, 1115 + i ) > 0 ){
 														num = item_heal_hp_add_tbl[get_max - 1] ;
-														sint_add2( app, app.scr_hensu, 394 + i, 1115 + i, (int)num ) ;
+														sint_add2( app, app.scr_hensu, 394 + i, 1115 + i, num ) ;
 														if( sint_get2( app, app.scr_hensu, 394 + i, 1115 + i ) > max_val ){
 															sint_set2( app, app.scr_hensu, 394 + i, 1115 + i, max_val ) ;
 														}

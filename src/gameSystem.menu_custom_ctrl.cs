@@ -873,16 +873,16 @@ public partial class gameSystem
                                 {
                                     if (get_wep_slot_num(app, (Int16)list_csr) == 0)
                                     {
-                                        app.selSys = (sbyte)5; //--適用不可			
+                                        app.selSys = 5; //--適用不可			
                                     }
                                     else
                                     {
-                                        app.selAsk = (sbyte)0; //--選択確認をスキップ	
+                                        app.selAsk = 0; //--選択確認をスキップ	
                                     }
                                 }
                                 else
                                 {
-                                    app.selAsk = (sbyte)0; //--選択確認をスキップ	
+                                    app.selAsk = 0; //--選択確認をスキップ	
                                 }
                             }
                         }
@@ -1018,7 +1018,7 @@ public partial class gameSystem
                                 else
                                 {
                                     //--武属性追加可能スロット
-                                    app.selSys = (sbyte)11;
+                                    app.selSys = 11;
                                     app.selItm = 1;
                                 }
                             }

@@ -336,14 +336,14 @@ public partial class gameSystem {
 								drawString_sub(app, "＋", 71, 76, 8);
 								draw_kazu_str_sub(app, damage, 1, 135, 76, 1, 8, KEY_DIR_2);
 							}
-							nextExp = get_equ_wep_next_exp(app, (app.have_item_list[app.itemIdx] - 150), (int)app.custom_add_lv);
+							nextExp = get_equ_wep_next_exp(app, (app.have_item_list[app.itemIdx] - 150), app.custom_add_lv);
 						}else {
-							damage = get_have_wep_atk(app, (int)app.have_item_list[app.itemIdx], 2);
+							damage = get_have_wep_atk(app, app.have_item_list[app.itemIdx], 2);
 							if (damage > 0) {
 								drawString_sub(app, "＋", 71, 76, 8);
 								draw_kazu_str_sub(app, damage, 1, 135, 76, 1, 8, KEY_DIR_2);
 							}
-							nextExp = get_have_wep_next_exp(app, (int)app.have_item_list[app.itemIdx], (int)app.custom_add_lv);
+							nextExp = get_have_wep_next_exp(app, app.have_item_list[app.itemIdx], app.custom_add_lv);
 						}
 						wepLv = get_wep_param(app, kyozin, 1);
 						if ((app.custom_add_lv > 0)) {
@@ -353,7 +353,7 @@ public partial class gameSystem {
 							__setColor(app, 65535);
 							drawString_sub(app, "＋", 71 + (KEY_DIR_2 * damage) + 4, 76, 8);
 							draw_kazu_str_sub(app,
-							               (int)app.custom_add_lv, 1,
+							               app.custom_add_lv, 1,
 							               71 + (KEY_DIR_2 * (damage + 4)), 76,
 							               1, 8,
 							               KEY_DIR_2);
@@ -364,7 +364,7 @@ public partial class gameSystem {
 							drawString_sub(app, "／", 157, 113, 8);
 							minus_draw_str(app, 209, 113, 3, 1, 8, KEY_DIR_2);
 						}else {
-							damage = (((int)app.custom_base_exp + (int)app.custom_add_exp) - (int)app.custom_sub_exp);
+							damage = ((app.custom_base_exp + app.custom_add_exp) - app.custom_sub_exp);
 							draw_kazu_str_sub(app, damage, 1, 137, 113, 1, 8, KEY_DIR_2);
 							drawString_sub(app, "／", 157, 113, 8);
 							draw_kazu_str_sub(app, nextExp, 1, 209, 113, 1, 8, KEY_DIR_2);

@@ -20,9 +20,9 @@ public partial class gameSystem {
 
 		if((app.mnuFlg & 134217728) != 0){
 			if(app.genCnt == 0){
-				if(((long)app.joyCnt & 1225L) == 0L 
-					&& ((long)app.joyTrg & 49152L) != 0L){
-					sel = get_sc_key_idx((long)app.joyTrg & 49152L);
+				if((app.joyCnt & 1225L) == 0L 
+					&& (app.joyTrg & 49152L) != 0L){
+					sel = get_sc_key_idx(app.joyTrg & 49152L);
 					if(app.selAsk != sel){
 						app.selAsk = sel;
 						if(touch_mode == 0){
@@ -35,7 +35,7 @@ public partial class gameSystem {
 					}
 				}
 
-				if(((long)app.joyTrg & _KEY_DIR_SELECT) != 0L || q != 0){
+				if((app.joyTrg & _KEY_DIR_SELECT) != 0L || q != 0){
 					snd_req_sub(app, KEY_DIR_9, 1);
 					if(app.selAsk == 1){
 						app.genCnt = 1;
@@ -76,11 +76,11 @@ public partial class gameSystem {
 						app.mnuFlg &= ~134217728;
 						app.use_item_num = -1;
 					}
-				}else if(((long)app.joyTrg & 192L) != 0L){
+				}else if((app.joyTrg & 192L) != 0L){
 					snd_req_sub(app, KEY_DIR_8, 1);
 					app.selAsk = (app.selAsk + 1) & 0x01;
 				}
-			}else if(((long)app.joyTrg & 17408L) != 0L){
+			}else if((app.joyTrg & 17408L) != 0L){
 				snd_req_sub(app, KEY_DIR_9, 1);
 				app.mnuFlg &= ~134217728;
 				app.use_item_num = -1;
@@ -91,11 +91,11 @@ public partial class gameSystem {
 				}
 			}
 		}else if((app.mnuFlg & 268435584) == 0 && app.item_chg_flg == 0){
-			if(((long)app.joyCnt & 1225L) == 0L 
+			if((app.joyCnt & 1225L) == 0L 
 				&& app.menu_pos_add_x == 0){
-				if(((long)app.joyTrg & 507904L)!= 0L)
+				if((app.joyTrg & 507904L)!= 0L)
 				{
-					sel = get_sc_key_idx((long)app.joyTrg & 507904L);
+					sel = get_sc_key_idx(app.joyTrg & 507904L);
 					if(app.selGrp != sel){
 						snd_req_sub(app, KEY_DIR_8, 1);
 						app.selGrp = sel;
@@ -116,8 +116,8 @@ public partial class gameSystem {
 						app.selSys = 1;
 					}
 					flg = 1;
-				}else if(((long)app.joyTrg & 133693440L) != 0L){
-					sel = get_sc_key_idx((long)app.joyTrg & 133693440L) - 5 + app.itemIdxSta;
+				}else if((app.joyTrg & 133693440L) != 0L){
+					sel = get_sc_key_idx(app.joyTrg & 133693440L) - 5 + app.itemIdxSta;
 					if(app.itemIdx != sel){
 						snd_req_sub(app, KEY_DIR_8, 1);
 						app.itemIdx = sel;
@@ -126,7 +126,7 @@ public partial class gameSystem {
 					}
 
 					app.selSys = 1;
-				}else if(((long)app.joyTrg & 134217728L)!= 0L)
+				}else if((app.joyTrg & 134217728L)!= 0L)
 				{
 					q = 2;
 				}
@@ -146,14 +146,14 @@ public partial class gameSystem {
 							app.item_dust_flg = 1;
 						}
 					}else if(app.have_item_list_max > 0){
-						if(((long)app.joyTrg & 1L) != 0L){
+						if((app.joyTrg & 1L) != 0L){
 							snd_req_sub(app, KEY_DIR_8, 1);
 							app.selSys = 1;
 							app.itemIdx = app.itemIdxSta + yoko - 2;
 							while((app.itemIdx >= app.have_item_list_max)){
 								app.itemIdx -= 2;
 							}
-						}else if(((long)app.joyTrg & 8L) != 0L){
+						}else if((app.joyTrg & 8L) != 0L){
 							snd_req_sub(app, KEY_DIR_8, 1);
 							app.selSys = 1;
 							app.itemIdx = app.itemIdxSta;
@@ -183,7 +183,7 @@ public partial class gameSystem {
 					}
 					
 					if(move_i == 0){
-						if(app.item_dust_flg != 2 && ((long)app.joyTrg & (_KEY_DIR_SELECT)) != 0L || q == 1){
+						if(app.item_dust_flg != 2 && (app.joyTrg & (_KEY_DIR_SELECT)) != 0L || q == 1){
 							if(app.item_dust_flg >= 2){
 								app.item_dust_flg = 1;
 							}
@@ -195,7 +195,7 @@ public partial class gameSystem {
 											|| item_dat_tbl[app.have_item_list[app.itemIdx]][2] == KEY_DIR_28
 											|| item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 76
 											|| (living_chr_get(app, 0) + jyogai_chk(app, 0)) != app.btl_ply_max){
-											if(exp_up_item_use_chk(app, (short)app.have_item_list[app.itemIdx]) != 0){
+											if(exp_up_item_use_chk(app, app.have_item_list[app.itemIdx]) != 0){
 												sel = app.btl_pha;
 												app.btl_pha = 6;
 												app.btl_com_dat = 3;
@@ -212,7 +212,7 @@ public partial class gameSystem {
 													fast_tag_set_sub(app, 0, 0, item_effect_no_tbl[app.have_item_list[app.itemIdx]][1]);
 													btl_alpha_pos_reset(app);
 												}
-												if(((long)app.joyTrg & (_KEY_DIR_SELECT)) != 0L){
+												if((app.joyTrg & (_KEY_DIR_SELECT)) != 0L){
 													app.tap_key_select = true;
 												}
 												snd_req_sub(app, KEY_DIR_9, 1);
@@ -308,7 +308,7 @@ public partial class gameSystem {
 							}
 						}else{
 							if(app.selGrp == 1 && app.selSys == 1 && app.have_item_list_max > 0 
-									&& (app.item_dust_flg == 2 && ((long)app.joyTrg & _KEY_DIR_SELECT) != 0L || q == 2)){
+									&& (app.item_dust_flg == 2 && (app.joyTrg & _KEY_DIR_SELECT) != 0L || q == 2)){
 								c = 0;
 								
 								for(; c < app.have_item_list_max; c++){
@@ -329,7 +329,7 @@ public partial class gameSystem {
 								}
 								if(sel == app.itemIdx){
 									if(!app.battle_flg){
-										if(((long)app.joyCnt & 1L) != 0L){
+										if((app.joyCnt & 1L) != 0L){
 											snd_req_sub(app, KEY_DIR_8, 1);
 											if(app.item_dust_flg == 2){
 												app.item_dust_flg = 1;
@@ -342,7 +342,7 @@ public partial class gameSystem {
 											}else{
 												app.selSys = 0;
 											}
-										}else if(((long)app.joyCnt & 8L) != 0L){
+										}else if((app.joyCnt & 8L) != 0L){
 											snd_req_sub(app, KEY_DIR_8, 1);
 											if(app.item_dust_flg == 1){
 												app.item_dust_flg = 2;
@@ -352,18 +352,18 @@ public partial class gameSystem {
 											}else{
 												app.selSys = 0;
 											}
-										}else if((app.item_dust_flg == 2) && ((long)app.joyCnt & 192L) != 0L){
+										}else if((app.item_dust_flg == 2) && (app.joyCnt & 192L) != 0L){
 											snd_req_sub(app, KEY_DIR_8, 1);
 											app.item_dust_flg = 1;
 											app.selSys = 0;
 										}
-									}else if(((long)app.joyCnt & 1L) != 0L){
+									}else if((app.joyCnt & 1L) != 0L){
 										snd_req_sub(app, KEY_DIR_8, 1);
 										app.itemIdx = app.itemIdx + yoko - 2;
 										while((app.itemIdx >= app.have_item_list_max)){
 											app.itemIdx -= 2;
 										}
-									}else if(((long)app.joyCnt & 8L) != 0L){
+									}else if((app.joyCnt & 8L) != 0L){
 										snd_req_sub(app, KEY_DIR_8, 1);
 										app.itemIdx = app.itemIdxSta + (app.itemIdx % 2);
 									}

@@ -35,9 +35,9 @@ public partial class gameSystem
 			// A shortcut hit on the already selected entry always confirms it. With touch_mode
 			// nonzero, a hit on another entry selects it and confirms it in the same frame.
 			// Otherwise the hit only moves the cursor, with a sound.
-			if (((long)app.joyCnt & 1225L) == 0L && ((long)app.joyTrg & 114688L) != 0L)
+			if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 114688L) != 0L)
 			{
-				num5 = this.get_sc_key_idx((long)app.joyTrg & 114688L);
+				num5 = this.get_sc_key_idx(app.joyTrg & 114688L);
 				if (num5 != app.selAsk)
 				{
 					app.selAsk = num5;
@@ -57,7 +57,7 @@ public partial class gameSystem
 			}
 			// This branch runs on a touch/analog position, or on held direction bits while move
 			// mode (selItm) is on.
-			if (((long)app.joy & 2251799813685248L) != 0L || (app.selItm != 0 && ((long)app.joy & 201L) != 0L))
+			if ((app.joy & 2251799813685248L) != 0L || (app.selItm != 0 && (app.joy & 201L) != 0L))
 			{
 				int num6 = this.get_sys_image_size(2, 0);
 				int num7 = this.get_sys_image_size(2, 1);
@@ -68,7 +68,7 @@ public partial class gameSystem
 					num6 = num6 * 120 / 100;
 					num7 = num7 * 120 / 100;
 				}
-				if (((long)app.joy & 2251799813685248L) != 0L)
+				if ((app.joy & 2251799813685248L) != 0L)
 				{
 					// Centres the pad on the touch point by subtracting half its size and the base
 					// offset.
@@ -80,7 +80,7 @@ public partial class gameSystem
 					// Each held direction steps 10 + selUse and then raises selUse up to 10, so a
 					// held key moves 10, 11, ... and settles at 20 per frame. Two bits held
 					// together raise selUse twice.
-					if (((long)app.joy & 1L) != 0L)
+					if ((app.joy & 1L) != 0L)
 					{
 						app.genCnt -= 10 + app.selUse;
 						app.selUse++;
@@ -89,7 +89,7 @@ public partial class gameSystem
 							app.selUse = 10;
 						}
 					}
-					if (((long)app.joy & 8L) != 0L)
+					if ((app.joy & 8L) != 0L)
 					{
 						app.genCnt += 10 + app.selUse;
 						app.selUse++;
@@ -98,7 +98,7 @@ public partial class gameSystem
 							app.selUse = 10;
 						}
 					}
-					if (((long)app.joy & 128L) != 0L)
+					if ((app.joy & 128L) != 0L)
 					{
 						app.selEqu -= 10 + app.selUse;
 						app.selUse++;
@@ -107,7 +107,7 @@ public partial class gameSystem
 							app.selUse = 10;
 						}
 					}
-					if (((long)app.joy & 64L) != 0L)
+					if ((app.joy & 64L) != 0L)
 					{
 						app.selEqu += 10 + app.selUse;
 						app.selUse++;
@@ -139,7 +139,7 @@ public partial class gameSystem
 			else if (app.selItm == 0 || num == 1)
 			{
 				// Confirm comes from the trigger bit or from a touch shortcut that set num above.
-				flag = ((long)app.joyTrg & 1024L) != 0L;
+				flag = (app.joyTrg & 1024L) != 0L;
 				if (flag || num == 1)
 				{
 					this.snd_req_sub(app, 23, 1);
@@ -190,16 +190,16 @@ public partial class gameSystem
 						this.data_idx_save(app, app.sys_save, 0, 0, 256);
 					}
 				}
-				else if (((long)app.joyCnt & 128L) != 0L)
+				else if ((app.joyCnt & 128L) != 0L)
 				{
 					this.snd_req_sub(app, 22, 1);
 					// Enters move mode, where the held direction bits above move the pad.
 					app.selItm = 1;
 				}
-				else if (((long)app.joyCnt & 9L) != 0L)
+				else if ((app.joyCnt & 9L) != 0L)
 				{
 					this.snd_req_sub(app, 22, 1);
-					if (((long)app.joyCnt & 8L) != 0L)
+					if ((app.joyCnt & 8L) != 0L)
 					{
 						// The cursor wraps over the three entries: place, reset and transparency.
 						app.selAsk++;
@@ -218,7 +218,7 @@ public partial class gameSystem
 					}
 				}
 			}
-			else if (((long)app.joy & 201L) == 0L)
+			else if ((app.joy & 201L) == 0L)
 			{
 				// When no direction bit is held in move mode, selUse drops to 0, so the next press
 				// starts again at a step of 10.
@@ -237,7 +237,7 @@ public partial class gameSystem
 				app.genCnt = 0;
 				this.menu_option_ctrl(app);
 			}
-			else if (((long)app.joyTrg & 256L) != 0L)
+			else if ((app.joyTrg & 256L) != 0L)
 			{
 				flag = (app.joyTrg & 256) == 0;
 				if (flag)
@@ -289,7 +289,7 @@ public partial class gameSystem
 		}
 		// The pad preview is drawn at 100 or 120 percent size, with sys_save[44] passed as its
 		// opacity.
-		this.SprReqSub(this.shared_data.sys_tex_font[2], num, num2, -1, -1, -1, -1, 0, 0, sprSize, sprSize, 0, -1, 0, (int)app.sys_save[44], 100);
+		this.SprReqSub(this.shared_data.sys_tex_font[2], num, num2, -1, -1, -1, -1, 0, 0, sprSize, sprSize, 0, -1, 0, app.sys_save[44], 100);
 		// Registers the placement area as touch region 51, which menu_setting_ctrl reads through
 		// analog_gage_x_w and analog_gage_y_w.
 		this.sys_key_req(51, 30 - this.disp_size_ofs, 170 + this.screen_ofy, 440, 440, 1, 2);
@@ -309,7 +309,7 @@ public partial class gameSystem
 		}
 		this.draw_win_cur_area(app, 614, 163, 208, 70, drawOption, drawEffect, 100, 16L);
 		// Shows the current transparency value as a percentage inside that button.
-		this.drawString_sub(app, string.Empty + this.get_str_large_num(app, (int)app.sys_save[44], 1) + "%", 718, 186, 9);
+		this.drawString_sub(app, string.Empty + this.get_str_large_num(app, app.sys_save[44], 1) + "%", 718, 186, 9);
 		this.__setColor(app, 16777215);
 		this.drawString_sub(app, "画面左下の操作パッドをお好みの位置へタップ、もしくはドラッグしてください。", 480, 16, 9);
 		this.drawString_sub(app, "左の四角いエリア内であればどこでも自由に配置できます。", 480, 46, 9);
@@ -363,7 +363,7 @@ public partial class gameSystem
 		// Both the topic index and the line index start at 0.
 		sbyte b = 0;
 		app.help_sub_idx = b;
-		app.help_idx = (sbyte)b;
+		app.help_idx = b;
 		app.help_idx_sta = 0;
 		app.selGrp = 3;
 		GSYS.res_unload_req_flg = 1;
@@ -381,7 +381,7 @@ public partial class gameSystem
 		}
 		// Sets up cursor control over the ten topics in two columns, starting at the current
 		// topic.
-		this.sel_ctrl_sub_init(app, 2, (int)app.help_sub_idx, 10, 2, 1);
+		this.sel_ctrl_sub_init(app, 2, app.help_sub_idx, 10, 2, 1);
 		app.sys_menu_pha = 0;
 		// help_idx_ana_y = -1 means no drag is in progress, and a speed of 0 means no fling
 		// momentum.
@@ -401,10 +401,10 @@ public partial class gameSystem
 				// In the topic grid, a shortcut hit on the current topic opens it (num3 = 1). A
 				// hit on another topic only selects it and sets num2, so this frame's confirm and
 				// cursor steps are skipped.
-				if (((long)app.joyCnt & 1225L) == 0L && ((long)app.joyTrg & 16760832L) != 0L)
+				if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 16760832L) != 0L)
 				{
-					int num5 = this.get_sc_key_idx((long)app.joyTrg & 16760832L);
-					if (num5 == (int)app.help_sub_idx)
+					int num5 = this.get_sc_key_idx(app.joyTrg & 16760832L);
+					if (num5 == app.help_sub_idx)
 					{
 						num3 = 1;
 					}
@@ -413,12 +413,12 @@ public partial class gameSystem
 						this.snd_req_sub(app, 22, 1);
 						num2 = 1;
 						app.help_sub_idx = (sbyte)num5;
-						this.sel_ctrl_sub_init(app, 2, (int)app.help_sub_idx, 10, 2, 1);
+						this.sel_ctrl_sub_init(app, 2, app.help_sub_idx, 10, 2, 1);
 					}
 				}
 				if (num2 == 0)
 				{
-					if (((long)app.joyTrg & 1024L) != 0L || num3 != 0)
+					if ((app.joyTrg & 1024L) != 0L || num3 != 0)
 					{
 						this.snd_req_sub(app, 23, 1);
 						// Opening a topic switches to the text phase from its first line and loads
@@ -428,7 +428,7 @@ public partial class gameSystem
 						app.help_idx = 0;
 						app.help_idx_sta = 0;
 						app.help_idx_ana_spd = 0;
-						app.menu_title = this.get_pname_chg(app, gameSystem.help_head[(int)app.help_sub_idx]);
+						app.menu_title = this.get_pname_chg(app, gameSystem.help_head[app.help_sub_idx]);
 						int[] array = new int[]
 						{
 							4,
@@ -442,7 +442,7 @@ public partial class gameSystem
 							13,
 							14
 						};
-						this.image_ptn_set_name_png(app, "set", 40, this.help_ptn, 1239, array[(int)app.help_sub_idx], 120);
+						this.image_ptn_set_name_png(app, "set", 40, this.help_ptn, 1239, array[app.help_sub_idx], 120);
 					}
 					else
 					{
@@ -454,21 +454,21 @@ public partial class gameSystem
 			{
 				// In the text phase, num3 maps four shortcut keys to page up, page down, line up
 				// and line down. It is read further below together with the held direction bits.
-				if (((long)app.joyCnt & 1225L) == 0L)
+				if ((app.joyCnt & 1225L) == 0L)
 				{
-					if (((long)app.joyTrg & 262144L) != 0L)
+					if ((app.joyTrg & 262144L) != 0L)
 					{
 						num3 = 1;
 					}
-					else if (((long)app.joyTrg & 524288L) != 0L)
+					else if ((app.joyTrg & 524288L) != 0L)
 					{
 						num3 = 2;
 					}
-					else if (((long)app.joyCnt & 4096L) != 0L)
+					else if ((app.joyCnt & 4096L) != 0L)
 					{
 						num3 = 3;
 					}
-					else if (((long)app.joyCnt & 8192L) != 0L)
+					else if ((app.joyCnt & 8192L) != 0L)
 					{
 						num3 = 4;
 					}
@@ -543,9 +543,9 @@ public partial class gameSystem
 						app.help_idx_ana_spd = 0;
 						this.drag_ctrl_start_pos_set(0, 0, 0);
 					}
-					else if ((int)app.help_idx_sta > (gameSystem.help[(int)app.help_sub_idx].Length - 15) * 30)
+					else if (app.help_idx_sta > (gameSystem.help[app.help_sub_idx].Length - 15) * 30)
 					{
-						app.help_idx_sta = (short)((gameSystem.help[(int)app.help_sub_idx].Length - 15) * 30);
+						app.help_idx_sta = (short)((gameSystem.help[app.help_sub_idx].Length - 15) * 30);
 						app.help_idx_sta_bk = app.help_idx_sta;
 						app.help_idx_ana_spd = 0;
 						this.drag_ctrl_start_pos_set(0, 0, 0);
@@ -554,15 +554,15 @@ public partial class gameSystem
 				else
 				{
 					app.help_idx_ana_y = -1;
-					if (((long)app.joy & 4503599627370496L) != 0L)
+					if ((app.joy & 4503599627370496L) != 0L)
 					{
 						// The bar position 0..322 is scaled to 0..65535 and then to the scroll
 						// range. For example, 161 gives 32767, which is about half of the maximum.
 						num2 = this.get_analog_item_bar_cur_pos(app, 160, 322, 0, 2);
 						num10 = num2 * 65535 / 322;
-						app.help_idx_sta = (short)((gameSystem.help[(int)app.help_sub_idx].Length - 15) * 30 * num10 / 65535);
+						app.help_idx_sta = (short)((gameSystem.help[app.help_sub_idx].Length - 15) * 30 * num10 / 65535);
 					}
-					else if (((long)app.joyCnt & 1L) != 0L || num3 == 3)
+					else if ((app.joyCnt & 1L) != 0L || num3 == 3)
 					{
 						// Holding a line key speeds the step up by 12 px each frame, from 12 to
 						// 168 px. Pressing at the very top wraps to the end.
@@ -581,14 +581,14 @@ public partial class gameSystem
 						}
 						else
 						{
-							app.help_idx_sta = (short)((gameSystem.help[(int)app.help_sub_idx].Length - 15) * 30);
+							app.help_idx_sta = (short)((gameSystem.help[app.help_sub_idx].Length - 15) * 30);
 							if (app.help_idx_sta < 0)
 							{
 								app.help_idx_sta = 0;
 							}
 						}
 					}
-					else if (((long)app.joyCnt & 8L) != 0L || num3 == 4)
+					else if ((app.joyCnt & 8L) != 0L || num3 == 4)
 					{
 						app.genCnt += 2;
 						if (app.genCnt > 28)
@@ -597,20 +597,20 @@ public partial class gameSystem
 						}
 						// At the exact end, a forward press wraps to the top. Otherwise the step
 						// is clamped so the last line sits at the bottom of the 450 px window.
-						if ((int)app.help_idx_sta + 450 == gameSystem.help[(int)app.help_sub_idx].Length * 30)
+						if (app.help_idx_sta + 450 == gameSystem.help[app.help_sub_idx].Length * 30)
 						{
 							app.help_idx_sta = 0;
 						}
 						else
 						{
 							app.help_idx_sta += (short)(6 * app.genCnt);
-							if ((int)app.help_idx_sta + 450 > gameSystem.help[(int)app.help_sub_idx].Length * 30)
+							if (app.help_idx_sta + 450 > gameSystem.help[app.help_sub_idx].Length * 30)
 							{
-								app.help_idx_sta = (short)(gameSystem.help[(int)app.help_sub_idx].Length * 30 - 450);
+								app.help_idx_sta = (short)(gameSystem.help[app.help_sub_idx].Length * 30 - 450);
 							}
 						}
 					}
-					else if (((long)app.joyCnt & 128L) != 0L || num3 == 1)
+					else if ((app.joyCnt & 128L) != 0L || num3 == 1)
 					{
 						if (app.help_idx_sta > 0)
 						{
@@ -624,30 +624,30 @@ public partial class gameSystem
 						}
 						else
 						{
-							app.help_idx_sta = (short)((gameSystem.help[(int)app.help_sub_idx].Length - 15) * 30);
+							app.help_idx_sta = (short)((gameSystem.help[app.help_sub_idx].Length - 15) * 30);
 							if (app.help_idx_sta < 0)
 							{
 								app.help_idx_sta = 0;
 							}
 						}
 					}
-					else if (((long)app.joyCnt & 64L) != 0L || num3 == 2)
+					else if ((app.joyCnt & 64L) != 0L || num3 == 2)
 					{
-						if ((int)app.help_idx_sta + 450 == gameSystem.help[(int)app.help_sub_idx].Length * 30)
+						if (app.help_idx_sta + 450 == gameSystem.help[app.help_sub_idx].Length * 30)
 						{
 							app.help_idx_sta = 0;
 						}
 						else
 						{
 							app.help_idx_sta += 210;
-							if ((int)app.help_idx_sta + 450 > gameSystem.help[(int)app.help_sub_idx].Length * 30)
+							if (app.help_idx_sta + 450 > gameSystem.help[app.help_sub_idx].Length * 30)
 							{
-								app.help_idx_sta = (short)(gameSystem.help[(int)app.help_sub_idx].Length * 30 - 450);
+								app.help_idx_sta = (short)(gameSystem.help[app.help_sub_idx].Length * 30 - 450);
 							}
 						}
 					}
 					// When no line key is held, the speed-up resets.
-					if (((long)app.joy & 9L) == 0L)
+					if ((app.joy & 9L) == 0L)
 					{
 						app.genCnt = 0;
 					}
@@ -670,16 +670,16 @@ public partial class gameSystem
 					app.sftKeyChg2 = 0;
 					app.sftKeyChg2 = 7;
 				}
-				this.sel_ctrl_sub_init(app, 1, (int)app.selSys, 5, 1, 1);
+				this.sel_ctrl_sub_init(app, 1, app.selSys, 5, 1, 1);
 				app.title_jump = 0;
 				app.sys_menu_pha = 0;
 				app.title_menu_end_flg = 0;
 				GSYS.res_unload_req_flg = 1;
 			}
-			else if (((long)app.joyTrg & 256L) != 0L)
+			else if ((app.joyTrg & 256L) != 0L)
 			{
 				this.snd_req_sub(app, 23, 1);
-				if (app.sys_menu_pha == 0 || ((long)app.joyTrg & 256L) == 0L)
+				if (app.sys_menu_pha == 0 || (app.joyTrg & 256L) == 0L)
 				{
 					app.title_menu_end_flg = 1;
 					app.sftKeyChg = 0;
@@ -722,7 +722,7 @@ public partial class gameSystem
 				int drawEffect = 0;
 				this.__setColor(app, 16777215);
 				this.setShadowColor(app, 0);
-				if (i == (int)app.help_sub_idx)
+				if (i == app.help_sub_idx)
 				{
 					drawEffect = 4;
 					drawOption |= 16384;
@@ -740,7 +740,7 @@ public partial class gameSystem
 			{
 				// Each topic has two description lines, stored at index topic × 2 and topic × 2 +
 				// 1.
-				this.drawString_sub(app, this.get_pname_chg(app, this.help_head_setumei[(int)app.help_sub_idx * 2 + j]), 480, 16 + j * 30, 9);
+				this.drawString_sub(app, this.get_pname_chg(app, this.help_head_setumei[app.help_sub_idx * 2 + j]), 480, 16 + j * 30, 9);
 			}
 			return;
 		}
@@ -760,22 +760,22 @@ public partial class gameSystem
 		int num8 = 463;
 		for (int k = 0; k < num7; k++)
 		{
-			if (k >= gameSystem.help[(int)app.help_sub_idx].Length)
+			if (k >= gameSystem.help[app.help_sub_idx].Length)
 			{
 				break;
 			}
 			int num9 = 0;
 			num8 = 463;
-			if (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Length > 0)
+			if (gameSystem.help[app.help_sub_idx][k + num3 + num5].Length > 0)
 			{
 				this.__setColor(app, 16777215);
 				// Markup prefixes are read in this order: any number of '#NNN' image patterns
 				// drawn at their table offsets, '$N$' extra x indent from 463, and '@N' colour.
 				// After that, '*' gives a centred line, '&' gives text with inline '%CN' colour
 				// switches, and anything else is plain text.
-				while (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][num9] == '#')
+				while (gameSystem.help[app.help_sub_idx][k + num3 + num5][num9] == '#')
 				{
-					int num10 = int.Parse(gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num9 + 1, 3));
+					int num10 = int.Parse(gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num9 + 1, 3));
 					if (this.help_ptn_tbl[num10][0] >= 0)
 					{
 						this.draw_ptn(app, this.help_ptn_tbl[num10][0], this.help_ptn_tbl[num10][1], num2 + this.help_ptn_tbl[num10][2] - num6);
@@ -783,58 +783,58 @@ public partial class gameSystem
 					
 					num9 += 4;
 				}
-				if (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][num9] == '$')
+				if (gameSystem.help[app.help_sub_idx][k + num3 + num5][num9] == '$')
 				{
 					int num11 = 1;
-					while (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][num9 + num11] != '$')
+					while (gameSystem.help[app.help_sub_idx][k + num3 + num5][num9 + num11] != '$')
 					{
 						num11++;
-						if (num9 + num11 >= gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Length)
+						if (num9 + num11 >= gameSystem.help[app.help_sub_idx][k + num3 + num5].Length)
 						{
 							break;
 						}
 					}
-					int num10 = int.Parse(gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num9 + 1, num11 - 1));
+					int num10 = int.Parse(gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num9 + 1, num11 - 1));
 					num8 += num10;
 					
 					num9 += num11 + 1;
 				}
-				if (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][num9] == '@')
+				if (gameSystem.help[app.help_sub_idx][k + num3 + num5][num9] == '@')
 				{
-					int num10 = int.Parse(gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num9 + 1, 1));
+					int num10 = int.Parse(gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num9 + 1, 1));
 					this.__setColor(app, array[num10]);
 					num9 += 2;
 				}
-				if (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][num9] == '*')
+				if (gameSystem.help[app.help_sub_idx][k + num3 + num5][num9] == '*')
 				{
-					this.drawStringCenter(this.get_pname_chg(app, gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num9 + 1)), 479, num2 - num6);
+					this.drawStringCenter(this.get_pname_chg(app, gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num9 + 1)), 479, num2 - num6);
 				}
-				else if (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][num9] == '&')
+				else if (gameSystem.help[app.help_sub_idx][k + num3 + num5][num9] == '&')
 				{
 					int num12 = num9 + 1;
 					
-					for (int i = num12; i < gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Length; i++)
+					for (int i = num12; i < gameSystem.help[app.help_sub_idx][k + num3 + num5].Length; i++)
 					{
-						if (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][i] == '%' && gameSystem.help[(int)app.help_sub_idx][k + num3 + num5][i + 1] == 'C')
+						if (gameSystem.help[app.help_sub_idx][k + num3 + num5][i] == '%' && gameSystem.help[app.help_sub_idx][k + num3 + num5][i + 1] == 'C')
 						{
-							this._drawString(this.get_pname_chg(app, (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num12, i - num12))), num8, num2 - num6);
+							this._drawString(this.get_pname_chg(app, (gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num12, i - num12))), num8, num2 - num6);
 							// Each segment before a '%CN' code is drawn and its width added to x,
 							// so the next segment continues after it in the new colour.
-							num8 += this.get_str_width((gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num12, i - num12)));
-							int num10 = int.Parse(gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(i + 2, 1));
+							num8 += this.get_str_width((gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num12, i - num12)));
+							int num10 = int.Parse(gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(i + 2, 1));
 							this.__setColor(app, this.col_tbl[num10]);
 							i += 2;
 							num12 = i + 1;
 						}
 					}
-					if (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Length - num12 > 0)
+					if (gameSystem.help[app.help_sub_idx][k + num3 + num5].Length - num12 > 0)
 					{
-						this._drawString(this.get_pname_chg(app, (gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num12))), num8, num2 - num6);
+						this._drawString(this.get_pname_chg(app, (gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num12))), num8, num2 - num6);
 					}
 				}
 				else
 				{
-					this._drawString(this.get_pname_chg(app, gameSystem.help[(int)app.help_sub_idx][k + num3 + num5].Substring(num9)), num8, num2 - num6);
+					this._drawString(this.get_pname_chg(app, gameSystem.help[app.help_sub_idx][k + num3 + num5].Substring(num9)), num8, num2 - num6);
 				}
 			}
 			// Rows are 30 px apart, which matches the scroll units used in menu_help_ctrl.
@@ -843,7 +843,7 @@ public partial class gameSystem
 		this.setClipPop();
 		// The scroll bar shows the 450 px view against the whole text height, at the current
 		// offset.
-		this.draw_item_bar_analog(app, 910, 130, 382, gameSystem.help[(int)app.help_sub_idx].Length * 30, 450, app.help_idx_sta);
+		this.draw_item_bar_analog(app, 910, 130, 382, gameSystem.help[app.help_sub_idx].Length * 30, 450, app.help_idx_sta);
 	}
 	private void menu_help_ret(gameSystem.GameLib app)
 	{

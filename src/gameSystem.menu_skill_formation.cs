@@ -327,7 +327,7 @@ public partial class gameSystem{
 											// scr_hensu[256] is 0 and scr_hensu[299] is not
 											// positive; otherwise a dialog says the skill could
 											// not be used.
-											if( ( skill_data_tbl[(int)app.have_item_list[app.itemIdx]][8] == 117 || skill_data_tbl[(int)app.have_item_list[app.itemIdx]][9] == 117 ) && skill_data_tbl[(int)app.have_item_list[app.itemIdx]][7] == 0 ){
+											if( ( skill_data_tbl[app.have_item_list[app.itemIdx]][8] == 117 || skill_data_tbl[app.have_item_list[app.itemIdx]][9] == 117 ) && skill_data_tbl[app.have_item_list[app.itemIdx]][7] == 0 ){
 												if( app.scr_hensu[256] == 0 && app.scr_hensu[299] <= 0 ){
 													app.mnuFlg |= 0x00100000;
 													menu_item_warp_init( app, new Delegate(menu_skill_draw) );
@@ -348,8 +348,8 @@ public partial class gameSystem{
 												// with column 3 equal to 0 opens a selector over all
 												// player_max characters (mode 5). Every other case
 												// opens a two-entry selector (mode 6).
-												if( skill_data_tbl[(int)app.have_item_list[app.itemIdx]][2] == 10 || skill_data_tbl[(int)app.have_item_list[app.itemIdx]][8] == 133 || skill_data_tbl[(int)app.have_item_list[app.itemIdx]][9] == 133 ){
-													if( skill_data_tbl[(int)app.have_item_list[app.itemIdx]][3] == 0 ){
+												if( skill_data_tbl[app.have_item_list[app.itemIdx]][2] == 10 || skill_data_tbl[app.have_item_list[app.itemIdx]][8] == 133 || skill_data_tbl[app.have_item_list[app.itemIdx]][9] == 133 ){
+													if( skill_data_tbl[app.have_item_list[app.itemIdx]][3] == 0 ){
 														app.item_use_mode = 5;
 														app.selUse = 0;
 														sel_ctrl_sub_init( app, 1, app.selUse, app.player_max, 1, 1 );
@@ -400,10 +400,10 @@ public partial class gameSystem{
 												app.btl_com_dat = 2;
 												// A set bcombo_ply_flg skips the usability check
 												// against the actor's SP.
-												if( app.bcombo_ply_flg != false || skill_use_chk( app, mod_bup_idx, app.skillIdxSta, app.btl_chr_sp_write[(int)app.btl_act_que_tbl[0]], 1 ) == 0 ){
+												if( app.bcombo_ply_flg != false || skill_use_chk( app, mod_bup_idx, app.skillIdxSta, app.btl_chr_sp_write[app.btl_act_que_tbl[0]], 1 ) == 0 ){
 													snd_req_sub( app, KEY_DIR_9, 1 );
-													app.btl_chr_flg[(int)app.btl_act_que_tbl[0]]|=0x00000004;
-													app.btl_chr_skill[(int)app.btl_act_que_tbl[0]] = (short)app.skillIdxSta;
+													app.btl_chr_flg[app.btl_act_que_tbl[0]]|=0x00000004;
+													app.btl_chr_skill[app.btl_act_que_tbl[0]] = (short)app.skillIdxSta;
 													app.not_flip_cnt = 1;
 													app.sftKeyChg2 = 0;
 													app.tag_set_flg = false;

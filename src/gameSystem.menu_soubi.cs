@@ -80,7 +80,7 @@ public partial class gameSystem
 				{
 					this.wep_name_draw(app, 150 + num, num4 + 60, num5 + 26, 0, 8);
 					this.drawString_sub(app, "ＡＴＫ", num4 + 98, num5 + 66, 8);
-					this.draw_kazu_str_sub(app, (int)this.wep_str_tbl[num11 - 100], 1, num4 + 214, num5 + 66, 1, 8, 16);
+					this.draw_kazu_str_sub(app, this.wep_str_tbl[num11 - 100], 1, num4 + 214, num5 + 66, 1, 8, 16);
 					int equ_wep_atk = this.get_equ_wep_atk(app, num, 2);
 					if (equ_wep_atk > 0)
 					{
@@ -92,11 +92,11 @@ public partial class gameSystem
 				{
 					this.drawString_sub(app, gameSystem.item_nam_tbl[num11], num4 + 60, num5 + 10, 8);
 					this.drawString_sub(app, "ＤＥＦ", num4 + 98, num5 + 66, 8);
-					this.draw_kazu_str_sub(app, (int)this.amr_def_tbl[num11 - 354], 1, num4 + 214, num5 + 66, 1, 8, 16);
+					this.draw_kazu_str_sub(app, this.amr_def_tbl[num11 - 354], 1, num4 + 214, num5 + 66, 1, 8, 16);
 				}
 				else
 				{
-					this.drawString_sub(app, "ＬＶ" + get_str_large_num(app, (int)this.ace_use_skill_type_tbl[num11 - 424][1], 1), num4 + 52, num5 + 16, 8);
+					this.drawString_sub(app, "ＬＶ" + get_str_large_num(app, this.ace_use_skill_type_tbl[num11 - 424][1], 1), num4 + 52, num5 + 16, 8);
 					this.drawString_sub(app, gameSystem.item_nam_tbl[num11], num4 + 128, num5 + 16, 8);
 				}
 			}

@@ -702,7 +702,7 @@ public partial class gameSystem {
                 app.use_zoku_tbl[app.use_zoku_max++]=(short)item_dat_tbl[idx][1];
             }
             if(flg_ignore_search) {
-                app.use_zoku_tbl[app.use_zoku_max++]=(short)5;
+                app.use_zoku_tbl[app.use_zoku_max++]=5;
             }
         }
         if(app.have_item_list_max>0) {

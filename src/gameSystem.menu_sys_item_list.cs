@@ -523,25 +523,25 @@ public partial class gameSystem
                 else if (draw_type == 11)
                 {
                     chr_draw_scale_half_flg = 1;
-                    gchr_draw_chr(app, chr_ptn_idx_tbl[(int)(app.emy_chr_img[(int)list[idx]])][1], x_pos + 29, y_pos + 8 + KEY_DIR_24, (short)chr_pat_get(app, app.emy_chr_img[(int)list[idx]], 3, 0), 100, 100, 0, 0);
+                    gchr_draw_chr(app, chr_ptn_idx_tbl[(int)(app.emy_chr_img[list[idx]])][1], x_pos + 29, y_pos + 8 + KEY_DIR_24, (short)chr_pat_get(app, app.emy_chr_img[list[idx]], 3, 0), 100, 100, 0, 0);
                     chr_draw_scale_half_flg = 0;
                     draw_yy = 0;
                     for (k = 0; k < 4; k++)
                     {
-                        if (app.emy_btl_no_tbl[(int)list[idx], k] != -1 && app.emy_pos_set_area[(int)list[idx], k] != -1)
+                        if (app.emy_btl_no_tbl[list[idx], k] != -1 && app.emy_pos_set_area[list[idx], k] != -1)
                         {
-                            if (app.emy_btl_drop_item[(int)list[idx], k, 0] != -1)
+                            if (app.emy_btl_drop_item[list[idx], k, 0] != -1)
                             {
-                                str = item_nam_tbl[(int)app.emy_btl_drop_item[(int)list[idx], k, 0]];
+                                str = item_nam_tbl[(int)app.emy_btl_drop_item[list[idx], k, 0]];
                             }
                             else
                             {
                                 str = "なし";
                             }
                             drawString_sub(app, str, x_pos + 114, y_pos + 8 + draw_yy * 26, 8);
-                            if (app.emy_btl_drop_item[(int)list[idx], k, 1] != -1)
+                            if (app.emy_btl_drop_item[list[idx], k, 1] != -1)
                             {
-                                str = item_nam_tbl[(int)app.emy_btl_drop_item[(int)list[idx], k, 1]];
+                                str = item_nam_tbl[(int)app.emy_btl_drop_item[list[idx], k, 1]];
                             }
                             else
                             {

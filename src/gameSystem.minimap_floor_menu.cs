@@ -549,7 +549,7 @@ public partial class gameSystem {
         ret = -1;
         for (x = 0; x < map_png_name_tbl.Length; x++) {
             for (y = 0; y < map_png_name_tbl[x].Length; y++) {
-                if (map_atr_file_table[(int)app.scr_hensu[299]][1] == map_png_name_tbl[x][y]) {
+                if (map_atr_file_table[app.scr_hensu[299]][1] == map_png_name_tbl[x][y]) {
                     ret = x;
                     x = map_png_name_tbl.Length;
                     break;

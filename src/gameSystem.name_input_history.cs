@@ -284,7 +284,7 @@ public partial class gameSystem {
                 // characters pack together.
                 if (app.input_name[num11] != -1)
                 {
-                    string text = name_str_tbl[(int)app.input_name[num11]].ToString();
+                    string text = name_str_tbl[app.input_name[num11]].ToString();
                     this.drawString_sub(app, text, num12, KEY_DIR_MENU, 8);
                     // Character indices 67 and above use two slots, so the loop skips the next
                     // slot. 67 is also the upper bound of group 2 in get_input_info.
@@ -378,7 +378,7 @@ public partial class gameSystem {
                 int num5 = this.name_input_btn_tbl[num][num2].Length;
                 for (num3 = 0; num3 < num5; num3++)
                 {
-                    if ((int)this.name_input_btn_tbl[num][num2][num3] == moji_idx)
+                    if (this.name_input_btn_tbl[num][num2][num3] == moji_idx)
                     {
                         btn_pos = num2;
                         // Setting num2 to num4 ends the outer loop once the break leaves the inner
@@ -439,11 +439,11 @@ public partial class gameSystem {
                     }
                     app.scr_keep_msg_idx--;
                 }
-                app.scr_keep_msg[(int)app.scr_keep_msg_idx] = app.save_now_scr_msg[i];
-                app.scr_keep_name_idx[(int)app.scr_keep_msg_idx] = -1;
+                app.scr_keep_msg[app.scr_keep_msg_idx] = app.save_now_scr_msg[i];
+                app.scr_keep_name_idx[app.scr_keep_msg_idx] = -1;
                 if (i == 0)
                 {
-                    app.scr_keep_name_idx[(int)app.scr_keep_msg_idx] = 1;
+                    app.scr_keep_name_idx[app.scr_keep_msg_idx] = 1;
                     app.keep_scr_name = app.save_now_scr_msg[i];
                 }
                 app.save_now_scr_msg[i] = string.Empty;
@@ -503,8 +503,8 @@ public partial class gameSystem {
             return;
         }
         this.fillRectGradationRGB(-this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 0, 0, 80, 80, 0);
-        int num9 = (app.itemIdxSta + (int)app.itemIdx) / 32;
-        int num10 = (app.itemIdxSta + (int)app.itemIdx) % 32;
+        int num9 = (app.itemIdxSta + app.itemIdx) / 32;
+        int num10 = (app.itemIdxSta + app.itemIdx) % 32;
         int num11 = 17;
         if (num10 != 0)
         {
@@ -515,7 +515,7 @@ public partial class gameSystem {
         this.setClip(120, 28, 800, 552);
         for (int i = 0; i < num11; i++)
         {
-            if (i >= (int)app.scr_keep_msg_idx)
+            if (i >= app.scr_keep_msg_idx)
             {
                 break;
             }
@@ -531,7 +531,7 @@ public partial class gameSystem {
         // bar's content height is 32 per line against a 544-pixel view (17*32).
         if (app.scr_keep_msg_idx >= 17)
         {
-            this.draw_item_bar_analog(app, 892, 92, 382, app.scr_keep_msg_idx * 32, 544, app.itemIdxSta + (int)app.itemIdx);
+            this.draw_item_bar_analog(app, 892, 92, 382, app.scr_keep_msg_idx * 32, 544, app.itemIdxSta + app.itemIdx);
             this.drag_area_set(0, 0 - this.screen_ofx, 0 - this.screen_ofy, 860 + this.screen_ofx, this.screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
         }
         app.sftKeyChg = 3;
@@ -577,15 +577,15 @@ public partial class gameSystem {
                     // Both edges clamp the same way: zero the momentum and the preview, and reset
                     // the drag origin so the next drag starts from the clamped spot. The lower
                     // limit for the offset is lines*32-544.
-                    if (app.itemIdxSta + (int)app.itemIdx < 0)
+                    if (app.itemIdxSta + app.itemIdx < 0)
                     {
                         app.itemIdxSta = (app.itemIdx = 0);
                         app.genCnt = 0;
                         this.drag_ctrl_start_pos_set(0, 0, 0);
                     }
-                    else if (app.itemIdxSta + (int)app.itemIdx + 544 > (int)app.scr_keep_msg_idx * 32)
+                    else if (app.itemIdxSta + app.itemIdx + 544 > app.scr_keep_msg_idx * 32)
                     {
-                        app.itemIdxSta = (short)((int)app.scr_keep_msg_idx * 32 - 544);
+                        app.itemIdxSta = (short)(app.scr_keep_msg_idx * 32 - 544);
                         app.itemIdx = 0;
                         app.genCnt = 0;
                         this.drag_ctrl_start_pos_set(0, 0, 0);
@@ -599,28 +599,28 @@ public partial class gameSystem {
                     {
                         // State 0 commits the preview distance into itemIdxSta and then clamps it.
                         case 0:
-                            app.itemIdxSta += (short)((int)app.itemIdx);
+                            app.itemIdxSta += (short)(app.itemIdx);
                             app.itemIdx = 0;
                             if (app.itemIdxSta < 0)
                             {
                                 app.itemIdxSta = 0;
                             }
-                            else if (app.itemIdxSta + 544 > (int)app.scr_keep_msg_idx * 32)
+                            else if (app.itemIdxSta + 544 > app.scr_keep_msg_idx * 32)
                             {
-                                app.itemIdxSta = (short)((int)app.scr_keep_msg_idx * 32 - 544);
+                                app.itemIdxSta = (short)(app.scr_keep_msg_idx * 32 - 544);
                             }
                             break;
                         // State 1 keeps the preview and only clamps when the combined position
                         // passes an edge.
                         case 1:
-                            if (app.itemIdxSta + (int)app.itemIdx < 0)
+                            if (app.itemIdxSta + app.itemIdx < 0)
                             {
                                 app.itemIdxSta = (app.itemIdx = 0);
                                 this.drag_ctrl_start_pos_set(0, 0, 0);
                             }
-                            else if (app.itemIdxSta + (int)app.itemIdx + 544 > (int)app.scr_keep_msg_idx * 32)
+                            else if (app.itemIdxSta + app.itemIdx + 544 > app.scr_keep_msg_idx * 32)
                             {
-                                app.itemIdxSta = (short)((int)app.scr_keep_msg_idx * 32 - 544);
+                                app.itemIdxSta = (short)(app.scr_keep_msg_idx * 32 - 544);
                                 app.itemIdx = 0;
                                 this.drag_ctrl_start_pos_set(0, 0, 0);
                             }
@@ -637,14 +637,14 @@ public partial class gameSystem {
                                     // committed first so the glide starts from where the finger
                                     // left.
                                     app.genCnt = -(20 + (num12 - 6) * 10) * 65535;
-                                    app.itemIdxSta += (short)((int)app.itemIdx);
+                                    app.itemIdxSta += (short)(app.itemIdx);
                                     app.itemIdx = 0;
                                     break;
                                 default:
                                     if (num12 >= 14 && num12 <= 17)
                                     {
                                         app.genCnt = (20 + (num12 - 14) * 10) * 65535;
-                                        app.itemIdxSta += (short)((int)app.itemIdx);
+                                        app.itemIdxSta += (short)(app.itemIdx);
                                         app.itemIdx = 0;
                                     }
                                     break;
@@ -694,16 +694,16 @@ public partial class gameSystem {
                     }
                     else if ((app.joyCnt & 8L) != 0L)
                     {
-                        if ((int)app.itemIdxSta + 544 == (int)app.scr_keep_msg_idx * 32)
+                        if (app.itemIdxSta + 544 == app.scr_keep_msg_idx * 32)
                         {
                             app.itemIdxSta = 0;
                         }
                         else
                         {
                             app.itemIdxSta += 32;
-                            if (app.itemIdxSta + 544 > (int)app.scr_keep_msg_idx * 32)
+                            if (app.itemIdxSta + 544 > app.scr_keep_msg_idx * 32)
                             {
-                                app.itemIdxSta = (short)((int)app.scr_keep_msg_idx * 32 - 544);
+                                app.itemIdxSta = (short)(app.scr_keep_msg_idx * 32 - 544);
                             }
                         }
                         app.itemIdx = 0;
@@ -720,7 +720,7 @@ public partial class gameSystem {
     private void kakin_sel_ctrl_init(GameLib app, int sel)
     {
         ushort pos = 4;
-        this.sel_ctrl_init(app, 0, sel, (int)pos);
+        this.sel_ctrl_init(app, 0, sel, pos);
     }
 
     /// <summary>

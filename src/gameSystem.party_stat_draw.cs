@@ -82,7 +82,7 @@ public partial class gameSystem
                 bool para_draw = false;
                 if ((app.mnuFlg & 0x0080) != 0)
                 {
-                    if ((item_dat_tbl[(int)app.use_item_num][2] >= KEY_DIR_22 && item_dat_tbl[(int)app.use_item_num][2] < KEY_DIR_27) || (item_dat_tbl[(int)app.use_item_num][2] == 77 || item_dat_tbl[(int)app.use_item_num][2] == KEY_DIR_26))
+                    if ((item_dat_tbl[app.use_item_num][2] >= KEY_DIR_22 && item_dat_tbl[app.use_item_num][2] < KEY_DIR_27) || (item_dat_tbl[app.use_item_num][2] == 77 || item_dat_tbl[app.use_item_num][2] == KEY_DIR_26))
                     {
                         fillRectRGB(x + 60, y, 98, 92, 0x7f000000, 0, 1);
 

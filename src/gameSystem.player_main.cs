@@ -131,13 +131,13 @@ public partial class gameSystem
 	{
 		x = muki_pos_get(app, 0, (short)(x / app.map_cel_size), muki, chrDis / app.map_cel_size);
 		y = muki_pos_get(app, 1, (short)(y / app.map_cel_size), muki, chrDis / app.map_cel_size);
-		app.hitX = (short)((int)x * app.map_cel_size);
-		app.hitY = (short)((int)y * app.map_cel_size);
-		if (x < 0 || (int)x >= (int)app.map_size_x || y < 0 || (int)y >= (int)app.map_size_y)
+		app.hitX = (short)(x * app.map_cel_size);
+		app.hitY = (short)(y * app.map_cel_size);
+		if (x < 0 || x >= app.map_size_x || y < 0 || y >= app.map_size_y)
 		{
 			return 255;
 		}
-		return (int)app.map_data[(int)x][(int)y] & 255;
+		return app.map_data[x][y] & 255;
 	}
 	/// <summary>
 	/// Same stepping as hit_chk2 but on fixed 60-pixel cells, with bounds twice map_size. It
@@ -147,13 +147,13 @@ public partial class gameSystem
 	{
 		x = muki_pos_get(app, 0, (short)(x / 60), muki, chrDis / 60);
 		y = muki_pos_get(app, 1, (short)(y / 60), muki, chrDis / 60);
-		app.hitX = (short)((int)x * 60);
-		app.hitY = (short)((int)y * 60);
-		if (x < 0 || (int)x >= (int)app.map_size_x * (int)2 || y < 0 || (int)y >= (int)app.map_size_y * (int)2)
+		app.hitX = (short)(x * 60);
+		app.hitY = (short)(y * 60);
+		if (x < 0 || x >= app.map_size_x * 2 || y < 0 || y >= app.map_size_y * 2)
 		{
 			return 256;
 		}
-		int hit = (int)this.get_atr_data(app, (int)x * 60, (int)y * 60);
+		int hit = (int)this.get_atr_data(app, x * 60, y * 60);
 		return hit;
 	}
 	private short get_atr_data(GameLib app, int x, int y)
@@ -171,11 +171,11 @@ public partial class gameSystem
 		y /= app.map_cel_size;
 		if (mode == 0)
 		{
-			for (int i = 0; i < (int)((int)size_x * (int)2); i += 2)
+			for (int i = 0; i < (int)(size_x * 2); i += 2)
 			{
-				for (int j = 0; j < (int)((int)size_y * (int)2); j++)
+				for (int j = 0; j < (int)(size_y * 2); j++)
 				{
-					if (((int)app.map_data[x + i][y + j] & 255) == ptn)
+					if ((app.map_data[x + i][y + j] & 255) == ptn)
 					{
 						return 1;
 					}
@@ -184,11 +184,11 @@ public partial class gameSystem
 		}
 		else
 		{
-			for (int i = 0; i < (int)((int)size_x * (int)2); i += 2)
+			for (int i = 0; i < (int)(size_x * 2); i += 2)
 			{
-				for (int j = 0; j < (int)((int)size_y * (int)2); j += 2)
+				for (int j = 0; j < (int)(size_y * 2); j += 2)
 				{
-					if (((int)app.map_data[x + i][y + j] & 255) == ptn)
+					if ((app.map_data[x + i][y + j] & 255) == ptn)
 					{
 						return 1;
 					}
@@ -211,7 +211,7 @@ public partial class gameSystem
 			x = this.muki_pos_get(app, 0, x, muki, 60);
 			y = this.muki_pos_get(app, 1, y, muki, 60);
 		}
-		int hit = this.hit_chk(app, x, y, (sbyte)0, 0);
+		int hit = this.hit_chk(app, x, y, 0, 0);
 		if (mode == 0 || mode == 3 || mode == 5 || (hit & 0xaa) != 0)
 		{
 			int idx = this.chr_idx_search(app, app.plyIdx, x, y, mode);
@@ -231,8 +231,8 @@ public partial class gameSystem
 	/// </summary>
 	private bool worp_hani_chk(GameLib app, int x, int y, int i)
 	{
-		int xdis = (int)app.worp_x[i] - x;
-		int ydis = (int)app.worp_y[i] - y;
+		int xdis = app.worp_x[i] - x;
+		int ydis = app.worp_y[i] - y;
 		if (xdis > -24 && xdis < 24 && ydis > -24 && ydis < 24)
 		{
 			return true;
@@ -250,13 +250,13 @@ public partial class gameSystem
 			app.gchr_flg[app.worp_chr_idx] = 0x11;
 			return -1;
 		}
-		for (int i = 0; i < (int)app.worp_chr_cnt; i++)
+		for (int i = 0; i < app.worp_chr_cnt; i++)
 		{
 			if (app.worp_flg[i] != 0)
 			{
 				// A hit means the character's attribute box lies wholly inside the warp box. In
 				// mode 1, being near the warp origin is enough.
-				if ((x >= (int)app.worp_x[i] && (int)x + (int)app.gchr_atr_size_x[num] <= (int)app.worp_x[i] + (int)app.worp_atr_size_x[i] && y >= (int)app.worp_y[i] && (int)y + (int)app.gchr_atr_size_y[num] <= (int)app.worp_y[i] + (int)app.worp_atr_size_y[i]) || (mode == 1 && this.worp_hani_chk(app, (int)x, (int)y, i)))
+				if ((x >= app.worp_x[i] && x + app.gchr_atr_size_x[num] <= app.worp_x[i] + app.worp_atr_size_x[i] && y >= app.worp_y[i] && y + app.gchr_atr_size_y[num] <= app.worp_y[i] + app.worp_atr_size_y[i]) || (mode == 1 && this.worp_hani_chk(app, x, y, i)))
 				{
 					// A type 1 character gets the warp index itself. Any other mover gets the
 					// shared worp_chr_idx slot, with worp_hit_idx remembered so worp_hit_para_set
@@ -266,7 +266,7 @@ public partial class gameSystem
 						return i;
 					}
 					app.worp_hit_idx = i;
-					return (int)app.worp_chr_idx;
+					return app.worp_chr_idx;
 				}
 			}
 		}
@@ -278,15 +278,15 @@ public partial class gameSystem
 	/// </summary>
 	private void worp_hit_para_set(GameLib app)
 	{
-		app.gchr_flg[(int)app.worp_chr_idx] = 1;
-		app.gchr_make_x[(int)app.worp_chr_idx] = (app.gchr_old_x[(int)app.worp_chr_idx] = (app.gchr_object_x[(int)app.worp_chr_idx] = (app.gchr_x[(int)app.worp_chr_idx] = app.worp_x[app.worp_hit_idx])));
-		app.gchr_make_y[(int)app.worp_chr_idx] = (app.gchr_old_y[(int)app.worp_chr_idx] = (app.gchr_object_y[(int)app.worp_chr_idx] = (app.gchr_y[(int)app.worp_chr_idx] = app.worp_y[app.worp_hit_idx])));
-		app.gchr_muki[(int)app.worp_chr_idx] = app.worp_muki[app.worp_hit_idx];
-		app.gchr_atr_size_x[(int)app.worp_chr_idx] = app.worp_atr_size_x[app.worp_hit_idx];
-		app.gchr_atr_size_y[(int)app.worp_chr_idx] = app.worp_atr_size_y[app.worp_hit_idx];
+		app.gchr_flg[app.worp_chr_idx] = 1;
+		app.gchr_make_x[app.worp_chr_idx] = (app.gchr_old_x[app.worp_chr_idx] = (app.gchr_object_x[app.worp_chr_idx] = (app.gchr_x[app.worp_chr_idx] = app.worp_x[app.worp_hit_idx])));
+		app.gchr_make_y[app.worp_chr_idx] = (app.gchr_old_y[app.worp_chr_idx] = (app.gchr_object_y[app.worp_chr_idx] = (app.gchr_y[app.worp_chr_idx] = app.worp_y[app.worp_hit_idx])));
+		app.gchr_muki[app.worp_chr_idx] = app.worp_muki[app.worp_hit_idx];
+		app.gchr_atr_size_x[app.worp_chr_idx] = app.worp_atr_size_x[app.worp_hit_idx];
+		app.gchr_atr_size_y[app.worp_chr_idx] = app.worp_atr_size_y[app.worp_hit_idx];
 		app.worp_snd_flg = 1;
 		app.makParCnt = app.worp_para_cnt[app.worp_hit_idx];
-		for (int i = 0; i < (int)app.makParCnt; i++)
+		for (int i = 0; i < app.makParCnt; i++)
 		{
 			app.makParDat[i] = app.worp_para[app.worp_hit_idx][i];
 		}
@@ -306,18 +306,18 @@ public partial class gameSystem
 			app.scr_hensu[268] = app.worp_bit_num[app.worp_hit_idx];
 			// The warp's bit is set only when it is still clear, so repeated warps leave it
 			// unchanged.
-			if (this.sint_bit_get(app, app.scr_hensu, 312, 3, (int)app.worp_bit_num[app.worp_hit_idx]) == 0)
+			if (this.sint_bit_get(app, app.scr_hensu, 312, 3, app.worp_bit_num[app.worp_hit_idx]) == 0)
 			{
-				this.sint_bit_set(app, app.scr_hensu, 312, 3, (int)app.worp_bit_num[app.worp_hit_idx], 1);
+				this.sint_bit_set(app, app.scr_hensu, 312, 3, app.worp_bit_num[app.worp_hit_idx], 1);
 			}
 		}
 	}
 	private void worp_chr_clr(GameLib app)
 	{
 		// Slot 0 and indices of 180 or more are left alone.
-		if ((int)app.worp_chr_idx > 0 && (int)app.worp_chr_idx < 180)
+		if (app.worp_chr_idx > 0 && app.worp_chr_idx < 180)
 		{
-			int num = (int)app.worp_chr_idx;
+			int num = app.worp_chr_idx;
 			app.gchr_flg[num] |= 0x10;
 		}
 	}
@@ -345,7 +345,7 @@ public partial class gameSystem
 		if (mode != 0 && mode != 3 && mode != 4)
 		{
 			i = 0;
-			end = (int)app.eveChrCnt;
+			end = app.eveChrCnt;
 			inc = 1;
 		}
 		else
@@ -366,7 +366,7 @@ public partial class gameSystem
 				{
 					if (mode != 4)
 					{
-						if (hit != (int)app.ply_atr_now_eve)
+						if (hit != app.ply_atr_now_eve)
 						{
 							this.worp_hit_para_set(app);
 						}
@@ -376,14 +376,14 @@ public partial class gameSystem
 				// Box modes require the searcher's box at (x, y) to fit inside the candidate's box
 				// at its target position. Other modes compare distances between centres (30 is
 				// half a 60-pixel cell), and a hit is anything under 60.
-				if (x >= app.gchr_object_x[i] && (int)x + (int)app.gchr_atr_size_x[my] <= (int)app.gchr_object_x[i] + (int)app.gchr_atr_size_x[i] && y >= app.gchr_object_y[i] && (int)y + (int)app.gchr_atr_size_y[my] <= (int)app.gchr_object_y[i] + (int)app.gchr_atr_size_y[i])
+				if (x >= app.gchr_object_x[i] && x + app.gchr_atr_size_x[my] <= app.gchr_object_x[i] + app.gchr_atr_size_x[i] && y >= app.gchr_object_y[i] && y + app.gchr_atr_size_y[my] <= app.gchr_object_y[i] + app.gchr_atr_size_y[i])
 				{
 					isHit = true;
 				}
 			}
 			else
 			{
-				int dis = this.sub_dis_get(app, (int)x + 30, (int)y + 30, (int)app.gchr_x[i] + 30, (int)app.gchr_y[i] + 30);
+				int dis = this.sub_dis_get(app, x + 30, y + 30, app.gchr_x[i] + 30, app.gchr_y[i] + 30);
 				if (dis < 60)
 				{
 					isHit = true;
@@ -408,9 +408,9 @@ public partial class gameSystem
 	/// </summary>
 	private short muki_pos_get(GameLib app, int cod, short pos, sbyte muki, int size)
 	{
-		if ((int)((int)muki & 1) == cod)
+		if ((int)(muki & 1) == cod)
 		{
-			if ((int)((int)muki + 1 & 2) == 0)
+			if ((int)(muki + 1 & 2) == 0)
 			{
 				pos += (short)size;
 			}
@@ -484,7 +484,7 @@ public partial class gameSystem
 			// are skipped). No one thinks or moves.
 			if (app.mnuFlg != 0)
 			{
-				for (int i = 0; i < (int)app.eveChrCnt; i++)
+				for (int i = 0; i < app.eveChrCnt; i++)
 				{
 					if (app.gchr_flg[i] != 0 && (app.gchr_flg[i] & 48) == 0)
 					{
@@ -526,7 +526,7 @@ public partial class gameSystem
 				{
 					app.sftKeyChg = 3;
 				}
-				this.select_shop_item(app, (int)app.scr_hensu[301]);
+				this.select_shop_item(app, app.scr_hensu[301]);
 				return;
 			}
 			this.gctrl_player_main(app);
@@ -549,7 +549,7 @@ public partial class gameSystem
 		app.map_rewrite_flg = 1;
 		bool isLock = this.Scr_lock_chk(app);
 		this.view_scrl_ctrl(app);
-		for (int i = 0; i < (int)app.eveChrCnt; i++)
+		for (int i = 0; i < app.eveChrCnt; i++)
 		{
 			if (app.gchr_flg[i] != 0)
 			{
@@ -653,11 +653,11 @@ public partial class gameSystem
 				hit = 0;
 				if (i < 0)
 				{
-					nShowSel = (int)this.hit_chk2(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], (sbyte)0, 0);
+					nShowSel = (int)this.hit_chk2(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], 0, 0);
 					// Landing needs no character below, a tile code of at least 12 and below the
 					// table limit, and not 37 or 38. Otherwise the ship rises again at 12 per
 					// frame.
-					if (nShowSel < (int)this.map_hit_tbl[(int)this.map_png_tbl[0][0]][0] && nShowSel >= 12 && (nShowSel < 37 || nShowSel > 38))
+					if (nShowSel < (int)this.map_hit_tbl[this.map_png_tbl[0][0]][0] && nShowSel >= 12 && (nShowSel < 37 || nShowSel > 38))
 					{
 						hit = 1;
 					}
@@ -825,10 +825,10 @@ public partial class gameSystem
 								app.selMnu = 0;
 								this.draw_2d_req_init(app);
 								this.syuukaku_time_err_chk(app);
-								this.sel_ctrl_sub_init(app, 2, (int)app.selMnu, 12, 5, 1);
-								app.scr_hensu[294] = (short)app.gchr_object_x[app.plyIdx];
-								app.scr_hensu[295] = (short)app.gchr_object_y[app.plyIdx];
-								app.scr_hensu[1110] = (short)app.gchr_muki[app.plyIdx];
+								this.sel_ctrl_sub_init(app, 2, app.selMnu, 12, 5, 1);
+								app.scr_hensu[294] = app.gchr_object_x[app.plyIdx];
+								app.scr_hensu[295] = app.gchr_object_y[app.plyIdx];
+								app.scr_hensu[1110] = app.gchr_muki[app.plyIdx];
 								app.cur_col = 0;
 								app.show_stat_sel = 0;
 								app.show_chr = 0;
@@ -858,7 +858,7 @@ public partial class gameSystem
 									// A type 8 character turns to face the player only for image
 									// numbers 0 to 57 and with flag bits 192 clear. The sound is
 									// skipped when flag bit 29 is set.
-									if (listen && (app.gchr_flg[i] & 192) == 0 && app.gchr_image_num[i] >= 0 && (int)app.gchr_image_num[i] <= 57)
+									if (listen && (app.gchr_flg[i] & 192) == 0 && app.gchr_image_num[i] >= 0 && app.gchr_image_num[i] <= 57)
 									{
 										app.gchr_muki[i] = (sbyte)((int)(app.gchr_muki[app.plyIdx] + 2) & 3);
 									}
@@ -876,7 +876,7 @@ public partial class gameSystem
 										// >= 60 guard keeps that position from going negative.
 										if (i < 0 && app.gchr_x[app.plyIdx] >= 60)
 										{
-											i = this.talk_chk(app, (short)((int)app.gchr_x[app.plyIdx] - 60), (short)app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 3);
+											i = this.talk_chk(app, (short)(app.gchr_x[app.plyIdx] - 60), app.gchr_y[app.plyIdx], app.gchr_muki[app.plyIdx], 3);
 										}
 										if (i == 2 && app.scr_flg[58] != 0)
 										{
@@ -888,17 +888,17 @@ public partial class gameSystem
 									}
 									else if (app.scr_flg[37] == 1)
 									{
-										x = (int)this.muki_pos_get(app, 0, (short)((int)app.gchr_x[app.plyIdx]), (sbyte)app.gchr_muki[app.plyIdx], 60);
-										y = (int)this.muki_pos_get(app, 1, (short)((int)app.gchr_y[app.plyIdx]), (sbyte)app.gchr_muki[app.plyIdx], 60);
-										hit = (int)this.hit_chk2(app, (short)x, (short)y, (sbyte)0, 0);
+										x = (int)this.muki_pos_get(app, 0, (short)((int)app.gchr_x[app.plyIdx]), app.gchr_muki[app.plyIdx], 60);
+										y = (int)this.muki_pos_get(app, 1, (short)((int)app.gchr_y[app.plyIdx]), app.gchr_muki[app.plyIdx], 60);
+										hit = (int)this.hit_chk2(app, (short)x, (short)y, 0, 0);
 										// Leaving vehicle 1 needs the cell ahead below the table
 										// limit and no character there, or a type 11 character, or
 										// image 109. The vehicle's spot goes into slot 1 and
 										// scr_hensu 253/254.
-										if (hit < (int)this.map_hit_tbl[0][0])
+										if (hit < this.map_hit_tbl[0][0])
 										{
 											i = this.chr_idx_search(app, app.plyIdx, (short)x, (short)y, 1);
-											if (i < 0 || app.gchr_char_type[i] == 11 || (int)app.gchr_image_num[i] == 109)
+											if (i < 0 || app.gchr_char_type[i] == 11 || app.gchr_image_num[i] == 109)
 											{
 												app.scr_hensu[3] = 27;
 												app.scr_hensu[0] = 1;
@@ -937,7 +937,7 @@ public partial class gameSystem
 							}
 							if (app.worpWalk != 0)
 							{
-								muki = (int)app.gchr_muki[app.plyIdx];
+								muki = app.gchr_muki[app.plyIdx];
 							}
 							else if (ni == 0 && app.movKey == 0)
 							{
@@ -1019,7 +1019,7 @@ public partial class gameSystem
 							else if (app.movKey == 1 || ni != 0)
 							{
 								app.gchr_flg[app.plyIdx] |= 192;
-								muki = (int)app.gchr_muki[app.plyIdx];
+								muki = app.gchr_muki[app.plyIdx];
 								speed <<= 1;
 							}
 							if (muki >= 0)
@@ -1046,7 +1046,7 @@ public partial class gameSystem
 										dis = 60;
 									}
 									this.gchr_move(app, app.plyIdx, (sbyte)muki, (short)dis, 0, speed, 1);
-									app.scr_hensu[92] = (short)app.gchr_muki[app.plyIdx];
+									app.scr_hensu[92] = app.gchr_muki[app.plyIdx];
 								}
 								else
 								{
@@ -1087,7 +1087,7 @@ public partial class gameSystem
 		{
 			app.gchr_act_cnt[num]--;
 		}
-		if ((app.gchr_flg[num] & 16384) != 0 && (int)app.gchr_hp[num] == 0)
+		if ((app.gchr_flg[num] & 16384) != 0 && app.gchr_hp[num] == 0)
 		{
 			return ret;
 		}

@@ -641,8 +641,8 @@ public partial class gameSystem {
 						}
 
 						if(app.worpPosXSub != -1) {
-							dstX = (short)app.worpPosXSub;
-							dstY = (short)app.worpPosYSub;
+							dstX = app.worpPosXSub;
+							dstY = app.worpPosYSub;
 							app.worpPosXSub = app.worpPosYSub = -1;
 						}
 
@@ -711,8 +711,8 @@ public partial class gameSystem {
 					}
 
 					if(app.worpPosXSub != -1) {
-						dstX = (short)app.worpPosXSub;
-						dstY = (short)app.worpPosYSub;
+						dstX = app.worpPosXSub;
+						dstY = app.worpPosYSub;
 						app.worpPosXSub = app.worpPosYSub = -1;
 					}
 

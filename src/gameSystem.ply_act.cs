@@ -128,9 +128,9 @@ public partial class gameSystem
 			// Example: 12 with spd_y -5 becomes 7, then 2, then 0.
 			if (app.throw_ofs > 0) {
 				if (app.gchr_spd_y [num] > 0) {
-					app.throw_ofs -= (int)app.gchr_spd_y [num];
+					app.throw_ofs -= app.gchr_spd_y [num];
 				} else {
-					app.throw_ofs += (int)app.gchr_spd_y [num];
+					app.throw_ofs += app.gchr_spd_y [num];
 				}
 			}
 			if (app.throw_ofs < 0) {
@@ -233,9 +233,9 @@ public partial class gameSystem
 			}
 			if (app.throw_ofs > 0) {
 				if (app.gchr_spd_y [num] > 0) {
-					app.throw_ofs -= (int)app.gchr_spd_y [num];
+					app.throw_ofs -= app.gchr_spd_y [num];
 				} else {
-					app.throw_ofs += (int)app.gchr_spd_y [num];
+					app.throw_ofs += app.gchr_spd_y [num];
 				}
 			}
 			if (app.throw_ofs < 0) {
@@ -258,7 +258,7 @@ public partial class gameSystem
 			// Horizontal speed here is in whole pixels, not 1/32. ply_act_ach_cnt steps through
 			// the row, giving one vertical offset per call.
 			app.gchr_x [num] = app.gchr_object_x [num] += (short)app.gchr_spd_x [num];
-			app.gchr_y [num] = app.gchr_object_y [num] += (short)this.ply_act_ach_tbl [tblIdx] [(int)app.ply_act_ach_cnt];
+			app.gchr_y [num] = app.gchr_object_y [num] += (short)this.ply_act_ach_tbl [tblIdx] [app.ply_act_ach_cnt];
 			if (num < 2) {
 				app.ply_fmov_x [num] = (app.gchr_x [num] << 16);
 				app.ply_fmov_y [num] = (app.gchr_y [num] << 16);
@@ -266,7 +266,7 @@ public partial class gameSystem
 			app.ply_act_ach_cnt += 1;
 			// Ends after ply_act_ach_max+1 steps. Example: with max 5, entries 0 to 5 are applied
 			// and the sixth call finishes.
-			if (app.ply_act_time_out > 40 || (int)app.ply_act_ach_cnt > app.ply_act_ach_max) {
+			if (app.ply_act_time_out > 40 || app.ply_act_ach_cnt > app.ply_act_ach_max) {
 				app.ply_act_time_out = 0;
 				int endActFlags = app.scr_hensu [3700];
 				app.gchr_object_x [num] = (app.gchr_x [num] = app.ply_act_mov_pos [posIdx]);
@@ -293,7 +293,7 @@ public partial class gameSystem
 			}
 		} else if (app.ply_act_flg == 9) {
 			// Drops by gchr_spd, or by 5 when that is zero, until level with the active hero's y.
-			dropSpd = (int)app.gchr_spd [num];
+			dropSpd = app.gchr_spd [num];
 			if (dropSpd == 0) {
 				dropSpd = 5;
 			}
@@ -322,7 +322,7 @@ public partial class gameSystem
 		} else if (app.ply_act_flg >= 11 && app.ply_act_flg <= 13) {
 			// The finish test compares dist with inhala_dis, the distance stored on the previous
 			// call, so the pull also stops once the distance no longer shrinks.
-			dist = sub_dis_get (app, (int)app.gchr_x [num], (int)app.gchr_y [num], app.ply_act_mov_pos [posIdx], app.ply_act_mov_pos [posIdx + 1]);
+			dist = sub_dis_get (app, app.gchr_x [num], app.gchr_y [num], app.ply_act_mov_pos [posIdx], app.ply_act_mov_pos [posIdx + 1]);
 			if (num < 2) {
 				// A hero's own fall line is restored into draw_fall_line, so a fall already in
 				// progress goes on ending this action.
@@ -338,7 +338,7 @@ public partial class gameSystem
 					// old_ply_act_num is cleared.
 					if (num == 0 && ((app.scr_hensu [3700] & 4) != 0 || ((app.scr_hensu [3700] & 8) != 0 && app.old_ply_act_num != -1))) {
 						if (app.old_ply_act_num != -1) {
-							partner = (int)app.old_ply_act_num;
+							partner = app.old_ply_act_num;
 							if (app.gchr_char_type [partner] == 1) {
 								if (app.gchr_dmg [partner] == -1) {
 									app.gchr_dmg [partner] = 0;
@@ -353,7 +353,7 @@ public partial class gameSystem
 							// The partner keeps its vertical offset from num. Example: partner y
 							// 80, num y 100 and target y 200 give partner y 180.
 							partnerY = app.gchr_y [partner] - app.gchr_y [num];
-							partnerY += (int)app.ply_act_mov_pos [posIdx + 1];
+							partnerY += app.ply_act_mov_pos [posIdx + 1];
 							app.gchr_x [partner] = app.gchr_object_x [partner] = (short)partnerX;
 							app.gchr_y [partner] = app.gchr_object_y [partner] = (short)partnerY;
 						}
@@ -394,17 +394,17 @@ public partial class gameSystem
 						// through scr_hensu[6] = 6. worpPosX and worpPosY are read again after
 						// worp_pos_para_set, so they hold whatever that call leaves in scr_hensu.
 						if (num < 2 && (app.scr_hensu [3700] & 2) != 0 && (app.scr_hensu [3700] & 128) != 0) {
-							app.worpPosX = (int)app.scr_hensu [3732 + app.plyIdx];
-							app.worpPosY = (int)app.scr_hensu [3734 + app.plyIdx];
+							app.worpPosX = app.scr_hensu [3732 + app.plyIdx];
+							app.worpPosY = app.scr_hensu [3734 + app.plyIdx];
 							app.scr_hensu [3714 + app.plyIdx] = (app.gchr_make_x [app.plyIdx] = (short)app.worpPosX);
 							app.scr_hensu [3716 + app.plyIdx] = (app.gchr_make_y [app.plyIdx] = (short)app.worpPosY);
 							app.scr_hensu [3714 + app.ply_sub_num] = (app.gchr_make_x [app.ply_sub_num] = app.scr_hensu [3732 + app.ply_sub_num]);
 							app.scr_hensu [3716 + app.ply_sub_num] = (app.gchr_make_y [app.ply_sub_num] = app.scr_hensu [3734 + app.ply_sub_num]);
-							worp_pos_para_set (app, (int)app.plyIdx);
-							app.worpPosX = (int)app.scr_hensu [3732 + app.plyIdx];
-							app.worpPosY = (int)app.scr_hensu [3734 + app.plyIdx];
-							app.worpMuki = (sbyte)app.gchr_muki [app.plyIdx];
-							app.worpMap = (int)app.scr_hensu [3730 + app.plyIdx];
+							worp_pos_para_set (app, app.plyIdx);
+							app.worpPosX = app.scr_hensu [3732 + app.plyIdx];
+							app.worpPosY = app.scr_hensu [3734 + app.plyIdx];
+							app.worpMuki = app.gchr_muki [app.plyIdx];
+							app.worpMap = app.scr_hensu [3730 + app.plyIdx];
 							app.scr_hensu [6] = 6;
 							app.local_map_jmp = -1;
 						} else {
@@ -429,20 +429,20 @@ public partial class gameSystem
 		// Bits 4 or 8 (mask 12) mean ply_act_num rides on top of the moving character. It gets the
 		// same x, and its y is num's y minus num's height plus 8. Example: y 100 with height 24
 		// gives 84.
-		if (num != (int)app.ply_act_num && (app.scr_hensu [3700] & 12) != 0) {
-			app.gchr_object_x [(int)app.ply_act_num] = (app.gchr_x [(int)app.ply_act_num] = app.gchr_x [num]);
-			app.gchr_object_y [(int)app.ply_act_num] = (app.gchr_y [(int)app.ply_act_num] = (short)(app.gchr_y [num] - app.gchr_atr_size_y [num] + 8));
-			if ((int)app.ply_act_num < 2) {
-				app.ply_fmov_x [(int)app.ply_act_num] = (app.gchr_x [(int)app.ply_act_num] << 16);
-				app.ply_fmov_y [(int)app.ply_act_num] = (app.gchr_y [(int)app.ply_act_num] << 16);
+		if (num != app.ply_act_num && (app.scr_hensu [3700] & 12) != 0) {
+			app.gchr_object_x [app.ply_act_num] = (app.gchr_x [app.ply_act_num] = app.gchr_x [num]);
+			app.gchr_object_y [app.ply_act_num] = (app.gchr_y [app.ply_act_num] = (short)(app.gchr_y [num] - app.gchr_atr_size_y [num] + 8));
+			if (app.ply_act_num < 2) {
+				app.ply_fmov_x [app.ply_act_num] = (app.gchr_x [app.ply_act_num] << 16);
+				app.ply_fmov_y [app.ply_act_num] = (app.gchr_y [app.ply_act_num] << 16);
 			}
 		}
 		if (result == 99) {
 			result = (lifted = 0);
 			// Finds a character at the landing spot. The warp character, the two heroes and move
 			// type 5 are ignored.
-			hitIdx = this.squ_hit_chk (app, num, (int)app.gchr_object_x [num], (int)app.gchr_object_y [num], 2);
-			if (hitIdx == (int)app.worp_chr_idx) {
+			hitIdx = this.squ_hit_chk (app, num, app.gchr_object_x [num], app.gchr_object_y [num], 2);
+			if (hitIdx == app.worp_chr_idx) {
 				hitIdx = -1;
 			}
 			if (hitIdx < 2 || (hitIdx != -1 && app.gchr_move_type [hitIdx] == 5)) {
@@ -451,8 +451,8 @@ public partial class gameSystem
 			// The event path is taken when more than one character was hit, when the hit character
 			// does not face 127, or when chr_succes_chk agrees. It needs map_floor_chk to return
 			// 0. scr_hensu[11] carries num into the event and is cleared again if no event starts.
-			if (hitIdx != -1 && (app.squ_hit_cnt > 1 || (int)app.gchr_muki [hitIdx] != 127 || chr_succes_chk (app, num, hitIdx, 0) != 0)) {
-				if (map_floor_chk (app, num, (int)app.gchr_object_x [num], (int)app.gchr_object_y [num], (int)app.gchr_muki [num], 2) != 0) {
+			if (hitIdx != -1 && (app.squ_hit_cnt > 1 || app.gchr_muki [hitIdx] != 127 || chr_succes_chk (app, num, hitIdx, 0) != 0)) {
+				if (map_floor_chk (app, num, app.gchr_object_x [num], app.gchr_object_y [num], app.gchr_muki [num], 2) != 0) {
 					hitIdx = -1;
 				} else {
 					if (app.gchr_char_type [num] == 1) {
@@ -478,9 +478,9 @@ public partial class gameSystem
 				// lif_thw_flg is set only for the length of this talk_chk call. A walkable
 				// attribute from 0 to atrWlk[3] in front of a character that is not type 1 starts
 				// action 11.
-				talkAtr = (int)this.talk_chk (app, num, app.gchr_x [num], app.gchr_y [num], app.gchr_muki [mukiIdx], 3);
+				talkAtr = this.talk_chk (app, num, app.gchr_x [num], app.gchr_y [num], app.gchr_muki [mukiIdx], 3);
 				app.lif_thw_flg = 0;
-				if (talkAtr >= 0 && talkAtr <= (int)app.atrWlk [3] && app.gchr_char_type [num] != 1) {
+				if (talkAtr >= 0 && talkAtr <= app.atrWlk [3] && app.gchr_char_type [num] != 1) {
 					ply_act_init (app, num, 11);
 					if (num == 1) {
 						ply_efe_draw_clr (app);
@@ -536,7 +536,7 @@ public partial class gameSystem
 		int mainY;
 		int mainX;
 		int subX;
-		int charNo = app.scr_hensu [269 + (int)app.plyIdx];
+		int charNo = app.scr_hensu [269 + app.plyIdx];
 		if (app.scr_hensu [305] == 0) {
 			if (app.continue_flg == 0 && app.scr_hensu [3730] != app.scr_hensu [3731]) {
 				app.gamPha = 12;
@@ -545,17 +545,17 @@ public partial class gameSystem
 			}
 			// Packs the map pair as (scr_hensu[299] & 63) << 2 | scr_hensu[300]. Example: 5 and 2
 			// give 22.
-			app.scr_hensu [3730 + (int)app.plyIdx] = (short)(((int)app.scr_hensu [299] & 63) << 2 | (int)app.scr_hensu [300]);
+			app.scr_hensu [3730 + app.plyIdx] = (short)((app.scr_hensu [299] & 63) << 2 | (int)app.scr_hensu [300]);
 			if (charNo >= 0 && charNo < 2) {
-				app.scr_hensu [3718 + charNo] = (short)app.gchr_hp [(int)app.plyIdx];
+				app.scr_hensu [3718 + charNo] = app.gchr_hp [app.plyIdx];
 			}
-			app.scr_hensu [3714 + (int)app.plyIdx] = app.gchr_object_x [(int)app.plyIdx];
-			app.scr_hensu [3716 + (int)app.plyIdx] = app.gchr_object_y [(int)app.plyIdx];
+			app.scr_hensu [3714 + app.plyIdx] = app.gchr_object_x [app.plyIdx];
+			app.scr_hensu [3716 + app.plyIdx] = app.gchr_object_y [app.plyIdx];
 			// Different maps request a jump to the sub hero's map; the new active hero is the old
 			// sub hero.
 			if (app.scr_hensu [3730] != app.scr_hensu [3731]) {
 				app.scr_hensu [6] = 6;
-				app.worpMap = (int)app.scr_hensu [3730 + (int)app.ply_sub_num];
+				app.worpMap = app.scr_hensu [3730 + app.ply_sub_num];
 				app.continue_flg = 2;
 				app.ply_chg_flg = 1;
 				app.ply_sub_mov_flg = 0;
@@ -564,23 +564,23 @@ public partial class gameSystem
 			// appears where the old one stood. With bit 2 set, the active hero is only turned to
 			// face 3.
 			if ((app.scr_hensu [3700] & 2) == 0) {
-				int swapX = (int)app.gchr_object_x [0];
-				int swapY = (int)app.gchr_object_y [0];
+				int swapX = app.gchr_object_x [0];
+				int swapY = app.gchr_object_y [0];
 				app.gchr_object_x [0] = (app.gchr_old_x [0] = (app.gchr_x [0] = app.gchr_object_x [1]));
 				app.gchr_object_y [0] = (app.gchr_old_y [0] = (app.gchr_y [0] = app.gchr_object_y [1]));
 				app.gchr_object_x [1] = (app.gchr_old_x [1] = (app.gchr_x [1] = (short)swapX));
 				app.gchr_object_y [1] = (app.gchr_old_y [1] = (app.gchr_y [1] = (short)swapY));
-				int muki = (int)app.gchr_muki [(int)app.plyIdx];
-				app.gchr_move_muki [(int)app.plyIdx] = app.gchr_muki [(int)app.plyIdx] = app.gchr_muki [(int)app.ply_sub_num];
-				app.gchr_move_muki [(int)app.ply_sub_num] = app.gchr_muki [(int)app.ply_sub_num] = (sbyte)muki;
-				chr_height_set (app, (int)app.ply_sub_num);
+				int muki = app.gchr_muki [app.plyIdx];
+				app.gchr_move_muki [app.plyIdx] = app.gchr_muki [app.plyIdx] = app.gchr_muki [app.ply_sub_num];
+				app.gchr_move_muki [app.ply_sub_num] = app.gchr_muki [app.ply_sub_num] = (sbyte)muki;
+				chr_height_set (app, app.ply_sub_num);
 				app.ply_fmov_x [0] = (app.gchr_x [0] << 16);
 				app.ply_fmov_y [0] = (app.gchr_y [0] << 16);
 				app.ply_fmov_muki [0] = app.gchr_muki [0];
 			} else {
-				app.gchr_muki [(int)app.plyIdx] = 3;
+				app.gchr_muki [app.plyIdx] = 3;
 			}
-			app.gchr_spd [(int)app.ply_sub_num] = (short)(60 / gameSystem.cel_move_cnt);
+			app.gchr_spd [app.ply_sub_num] = (short)(60 / gameSystem.cel_move_cnt);
 			// scr_hensu[3701] tracks the active hero. The old value becomes the sub hero, and
 			// (v+1)&1 flips it. Example: 0 makes hero 0 the sub hero and hero 1 the active one.
 			app.ply_sub_num = (sbyte)app.scr_hensu [3701];
@@ -595,7 +595,7 @@ public partial class gameSystem
 				int slot = -1;
 				int idx = 0;
 				while (idx < 2) {
-					if (app.scr_hensu [291 + idx] == (int)app.ply_sub_num) {
+					if (app.scr_hensu [291 + idx] == app.ply_sub_num) {
 						slot = idx;
 					} else if (app.scr_hensu [291 + idx] == app.scr_hensu [3701]) {
 						break;
@@ -618,10 +618,10 @@ public partial class gameSystem
 			app.not_mag_cnt = 0;
 			app.ply_hit_mst = 0;
 			app.ply_jmp_cnt = 0;
-			mainX = (int)app.scr_hensu [3714];
-			mainY = (int)app.scr_hensu [3716];
-			subX = (int)app.scr_hensu [3715];
-			int subY = (int)app.scr_hensu [3717];
+			mainX = app.scr_hensu [3714];
+			mainY = app.scr_hensu [3716];
+			subX = app.scr_hensu [3715];
+			int subY = app.scr_hensu [3717];
 			// If either hero's saved position lies outside the scroll limits, scrolling is
 			// reinitialised through next_sroll_init.
 			if (this.scroll_area_chk (app, mainX, mainY) == 0 || this.scroll_area_chk (app, subX, subY) == 0) {
@@ -656,8 +656,8 @@ public partial class gameSystem
 	private int ply_npc_get (gameSystem.GameLib app)
 	{
 		int result = 0;
-		if (app.scr_hensu [3705] > 0 && app.ply_npc_num > 0 && (int)app.scr_hensu [3705] == (int)app.ply_npc_img) {
-			result = (int)app.ply_npc_num;
+		if (app.scr_hensu [3705] > 0 && app.ply_npc_num > 0 && app.scr_hensu [3705] == app.ply_npc_img) {
+			result = app.ply_npc_num;
 		}
 		return result;
 	}
@@ -668,7 +668,7 @@ public partial class gameSystem
 	private int ply_npc_chk (gameSystem.GameLib app)
 	{
 		int result = 0;
-		if (app.scr_hensu [3705] > 0 && app.ply_npc_num > 0 && (int)app.scr_hensu [3705] == (int)app.ply_npc_img) {
+		if (app.scr_hensu [3705] > 0 && app.ply_npc_num > 0 && app.scr_hensu [3705] == app.ply_npc_img) {
 			result = 1;
 		}
 		return result;
@@ -713,10 +713,10 @@ public partial class gameSystem
 	/// </summary>
 	private int chr_wid_range_chk (gameSystem.GameLib app, int num, int trg, int vec, int siz)
 	{
-		int left = (int)app.gchr_x [num];
-		int top = (int)app.gchr_y [num];
-		int right = (int)app.gchr_x [num] + ((int)app.gchr_atr_size_x [num] - 1);
-		int bottom = (int)app.gchr_y [num] + ((int)app.gchr_atr_size_y [num] - 1);
+		int left = app.gchr_x [num];
+		int top = app.gchr_y [num];
+		int right = app.gchr_x [num] + (app.gchr_atr_size_x [num] - 1);
+		int bottom = app.gchr_y [num] + (app.gchr_atr_size_y [num] - 1);
 		if (vec == 0) {
 			right += siz;
 		} else if (vec == 1) {
@@ -743,10 +743,10 @@ public partial class gameSystem
 			right += siz;
 			bottom += siz;
 		}
-		int trgLeft = (int)app.gchr_x [trg];
-		int trgTop = (int)app.gchr_y [trg];
-		int trgRight = (int)app.gchr_x [trg] + ((int)app.gchr_atr_size_x [trg] - 1);
-		int trgBottom = (int)app.gchr_y [trg] + ((int)app.gchr_atr_size_y [trg] - 1);
+		int trgLeft = app.gchr_x [trg];
+		int trgTop = app.gchr_y [trg];
+		int trgRight = app.gchr_x [trg] + (app.gchr_atr_size_x [trg] - 1);
+		int trgBottom = app.gchr_y [trg] + (app.gchr_atr_size_y [trg] - 1);
 		if (left < trgRight && right > trgLeft && top < trgBottom && bottom > trgTop) {
 			return 1;
 		}
@@ -781,7 +781,7 @@ public partial class gameSystem
 		sizeY = (int)(app.gchr_atr_size_y [num] - 1);
 		int atr = 0;
 		int ignoreHeight = 0;
-		if ((int)app.gchr_move_type [num] == 11) {
+		if (app.gchr_move_type [num] == 11) {
 			ignoreHeight = 1;
 		}
 		int chkX;
@@ -792,9 +792,9 @@ public partial class gameSystem
 			chkY = y;
 			// oldX and oldY are the same corner at the current position. They are used to read the
 			// attribute of the cell being left when stepping up.
-			int oldX = (int)app.gchr_object_x [num];
-			int oldY = (int)app.gchr_object_y [num];
-			int pointType = (int)this.move_point_tbl [(int)vec] [pt];
+			int oldX = app.gchr_object_x [num];
+			int oldY = app.gchr_object_y [num];
+			int pointType = this.move_point_tbl [vec] [pt];
 			if (pointType != 1) {
 				if (pointType != 2) {
 					if (pointType == 3) {
@@ -816,14 +816,14 @@ public partial class gameSystem
 			int celX = chkX / 60;
 			int celY = chkY / 60;
 			if (chkX < 0 || chkY < 0 || this.map_over_chk (app, num, celX, celY)) {
-				atr = (int)app.atrWlk [1];
+				atr = app.atrWlk [1];
 				break;
 			}
 			atr = (pointAtr [pt] = this.map_hit_get (app, num, celX, celY, 0));
 			int baseAtr = app.map_hit_base;
 			// The low 4 bits of the map height byte give the floor level.
 			mapHeight = (int)(app.map_dat_height [celX] [celY] & 15);
-			pointHeight [pt] = (int)app.gchr_height [num] [(int)this.move_point_tbl [(int)vec] [pt]];
+			pointHeight [pt] = app.gchr_height [num] [this.move_point_tbl [vec] [pt]];
 			// When the level differs, stepping up reads the attribute of the cell being left. Only
 			// a one-level step that toti_kaidan_chk accepts passes, and the point then takes the
 			// new level; anything else is blocked with atrWlk[1]. Example: level 2 onto map level
@@ -836,7 +836,7 @@ public partial class gameSystem
 					heightDiff *= -1;
 				}
 				if (heightDiff != 1 || !this.toti_kaidan_chk (app, pointAtr [pt])) {
-					atr = (int)app.atrWlk [1];
+					atr = app.atrWlk [1];
 					baseAtr = atr;
 				} else {
 					pointHeight [pt] = (int)((sbyte)(app.map_dat_height [celX] [celY] & 15));
@@ -844,46 +844,46 @@ public partial class gameSystem
 			}
 			// Type-4 characters are stopped by any attribute below atrWlk[23].
 			if (app.gchr_char_type [num] == 4) {
-				if (atr < (int)app.atrWlk [23] || baseAtr < (int)app.atrWlk [23]) {
+				if (atr < app.atrWlk [23] || baseAtr < app.atrWlk [23]) {
 					atr |= 8192;
 					break;
 				}
 			}
-			if (atr > (int)app.atrWlk [22]) {
+			if (atr > app.atrWlk [22]) {
 				// hedgeMax is atrWlk[11], or the first nonzero of atrWlk[10] and atrWlk[9] when it
 				// is zero. The partial-cell checks apply only while their counters are positive. A
 				// negative answer reduces atr to its 0x2000 bit, which makes the point passable
 				// unless it was already marked.
-				int hedgeMax = (int)app.atrWlk [11];
+				int hedgeMax = app.atrWlk [11];
 				if (hedgeMax == 0) {
 					for (int idx = 10; hedgeMax == 0; idx--) {
 						if (idx <= 8) {
 							break;
 						}
-						hedgeMax = (int)app.atrWlk [idx];
+						hedgeMax = app.atrWlk [idx];
 					}
 				}
 				if (atr <= hedgeMax && app.atrCnt_hedge_hit > 0) {
-					if (this.hedge_hit_chk (app, atr, (int)this.move_point_tbl [(int)vec] [pt], oldX, oldY, chkX, chkY, celX, celY) < 0) {
+					if (this.hedge_hit_chk (app, atr, this.move_point_tbl [vec] [pt], oldX, oldY, chkX, chkY, celX, celY) < 0) {
 						atr &= 8192;
 					}
-				} else if (atr <= (int)app.atrWlk [15] && app.atrCnt_L_hit > 0) {
-					if (this.L_hit_chk (app, atr, (int)this.move_point_tbl [(int)vec] [pt], oldX, oldY, chkX, chkY, celX, celY) < 0) {
+				} else if (atr <= app.atrWlk [15] && app.atrCnt_L_hit > 0) {
+					if (this.L_hit_chk (app, atr, this.move_point_tbl [vec] [pt], oldX, oldY, chkX, chkY, celX, celY) < 0) {
 						atr &= 8192;
 					}
-				} else if (atr <= (int)app.atrWlk [19] && app.atrCnt_blk_hit > 0 && this.blk_hit_chk (app, atr, (int)this.move_point_tbl [(int)vec] [pt], (int)x, (int)y, sizeX, sizeY, celX, celY) < 0) {
+				} else if (atr <= app.atrWlk [19] && app.atrCnt_blk_hit > 0 && this.blk_hit_chk (app, atr, this.move_point_tbl [vec] [pt], x, y, sizeX, sizeY, celX, celY) < 0) {
 					atr &= 8192;
 				}
 			}
-			if (atr >= (int)app.atrWlk [1] || (atr & 8192) != 0) {
+			if (atr >= app.atrWlk [1] || (atr & 8192) != 0) {
 				// When a hero's first point is blocked on a straight move, the second point is
 				// checked for characters. A character there sets ply_hit_mst and returns exactly
 				// 0x2000; if there is no character and gctrl_ex_worp_hit_chk returns 0, 0x2000 is
 				// added.
 				if (app.gchr_char_type [num] == 0 && (atr & 8192) == 0 && pt == 0 && vec <= 3) {
-					chkX = (int)x;
-					chkY = (int)y;
-					pointType = (int)this.move_point_tbl [(int)vec] [1];
+					chkX = x;
+					chkY = y;
+					pointType = this.move_point_tbl [vec] [1];
 					if (pointType != 1) {
 						if (pointType != 2) {
 							if (pointType == 3) {
@@ -908,22 +908,22 @@ public partial class gameSystem
 			// Type-1 characters, except move type 9, are blocked by attributes from atrWlk[21] to
 			// atrWlk[3]. A cobweb record with a pattern set returns atrWlk[23] at once. If the
 			// record has no pattern yet and gchr_spc is 0, it gets its pattern from ptn_mem.
-			if (app.gchr_char_type [num] == 1 && (int)app.gchr_move_type [num] != 9 && (int)app.atrWlk [21] <= atr && app.atrWlk [3] > 0 && atr <= (int)app.atrWlk [3]) {
-				atr = (int)app.atrWlk [1];
+			if (app.gchr_char_type [num] == 1 && app.gchr_move_type [num] != 9 && app.atrWlk [21] <= atr && app.atrWlk [3] > 0 && atr <= app.atrWlk [3]) {
+				atr = app.atrWlk [1];
 				gameSystem.COBWEB_TCB cobweb = this.pos_cobweb_tcb_get (app, celX * 60, celY * 60);
 				if (cobweb != null && cobweb.ptn_mem != -1) {
 					if (cobweb.ptn != -1) {
-						atr = (int)app.atrWlk [23];
+						atr = app.atrWlk [23];
 						return atr;
 					}
-					if ((int)app.gchr_spc [num] == 0) {
+					if (app.gchr_spc [num] == 0) {
 						cobweb.ptn = cobweb.ptn_mem;
 					}
 				}
 				break;
 			}
 			if (((hitChr = this.chr_hit_chk (app, num, (short)chkX, (short)chkY, 2)) >= 0)) {
-				if (num == (int)app.plyIdx && app.gchr_char_type [hitChr] == 1) {
+				if (num == app.plyIdx && app.gchr_char_type [hitChr] == 1) {
 					app.ply_hit_mst = 1;
 				}
 				atr |= 8192;
@@ -937,15 +937,15 @@ public partial class gameSystem
 		// On a free move, any point after the first that lies on a different floor level from the
 		// first, with both at or above atrWlk[23], returns 63. Otherwise mod 0 stores the new
 		// levels in gchr_height.
-		if (atr < (int)app.atrWlk [1] && (atr & 8192) == 0) {
+		if (atr < app.atrWlk [1] && (atr & 8192) == 0) {
 			for (pt = 1; pt < pointCnt; pt++) {
-				if (pointAtr [0] >= (int)app.atrWlk [23] && pointAtr [pt] >= (int)app.atrWlk [23] && pointHeight [0] != pointHeight [pt]) {
+				if (pointAtr [0] >= app.atrWlk [23] && pointAtr [pt] >= app.atrWlk [23] && pointHeight [0] != pointHeight [pt]) {
 					return 63;
 				}
 			}
 			if (mod == 0) {
 				for (pt = 0; pt < pointCnt; pt++) {
-					app.gchr_height [num] [(int)this.move_point_tbl [(int)vec] [pt]] = (sbyte)pointHeight [pt];
+					app.gchr_height [num] [this.move_point_tbl [vec] [pt]] = (sbyte)pointHeight [pt];
 				}
 			}
 		}

@@ -107,15 +107,15 @@ public partial class gameSystem
                         {
                             wep_idx = add_have_wep_item(app, item_no, 0, new short[]
                             {
-                                (short)app.tbox_wep_param[1],
-                                (short)app.tbox_wep_param[2],
-                                (short)app.tbox_wep_param[3],
-                                (short)app.tbox_wep_param[4],
-                                (short)app.tbox_wep_param[5],
-                                (short)app.tbox_wep_param[6],
-                                (short)app.tbox_wep_param[7],
-                                (short)app.tbox_wep_param[8],
-                                (short)app.tbox_wep_param[9]
+                                app.tbox_wep_param[1],
+                                app.tbox_wep_param[2],
+                                app.tbox_wep_param[3],
+                                app.tbox_wep_param[4],
+                                app.tbox_wep_param[5],
+                                app.tbox_wep_param[6],
+                                app.tbox_wep_param[7],
+                                app.tbox_wep_param[8],
+                                app.tbox_wep_param[9]
                             });
                         }
                         else
@@ -234,7 +234,7 @@ public partial class gameSystem
         {
             // For stackables the status is 2 at or above the cap, 1 when any are held, otherwise 0
             // with result 0.
-            if ((int)app.scr_flg[flg_base + num] >= max_num)
+            if (app.scr_flg[flg_base + num] >= max_num)
             {
                 stat = 2;
             }
@@ -246,12 +246,12 @@ public partial class gameSystem
             {
                 result = 0;
             }
-            have_num = (int)app.scr_flg[flg_base + num];
+            have_num = app.scr_flg[flg_base + num];
             if (flg == 2 && have_num < app.item_chk_cnt)
             {
                 result = 0;
             }
-            else if (flg == 3 && (int)app.scr_flg[flg_base + num] + app.item_chk_cnt > max_num)
+            else if (flg == 3 && app.scr_flg[flg_base + num] + app.item_chk_cnt > max_num)
             {
                 stat = 2;
             }
@@ -308,9 +308,9 @@ public partial class gameSystem
     private int chr_wep_chk(gameSystem.GameLib app, int idx, int wep_no)
     {
         int cnt = 0;
-        if (!app.battle_flg || idx < (int)app.btl_ply_max)
+        if (!app.battle_flg || idx < app.btl_ply_max)
         {
-            if ((int)app.scr_hensu[514 + (int)app.scr_hensu[269 + idx]] == wep_no)
+            if ((int)app.scr_hensu[514 + app.scr_hensu[269 + idx]] == wep_no)
             {
                 cnt++;
             }
@@ -324,9 +324,9 @@ public partial class gameSystem
     private int chr_amr_chk(gameSystem.GameLib app, int idx, int amr_no)
     {
         int cnt = 0;
-        if (!app.battle_flg || idx < (int)app.btl_ply_max)
+        if (!app.battle_flg || idx < app.btl_ply_max)
         {
-            if ((int)app.scr_hensu[522 + (int)app.scr_hensu[269 + idx]] == amr_no)
+            if ((int)app.scr_hensu[522 + app.scr_hensu[269 + idx]] == amr_no)
             {
                 cnt++;
             }
@@ -341,11 +341,11 @@ public partial class gameSystem
     private int ace_soubi_chk(gameSystem.GameLib app, int idx, int ace_no)
     {
         int cnt = 0;
-        if (!app.battle_flg || idx < (int)app.btl_ply_max)
+        if (!app.battle_flg || idx < app.btl_ply_max)
         {
             for (int i = 2; i < 6; i++)
             {
-                if ((int)app.scr_hensu[soubi_idx_tbl[i] + (int)app.scr_hensu[269 + idx]] == ace_no)
+                if ((int)app.scr_hensu[soubi_idx_tbl[i] + app.scr_hensu[269 + idx]] == ace_no)
                 {
                     cnt++;
                 }
@@ -371,7 +371,7 @@ public partial class gameSystem
             }
             else if (spd == 9998)
             {
-                spd = app.gchr_x[(int)app.v2_scr_chr] + (int)app.gchr_atr_size_x[(int)app.v2_scr_chr] / 2 - app.scr_now_x;
+                spd = app.gchr_x[app.v2_scr_chr] + app.gchr_atr_size_x[app.v2_scr_chr] / 2 - app.scr_now_x;
             }
             if (bg == 9999)
             {
@@ -379,7 +379,7 @@ public partial class gameSystem
             }
             else if (bg == 9998)
             {
-                bg = app.gchr_y[(int)app.v2_scr_chr] + (int)app.gchr_atr_size_y[(int)app.v2_scr_chr] / 2 - app.scr_now_y;
+                bg = app.gchr_y[app.v2_scr_chr] + app.gchr_atr_size_y[app.v2_scr_chr] / 2 - app.scr_now_y;
             }
         }
         app.efe_draw_flg = flg;
@@ -390,7 +390,7 @@ public partial class gameSystem
         // background value from scr_hensu[1090].
         if (bg == 9)
         {
-            app.efe_draw_next_bg = (int)app.scr_hensu[1090];
+            app.efe_draw_next_bg = app.scr_hensu[1090];
         }
         app.efe_draw_key_wait = key_wait;
         int i;
@@ -403,7 +403,7 @@ public partial class gameSystem
             while (i < KEY_DIR_18)
             {
                 app.efe_draw_slide_x[i] = (short)(-(int)(KEY_DIR_26 + srnd(app) % KEY_DIR_16 * 5));
-                app.efe_draw_slide_spd[i] = (short)(((int)(1048 - (int)app.efe_draw_slide_x[i]) * KEY_DIR_18 / time));
+                app.efe_draw_slide_spd[i] = (short)(((int)(1048 - app.efe_draw_slide_x[i]) * KEY_DIR_18 / time));
                 i++;
             }
         }
@@ -449,8 +449,8 @@ public partial class gameSystem
             // next_bg is reused as a 16.16 step per frame from the current zoom to spd/100, and
             // efe_para_fix[0] holds the starting zoom. For example, going from 1.0 to 150 over 20
             // frames gives 0.5 * 65536 / 20 = 1638 per frame.
-            app.efe_draw_next_bg = (int)((spd / (float)100 - this.layer_zoom[1]) * (float)65536 / (float)time);
-            app.efe_para_fix[0] = (int)(this.layer_zoom[1] * (float)65536);
+            app.efe_draw_next_bg = (int)((spd / (float)100 - this.layer_zoom[1]) * 65536 / time);
+            app.efe_para_fix[0] = (int)(this.layer_zoom[1] * 65536);
         }
     }
 
@@ -560,7 +560,7 @@ public partial class gameSystem
                         // val moves each row's stepped leading edge by slide_spd / KEY_DIR_18 per
                         // elapsed frame. The seven strips of different widths form the notched
                         // edge, and the last rectangle fills the row behind it.
-                        val = (int)app.efe_draw_slide_x[i] + 8 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] / KEY_DIR_18;
+                        val = app.efe_draw_slide_x[i] + 8 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] / KEY_DIR_18;
                         _fillRect(ox + val, i * KEY_DIR_6, 8, 2);
                         _fillRect(ox + val, i * KEY_DIR_6 + 2, KEY_DIR_2, 3);
                         _fillRect(ox + val, i * KEY_DIR_6 + 5, KEY_DIR_10, 3);
@@ -568,7 +568,7 @@ public partial class gameSystem
                         _fillRect(ox + val, i * KEY_DIR_6 + KEY_DIR_SC_UP, KEY_DIR_10, 3);
                         _fillRect(ox + val, i * KEY_DIR_6 + KEY_DIR_1, KEY_DIR_2, 3);
                         _fillRect(ox + val, i * KEY_DIR_6 + KEY_DIR_4, 8, 2);
-                        _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, 8 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] / KEY_DIR_18, KEY_DIR_6);
+                        _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6, 8 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] / KEY_DIR_18, KEY_DIR_6);
                         i++;
                     }
                     break;
@@ -581,7 +581,7 @@ public partial class gameSystem
                         __setColor(app, 0);
                         // The stepped edge is drawn to the left of val, and the row is then filled
                         // from val to the right edge. A negative remaining width is clamped to 0.
-                        val = (int)app.efe_draw_slide_x[i] + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] / KEY_DIR_18;
+                        val = app.efe_draw_slide_x[i] + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] / KEY_DIR_18;
                         _fillRect(ox + val - 8, i * 8, 8, 1);
                         _fillRect(ox + val - KEY_DIR_2, i * 8 + 1, KEY_DIR_2, 1);
                         _fillRect(ox + val - KEY_DIR_10, i * 8 + 2, KEY_DIR_10, 1);
@@ -780,15 +780,15 @@ public partial class gameSystem
                     {
                         if (i < KEY_DIR_2)
                         {
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 7, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 14, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + 7, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + 14, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i], 6);
                         }
                         else
                         {
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + KEY_DIR_SC_DN, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + 6, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + KEY_DIR_SC_DN, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 8, 7);
                         }
                         i += 2;
                     }
@@ -797,15 +797,15 @@ public partial class gameSystem
                     {
                         if (i < KEY_DIR_2)
                         {
-                            _fillRect(ox + width + (int)app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] - 8, i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
-                            _fillRect(ox + width + (int)app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] - 4, i * KEY_DIR_6 + 7, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect(ox + width + (int)app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], i * KEY_DIR_6 + 14, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + width + app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] - 8, i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + width + app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] - 4, i * KEY_DIR_6 + 7, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + width + app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i], i * KEY_DIR_6 + 14, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i], 6);
                         }
                         else
                         {
-                            _fillRect(ox + width + (int)app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i], 6);
-                            _fillRect(ox + width + (int)app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] - 4, i * KEY_DIR_6 + 6, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect(ox + width + (int)app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] - 8, i * KEY_DIR_6 + KEY_DIR_SC_DN, (app.efe_draw_st_time - app.efe_draw_time + 1) * (int)app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + width + app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i], i * KEY_DIR_6, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + width + app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] - 4, i * KEY_DIR_6 + 6, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + width + app.efe_draw_slide_x[i] * -1 - (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] - 8, i * KEY_DIR_6 + KEY_DIR_SC_DN, (app.efe_draw_st_time - app.efe_draw_time + 1) * app.efe_draw_slide_spd[i] + 8, 7);
                         }
                         i += 2;
                     }
@@ -821,15 +821,15 @@ public partial class gameSystem
                     {
                         if (i < KEY_DIR_2)
                         {
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 8, 7);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 7, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 14, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + 7, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + 14, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i], 6);
                         }
                         else
                         {
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i], 6);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + 6, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 4, 7);
-                            _fillRect(ox + (int)app.efe_draw_slide_x[i], i * KEY_DIR_6 + KEY_DIR_SC_DN, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 8, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i], 6);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + 6, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 4, 7);
+                            _fillRect(ox + app.efe_draw_slide_x[i], i * KEY_DIR_6 + KEY_DIR_SC_DN, width + KEY_ALL_WORK_IDX - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 8, 7);
                         }
                         i += 2;
                     }
@@ -838,15 +838,15 @@ public partial class gameSystem
                     {
                         if (i < KEY_DIR_2)
                         {
-                            _fillRect(ox - KEY_ALL_WORK_IDX + (int)app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i], i * KEY_DIR_6, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i], 7);
-                            _fillRect(ox - KEY_ALL_WORK_IDX + (int)app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 4, i * KEY_DIR_6 + 7, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] - 4, 7);
-                            _fillRect(ox - KEY_ALL_WORK_IDX + (int)app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 8, i * KEY_DIR_6 + 14, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] - 8, 6);
+                            _fillRect(ox - KEY_ALL_WORK_IDX + app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i], i * KEY_DIR_6, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i], 7);
+                            _fillRect(ox - KEY_ALL_WORK_IDX + app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 4, i * KEY_DIR_6 + 7, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] - 4, 7);
+                            _fillRect(ox - KEY_ALL_WORK_IDX + app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 8, i * KEY_DIR_6 + 14, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] - 8, 6);
                         }
                         else
                         {
-                            _fillRect(ox - KEY_ALL_WORK_IDX + (int)app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 8, i * KEY_DIR_6, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] - 8, 6);
-                            _fillRect(ox - KEY_ALL_WORK_IDX + (int)app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] + 4, i * KEY_DIR_6 + 6, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i] - 4, 7);
-                            _fillRect(ox - KEY_ALL_WORK_IDX + (int)app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i], i * KEY_DIR_6 + KEY_DIR_SC_DN, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * (int)app.efe_draw_slide_spd[i], 7);
+                            _fillRect(ox - KEY_ALL_WORK_IDX + app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 8, i * KEY_DIR_6, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] - 8, 6);
+                            _fillRect(ox - KEY_ALL_WORK_IDX + app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] + 4, i * KEY_DIR_6 + 6, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] - 4, 7);
+                            _fillRect(ox - KEY_ALL_WORK_IDX + app.efe_draw_slide_x[i] * -1 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i], i * KEY_DIR_6 + KEY_DIR_SC_DN, 1080 - (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i], 7);
                         }
                         i += 2;
                     }
@@ -887,7 +887,7 @@ public partial class gameSystem
         if (app.efe_draw_time == app.efe_draw_st_time && (app.efe_draw_flg == 2 || app.efe_draw_flg == 4 || app.efe_draw_flg == 8 || app.efe_draw_flg == 11 || app.efe_draw_flg == KEY_DIR_SC_DN || app.efe_draw_flg == KEY_DIR_1 || app.efe_draw_flg == KEY_DIR_5))
         {
             app.scr_flg[59] = 0;
-            if ((int)app.scr_flg[177] == 2)
+            if (app.scr_flg[177] == 2)
             {
                 app.scr_flg[177] = 0;
             }
@@ -915,7 +915,7 @@ public partial class gameSystem
             {
                 // Sets the exact target zoom, so drift from the per-frame steps does not remain. A
                 // target of 100 also sets zoom_normal_flg.
-                this.layer_zoom[1] = (float)app.efe_draw_spd / (float)100;
+                this.layer_zoom[1] = app.efe_draw_spd / (float)100;
                 if (app.efe_draw_spd == 100)
                 {
                     this.zoom_normal_flg = 1;
@@ -985,7 +985,7 @@ public partial class gameSystem
         {
             int scr_idx;
             int ply = app.plyIdx;
-            for (scr_idx = (int)app.scr_hensu[290]; scr_idx >= 0; scr_idx--)
+            for (scr_idx = app.scr_hensu[290]; scr_idx >= 0; scr_idx--)
             {
                 if (app.scr_hensu[291 + scr_idx] == ply)
                 {
@@ -997,8 +997,8 @@ public partial class gameSystem
         }
         else
         {
-            x = app.gchr_x[(int)app.v2_scr_chr] - app.scr_now_x + KEY_DIR_16;
-            y = app.gchr_y[(int)app.v2_scr_chr] - app.scr_now_y + KEY_DIR_16;
+            x = app.gchr_x[app.v2_scr_chr] - app.scr_now_x + KEY_DIR_16;
+            y = app.gchr_y[app.v2_scr_chr] - app.scr_now_y + KEY_DIR_16;
         }
         // pha 1 closes the iris and marks the wait phase, and pha 3 opens it with flag 11. pha 4
         // closes it without touching efe_wait_pha, so disp_efe_ctrl does no warp afterwards. Any
@@ -1040,8 +1040,8 @@ public partial class gameSystem
         {
             // Reads a little-endian 16-bit word, so bytes 0x34 then 0x12 give 0x1234. An index
             // outside the checked range returns 0.
-            result = (int)((int)app.scr_data[idx] & 255);
-            result |= (int)((int)((int)app.scr_data[idx + 1] & 255) << 8);
+            result = (int)(app.scr_data[idx] & 255);
+            result |= (int)((int)(app.scr_data[idx + 1] & 255) << 8);
         }
         return result;
     }

@@ -21,7 +21,7 @@ public partial class gameSystem
     private int hensu_chk_data_get(gameSystem.GameLib app, int hensu_no, int num)
     {
         int i;
-        int dat = (int)app.scr_hensu[hensu_no];
+        int dat = app.scr_hensu[hensu_no];
         switch (hensu_no)
         {
             // Membership test: the result is num itself when any of scr_hensu[0x10d..0x112] equals
@@ -342,9 +342,9 @@ public partial class gameSystem
 		// test characters.
 		if (makFlg == 2)
 		{
-			start_idx = (int)app.scr_hensu[2] & 0xffff;
+			start_idx = app.scr_hensu[2] & 0xffff;
 			app.scr_hensu[3] = 0;
-			if ((app.scr_hensu[11] != (int)app.plyIdx) && (app.scr_hensu[11] != 200))
+			if ((app.scr_hensu[11] != app.plyIdx) && (app.scr_hensu[11] != 200))
 			{
 				num15 = 1;
 			}
@@ -729,11 +729,11 @@ public partial class gameSystem
                                 {
                                     if (num5 != 0)
                                     {
-                                        num5 = app.scr_flg[num17] | (int)((int)1 << (int)app.scr_flg[10]);
+                                        num5 = app.scr_flg[num17] | (int)(1 << app.scr_flg[10]);
                                     }
                                     else
                                     {
-                                        num5 = app.scr_flg[num17] & ~((int)1 << (int)app.scr_flg[10]);
+                                        num5 = app.scr_flg[num17] & ~(1 << app.scr_flg[10]);
                                     }
                                 }
                                 app.scr_flg[num17] = (sbyte)num5;
@@ -790,7 +790,7 @@ public partial class gameSystem
                                             app.gchr_flg[num17] = (short)((short)app.gchr_flg[num17] & ~0x10);
                                             this.gchr_Reset(app, num17);
                                             this.chr_idx_search(app, num17, app.gchr_x[num17], app.gchr_y[num17], 1);
-                                            app.map_rewrite_flg = (short)1;
+                                            app.map_rewrite_flg = 1;
                                             // This also counts as a character operation for the
                                             // non-player actor rule.
                                             num1 = 1;
@@ -1049,16 +1049,16 @@ public partial class gameSystem
                 // W opens a new wait condition slot. D, C and L then fill the current slot, so
                 // they must come after its W.
                 app.scr_btl_wait_idx++;
-                app.scr_btl_wait[(int)app.scr_btl_wait_idx] = (short)app.get_dat;
+                app.scr_btl_wait[app.scr_btl_wait_idx] = (short)app.get_dat;
             } else if (app.get_cmd == "D")
             {
-                app.scr_btl_wait_dat[(int)app.scr_btl_wait_idx] = app.get_dat;
+                app.scr_btl_wait_dat[app.scr_btl_wait_idx] = app.get_dat;
             } else if (app.get_cmd == "C")
             {
-                app.scr_btl_wait_chr[(int)app.scr_btl_wait_idx] = (short)btl_chr_idx_get(app, app.get_dat);
+                app.scr_btl_wait_chr[app.scr_btl_wait_idx] = (short)btl_chr_idx_get(app, app.get_dat);
             } else if (app.get_cmd == "L")
             {
-                app.scr_btl_wait_label[(int)app.scr_btl_wait_idx] = app.get_dat;
+                app.scr_btl_wait_label[app.scr_btl_wait_idx] = app.get_dat;
             } else {
 				// I, KS and EX are accepted but have no effect here.
 				if ((app.get_cmd != "I") && (app.get_cmd != "KS") && (app.get_cmd != "EX"))
@@ -1176,7 +1176,7 @@ public partial class gameSystem
 			// Only choices 0 and 1 that have a jump entry (index below msg_if_jmp_cnt) and a
 			// positive label are taken. A stored address selects flag 3, a direct index, and
 			// otherwise flag 1 searches for the label.
-			if ((app.msg_if_jyoken >= 0) && (app.msg_if_jyoken <= 1) && ((app.msg_if_jyoken < (int)app.msg_if_jmp_cnt) && (app.msg_if_jmp_lavel[app.msg_if_jyoken] > 0)))
+			if ((app.msg_if_jyoken >= 0) && (app.msg_if_jyoken <= 1) && ((app.msg_if_jyoken < app.msg_if_jmp_cnt) && (app.msg_if_jmp_lavel[app.msg_if_jyoken] > 0)))
 			{
 				if (app.msg_if_jmp_lavel_adr[app.msg_if_jyoken] != 0)
 				{
@@ -1215,7 +1215,7 @@ public partial class gameSystem
 				num2 = app.msg_jmp_lavel - 10000;
 				if ((num2 >= 0) && (num2 < 170))
 				{
-					this.flg_eve_sys_set(app, (int)app.scr_hensu[275]);
+					this.flg_eve_sys_set(app, app.scr_hensu[275]);
 					app.map_msg_eve = app.scr_hensu[275] = (short)num2;
 				}
 				app.scr_hensu[293] = (short)app.msg_jmp_lavel;
@@ -1238,7 +1238,7 @@ public partial class gameSystem
 				}
 				else if (app.msg_jmp_flg == 2)
 				{
-					app.scr_msg_idx = (int)this.chk_scr_msg(app, (int)app.scr_hensu[306], (int)app.msg_jmp_lavel);
+					app.scr_msg_idx = (int)this.chk_scr_msg(app, app.scr_hensu[306], app.msg_jmp_lavel);
 				}
 				else
 				{

@@ -416,7 +416,7 @@ public partial class gameSystem
 		}
 		// The warp, main-character and sub-object builders run only when at least one
 		// event-character slot exists.
-		app.con_mst_flg = (short)0;
+		app.con_mst_flg = 0;
 		if (app.eveChrCnt > 0) {				// 造作する。
 			worp_make_ctrl(app);
 			sub_mst_make_ctrl(app);		// メイン敵造作
@@ -441,7 +441,7 @@ public partial class gameSystem
 			num = app.makWorpIdx[i];
 			if (app.worp_flg[i] != 0) {
 				if (num == 0) {
-					app.worp_flg[i] = (sbyte)0;
+					app.worp_flg[i] = 0;
 					mini_map_point_set(app, app.worp_x[i], app.worp_y[i], app.worp_atr_size_x[i], app.worp_atr_size_y[i], 1);
 					if (app.worp_image_num[i] != 0) {
 						app.map_rewrite_flg = 1;
@@ -452,7 +452,7 @@ public partial class gameSystem
 					// Bytes +4 and +5 are cell coordinates, and each cell is 60 pixels.
 					si = get_byte_code(app, (num + 4));
 					sizex = get_byte_code(app, (num + 5));
-					app.worp_flg[i] = (sbyte)1;
+					app.worp_flg[i] = 1;
 					app.worp_x[i] = (short)(si * 60);
 					app.worp_y[i] = (short)(sizex * 60);
 					app.worp_image_num[i] = (sbyte)get_byte_code(app, (num + 1));
@@ -489,19 +489,19 @@ public partial class gameSystem
 					app.worp_para[i][3] = (sbyte)get_byte_code(app, (num + 11));
 					// A byte +11 of -49 leaves the warp with 3 parameters instead of 4.
 					if (app.worp_para[i][3] == -49) {
-						app.worp_para_cnt[i] = (sbyte)3;
+						app.worp_para_cnt[i] = 3;
 					} else {
-						app.worp_para_cnt[i] = (sbyte)4;
+						app.worp_para_cnt[i] = 4;
 					}
 					app.worp_map_name[i] = (sbyte)get_byte_code(app, (num + 14));
 					app.worp_bit_num[i] = (sbyte)get_byte_code(app, (num + KEY_DIR_1));
 					// A warp is marked on the mini-map with mode 2 only when its bit number is
 					// nonzero.
-					if (app.worp_bit_num[i] != (sbyte)0) {
+					if (app.worp_bit_num[i] != 0) {
 						mini_map_point_set(app, app.worp_x[i], app.worp_y[i], app.worp_atr_size_x[i], app.worp_atr_size_y[i], 2);
 					}
-					app.worp_target_atr_size_x[i] = (short)60;
-					app.worp_target_atr_size_y[i] = (short)60;
+					app.worp_target_atr_size_x[i] = 60;
+					app.worp_target_atr_size_y[i] = 60;
 				}
 			}
 		}
@@ -510,12 +510,12 @@ public partial class gameSystem
 		if (app.map_worp_make_flg == 0) {	// ワープデータセット
 			num = app.worp_chr_cnt;
 			for (i = 0; i < app.map_worp_cnt; i++) {
-				app.worp_flg[num] = (sbyte)8;
+				app.worp_flg[num] = 8;
 				// The & 255 reads the stored coordinates as unsigned bytes before scaling by
 				// map_cel_size.
 				app.worp_x[num] = (short)(((app.map_worp[i][0]) & 255) * app.map_cel_size);
 				app.worp_y[num] = (short)(((app.map_worp[i][1]) & 255) * app.map_cel_size);
-				app.worp_image_num[num] = (sbyte)0;
+				app.worp_image_num[num] = 0;
 				app.worp_muki[num] = (sbyte)(app.map_worp[i][2]);
 				app.worp_height[num] = (sbyte)(app.map_worp[i][5]);
 				app.worp_atr_size_x[num] = (short)(app.map_worp[i][3] * 60);
@@ -533,15 +533,15 @@ public partial class gameSystem
 				app.worp_para[num][0] = ((app.map_worp[i][6]) & 255) * app.map_cel_size + tx;
 				app.worp_para[num][1] = ((app.map_worp[i][7]) & 255) * app.map_cel_size + ty;
 				app.worp_para[num][2] = (sbyte)(app.map_worp[i][2]);
-				app.worp_para_cnt[num] = (sbyte)3;
-				app.worp_map_name[num] = (sbyte)0;
-				app.worp_bit_num[num] = (sbyte)0;
+				app.worp_para_cnt[num] = 3;
+				app.worp_map_name[num] = 0;
+				app.worp_bit_num[num] = 0;
 				app.worp_target_atr_size_x[num] = (short)(app.map_worp[i][9] * 60);
 				app.worp_target_atr_size_y[num] = (short)(app.map_worp[i][10] * 60);
 				mini_map_point_set(app, app.worp_x[num], app.worp_y[num], app.worp_atr_size_x[num], app.worp_atr_size_y[num], 2);
 				num++;
 			}
-			app.map_worp_make_flg = (sbyte)1;
+			app.map_worp_make_flg = 1;
 		}
 		app.worp_chr_cnt += app.map_worp_cnt;
 	}
@@ -572,7 +572,7 @@ public partial class gameSystem
 				if (makFlg != 0
 				    && (app.gchr_flg2[num2] & 2) != 0) {
 					app.gchr_flg[num2] = 0;
-					app.gchr_flg2[num2] = (sbyte)0;
+					app.gchr_flg2[num2] = 0;
 					mtype = (sbyte)get_byte_code(app, (makFlg + 3));
 					gchr_Chara(app, num2, (Int16)get_byte_code(app, (makFlg + 4)), (Int16)get_byte_code(app, (makFlg + 5)),
 									(sbyte)get_byte_code(app, (makFlg + 1)),
@@ -581,7 +581,7 @@ public partial class gameSystem
 									(Int16)get_byte_code(app, (makFlg + 7)), (Int16)get_byte_code(app, (makFlg + 8)),
 									(Int16)get_byte_code(app, (makFlg + 9)),
 									(Int16)get_byte_code(app, (makFlg + 10)), (sbyte)get_byte_code(app, (makFlg + 11)), 
-									(sbyte)get_byte_code(app, (makFlg + 12)), 0, (Int16)(-1), (sbyte)0);
+									(sbyte)get_byte_code(app, (makFlg + 12)), 0, (Int16)(-1), 0);
 				}
 			}
 		}
@@ -610,7 +610,7 @@ public partial class gameSystem
 				if (makFlg != 0
 				    && (app.gchr_flg2[num2] & 2) != 0) {
 					app.gchr_flg[num2] = 0;
-					app.gchr_flg2[num2] = (sbyte)0;
+					app.gchr_flg2[num2] = 0;
 					mtype = (sbyte)get_byte_code(app, (makFlg + 3));
 					gchr_Chara(app, num2, (Int16)get_byte_code(app, (makFlg + 4)), (Int16)get_byte_code(app, (makFlg + 5)),
 									(sbyte)get_byte_code(app, (makFlg + 1)),
@@ -619,7 +619,7 @@ public partial class gameSystem
 									(Int16)get_byte_code(app, (makFlg + 7)), (Int16)get_byte_code(app, (makFlg + 8)),
 									(Int16)get_byte_code(app, (makFlg + 9)),
 									(Int16)get_byte_code(app, (makFlg + 10)), (sbyte)get_byte_code(app, (makFlg + 11)), 
-									(sbyte)get_byte_code(app, (makFlg + 12)), 0, (Int16)(-1), (sbyte)0);
+									(sbyte)get_byte_code(app, (makFlg + 12)), 0, (Int16)(-1), 0);
 				}
 			}
 		}
@@ -629,7 +629,7 @@ public partial class gameSystem
 	private bool Scr_event_go_chk(GameLib app, Int16 ev_num)
 	{
 		// Mode 0 both checks and starts the event.
-		return Scr_event_go_chk_sub(app, ev_num, (sbyte)0);
+		return Scr_event_go_chk_sub(app, ev_num, 0);
 	}
 	
 	private bool Scr_event_go_chk_sub(GameLib app, Int16 ev_num, sbyte mode)
@@ -663,14 +663,14 @@ public partial class gameSystem
 					if (go == 1) {
 						if (eve == 4) {
 							if (app.set_par_flg == 0) {
-								app.makParCnt = (short)0;
+								app.makParCnt = 0;
 							}
 						}
 						// Only mode 0 commits the start. The values written here are the ones the
 						// first check tests, so they block further starts until cleared elsewhere.
 						// In other modes the context writes above and the event 4 reset still
 						// happen.
-						if (mode == (sbyte)0) {
+						if (mode == 0) {
 							app.movKey = 0;
 							app.eve_chr_num = ev_num;
 							app.scr_hensu[3] = (short)eve;
@@ -726,14 +726,14 @@ public partial class gameSystem
 		int tmp;
 
 		if (app.chr_mov_flg == 0) {
-			app.chr_mov_ply = (byte)0;
-			app.chr_mov_idx = (byte)0;
-			app.chr_mov_flg = (sbyte)2;
+			app.chr_mov_ply = 0;
+			app.chr_mov_idx = 0;
+			app.chr_mov_flg = 2;
 			app.chr_mov_num = (sbyte)(app.plyIdx);
 			// One cell is 60 px. The speed per frame is 60 / cel_move_cnt, and later commands keep
 			// this speed unless they change it.
 			app.chr_mov_spd = (sbyte)((60 / cel_move_cnt));
-			app.chr_mov_dis = (short)60;
+			app.chr_mov_dis = 60;
 			app.gchr_flg[app.chr_mov_num] |= 0x40000;
 			app.chr_mov_x = app.chr_mov_y = (short)(-1);
 		}
@@ -748,7 +748,7 @@ public partial class gameSystem
 					if (app.gchr_x[app.chr_mov_num] == app.gchr_object_x[app.chr_mov_num]
 					    && app.gchr_y[app.chr_mov_num] == app.gchr_object_y[app.chr_mov_num]) {
 						if (app.chr_mov_ply != 0) {
-							app.player_walk_end_flg = (sbyte)7;
+							app.player_walk_end_flg = 7;
 						}
 						app.gchr_flg[app.chr_mov_num] &= (~0x400C0);
 						app.chr_mov_flg = 0;
@@ -784,9 +784,9 @@ public partial class gameSystem
 					if (app.scr_hensu[3] == KEY_DIR_13) {
 						app.scr_flg[KEY_DIR_25] = muki=app.gchr_muki[app.chr_mov_num];
 						app.gchr_muki[1] = muki;
-						world_ride_pos_set(app, (sbyte)0, (sbyte)2, app.scr_flg[KEY_DIR_25]);
+						world_ride_pos_set(app, 0, 2, app.scr_flg[KEY_DIR_25]);
 					} else if (app.scr_hensu[3] == KEY_DIR_27) {
-						app.gchr_muki[app.chr_mov_num] = (sbyte)2;
+						app.gchr_muki[app.chr_mov_num] = 2;
 						if ((app.sys_save[KEY_DIR_10] & 15) != 0) {
 							app.chr_mov_spd = (sbyte)((60 / cel_move_cnt * 2));
 						}
@@ -805,11 +805,11 @@ public partial class gameSystem
 						app.chr_mov_x = (short)(app.gchr_object_x[num]);
 						app.chr_mov_y = (short)(app.gchr_object_y[num]);
 					}
-					app.chr_mov_dis = (short)60;
+					app.chr_mov_dis = 60;
 					app.chr_mov_cod = app.gchr_muki[app.chr_mov_num];
 					app.map_rewrite_flg = 1;
-					app.chr_mov_ply = (byte)1;
-					app.chr_mov_flg = (sbyte)1;
+					app.chr_mov_ply = 1;
+					app.chr_mov_flg = 1;
 					app.chr_mov_idx++;
 					flg = false;
 					break;
@@ -820,11 +820,11 @@ public partial class gameSystem
 						if (app.scr_hensu[3] == KEY_DIR_26) {
 							app.scr_flg[KEY_DIR_17] = muki=app.gchr_muki[app.chr_mov_num];
 							app.gchr_muki[3] = muki;
-							world_ride_pos_set(app, (sbyte)2, (sbyte)2, app.scr_flg[KEY_DIR_17]);
+							world_ride_pos_set(app, 2, 2, app.scr_flg[KEY_DIR_17]);
 						} else {
 							app.scr_flg[KEY_DIR_26] = muki=app.gchr_muki[app.chr_mov_num];
 							app.gchr_muki[2] = muki;
-							world_ride_pos_set(app, (sbyte)1, (sbyte)2, app.scr_flg[KEY_DIR_26]);
+							world_ride_pos_set(app, 1, 2, app.scr_flg[KEY_DIR_26]);
 						}
 					} else {
 						// talk_chk returns the index of the character whose position becomes the
@@ -840,11 +840,11 @@ public partial class gameSystem
 						app.chr_mov_x = (short)(app.gchr_object_x[tmp]);
 						app.chr_mov_y = (short)(app.gchr_object_y[tmp]);
 					}
-					app.chr_mov_dis = (short)60;
+					app.chr_mov_dis = 60;
 					app.chr_mov_cod = app.gchr_muki[app.chr_mov_num];
 					app.map_rewrite_flg = 1;
-					app.chr_mov_ply = (byte)1;
-					app.chr_mov_flg = (sbyte)1;
+					app.chr_mov_ply = 1;
+					app.chr_mov_flg = 1;
 					app.chr_mov_idx++;
 					flg = false;
 					break;
@@ -876,10 +876,10 @@ public partial class gameSystem
 					code = app.chr_mov_cod;
 					app.map_rewrite_flg = 1;
 					if (app.chr_mov_num == app.plyIdx) {
-						app.chr_mov_ply = (byte)1;
+						app.chr_mov_ply = 1;
 					}
 					app.chr_mov_cod = code;
-					app.chr_mov_flg = (sbyte)1;
+					app.chr_mov_flg = 1;
 					app.chr_mov_idx++;
 					flg = false;
 					break;
@@ -889,10 +889,10 @@ public partial class gameSystem
 				default:
 					app.map_rewrite_flg = 1;
 					if (app.chr_mov_num == app.plyIdx) {
-						app.chr_mov_ply = (byte)1;
+						app.chr_mov_ply = 1;
 					}
 					app.chr_mov_cod = code;
-					app.chr_mov_flg = (sbyte)1;
+					app.chr_mov_flg = 1;
 					app.chr_mov_idx++;
 					flg = false;
 					break;
@@ -912,7 +912,7 @@ public partial class gameSystem
 		if (app.chr_mov_flg == 1 && app.chr_mov_num == num) {
 			if (app.chr_mov_x == -1 || app.chr_mov_y == -1
 					|| (app.chr_mov_x == app.gchr_x[num] && app.chr_mov_y == app.gchr_y[num])) {
-				app.chr_mov_flg = (sbyte)2;
+				app.chr_mov_flg = 2;
 			}
 			res = true;
 		}
@@ -1033,7 +1033,7 @@ public partial class gameSystem
 	private void flg_eve_sys_set(GameLib app, int eve)
 	{
 		if (flg_eve_sys_set_chk(app, eve)) {
-			app.scr_flg[(230 + eve)] = (sbyte)1;
+			app.scr_flg[(230 + eve)] = 1;
 		}
 	}
 

@@ -873,13 +873,13 @@ public partial class gameSystem
 								app.gchr_muki[ app.eve_chr_num ] = 3;
 							}
 						} else if ( s1 == KEY_SENSOR_INIT && s2 == 1 && app.scr_flg[ KEY_DIR_23 ] == 1 ) {
-							app.scr_flg[ KEY_DIR_25 ] = (sbyte)app.gchr_muki[ app.plyIdx ];
+							app.scr_flg[ KEY_DIR_25 ] = app.gchr_muki[ app.plyIdx ];
 							world_ride_pos_set( app , 0 , 2 , app.gchr_muki[ app.plyIdx ] );
 						} else if ( s1 == 58 && s2 == 1 && app.scr_flg[ KEY_DIR_23 ] == 2 ) {
-							app.scr_flg[ KEY_DIR_26 ] = (sbyte)app.gchr_muki[ app.plyIdx ];
+							app.scr_flg[ KEY_DIR_26 ] = app.gchr_muki[ app.plyIdx ];
 							world_ride_pos_set( app , 1 , 2 , app.gchr_muki[ app.plyIdx ] );
 						} else if ( s1 == 65 && s2 == 1 && app.scr_flg[ KEY_DIR_23 ] == 5 ) {
-							app.scr_flg[ KEY_DIR_17 ] = (sbyte)app.gchr_muki[ app.plyIdx ];
+							app.scr_flg[ KEY_DIR_17 ] = app.gchr_muki[ app.plyIdx ];
 							world_ride_pos_set( app , 2 , 2 , app.gchr_muki[ app.plyIdx ] );
 						} else if ( s1 == KEY_DIR_23 && s2 == 2 && kakoi_hit_chk( app , 2 ) > 0 ) {
 							app.air_ship_ofy = 0;

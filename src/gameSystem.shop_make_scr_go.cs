@@ -21,7 +21,7 @@ public partial class gameSystem{
 					if ((app.scr_hensu[303] == 0 && (item_dat_tbl[a][0] & (0x10 + 0x20 + 0x80)) != 0) || (app.scr_hensu[303] == 1 && (item_dat_tbl[a][0] & (0x01 + 0x02 + 0x04)) != 0)) {
 						app.menu_one_page_data[app.mnuMax]= item_nam_tbl[a];
 						app.shop_item_list[app.mnuMax]= a;
-						app.shop_price_list[app.mnuMax]= (int)item_price_tbl[a];
+						app.shop_price_list[app.mnuMax]= item_price_tbl[a];
 						app.shop_buy_num_list[app.mnuMax]= 0;
 						app.mnuMax++;
 					}

@@ -52,7 +52,7 @@ public partial class gameSystem
 					}
 				}
 			}
-			else if ((int)app.shop_sel_flg < 11)
+			else if (app.shop_sel_flg < 11)
 			{
 				// In the quantity state, a tap on a different option only moves `selMnu` (with a
 				// cursor sound in key mode); in touch mode, or on a second tap of the same option,
@@ -60,10 +60,10 @@ public partial class gameSystem
 				if ((app.joyTrg & 49152L) != 0L)
 				{
 					int selIdx = get_sc_key_idx(app.joyTrg & 49152L);
-					if ((int)app.selMnu != selIdx)
+					if (app.selMnu != selIdx)
 					{
 						app.selMnu = (short)selIdx;
-						this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
+						this.sel_ctrl_init(app, 1, app.selMnu, 2);
 						if (touch_mode == 0)
 						{
 							this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
@@ -79,7 +79,7 @@ public partial class gameSystem
 					}
 				}
 			}
-			else if ((int)app.shop_sel_flg < gameSystem.KEY_DIR_7 && (app.joyTrg & 49152L) != 0L)
+			else if (app.shop_sel_flg < gameSystem.KEY_DIR_7 && (app.joyTrg & 49152L) != 0L)
 			{
 				app.selAsk = (short)get_sc_key_idx(app.joyTrg & 49152L);
 				touchSel = 1;
@@ -97,11 +97,11 @@ public partial class gameSystem
 		if ((app.joyTrg & gameSystem._KEY_DIR_SOFT1) != 0L && app.menu_pos_spd_x == 0)
 		{
 			this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
-			if ((int)app.shop_sel_flg < gameSystem.KEY_DIR_7)
+			if (app.shop_sel_flg < gameSystem.KEY_DIR_7)
 			{
 				if (app.shop_sel_flg == 0)
 				{
-					if ((int)app.shop_mode == 8)
+					if (app.shop_mode == 8)
 					{
 						app.selItm = 1;
 						app.sftKeyChg = 3;
@@ -123,13 +123,13 @@ public partial class gameSystem
 						}
 						else
 						{
-							if (app.shop_mode == 4 || app.shop_mode == 5 || app.shop_mode == 6 || (int)app.shop_mode == 7 || app.shop_mode == 3 || (int)app.shop_mode == 2)
+							if (app.shop_mode == 4 || app.shop_mode == 5 || app.shop_mode == 6 || app.shop_mode == 7 || app.shop_mode == 3 || app.shop_mode == 2)
 							{
 								app.scr_hensu[3] = gameSystem.KEY_DIR_18;
 								app.scr_hensu[0] = 1;
 								app.not_flip_cnt = 3;
 								app.scr_flg[gameSystem.KEY_DIR_12] = 0;
-								if ((int)app.shop_mode == 7)
+								if (app.shop_mode == 7)
 								{
 									app.scr_flg[gameSystem.KEY_DIR_12] = 1;
 								}
@@ -141,7 +141,7 @@ public partial class gameSystem
 								app.not_flip_cnt = 3;
 								app.shop_sel_wait = 3;
 								app.scr_flg[gameSystem.KEY_DIR_12] = 0;
-								if ((int)app.shop_mode == 1)
+								if (app.shop_mode == 1)
 								{
 									app.scr_flg[gameSystem.KEY_DIR_12] = 1;
 								}
@@ -159,14 +159,14 @@ public partial class gameSystem
 					// Every mode except weapon sales has a quantity state, so confirm (11 and up)
 					// drops back to it by subtracting 10; weapon sales go straight back to the
 					// list.
-					if ((((int)app.shop_mode != 1 && (int)app.shop_mode != 7) || app.shop_sell_type != 0) && app.shop_sel_flg >= 11 && (int)app.shop_sel_flg < gameSystem.KEY_DIR_7)
+					if (((app.shop_mode != 1 && app.shop_mode != 7) || app.shop_sell_type != 0) && app.shop_sel_flg >= 11 && app.shop_sel_flg < gameSystem.KEY_DIR_7)
 					{
 						app.shop_sel_flg -= 10;
 					}
 					else
 					{
 						app.shop_sel_flg = 0;
-						if (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0)
+						if ((app.shop_mode == 1 || app.shop_mode == 7) && app.shop_sell_type == 0)
 						{
 							// Weapon-sale marks stay in `shop_buy_num_list` when backing out.
 							// `selOdr` (bottom-bar focus) is cleared only when
@@ -180,7 +180,7 @@ public partial class gameSystem
 						{
 							// Other modes drop the pending count on the current row and the total,
 							// so a new selection starts from zero.
-							app.shop_buy_num_list[(int)app.menu_csr] = 0;
+							app.shop_buy_num_list[app.menu_csr] = 0;
 							app.shop_all_price = 0;
 						}
 					}
@@ -198,29 +198,29 @@ public partial class gameSystem
 			int unitNum = 1;
 			if (app.shop_mode == 8 && app.menu_pos_spd_x == 0)
 			{
-				unitNum = (int)gameSystem.kakin_item_para[(int)app.menu_csr, 3];
+				unitNum = (int)gameSystem.kakin_item_para[app.menu_csr, 3];
 			}
-			if ((int)app.shop_sel_flg != 0)
+			if (app.shop_sel_flg != 0)
 			{
-				if ((int)app.shop_sel_flg < gameSystem.KEY_DIR_7)
+				if (app.shop_sel_flg < gameSystem.KEY_DIR_7)
 				{
-					if ((int)app.shop_sel_flg < 11)
+					if (app.shop_sel_flg < 11)
 					{
 						// `dram_item_list_ctrl` returns the roll position as an index into
 						// `have_item_list`, which here holds the selectable quantities. Key input
 						// reaches the roll only while the second option (`selMnu` 1) is chosen.
 						app.itemIdx = this.dram_item_list_ctrl(app, 2, (app.selMnu == 0) ? 0L : app.joyCnt);
-						if ((int)app.shop_mode == 8)
+						if (app.shop_mode == 8)
 						{
 							// Premium totals are counted per bundle. Example: price 100, `unitNum`
 							// 5 and a roll value of 10 give 100 * (10 / 5) = 200.
-							app.shop_buy_num_list[(int)app.menu_csr] = app.have_item_list[(int)app.itemIdx];
-							app.shop_all_price = (int)app.shop_price_list[(int)app.menu_csr] * ((int)app.have_item_list[(int)app.itemIdx] / unitNum);
+							app.shop_buy_num_list[app.menu_csr] = app.have_item_list[app.itemIdx];
+							app.shop_all_price = app.shop_price_list[app.menu_csr] * (app.have_item_list[app.itemIdx] / unitNum);
 						}
 						else
 						{
-							app.shop_buy_num_list[(int)app.menu_csr] = app.have_item_list[(int)app.itemIdx];
-							app.shop_all_price = (int)(app.shop_price_list[(int)app.menu_csr] * app.have_item_list[(int)app.itemIdx]);
+							app.shop_buy_num_list[app.menu_csr] = app.have_item_list[app.itemIdx];
+							app.shop_all_price = (int)(app.shop_price_list[app.menu_csr] * app.have_item_list[app.itemIdx]);
 						}
 						if ((app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0L || touchSel != 0)
 						{
@@ -229,7 +229,7 @@ public partial class gameSystem
 							// adding 10, with the answer starting on 0.
 							if (app.selMnu == 0)
 							{
-								app.shop_buy_num_list[(int)app.menu_csr] = 0;
+								app.shop_buy_num_list[app.menu_csr] = 0;
 								app.shop_all_price = 0;
 								app.shop_sel_flg = 0;
 							}
@@ -243,18 +243,18 @@ public partial class gameSystem
 						{
 							// Only bits 128 and 64 of `joyTrg` switch between the two options; a
 							// sound plays only when the option actually changed.
-							int prevSel = (int)app.selMnu;
+							int prevSel = app.selMnu;
 							if ((app.joyTrg & 128L) != 0L)
 							{
 								app.selMnu = 0;
-								this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
+								this.sel_ctrl_init(app, 1, app.selMnu, 2);
 							}
 							else if ((app.joyTrg & 64L) != 0L)
 							{
 								app.selMnu = 1;
-								this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
+								this.sel_ctrl_init(app, 1, app.selMnu, 2);
 							}
-							if (prevSel != (int)app.selMnu)
+							if (prevSel != app.selMnu)
 							{
 								this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
 							}
@@ -267,26 +267,26 @@ public partial class gameSystem
 							this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
 							// `selAsk` 1 is "yes" and runs the deal; any other non-negative answer
 							// backs out in the same way as SOFT1.
-							if ((int)app.selAsk == 1)
+							if (app.selAsk == 1)
 							{
 								int boughtItem = 0;
 								int boughtNum = 0;
 								// For buying modes the total is negated, so the balance add calls
 								// below subtract the price while sell and exchange modes add it.
-								if (app.shop_mode == 0 || app.shop_mode == 4 || (int)app.shop_mode == 8)
+								if (app.shop_mode == 0 || app.shop_mode == 4 || app.shop_mode == 8)
 								{
 									app.shop_all_price *= -1;
 								}
 								// Every row with a positive count is settled, not only the cursor
 								// row, so all weapon-sale marks are paid out in one pass.
-								for (idx = 0; idx < (int)app.mnuMax; idx++)
+								for (idx = 0; idx < app.mnuMax; idx++)
 								{
-									if ((int)app.shop_buy_num_list[idx] > 0)
+									if (app.shop_buy_num_list[idx] > 0)
 									{
-										if (app.shop_mode == 0 || app.shop_mode == 4 || (int)app.shop_mode == 6 || (int)app.shop_mode == 8)
+										if (app.shop_mode == 0 || app.shop_mode == 4 || app.shop_mode == 6 || app.shop_mode == 8)
 										{
-											boughtItem = (int)app.shop_item_list[idx];
-											boughtNum = (int)app.shop_buy_num_list[idx];
+											boughtItem = app.shop_item_list[idx];
+											boughtNum = app.shop_buy_num_list[idx];
 											// `item_chk` reads the count from the shared field
 											// `item_chk_cnt`, so this field must be set before
 											// each call. Mode 0 passes work 4, the other buying
@@ -297,22 +297,22 @@ public partial class gameSystem
 											{
 												work = 4;
 											}
-											this.item_chk(app, (int)app.shop_item_list[idx], work);
+											this.item_chk(app, app.shop_item_list[idx], work);
 										}
-										else if (app.shop_mode == 1 || app.shop_mode == 5 || (int)app.shop_mode == 7)
+										else if (app.shop_mode == 1 || app.shop_mode == 5 || app.shop_mode == 7)
 										{
 											// Marked weapons are passed to
 											// `del_have_wep_item_list` one at a time with flag 0;
 											// the call with -1 and 1 comes after this loop, when
 											// the list is rebuilt.
-											if (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0)
+											if ((app.shop_mode == 1 || app.shop_mode == 7) && app.shop_sell_type == 0)
 											{
-												this.del_have_wep_item_list(app, (int)app.have_item_list[idx], 0);
+												this.del_have_wep_item_list(app, app.have_item_list[idx], 0);
 											}
 											else
 											{
 												app.item_chk_cnt = app.shop_buy_num_list[idx];
-												this.item_chk(app, (int)app.shop_item_list[idx], 0);
+												this.item_chk(app, app.shop_item_list[idx], 0);
 											}
 										}
 										// Clearing the count as each row is handled means a row is
@@ -322,11 +322,11 @@ public partial class gameSystem
 								}
 								// Modes 0 and 1 settle in gold through `hen_gold_add`; the other
 								// modes use the counters handled in the branches below.
-								if (app.shop_mode != 4 && app.shop_mode != 5 && (int)app.shop_mode != 6 && (int)app.shop_mode != 7 && (int)app.shop_mode != 8)
+								if (app.shop_mode != 4 && app.shop_mode != 5 && app.shop_mode != 6 && app.shop_mode != 7 && app.shop_mode != 8)
 								{
 									this.hen_gold_add(app, app.shop_all_price);
 								}
-								else if (app.shop_mode == 4 || (int)app.shop_mode == 6)
+								else if (app.shop_mode == 4 || app.shop_mode == 6)
 								{
 									// Modes 4 and 6 change the two-part counter at `scr_hensu`
 									// 255/1233. A purchase also adds the amount spent to
@@ -341,7 +341,7 @@ public partial class gameSystem
 										}
 									}
 								}
-								else if ((int)app.shop_mode == 8)
+								else if (app.shop_mode == 8)
 								{
 									// A premium purchase takes the (negated) total from
 									// `kakin_hensu` and reports the item, count and bundle size
@@ -349,7 +349,7 @@ public partial class gameSystem
 									this.sint_add(app, app.kakin_hensu, 0, app.shop_all_price);
 									this.analytics_item_req(boughtItem, boughtNum, unitNum);
 								}
-								else if ((int)app.shop_mode == 7)
+								else if (app.shop_mode == 7)
 								{
 									// An exchange credits the same counter used by mode 4, capped
 									// at 99999999.
@@ -369,7 +369,7 @@ public partial class gameSystem
 								}
 								else if (app.shop_mode == 1)
 								{
-									if ((int)app.shop_mode == 1 && app.shop_sell_type == 0)
+									if (app.shop_mode == 1 && app.shop_sell_type == 0)
 									{
 										this.del_have_wep_item_list(app, -1, 1);
 									}
@@ -386,17 +386,17 @@ public partial class gameSystem
 										{
 											if (app.scr_hensu[1700 + idx] != -1)
 											{
-												app.have_item_list[(int)app.mnuMax] = (short)idx;
+												app.have_item_list[app.mnuMax] = (short)idx;
 												app.mnuMax++;
 											}
 										}
-										this.wep_sort_list(app, app.have_item_list, 0, (int)app.mnuMax);
-										for (idx = 0; idx < (int)app.mnuMax; idx++)
+										this.wep_sort_list(app, app.have_item_list, 0, app.mnuMax);
+										for (idx = 0; idx < app.mnuMax; idx++)
 										{
 											// The low byte of a slot value plus 100 is the row's
 											// index into the item tables; bits 8 to 15 are the
 											// value passed to the weapon helpers.
-											work = (short)(app.scr_hensu[1700 + (int)app.have_item_list[idx]] & 255) + 100;
+											work = (short)(app.scr_hensu[1700 + app.have_item_list[idx]] & 255) + 100;
 											app.shop_item_list[idx] = (short)work;
 											if (gameSystem.item_price_tbl[work] >= 0)
 											{
@@ -405,7 +405,7 @@ public partial class gameSystem
 												// slot count from `get_wep_slot_num`. Example: 1000
 												// becomes 500, and 3 slots add 500 * 15 / 100 = 75,
 												// giving 575.
-												app.shop_price_list[idx] = (short)(app.shop_price_list[idx] + app.shop_price_list[idx] * (this.get_wep_slot_num(app, (short)(app.scr_hensu[1700 + (int)app.have_item_list[idx]] >> 8 & 255)) * 5) / 100);
+												app.shop_price_list[idx] = (short)(app.shop_price_list[idx] + app.shop_price_list[idx] * (this.get_wep_slot_num(app, (short)(app.scr_hensu[1700 + app.have_item_list[idx]] >> 8 & 255)) * 5) / 100);
 											}
 											else
 											{
@@ -427,17 +427,17 @@ public partial class gameSystem
 											{
 												if (gameSystem.item_price_tbl[idx] >= 0)
 												{
-													app.menu_one_page_data[(int)app.mnuMax] = gameSystem.item_nam_tbl[idx];
-													app.shop_item_list[(int)app.mnuMax] = (short)idx;
+													app.menu_one_page_data[app.mnuMax] = gameSystem.item_nam_tbl[idx];
+													app.shop_item_list[app.mnuMax] = (short)idx;
 													if (gameSystem.item_price_tbl[idx] >= 0)
 													{
-														app.shop_price_list[(int)app.mnuMax] = (short)(gameSystem.item_price_tbl[idx] / 2);
+														app.shop_price_list[app.mnuMax] = (short)(gameSystem.item_price_tbl[idx] / 2);
 													}
 													else
 													{
-														app.shop_price_list[(int)app.mnuMax] = -1;
+														app.shop_price_list[app.mnuMax] = -1;
 													}
-													app.shop_buy_num_list[(int)app.mnuMax] = 0;
+													app.shop_buy_num_list[app.mnuMax] = 0;
 													app.mnuMax++;
 												}
 											}
@@ -453,17 +453,17 @@ public partial class gameSystem
 												{
 													continue;
 												}
-												app.shop_item_list[(int)app.mnuMax] = (short)(idx + 573);
-												app.menu_one_page_data[(int)app.mnuMax] = gameSystem.item_nam_tbl[(int)app.shop_item_list[(int)app.mnuMax]];
-												if (gameSystem.item_price_tbl[(int)app.shop_item_list[(int)app.mnuMax]] >= 0)
+												app.shop_item_list[app.mnuMax] = (short)(idx + 573);
+												app.menu_one_page_data[app.mnuMax] = gameSystem.item_nam_tbl[app.shop_item_list[app.mnuMax]];
+												if (gameSystem.item_price_tbl[app.shop_item_list[app.mnuMax]] >= 0)
 												{
-													app.shop_price_list[(int)app.mnuMax] = (short)(gameSystem.item_price_tbl[(int)app.shop_item_list[(int)app.mnuMax]] / 2);
+													app.shop_price_list[app.mnuMax] = (short)(gameSystem.item_price_tbl[app.shop_item_list[app.mnuMax]] / 2);
 												}
 												else
 												{
-													app.shop_price_list[(int)app.mnuMax] = -1;
+													app.shop_price_list[app.mnuMax] = -1;
 												}
-												app.shop_buy_num_list[(int)app.mnuMax] = 0;
+												app.shop_buy_num_list[app.mnuMax] = 0;
 												app.mnuMax++;
 											}
 										}
@@ -472,15 +472,15 @@ public partial class gameSystem
 									// Example: 13 rows with a start of 18 moves to 13 / 6 * 6 =
 									// 12. With 12 rows and a start of 12, 12 equals the row count,
 									// so the start drops to 6 and the cursor steps back one.
-									if ((int)app.mnuMax <= pageSize)
+									if (app.mnuMax <= pageSize)
 									{
 										app.menu_idx_start = 0;
 									}
 									else
 									{
-										if ((int)app.menu_idx_start + pageSize > (int)app.mnuMax)
+										if (app.menu_idx_start + pageSize > app.mnuMax)
 										{
-											app.menu_idx_start = (short)((int)app.mnuMax / pageSize * pageSize);
+											app.menu_idx_start = (short)(app.mnuMax / pageSize * pageSize);
 											if (app.menu_idx_start == app.mnuMax)
 											{
 												app.menu_idx_start -= (short)pageSize;
@@ -490,7 +490,7 @@ public partial class gameSystem
 									}
 									// The cursor is pulled back onto the last row if the list
 									// shrank under it.
-									while (app.mnuMax > 0 && (int)app.menu_csr >= (int)app.mnuMax)
+									while (app.mnuMax > 0 && app.menu_csr >= app.mnuMax)
 									{
 										app.menu_csr -= 1;
 									}
@@ -500,13 +500,13 @@ public partial class gameSystem
 								{
 									app.shop_sel_flg = gameSystem.KEY_DIR_10;
 								}
-								else if ((int)app.shop_mode == 8)
+								else if (app.shop_mode == 8)
 								{
 									app.shop_sel_flg = gameSystem.KEY_DIR_14;
 								}
-								else if ((int)app.shop_mode == 7)
+								else if (app.shop_mode == 7)
 								{
-									if ((int)app.shop_mode == 7 && app.shop_sell_type == 0)
+									if (app.shop_mode == 7 && app.shop_sell_type == 0)
 									{
 										this.del_have_wep_item_list(app, -1, 1);
 									}
@@ -518,23 +518,23 @@ public partial class gameSystem
 										{
 											if (app.scr_hensu[1700 + idx] != -1)
 											{
-												app.have_item_list[(int)app.mnuMax] = (short)idx;
+												app.have_item_list[app.mnuMax] = (short)idx;
 												app.mnuMax++;
 											}
 										}
-										this.wep_sort_list(app, app.have_item_list, 0, (int)app.mnuMax);
-										for (idx = 0; idx < (int)app.mnuMax; idx++)
+										this.wep_sort_list(app, app.have_item_list, 0, app.mnuMax);
+										for (idx = 0; idx < app.mnuMax; idx++)
 										{
 											// The exchange price is built from `get_wep_param`
 											// values, not the table price. The table is only used
 											// to decide whether the row can be exchanged at all (a
 											// negative entry gives -1).
-											work = (short)(app.scr_hensu[1700 + (int)app.have_item_list[idx]] & 255) + 100;
+											work = (short)(app.scr_hensu[1700 + app.have_item_list[idx]] & 255) + 100;
 											app.shop_item_list[idx] = (short)work;
 											if (gameSystem.item_price_tbl[work] >= 0)
 											{
 												app.shop_price_list[idx] = 0;
-												work = (short)(app.scr_hensu[1700 + (int)app.have_item_list[idx]] >> 8 & 255);
+												work = (short)(app.scr_hensu[1700 + app.have_item_list[idx]] >> 8 & 255);
 												int wepParam = this.get_wep_param(app, work, 1);
 												if (wepParam > 0)
 												{
@@ -582,21 +582,21 @@ public partial class gameSystem
 												// price itself, not halved as in a sale.
 												if (gameSystem.item_coin_price_tbl[idx] >= 0)
 												{
-													app.menu_one_page_data[(int)app.mnuMax] = gameSystem.item_nam_tbl[idx];
-													app.shop_item_list[(int)app.mnuMax] = (short)idx;
+													app.menu_one_page_data[app.mnuMax] = gameSystem.item_nam_tbl[idx];
+													app.shop_item_list[app.mnuMax] = (short)idx;
 													if (gameSystem.item_coin_price_tbl[idx] >= 0)
 													{
-														app.shop_price_list[(int)app.mnuMax] = (short)gameSystem.item_coin_price_tbl[idx];
+														app.shop_price_list[app.mnuMax] = (short)gameSystem.item_coin_price_tbl[idx];
 														if (this.get_have_item_num(app, 586, 1) > 0)
 														{
-															app.shop_price_list[(int)app.mnuMax] = (short)(app.shop_price_list[(int)app.mnuMax] * this.get_have_item_num(app, 586, 1));
+															app.shop_price_list[app.mnuMax] = (short)(app.shop_price_list[app.mnuMax] * this.get_have_item_num(app, 586, 1));
 														}
 													}
 													else
 													{
-														app.shop_price_list[(int)app.mnuMax] = -1;
+														app.shop_price_list[app.mnuMax] = -1;
 													}
-													app.shop_buy_num_list[(int)app.mnuMax] = 0;
+													app.shop_buy_num_list[app.mnuMax] = 0;
 													app.mnuMax++;
 												}
 											}
@@ -609,30 +609,30 @@ public partial class gameSystem
 												{
 													continue;
 												}
-												app.shop_item_list[(int)app.mnuMax] = (short)(idx + 573);
-												app.menu_one_page_data[(int)app.mnuMax] = gameSystem.item_nam_tbl[(int)app.shop_item_list[(int)app.mnuMax]];
-												if (gameSystem.item_coin_price_tbl[(int)app.shop_item_list[(int)app.mnuMax]] >= 0)
+												app.shop_item_list[app.mnuMax] = (short)(idx + 573);
+												app.menu_one_page_data[app.mnuMax] = gameSystem.item_nam_tbl[app.shop_item_list[app.mnuMax]];
+												if (gameSystem.item_coin_price_tbl[app.shop_item_list[app.mnuMax]] >= 0)
 												{
-													app.shop_price_list[(int)app.mnuMax] = (short)gameSystem.item_coin_price_tbl[(int)app.shop_item_list[(int)app.mnuMax]];
+													app.shop_price_list[app.mnuMax] = (short)gameSystem.item_coin_price_tbl[app.shop_item_list[app.mnuMax]];
 												}
 												else
 												{
-													app.shop_price_list[(int)app.mnuMax] = -1;
+													app.shop_price_list[app.mnuMax] = -1;
 												}
-												app.shop_buy_num_list[(int)app.mnuMax] = 0;
+												app.shop_buy_num_list[app.mnuMax] = 0;
 												app.mnuMax++;
 											}
 										}
 									}
-									if ((int)app.mnuMax <= pageSize)
+									if (app.mnuMax <= pageSize)
 									{
 										app.menu_idx_start = 0;
 									}
 									else
 									{
-										if ((int)app.menu_idx_start + pageSize > (int)app.mnuMax)
+										if (app.menu_idx_start + pageSize > app.mnuMax)
 										{
-											app.menu_idx_start = (short)((int)app.mnuMax / pageSize * pageSize);
+											app.menu_idx_start = (short)(app.mnuMax / pageSize * pageSize);
 											if (app.menu_idx_start == app.mnuMax)
 											{
 												app.menu_idx_start -= (short)pageSize;
@@ -640,14 +640,14 @@ public partial class gameSystem
 											}
 										}
 									}
-									while (app.mnuMax > 0 && (int)app.menu_csr >= (int)app.mnuMax)
+									while (app.mnuMax > 0 && app.menu_csr >= app.mnuMax)
 									{
 										app.menu_csr -= 1;
 									}
 									app.shop_sel_flg = gameSystem.KEY_DIR_13;
 								}
 							}
-							else if ((((int)app.shop_mode != 1 && (int)app.shop_mode != 7) || app.shop_sell_type != 0))
+							else if (((app.shop_mode != 1 && app.shop_mode != 7) || app.shop_sell_type != 0))
 							{
 								app.shop_sel_flg -= 10;
 							}
@@ -684,26 +684,26 @@ public partial class gameSystem
 			}
 			// `lastPageStart` is the first row of the last page. Example: 13 rows give 12; 12 rows
 			// give 12, which equals the row count, so it becomes 6.
-			int lastPageStart = (int)app.mnuMax / pageSize * pageSize;
-			if (lastPageStart == (int)app.mnuMax)
+			int lastPageStart = app.mnuMax / pageSize * pageSize;
+			if (lastPageStart == app.mnuMax)
 			{
 				lastPageStart -= pageSize;
 			}
-			int touchRes = this.menu_flick_chk(app, (int)app.menu_idx_start, lastPageStart);
+			int touchRes = this.menu_flick_chk(app, app.menu_idx_start, lastPageStart);
 			if (touchRes == 0)
 			{
 				// The page control receives the page count, rounded up ((13 + 5) / 6 = 3), and the
 				// current page. It returns the tapped page plus one, or 0 or less when nothing was
 				// tapped.
-				touchRes = this.page_window_touch_ctrl(app, 480, 184, pageTouchArg1, pageTouchArg2, ((int)app.mnuMax + 6 - 1) / pageSize, (int)app.menu_idx_start / pageSize);
+				touchRes = this.page_window_touch_ctrl(app, 480, 184, pageTouchArg1, pageTouchArg2, (app.mnuMax + 6 - 1) / pageSize, app.menu_idx_start / pageSize);
 				if (touchRes > 0)
 				{
 					// Tapping a different page starts a scroll toward it; tapping the current page
 					// just resets the touch control.
-					if (touchRes - 1 != (int)app.menu_idx_start / pageSize)
+					if (touchRes - 1 != app.menu_idx_start / pageSize)
 					{
 						this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
-						this.menu_flick_set(app, touchRes - 1, (int)app.menu_idx_start, pageSize, 0);
+						this.menu_flick_set(app, touchRes - 1, app.menu_idx_start, pageSize, 0);
 					}
 					else
 					{
@@ -713,11 +713,11 @@ public partial class gameSystem
 			}
 			else if (touchRes == 2)
 			{
-				this.menu_flick_set(app, 0, (int)app.menu_idx_start, pageSize, 1);
+				this.menu_flick_set(app, 0, app.menu_idx_start, pageSize, 1);
 			}
 			else if (touchRes == 3)
 			{
-				this.menu_flick_set(app, lastPageStart / pageSize, (int)app.menu_idx_start, pageSize, 1);
+				this.menu_flick_set(app, lastPageStart / pageSize, app.menu_idx_start, pageSize, 1);
 			}
 			if (touchRes == 0)
 			{
@@ -726,8 +726,8 @@ public partial class gameSystem
 					// A tapped slot on the page is converted to a list row by adding the page
 					// start. A first tap moves the cursor; a tap on the row already under the
 					// cursor selects it.
-					idx = get_sc_key_idx(app.joyTrg & 4177920L) + (int)app.menu_idx_start;
-					if ((int)app.menu_csr != idx)
+					idx = get_sc_key_idx(app.joyTrg & 4177920L) + app.menu_idx_start;
+					if (app.menu_csr != idx)
 					{
 						this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
 						app.menu_csr = (short)idx;
@@ -739,66 +739,66 @@ public partial class gameSystem
 				}
 				if ((app.joyTrg & gameSystem._KEY_DIR_SELECT) != 0L || touchSel != 0)
 				{
-					if ((int)app.mnuMax > 0)
+					if (app.mnuMax > 0)
 					{
 						// Tapping a row while the weapon bottom bar has focus gives focus back to
 						// the list, so the tap acts on the row.
-						if (touchSel == 1 && ((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0 && app.selOdr != 0)
+						if (touchSel == 1 && (app.shop_mode == 1 || app.shop_mode == 7) && app.shop_sell_type == 0 && app.selOdr != 0)
 						{
 							app.selOdr = 0;
 						}
-						if (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0 && (app.selOdr != 0 || touchSel == 10))
+						if ((app.shop_mode == 1 || app.shop_mode == 7) && app.shop_sell_type == 0 && (app.selOdr != 0 || touchSel == 10))
 						{
 							// Group 0 marks every unmarked weapon row whose price is not negative
 							// and whose parameter 14 is 0, adding each price to the total.
-							if ((int)app.selGrp == 0)
+							if (app.selGrp == 0)
 							{
-								if ((int)app.mnuMax > 0)
+								if (app.mnuMax > 0)
 								{
 									this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
-									for (idx = 0; idx < (int)app.mnuMax; idx++)
+									for (idx = 0; idx < app.mnuMax; idx++)
 									{
-										if ((int)app.shop_price_list[idx] >= 0)
+										if (app.shop_price_list[idx] >= 0)
 										{
 											// Row values from 150 upward take their weapon value
 											// from `scr_hensu[1694 + (value - 150)]`, lower values
 											// from bits 8 to 15 of the weapon slot.
-											if ((int)app.have_item_list[idx] >= 150)
+											if (app.have_item_list[idx] >= 150)
 											{
-												work = (int)app.scr_hensu[1694 + ((int)app.have_item_list[idx] - 150)];
+												work = (int)app.scr_hensu[1694 + (app.have_item_list[idx] - 150)];
 											}
 											else
 											{
-												work = (int)(app.scr_hensu[1700 + (int)app.have_item_list[idx]] >> 8 & 255);
+												work = (int)(app.scr_hensu[1700 + app.have_item_list[idx]] >> 8 & 255);
 											}
-											if (this.get_wep_param(app, work, 14) == 0 && (int)app.shop_buy_num_list[idx] == 0)
+											if (this.get_wep_param(app, work, 14) == 0 && app.shop_buy_num_list[idx] == 0)
 											{
 												app.shop_buy_num_list[idx] = 1;
-												app.shop_all_price += (int)app.shop_price_list[idx];
+												app.shop_all_price += app.shop_price_list[idx];
 											}
 										}
 									}
 								}
 							}
-							else if ((int)app.selGrp == 1 && app.shop_all_price > 0)
+							else if (app.selGrp == 1 && app.shop_all_price > 0)
 							{
 								app.shop_sel_flg = gameSystem.KEY_DIR_SC_UP;
 								this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
 								app.selMnu = 1;
-								this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
+								this.sel_ctrl_init(app, 1, app.selMnu, 2);
 							}
 						}
-						else if (((int)app.shop_mode == 0 && this.sint_cmp(app, app.scr_hensu, 308, (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) < 99) || (((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) < this.get_now_wep_have_max(app)))) || (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && (int)app.shop_price_list[(int)app.menu_csr] >= 0))
+						else if ((app.shop_mode == 0 && this.sint_cmp(app, app.scr_hensu, 308, app.shop_price_list[app.menu_csr]) >= 0 && ((((int)item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) < 99) || (((int)item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) < this.get_now_wep_have_max(app)))) || ((app.shop_mode == 1 || app.shop_mode == 7) && (int)app.shop_price_list[app.menu_csr] >= 0))
 						{
-							if (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0)
+							if ((app.shop_mode == 1 || app.shop_mode == 7) && app.shop_sell_type == 0)
 							{
-								if ((int)app.have_item_list[(int)app.menu_csr] >= 150)
+								if (app.have_item_list[app.menu_csr] >= 150)
 								{
-									work = (int)app.scr_hensu[1694 + ((int)app.have_item_list[(int)app.menu_csr] - 150)];
+									work = (int)app.scr_hensu[1694 + (app.have_item_list[app.menu_csr] - 150)];
 								}
 								else
 								{
-									work = (int)(app.scr_hensu[1700 + (int)app.have_item_list[(int)app.menu_csr]] >> 8 & 255);
+									work = (int)(app.scr_hensu[1700 + app.have_item_list[app.menu_csr]] >> 8 & 255);
 								}
 								// Weapons with a non-zero parameter 14 cannot be marked; a tap on
 								// one does nothing and plays no sound.
@@ -807,15 +807,15 @@ public partial class gameSystem
 									this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
 									// Tapping a marked weapon unmarks it and takes its price back
 									// out of the total.
-									if ((int)app.shop_buy_num_list[(int)app.menu_csr] == 0)
+									if (app.shop_buy_num_list[app.menu_csr] == 0)
 									{
-										app.shop_buy_num_list[(int)app.menu_csr] = 1;
-										app.shop_all_price += (int)app.shop_price_list[(int)app.menu_csr];
+										app.shop_buy_num_list[app.menu_csr] = 1;
+										app.shop_all_price += app.shop_price_list[app.menu_csr];
 									}
 									else
 									{
-										app.shop_buy_num_list[(int)app.menu_csr] = 0;
-										app.shop_all_price -= (int)app.shop_price_list[(int)app.menu_csr];
+										app.shop_buy_num_list[app.menu_csr] = 0;
+										app.shop_all_price -= app.shop_price_list[app.menu_csr];
 									}
 								}
 							}
@@ -824,50 +824,50 @@ public partial class gameSystem
 								this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
 								// Other modes start at a quantity of one with the option cursor on
 								// 1 and open the quantity roll for the chosen mode's state.
-								app.shop_buy_num_list[(int)app.menu_csr] = 1;
-								app.shop_all_price = (int)app.shop_price_list[(int)app.menu_csr];
+								app.shop_buy_num_list[app.menu_csr] = 1;
+								app.shop_all_price = app.shop_price_list[app.menu_csr];
 								app.selMnu = 1;
-								this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
-								if ((int)app.shop_mode == 0)
+								this.sel_ctrl_init(app, 1, app.selMnu, 2);
+								if (app.shop_mode == 0)
 								{
 									app.shop_sel_flg = 1;
 									work = app.shop_all_price;
-									idx = (int)app.shop_buy_num_list[(int)app.menu_csr];
+									idx = app.shop_buy_num_list[app.menu_csr];
 									// The loop finds the largest affordable quantity. Example:
 									// price 100, gold 350 and 97 already held: quantity 2 still
 									// fits (200 of gold, 99 held), and 3 fails both tests, so the
 									// maximum is 2.
-									while (this.sint_cmp(app, app.scr_hensu, 308, work + (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) + idx < 99) || (((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
+									while (this.sint_cmp(app, app.scr_hensu, 308, work + app.shop_price_list[app.menu_csr]) >= 0 && ((((int)item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) + idx < 99) || (((int)item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
 									{
 										idx++;
-										work += (int)app.shop_price_list[(int)app.menu_csr];
+										work += app.shop_price_list[app.menu_csr];
 									}
 									app.have_item_list_max = (short)idx;
 								}
-								else if ((int)app.shop_mode == 1)
+								else if (app.shop_mode == 1)
 								{
 									app.shop_sel_flg = 2;
 									// Sales and exchanges can choose at most the number of that
 									// item held.
-									app.have_item_list_max = (short)this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 1);
+									app.have_item_list_max = (short)this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 1);
 								}
-								else if ((int)app.shop_mode == 7)
+								else if (app.shop_mode == 7)
 								{
 									app.shop_sel_flg = 7;
-									app.have_item_list_max = (short)this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 1);
+									app.have_item_list_max = (short)this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 1);
 								}
 								// `have_item_list` is reused to hold the roll values 1 to max, and
 								// the roll reads its entries through `itemIdx`.
-								for (idx = 0; idx < (int)app.have_item_list_max; idx++)
+								for (idx = 0; idx < app.have_item_list_max; idx++)
 								{
 									app.have_item_list[idx] = (short)(idx + 1);
 								}
 								app.itemIdxSta = 0;
 								app.itemIdx = 0;
-								this.dram_roll_init(2, 1, 300, 262, app.have_item_list, null, null, 300, 60, (int)app.have_item_list_max, 5, -2, 2);
+								this.dram_roll_init(2, 1, 300, 262, app.have_item_list, null, null, 300, 60, app.have_item_list_max, 5, -2, 2);
 							}
 						}
-						else if ((int)app.shop_mode == 1 && (int)app.shop_price_list[(int)app.menu_csr] < 0)
+						else if (app.shop_mode == 1 && app.shop_price_list[app.menu_csr] < 0)
 						{
 							// A sale of a row priced below zero opens a dialog saying the item
 							// cannot be sold; `dialogFlg` 2 blocks input until the dialog closes.
@@ -875,78 +875,78 @@ public partial class gameSystem
 							app.dialogFlg = 2;
 							this.dialog(app, "このアイテムは売却できません！");
 						}
-						else if ((int)app.shop_mode == 7 && (int)app.shop_price_list[(int)app.menu_csr] < 0)
+						else if (app.shop_mode == 7 && app.shop_price_list[app.menu_csr] < 0)
 						{
 							this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
 							app.dialogFlg = 2;
 							this.dialog(app, "このアイテムは交換できません！");
 						}
-						else if ((int)app.shop_mode == 4 && this.sint_cmp2(app, app.scr_hensu, 255, 1233, (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) < 99)
+						else if (app.shop_mode == 4 && this.sint_cmp2(app, app.scr_hensu, 255, 1233, app.shop_price_list[app.menu_csr]) >= 0 && this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) < 99)
 						{
 							app.shop_sel_flg = 4;
 							this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
 							app.selMnu = 1;
-							this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
-							app.shop_buy_num_list[(int)app.menu_csr] = 1;
-							app.shop_all_price = (int)app.shop_price_list[(int)app.menu_csr];
+							this.sel_ctrl_init(app, 1, app.selMnu, 2);
+							app.shop_buy_num_list[app.menu_csr] = 1;
+							app.shop_all_price = app.shop_price_list[app.menu_csr];
 							work = app.shop_all_price;
-							idx = (int)app.shop_buy_num_list[(int)app.menu_csr];
-							while (this.sint_cmp2(app, app.scr_hensu, 255, 1233, work + (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && ((((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) + idx < 99) || (((int)item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
+							idx = app.shop_buy_num_list[app.menu_csr];
+							while (this.sint_cmp2(app, app.scr_hensu, 255, 1233, work + app.shop_price_list[app.menu_csr]) >= 0 && ((((int)item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) == 0 && this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) + idx < 99) || (((int)item_dat_tbl[app.shop_item_list[app.menu_csr]][0] & 1) != 0 && this.get_have_wep_num(app) + idx < this.get_now_wep_have_max(app))))
 							{
 								idx++;
-								work += (int)app.shop_price_list[(int)app.menu_csr];
+								work += app.shop_price_list[app.menu_csr];
 							}
 							app.have_item_list_max = (short)idx;
-							for (idx = 0; idx < (int)app.have_item_list_max; idx++)
+							for (idx = 0; idx < app.have_item_list_max; idx++)
 							{
 								app.have_item_list[idx] = (short)(idx + 1);
 							}
 							app.itemIdxSta = 0;
 							app.itemIdx = 0;
-							this.dram_roll_init(2, 1, 300, 262, app.have_item_list, null, null, 300, 60, (int)app.have_item_list_max, 5, -2, 2);
+							this.dram_roll_init(2, 1, 300, 262, app.have_item_list, null, null, 300, 60, app.have_item_list_max, 5, -2, 2);
 						}
-						else if ((int)app.shop_mode == 8 && this.sint_get(app, app.kakin_hensu, 0) >= (int)app.shop_price_list[(int)app.menu_csr] && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) < (int)gameSystem.kakin_item_para[(int)app.menu_csr, 4])
+						else if (app.shop_mode == 8 && this.sint_get(app, app.kakin_hensu, 0) >= app.shop_price_list[app.menu_csr] && this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) < (int)gameSystem.kakin_item_para[app.menu_csr, 4])
 						{
-							if (app.scr_hensu[90] != 0 || (int)app.menu_csr < gameSystem.kakin_item_para.GetLength(0))
+							if (app.scr_hensu[90] != 0 || app.menu_csr < gameSystem.kakin_item_para.GetLength(0))
 							{
 								app.shop_sel_flg = 8;
 								this.snd_req_sub(app, gameSystem.KEY_DIR_9, 1);
 								app.selMnu = 1;
-								this.sel_ctrl_init(app, 1, (int)app.selMnu, 2);
-								app.shop_buy_num_list[(int)app.menu_csr] = (short)unitNum;
-								app.shop_all_price = (int)app.shop_price_list[(int)app.menu_csr];
+								this.sel_ctrl_init(app, 1, app.selMnu, 2);
+								app.shop_buy_num_list[app.menu_csr] = (short)unitNum;
+								app.shop_all_price = app.shop_price_list[app.menu_csr];
 								work = app.shop_all_price;
-								idx = (int)app.shop_buy_num_list[(int)app.menu_csr];
+								idx = app.shop_buy_num_list[app.menu_csr];
 								// The quantity grows in bundles. Example: price 100, balance 250,
 								// bundle 5 and none held gives 5, then 10; 300 is over the
 								// balance, so the maximum is 10 / 5 = 2 roll entries, holding 5
 								// and 10.
-								while (this.sint_cmp(app, app.kakin_hensu, 0, work + (int)app.shop_price_list[(int)app.menu_csr]) >= 0 && this.get_have_item_num(app, (int)app.shop_item_list[(int)app.menu_csr], 0) + idx < (int)gameSystem.kakin_item_para[(int)app.menu_csr, 4])
+								while (this.sint_cmp(app, app.kakin_hensu, 0, work + app.shop_price_list[app.menu_csr]) >= 0 && this.get_have_item_num(app, app.shop_item_list[app.menu_csr], 0) + idx < (int)gameSystem.kakin_item_para[app.menu_csr, 4])
 								{
 									idx += unitNum;
-									work += (int)app.shop_price_list[(int)app.menu_csr];
+									work += app.shop_price_list[app.menu_csr];
 								}
 								app.have_item_list_max = (short)(idx / unitNum);
 								idx = 0;
-								while (idx < (int)app.have_item_list_max)
+								while (idx < app.have_item_list_max)
 								{
 									app.have_item_list[idx] = (short)((idx + 1) * unitNum);
 									idx++;
 								}
 								app.itemIdxSta = 0;
 								app.itemIdx = 0;
-								this.dram_roll_init(2, 1, 300, 262, app.have_item_list, null, null, 300, 60, (int)app.have_item_list_max, 5, -2, 2);
+								this.dram_roll_init(2, 1, 300, 262, app.have_item_list, null, null, 300, 60, app.have_item_list_max, 5, -2, 2);
 							}
 						}
 					}
 				}
-				else if (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0 && app.selOdr != 0)
+				else if ((app.shop_mode == 1 || app.shop_mode == 7) && app.shop_sell_type == 0 && app.selOdr != 0)
 				{
 					// With the bottom bar focused, held bits 128 and 64 move between its two
 					// buttons, limited to 0 and 1.
 					if ((app.joyCnt & 128L) != 0L)
 					{
-						if ((int)app.selGrp > 0)
+						if (app.selGrp > 0)
 						{
 							app.selGrp -= 1;
 							this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
@@ -954,7 +954,7 @@ public partial class gameSystem
 					}
 					else if ((app.joyCnt & 64L) != 0L)
 					{
-						if ((int)app.selGrp < 1)
+						if (app.selGrp < 1)
 						{
 							app.selGrp += 1;
 							this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
@@ -967,8 +967,8 @@ public partial class gameSystem
 						// 8 leaves it for the first row of the page.
 						app.selOdr = 0;
 						this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
-						app.menu_csr = (short)((int)app.menu_idx_start + pageSize - 2);
-						while ((int)app.menu_csr >= (int)app.mnuMax)
+						app.menu_csr = (short)(app.menu_idx_start + pageSize - 2);
+						while (app.menu_csr >= app.mnuMax)
 						{
 							app.menu_csr -= 2;
 						}
@@ -982,17 +982,17 @@ public partial class gameSystem
 				}
 				else
 				{
-					int prevCsr = (int)app.menu_csr;
+					int prevCsr = app.menu_csr;
 					// `item_csr_ctrl3` moves the cursor and page start in place; comparing with
 					// `prevCsr` tells whether it hit an edge.
-					this.item_csr_ctrl3(app, 3, (int)app.mnuMax, 2, ref app.menu_csr, ref app.menu_idx_start);
-					if (((int)app.shop_mode == 1 || (int)app.shop_mode == 7) && app.shop_sell_type == 0)
+					this.item_csr_ctrl3(app, 3, app.mnuMax, 2, ref app.menu_csr, ref app.menu_idx_start);
+					if ((app.shop_mode == 1 || app.shop_mode == 7) && app.shop_sell_type == 0)
 					{
 						// In weapon mode, pushing past an edge with held bits 9 moves focus to the
 						// bottom bar on group 0 and keeps the cursor where it was.
-						if ((int)app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && prevCsr == (int)app.menu_csr)
+						if (app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && prevCsr == app.menu_csr)
 						{
-							if (prevCsr == (int)app.menu_csr)
+							if (prevCsr == app.menu_csr)
 							{
 								this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
 							}
@@ -1001,7 +1001,7 @@ public partial class gameSystem
 							app.menu_csr = (short)prevCsr;
 						}
 					}
-					else if (prevCsr == (int)app.menu_csr && (int)app.mnuMax > 0)
+					else if (prevCsr == app.menu_csr && app.mnuMax > 0)
 					{
 						if ((app.joyCnt & 1L) != 0L)
 						{
@@ -1009,8 +1009,8 @@ public partial class gameSystem
 							// Elsewhere, bit 1 at an edge wraps the cursor to the page bottom
 							// (moved down by pageSize - 2, then stepped up by 2 while past the
 							// list end), and bit 8 wraps it to the page top in the same column.
-							app.menu_csr = (short)((int)app.menu_csr + pageSize - 2);
-							while ((int)app.menu_csr >= (int)app.mnuMax)
+							app.menu_csr = (short)(app.menu_csr + pageSize - 2);
+							while (app.menu_csr >= app.mnuMax)
 							{
 								app.menu_csr -= 2;
 							}
@@ -1018,12 +1018,12 @@ public partial class gameSystem
 						else if ((app.joyCnt & 8L) != 0L)
 						{
 							this.snd_req_sub(app, gameSystem.KEY_DIR_8, 1);
-							app.menu_csr = (short)((int)app.menu_idx_start + (int)app.menu_csr % 2);
+							app.menu_csr = (short)(app.menu_idx_start + app.menu_csr % 2);
 						}
 					}
 				}
 			}
-			int prevStart = (int)app.menu_idx_start;
+			int prevStart = app.menu_idx_start;
 			// `menu_flick_ctrl` advances any running scroll and moves `menu_idx_start` in place; a
 			// non-zero result means the start changed this frame.
 			touchRes = this.menu_flick_ctrl(app, ref app.menu_idx_start, pageSize);
@@ -1045,13 +1045,13 @@ public partial class gameSystem
 				{
 					// Without a jump, the cursor moves by the same amount as the page start so it
 					// stays on the same slot of the page.
-					app.menu_csr = (short)((int)app.menu_csr + (int)app.menu_idx_start - prevStart);
+					app.menu_csr = (short)(app.menu_csr + app.menu_idx_start - prevStart);
 				}
 				// This clamp keeps the cursor on a real row when the last page is only partly
 				// filled.
-				if ((int)app.menu_csr >= (int)app.mnuMax)
+				if (app.menu_csr >= app.mnuMax)
 				{
-					app.menu_csr = (short)((int)app.mnuMax - 1);
+					app.menu_csr = (short)(app.mnuMax - 1);
 				}
 			}
 		}

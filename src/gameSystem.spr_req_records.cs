@@ -139,8 +139,8 @@ public partial class gameSystem
             zoomx = zoomy = 1.0f;
             if (szx != dsx || szy != dsy)
             {
-                zoomx = (float)dsx / (float)szx;
-                zoomy = (float)dsy / (float)szy;
+                zoomx = dsx / (float)szx;
+                zoomy = dsy / (float)szy;
             }
 
             Color setColor = new Color(1f, 1f, 1f, 1f);
@@ -228,9 +228,9 @@ public partial class gameSystem
         }
         // col[0] is read as 0xRRGGBB; for example 0xFF8000 gives red 1, green about 0.5 and blue
         // 0.
-        Color color = new Color((float)(col[0] >> 16 & 255) / 255f, (float)(col[0] >> 8 & 255) / 255f, (float)(col[0] >> 0 & 255) / 255f, (float)alpha / 100f);
+        Color color = new Color((float)(col[0] >> 16 & 255) / 255f, (float)(col[0] >> 8 & 255) / 255f, (float)(col[0] >> 0 & 255) / 255f, alpha / 100f);
 
-        fillTriangle((float)point[0], (float)point[1], (float)point[2], (float)point[3], (float)point[4], (float)point[5], blend, color, color, color);
+        fillTriangle(point[0], point[1], point[2], point[3], point[4], point[5], blend, color, color, color);
     }
 
     /// <summary>
@@ -1159,7 +1159,7 @@ public partial class gameSystem
             }
 
             Color setColor = new Color(1f, 1f, 1f, 1f);
-            drawImage(no, x, y, cutx, cuty, sizex, sizey, (float)zoomx / 100f, (float)zoomy / 100f, 0.0f, 0, 0, setColor, setColor, setColor, setColor, 0, this.shared_data.sprite_hanten_flg);
+            drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx / 100f, zoomy / 100f, 0.0f, 0, 0, setColor, setColor, setColor, setColor, 0, this.shared_data.sprite_hanten_flg);
         }
     }
 
@@ -1203,14 +1203,14 @@ public partial class gameSystem
 
             if(rgb_alpha != 100)
             {
-                float rate = (float)rgb_alpha / 100f;
+                float rate = rgb_alpha / 100f;
                 r = rate;
                 b = rate;
                 c = rate;
             }
             if (alpha != 100)
             {
-                a = (float)alpha / 100f;
+                a = alpha / 100f;
             }
 
             // Only three flag values reach drawImage: 4096 is passed as 16, 8192 is passed
@@ -1233,7 +1233,7 @@ public partial class gameSystem
             }
 
             Color setColor = new Color(c, b, r, a);
-            drawImage(no, x, y, cutx, cuty, sizex, sizey, (float)zoomx / 100f, (float)zoomy / 100f, (float)turn, sizex / 2, sizey / 2, setColor, setColor, setColor, setColor, flg, this.shared_data.sprite_hanten_flg);
+            drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx / 100f, zoomy / 100f, turn, sizex / 2, sizey / 2, setColor, setColor, setColor, setColor, flg, this.shared_data.sprite_hanten_flg);
         }
     }
 
@@ -1276,14 +1276,14 @@ public partial class gameSystem
 
             if (rgb_alpha != 100)
             {
-                float rate = (float)rgb_alpha / 100f;
+                float rate = rgb_alpha / 100f;
                 r = rate;
                 b = rate;
                 c = rate;
             }
             if (alpha != 100)
             {
-                a = (float)alpha / 100f;
+                a = alpha / 100f;
             }
             else
             {
@@ -1305,7 +1305,7 @@ public partial class gameSystem
             }
 
             Color setColor = new Color(c, b, r, a);
-            drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx, zoomy, (float)turn, sizex / 2, sizey / 2, setColor, setColor, setColor, setColor, flg, this.shared_data.sprite_hanten_flg);
+            drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx, zoomy, turn, sizex / 2, sizey / 2, setColor, setColor, setColor, setColor, flg, this.shared_data.sprite_hanten_flg);
         }
     }
 
@@ -1347,7 +1347,7 @@ public partial class gameSystem
 
             if(alpha != 100)
             {
-                a = (float)alpha / 100f;
+                a = alpha / 100f;
             }
             else if(flg == 4096)
             {
@@ -1363,7 +1363,7 @@ public partial class gameSystem
             float r = (float)(rgb & 255) / 255;
 
             Color setColor = new Color(b, c, r, a);
-            drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx, zoomy, (float)turn, sizex / 2, sizey / 2, setColor, setColor, setColor, setColor, flg, shared_data.sprite_hanten_flg);
+            drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx, zoomy, turn, sizex / 2, sizey / 2, setColor, setColor, setColor, setColor, flg, shared_data.sprite_hanten_flg);
         }
     }
 
@@ -1410,14 +1410,14 @@ public partial class gameSystem
 
             if (rgb_alpha != 100)
             {
-                float rate1 = (float)rgb_alpha / 100f;
+                float rate1 = rgb_alpha / 100f;
                 pc1 = rate1;
                 pc2 = rate1;
                 pc3 = rate1;
             }
             if (rgb_alpha2 != 100)
             {
-                float rate2 = (float)rgb_alpha2 / 100f;
+                float rate2 = rgb_alpha2 / 100f;
                 pd1 = rate2;
                 pd2 = rate2;
                 pd3 = rate2;
@@ -1426,8 +1426,8 @@ public partial class gameSystem
             // opaque whatever alpha2 holds.
             if (alpha != 100)
             {
-                pa1 = (float)alpha / 100f;
-                pa2 = (float)alpha2 / 100f;
+                pa1 = alpha / 100f;
+                pa2 = alpha2 / 100f;
             }
             else
             {
@@ -1458,7 +1458,7 @@ public partial class gameSystem
             col1 = new Color(pc1, pc2, pc3, pa1);
             col2 = new Color(pd1, pd2, pd3, pa2);
 
-            drawImage(no, x, y, cutx, cuty, sizex, sizey, (float)zoomx / 100f, (float)zoomy / 100f, (float)turn, sizex / 2, sizey / 2, col1, col1, col2, col2, flg, this.shared_data.sprite_hanten_flg);
+            drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx / 100f, zoomy / 100f, turn, sizex / 2, sizey / 2, col1, col1, col2, col2, flg, this.shared_data.sprite_hanten_flg);
         }
     }
 
@@ -1506,7 +1506,7 @@ public partial class gameSystem
             {
                 scale = 0.5f;
             }
-            drawImage(this.shared_data.all_img[num], x, y, px, py, sx, sy, scale, scale, (float)rot, cenx, ceny, setColor, setColor, setColor, setColor, 0, this.shared_data.sprite_hanten_flg);
+            drawImage(this.shared_data.all_img[num], x, y, px, py, sx, sy, scale, scale, rot, cenx, ceny, setColor, setColor, setColor, setColor, 0, this.shared_data.sprite_hanten_flg);
         }
     }
     /// <summary>

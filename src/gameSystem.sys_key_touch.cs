@@ -427,9 +427,9 @@ public void sys_key_work_init() {
 	sys_on_key_buff[0] = 0;
 	// Off buffers start with every bit set, so the first sys_key_ctrl reports every key as
 	// released.
-	sys_off_key_buff[0] = ~((long)0);
+	sys_off_key_buff[0] = ~(0);
 	sys_on_key_buff[1] = 0;
-	sys_off_key_buff[1] = ~((long)0);
+	sys_off_key_buff[1] = ~(0);
 	last_sys_key_buff[0] = 0;
 	last_sys_key_buff[1] = 0;
 	up_sys_key_buff[0] = 0;
@@ -662,9 +662,9 @@ public void sys_key_req_init() {
 	}
 
 	sys_on_key_buff[0] = 0;
-	sys_off_key_buff[0] = ~((long)0);
+	sys_off_key_buff[0] = ~(0);
 	sys_on_key_buff[1] = 0;
-	sys_off_key_buff[1] = ~((long)0);
+	sys_off_key_buff[1] = ~(0);
 	last_sys_key_buff[0] = 0;
 	last_sys_key_buff[1] = 0;
 	up_sys_key_buff[0] = 0;
@@ -789,7 +789,7 @@ public void sys_key_release(int key_dir) {
 			}
 	int char_kko=-1;
 	if(char_kk == -1){
-		char_kko = (int)touch_posi_work[char_key,4];
+		char_kko = touch_posi_work[char_key,4];
 		if(	char_kko != KEY_DIR_MOVE ){
 			if(char_kko == -1 ) {
 				// When no button is remembered, every button whose gap to the point is under 320
@@ -838,7 +838,7 @@ public void sys_key_release(int key_dir) {
 			}
 		}
 	}else if( touch_posi_work[char_key,4] != char_kk ){
-		char_kko = (int)touch_posi_work[char_key,4];
+		char_kko = touch_posi_work[char_key,4];
 	}
 		// A touch that began on the move pad keeps the move pad as its target, so it is not
 		// released here.

@@ -377,7 +377,7 @@ int talk_chk_sub(GameLib app,int num,short x,short y,sbyte vec,int mode,int not_
                     {
                         // A character is recorded only if chk_scr_area accepts its current
                         // position.
-                        if(chk_scr_area(app,hit,(int)app.gchr_x[hit],(int)app.gchr_y[hit],0,0)){
+                        if(chk_scr_area(app,hit,app.gchr_x[hit],app.gchr_y[hit],0,0)){
                             check = 1;
                             // For characters, [1] and [2] hold pixel coordinates, not tile
                             // coordinates.

@@ -210,9 +210,9 @@ public partial class gameSystem
 		sp_chr_save(app, app.scr_hensu[299], app.scr_hensu[300]);
 		if (app.yuka_dam_ptn != -1)
 		{
-			app.scr_hensu[1083] = (short)app.yuka_dam_posx;
-			app.scr_hensu[1084] = (short)app.yuka_dam_posy;
-			app.scr_hensu[1082] = (short)app.yuka_dam_ptn;
+			app.scr_hensu[1083] = app.yuka_dam_posx;
+			app.scr_hensu[1084] = app.yuka_dam_posy;
+			app.scr_hensu[1082] = app.yuka_dam_ptn;
 		}
 		if (save_no != 0x3)
 		{
@@ -286,32 +286,32 @@ public partial class gameSystem
 		}
 		for (i = 0; i < 2000; i++)
 		{
-			app.mem_flg[i] = app.scr_flg[i] = (sbyte)0;
+			app.mem_flg[i] = app.scr_flg[i] = 0;
 		}
 		for (i = 0; i < 6000; i++)
 		{
-			app.mem_hensu[i] = app.scr_hensu[i] = (short)0;
+			app.mem_hensu[i] = app.scr_hensu[i] = 0;
 		}
 		data_idx_load(app, app.any_buff, 2 + slot_no, 14000);
 		data_move_byte2byte(app.scr_flg, app.any_buff, 0, 0, 2000);
 		data_move_byte2short(app.scr_hensu, app.any_buff, 0, 2000, 6000);
 		if (shared_data.crack_flg == 0)
 		{
-			app.scr_flg[KEY_DIR_15] = (sbyte)0;
+			app.scr_flg[KEY_DIR_15] = 0;
 		}
 		else
 		{
-			app.scr_flg[KEY_DIR_15] = (sbyte)1;
+			app.scr_flg[KEY_DIR_15] = 1;
 		}
-		app.scr_hensu[59] = (short)0;
-		app.scr_flg[185] = (sbyte)0;
+		app.scr_hensu[59] = 0;
+		app.scr_flg[185] = 0;
 		if (shared_data.crack_flg != 0)
 		{
-			app.scr_flg[185] = (sbyte)2;
+			app.scr_flg[185] = 2;
 		}
 		else if ((app.sys_save[KEY_DIR_18]) != 0)
 		{
-			app.scr_flg[185] = (sbyte)1;
+			app.scr_flg[185] = 1;
 		}
 		if (((load_no < 3) || (load_no > 3)))
 		{
@@ -850,7 +850,7 @@ public partial class gameSystem
 	int get_now_world(GameLib app)
 	{
 		int[] tbl = new int[KEY_DIR_27];
-		return tbl[(int)app.scr_hensu[299]];
+		return tbl[app.scr_hensu[299]];
 	}
 
 	int world_flg_ride_map_get(GameLib app, int mode)

@@ -19,7 +19,7 @@ public partial class gameSystem{
 		int[] order = { 1, 0 };
 		if(app.eveChrCnt == 0){
 			if(app.scr_flg[101] == 2){
-				__setColor(app, (int)0xffffff);
+				__setColor(app, 0xffffff);
 			} else {
 				__setColor(app, 0x000000);
 			}
@@ -98,10 +98,10 @@ public partial class gameSystem{
 					y = app.gchr_y[sort_tbl[z - 1]];
 				}
 				//ｩｿｽｵｵｲｳｦﾏﾆ
-				if(err < y || ((int)sort_tbl[(int)z - 1] < 9999 && app.gchr_image_num[sort_tbl[(int)z - 1]] == 92)){
+				if(err < y || (sort_tbl[z - 1] < 9999 && app.gchr_image_num[sort_tbl[z - 1]] == 92)){
 					x = sort_tbl[z];
-					sort_tbl[z] = sort_tbl[(int)z - 1];
-					sort_tbl[(int)z - 1] = (short)x;
+					sort_tbl[z] = sort_tbl[z - 1];
+					sort_tbl[z - 1] = (short)x;
 				}
 			}
 		}
@@ -274,10 +274,10 @@ public partial class gameSystem{
 			image_ptn_set_name_png(app, "set1", KEY_DIR_25, null, -1, KEY_DIR_11, KEY_ALL_WORK_IDX);
 		}
 		if((flg & 128) != 0){
-			app.map_put_size_x = (short)(((int)screen_width + 59) / 60);
-			app.map_put_size_y = (short)(((int)screen_height + 59) / 60);
+			app.map_put_size_x = (short)((screen_width + 59) / 60);
+			app.map_put_size_y = (short)((screen_height + 59) / 60);
 			app.map_cel_size = 60;
-			app.map_cel_line_x = (short)(((int)screen_width + 59) / 60);
+			app.map_cel_line_x = (short)((screen_width + 59) / 60);
 			mov_yuka_chk_init(app);
 			app_image_load();
 			menu_bup_img_set(app);
@@ -289,9 +289,9 @@ public partial class gameSystem{
 			// ﾍｲｲｰｲﾃｨｼｲｸｸﾎﾟﾎﾏｳ
 			if(app.scr_hensu[269 + app.ply_fbx_load_idx] != -1
 			&& app.scr_hensu[269 + app.ply_fbx_load_idx] >= app.sys_save[KEY_DIR_29]){
-				btl_chr_fbx_road_idx(app, 0, (int)app.ply_fbx_load_idx, 2);
+				btl_chr_fbx_road_idx(app, 0, app.ply_fbx_load_idx, 2);
 			} else {
-				btl_chr_fbx_road_idx(app, 0, (int)app.ply_fbx_load_idx, 1);
+				btl_chr_fbx_road_idx(app, 0, app.ply_fbx_load_idx, 1);
 			}
 			app.cut_cen_data_flg = false;
 		}

@@ -97,9 +97,9 @@ public partial class gameSystem
 				if (app.scr_hensu[765] >= 0)
 				{
 
-					for (loop1 = 0; loop1 < quest_setumei_tbl[(int)app.scr_hensu[765]].Length; loop1++)
+					for (loop1 = 0; loop1 < quest_setumei_tbl[app.scr_hensu[765]].Length; loop1++)
 					{
-						drawString_sub(app, get_quest_setumei_chg(app, quest_setumei_tbl[(int)app.scr_hensu[765]][loop1]), 480, 0x22 + loop1 * 0x10, 9);
+						drawString_sub(app, get_quest_setumei_chg(app, quest_setumei_tbl[app.scr_hensu[765]][loop1]), 480, 0x22 + loop1 * 0x10, 9);
 					}
 				}
 			}
@@ -189,21 +189,21 @@ public partial class gameSystem
 					loop2 = icade_col_par_get();
 				}
 
-				if (world_point_tbl[(int)app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR] >= 0)
+				if (world_point_tbl[app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR] >= 0)
 				{
-					draw_ptn_sub2(app, point_col_tb[world_point_tbl[(int)app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR]],
-						draw_xx - get_ptn_width(app, point_col_tb[world_point_tbl[(int)app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR]])*80/100 / 2,
-						draw_yy - get_ptn_height(app, point_col_tb[world_point_tbl[(int)app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR]])*80/100 / 2
+					draw_ptn_sub2(app, point_col_tb[world_point_tbl[app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR]],
+						draw_xx - get_ptn_width(app, point_col_tb[world_point_tbl[app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR]])*80/100 / 2,
+						draw_yy - get_ptn_height(app, point_col_tb[world_point_tbl[app.shop_item_list[loop1]][(int)eWorldPointTbl.eCOLOR]])*80/100 / 2
 						, 80,80, 0
 
 						, 100, loop2, 0, 0, 0, 0, 0, 0
 						);
 
-					if (world_point_tbl[(int)app.shop_item_list[loop1]][(int)eWorldPointTbl.eDISP] != 0)
+					if (world_point_tbl[app.shop_item_list[loop1]][(int)eWorldPointTbl.eDISP] != 0)
 					{
-						drawString_sub(app, mini_map_str[(int)app.shop_item_list[loop1]],
-							draw_xx + world_point_str_pos_tbl[(int)app.shop_item_list[loop1], 2]*0/100,
-							draw_yy + world_point_str_pos_tbl[(int)app.shop_item_list[loop1], 3] * 80/100,
+						drawString_sub(app, mini_map_str[app.shop_item_list[loop1]],
+							draw_xx + world_point_str_pos_tbl[app.shop_item_list[loop1], 2]*0/100,
+							draw_yy + world_point_str_pos_tbl[app.shop_item_list[loop1], 3] * 80/100,
 							5);
 					}
 				}
@@ -252,10 +252,10 @@ public partial class gameSystem
 			///ワールドマップ上の場所
 			///
 			if (app.zukan_jump_flg == 0 && app.scr_hensu[258] >= 0 && app.scr_hensu[258] < size_world &&
-				world_num == world_point_tbl[(int)app.scr_hensu[258]][(int)eWorldPointTbl.eWORLD_IDX])
+				world_num == world_point_tbl[app.scr_hensu[258]][(int)eWorldPointTbl.eWORLD_IDX])
 			{
-					draw_xx = map_jump_pos_tbl[(int)app.scr_hensu[258]][0] * 60;
-					draw_yy = map_jump_pos_tbl[(int)app.scr_hensu[258]][1] * 60;
+					draw_xx = map_jump_pos_tbl[app.scr_hensu[258]][0] * 60;
+					draw_yy = map_jump_pos_tbl[app.scr_hensu[258]][1] * 60;
 
 					draw_xx = (int)((draw_xx - 600 + 30) * fKeisuX + 130 + fOffX);
 					draw_yy = (int)((draw_yy - 600 + 30) * fKeisuZ + 122 + fOffZ);
@@ -281,7 +281,7 @@ public partial class gameSystem
 			if (app.genFlg != 0)
 			{
 				string[] msg_str_tbl2 = new string[2];
-				msg_str_tbl2[0] = string.Format(menu_sel_str_tbl[1][0], mini_map_str[(int)app.shop_item_list[app.selOpt]]);
+				msg_str_tbl2[0] = string.Format(menu_sel_str_tbl[1][0], mini_map_str[app.shop_item_list[app.selOpt]]);
 				msg_str_tbl2[1] = menu_sel_str_tbl[1][1];
 				fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
 				sel_window_draw(app, 8, 0xcd, msg_str_tbl2, menu_sel_ans_str_tbl[1], 2, app.selAsk, 14, 0);
@@ -294,7 +294,7 @@ public partial class gameSystem
 
 
 			shared_data.alpha_mode = 0;
-			drawCircleHalf((int)app.genFlg, (int)app.genFlg, 0 + draw_xx, 0 + draw_yy, 0
+			drawCircleHalf(app.genFlg, app.genFlg, 0 + draw_xx, 0 + draw_yy, 0
 				, 0xffffff, 0, 360);
 			i3d_flush(app);
 			app.genFlg += 2;
@@ -544,7 +544,7 @@ public partial class gameSystem
 
 
 						app.symbol_sensei_flg = 0;
-						yy = emy_pos_hit_chk(app, (int)app.gchr_x[app.plyIdx], (int)app.gchr_y[app.plyIdx]);
+						yy = emy_pos_hit_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx]);
 						if (yy != 0)
 						{
 							if ((yy & 0x1000) != 0)
@@ -911,7 +911,7 @@ public partial class gameSystem
 				{
 					if (map_mon_png_tbl[map_num][loop1] < 12)
 					{
-						pal_idx = 0 + ((loop2 - ((int)9999))) + pal_idx * 2;
+						pal_idx = 0 + ((loop2 - (9999))) + pal_idx * 2;
 					}
 					else
 					if (map_mon_png_tbl[map_num][loop1] < 15)
@@ -997,7 +997,7 @@ public partial class gameSystem
 				{
 					if (map_mon_png_tbl[map_num][loop1] < 12)
 					{
-						pal_idx = 0 + (loop3 - ((int)9999)) + pal_idx * 2;
+						pal_idx = 0 + (loop3 - (9999)) + pal_idx * 2;
 					}
 					else if (map_mon_png_tbl[map_num][loop1] < 15)
 					{

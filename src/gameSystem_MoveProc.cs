@@ -989,8 +989,8 @@ public partial class gameSystem : MonoBehaviour
 		c = app.gchr_y[app.plyIdx];
 		if(mode == 2)
 		{
-			b = (short)(((int)app.gchr_x[app.plyIdx] + app.gchr_atr_size_x[app.plyIdx]/2)/60*60);	//座標
-			c = (short)(((int)app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx]/2)/60*60);
+			b = (short)((app.gchr_x[app.plyIdx] + app.gchr_atr_size_x[app.plyIdx]/2)/60*60);	//座標
+			c = (short)((app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx]/2)/60*60);
 		}
 		d = land_hit_chk(app,app.plyIdx,b,c);
 		
@@ -1068,8 +1068,8 @@ public partial class gameSystem : MonoBehaviour
 		c = app.gchr_y[app.plyIdx];
 		if(mode == 2)
 		{
-			b = (short)(((int)app.gchr_x[app.plyIdx] + app.gchr_atr_size_x[app.plyIdx]/2)/60*60);	//座標
-			c = (short)(((int)app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx]/2)/60*60);
+			b = (short)((app.gchr_x[app.plyIdx] + app.gchr_atr_size_x[app.plyIdx]/2)/60*60);	//座標
+			c = (short)((app.gchr_y[app.plyIdx] + app.gchr_atr_size_y[app.plyIdx]/2)/60*60);
 		}
 		d = land_hit_chk(app,app.plyIdx,b,c);
 		

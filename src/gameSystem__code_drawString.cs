@@ -2223,10 +2223,10 @@ public partial class gameSystem
                                 // index + 1 equals scr_hensu[268], which ESCNUM sets.
                                 if (app.scr_flg[911] == 1)
                                 {
-                                    if (map_escape_tbl[(int)app.scr_hensu[260]][0] == 9999)
+                                    if (map_escape_tbl[app.scr_hensu[260]][0] == 9999)
                                     {
-                                        work = map_escape_tbl[(int)app.scr_hensu[260]][1];
-                                        for (idx = 0; idx < map_escape_tbl[(int)app.scr_hensu[260]][2]; idx++)
+                                        work = map_escape_tbl[app.scr_hensu[260]][1];
+                                        for (idx = 0; idx < map_escape_tbl[app.scr_hensu[260]][2]; idx++)
                                         {
                                             if (map_escape_ex_idx_tbl[work + idx] + 1 == app.scr_hensu[268])
                                             {
@@ -2236,7 +2236,7 @@ public partial class gameSystem
                                         // A match supplies map, cell and an optional new row; no
                                         // match keeps the player where they stand on the current
                                         // map.
-                                        if (idx < map_escape_tbl[(int)app.scr_hensu[260]][2])
+                                        if (idx < map_escape_tbl[app.scr_hensu[260]][2])
                                         {
                                             app.worpMap = map_escape_ex_tbl[work + idx][0] << 2;
                                             app.worpPosX = map_escape_ex_tbl[work + idx][1] * 60;
@@ -2263,12 +2263,12 @@ public partial class gameSystem
                                     }
                                     else
                                     {
-                                        app.worpMap = map_escape_tbl[(int)app.scr_hensu[260]][0] << 2;
-                                        app.worpPosX = map_escape_tbl[(int)app.scr_hensu[260]][1] * 60;
-                                        app.worpPosY = map_escape_tbl[(int)app.scr_hensu[260]][2] * 60;
-                                        if (map_escape_tbl[(int)app.scr_hensu[260]][3] >= 0)
+                                        app.worpMap = map_escape_tbl[app.scr_hensu[260]][0] << 2;
+                                        app.worpPosX = map_escape_tbl[app.scr_hensu[260]][1] * 60;
+                                        app.worpPosY = map_escape_tbl[app.scr_hensu[260]][2] * 60;
+                                        if (map_escape_tbl[app.scr_hensu[260]][3] >= 0)
                                         {
-                                            app.scr_hensu[260] = (short)map_escape_tbl[(int)app.scr_hensu[260]][3];
+                                            app.scr_hensu[260] = (short)map_escape_tbl[app.scr_hensu[260]][3];
                                             if (app.scr_hensu[260] <= 9 && app.scr_hensu[260] > 0)
                                             {
                                                 app.scr_hensu[1114] = app.scr_hensu[260];

@@ -503,7 +503,7 @@ public partial class gameSystem
 				plst = get_wep_param_chk(app,app.scr_hensu[1694+app.scr_hensu[269+cnt]], 10);
 				if(plst != -1)gspb += (gsp*plst/100);
 				plst = get_wep_param_chk(app,app.scr_hensu[1694+app.scr_hensu[269+cnt]], 11);
-				if(plst != -1)getgb += (getg*(long)plst/100);
+				if(plst != -1)getgb += (getg*plst/100);
 				plst = soubi_kouka_chk( app, cnt, 133 );
 				if(plst != 0)
 				{

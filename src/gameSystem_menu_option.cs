@@ -897,7 +897,7 @@ public partial class gameSystem {
             // copy in scr_flg[140]. Masking with 0xff passes the signed byte as 0 to 255.
             if (app.scr_flg[140] != app.sys_save[KEY_DIR_11]) {	//game lv
                 int _max = get_story_quest_num(app);	// get quest num.
-                analytics_gameLV_change(app, (int)app.sys_save[KEY_DIR_11] & 0xff, _max, 1);
+                analytics_gameLV_change(app, app.sys_save[KEY_DIR_11] & 0xff, _max, 1);
             }
             app.scr_flg[140] = app.sys_save[KEY_DIR_11];
             app.chrMakChk = true;
