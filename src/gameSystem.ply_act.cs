@@ -48,7 +48,8 @@ public partial class gameSystem
 		}
 		endFlg = 0;
 		// Every branch but walk actions 2 and 3 treats a count above 40 as finished, so an action
-		// that never reaches its target still ends. The count is raised even when one of the checks below then skips num.
+		// that never reaches its target still ends. The count is raised even when one of the
+		// checks below then skips num.
 		app.ply_act_time_out++;
 		// Only characters above 2 are frozen by bit 0x10; character 2 still moves.
 		if ((num > 2) && ((app.scr_hensu [3700] & 0x10) != 0)) {

@@ -649,9 +649,9 @@ public partial class gameSystem
 							if ( touch_flg || n != 0 || ( app.joyTrg & _KEY_DIR_SELECT ) != 0 || ( app.kaiwa_sel_flg != 0 && app.kaiwa_time >= ( 60 * 4 + 30 ) ) ) {
 								bool sel_hold = false;
 								// A key confirm in plate states 0 to 2 only plays the sound, and
-								// for a direct key, select or a timed choice it starts the cool-down. sel_hold
-								// keeps the choice open until the cool-down gives n 2 and the
-								// commit runs.
+								// for a direct key, select or a timed choice it starts the
+								// cool-down. sel_hold keeps the choice open until the cool-down
+								// gives n 2 and the commit runs.
 								if ( n != 2 && ( ! touch_flg ) ) {
 									if ( app.yad_plate_flg == 0 || app.yad_plate_flg == 1 || app.yad_plate_flg == 2 ) {
 										if ( ! touch_flg ) {

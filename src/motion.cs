@@ -78,9 +78,9 @@ public class motion : MonoBehaviour {
 						// This game_system call receives the object index and clip name before
 						// playback changes.
 						Glb.Wk.game_system.btl_animation_obj_chg_sub(kp_act_obj_idx,mot);
-						// Choice of playback: fade_time 0 plays at once, a negative speed rewinds and plays,
-						// returning to the original clip blends it to full weight, and any other
-						// clip cross-fades over fade_time.
+						// Choice of playback: fade_time 0 plays at once, a negative speed rewinds
+						// and plays, returning to the original clip blends it to full weight, and
+						// any other clip cross-fades over fade_time.
 						if(mo_dat[i].fade_time == 0){
 							kp_act_obj.GetComponent<Animation>().Play (mot);
 						}
