@@ -674,7 +674,7 @@ private void FontFree(int no)
 		}
 		x += shared_data.sys_2d_ofs_x;
 		y += shared_data.sys_2d_ofs_y;
-		drawRect(x,y,w,h);
+		drawRect(x,y,w,h,req_col2);
 	}
 
 	private Int16 get_s_data_buff(byte[] buff,int pos)	//データバッファからInt16を得る
