@@ -117,7 +117,7 @@ public partial class gameSystem {
 				sint_set(app, app.scr_hensu, 746 + idx * 2, ply_next_lv[app.scr_hensu[738 + idx]]);
 			}
 		}
-		else if(app.scr_hensu[738+idx] < 98) {
+		else if(app.scr_hensu[738+idx] < 99) {
 			int up1_idx = (app.scr_hensu[738+idx] - 99) / 100;
 			if (up1_idx < 0) up1_idx = 0;
 			else if (up1_idx >= ply_next_lv2.Length) up1_idx = ply_next_lv2.Length-1;
@@ -130,7 +130,7 @@ public partial class gameSystem {
 			}
 		}
 		else {
-			// Every character at level 98 or higher gets the counter set to 0, whatever exp_flg
+			// Every character at level 99 or higher gets the counter set to 0, whatever exp_flg
 			// is.
 			sint_set(app, app.scr_hensu, 746 + idx * 2, 0);
 		}

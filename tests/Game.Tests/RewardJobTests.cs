@@ -28,6 +28,13 @@ public class RewardJobTests
 		Assert.Equal(2, app.scr_hensu[738]);
 		Assert.Equal(8, Sint(host, 746));
 		Assert.Equal(121, (int)G.Call(host.Game, "sint_get2", app, app.scr_hensu, 402, 1123));
+		// Reaching level 98 adds the high-level table's 10 to what is left of NEXT, and the result
+		// screen's recompute keeps it.
+		app.scr_hensu[738] = 97;
+		G.Call(host.Game, "sint_set", app, app.scr_hensu, 746, 1);
+		foreach (string line in Win) host.Run(line);
+		Assert.Equal(98, app.scr_hensu[738]);
+		Assert.Equal(1 - (Sint(host, 808) - 12) + 10, Sint(host, 746));
 	}
 
 	// New Game in the じっくり mode (difficulty 2) loads the first map and reaches its field.
