@@ -634,9 +634,9 @@ int map_floor_chk(GameLib app,int num,int x,int y,int vec,int flg)
         mapHit = app.map_data[datX/60][datY/60] & 0xfff;
 
         // The same attribute band as in talk_chk_sub: from atrWlk[21] to atrWlk[7], or to
-        // atrWlk[3] when atrWlk[7] is 0.
+        // atrWlk[5] when atrWlk[7] is 0.
         if((mapHit >= app.atrWlk[21] && mapHit <= app.atrWlk[7]) ||
-            ((app.atrWlk[7] == 0) && mapHit >= app.atrWlk[21] && mapHit <= app.atrWlk[3]))
+            ((app.atrWlk[7] == 0) && mapHit >= app.atrWlk[21] && mapHit <= app.atrWlk[5]))
         {
             // First-range tiles count neither as grass nor as warp.
             if(mapHit <= app.atrWlk[3])
